@@ -56,6 +56,15 @@ namespace Ralranor.Engine
             return this;
         }
 
+        /// <summary>
+        /// Same as <see cref="New(string, string)"/>; <typeparamref name="T"/> only names the
+        /// element type the builder is converted to afterwards.
+        /// </summary>
+        public InputElementBuilder New<T>(string newId, string newDisplayText = "") where T : InputElementBase
+        {
+            return New(newId, newDisplayText);
+        }
+
         private void Reset()
         {
             tooltip = null;
@@ -402,12 +411,13 @@ namespace Ralranor.Engine
         /// <returns>a <see cref="BooleanInputElement"/></returns>
         private BooleanInputElement BuildAsBoolean()
         {
-            // No value is passed in, so the element starts with its own default value.
+            // The value text is read as a bool; anything but "true"/"false" starts as false.
             return new BooleanInputElement()
             {
                 Id = id,
 
                 DisplayText = displayText,
+                Value = bool.TryParse(value, out var isSet) && isSet,
                 Tooltip = tooltip,
                 UpdateAction = updateAction,
                 RegisterUpdateAsync = registerUpdateAsync,
@@ -456,6 +466,7 @@ namespace Ralranor.Engine
                 DisplayText = displayText,
                 Tooltip = tooltip,
                 Tabs = tabs, // Tab list
+                Value = value,
                 UpdateAction = updateAction,
                 RegisterUpdateAsync = registerUpdateAsync,
                 Unit = unit,

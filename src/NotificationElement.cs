@@ -1,4 +1,3 @@
-using Sts.Settings;
 using STS_3RW.Presenter;
 using System;
 using System.Collections.Generic;
@@ -6,7 +5,6 @@ using System.Linq;
 using System.Text.Json.Serialization;
 using System.Timers;
 using STS_3RW.Helpers;
-using STS_3RW.Router;
 namespace Ralranor.Engine
 {
     /// <summary>

@@ -84,7 +84,7 @@ namespace Ralranor.Engine
             elements.Add(mainMenuElement);
 
             ArgumentHelper.IsArgumentNull(externalDependencies);
-            elements.Add(new InputElementBuilder().New("Main.Version", externalDependencies.ApplicationVersion).Readonly());
+            elements.Add((TextInputElement)new InputElementBuilder().New("Main.Version", externalDependencies.ApplicationVersion).Readonly());
 
             CreateMetricSystemElement();
             CreateLanguageElements();

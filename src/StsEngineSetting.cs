@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using STS_3RW.Helpers;
 using STS_3RW.Model;
@@ -239,15 +240,13 @@ public class StsEngineSetting : IApplicationSettings {
 
     /// <inheritdoc/>
     public string CustomLoadDbPath =>
-        Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) +
-        "\\Siemens\\Automation\\STS\\DBFiles"
-      + "\\CustomLoad.dbf";
+        Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData),
+        "Siemens", "Automation", "STS", "DBFiles", "CustomLoad.dbf");
 
     /// <inheritdoc/>
     public string CustomMotorDbPath =>
-        Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) +
-        "\\Siemens\\Automation\\STS\\DBFiles"
-      + "\\CustomMotor.dbf";
+        Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData),
+        "Siemens", "Automation", "STS", "DBFiles", "CustomMotor.dbf");
 
     /// <inheritdoc/>
     public string FeederComponentsDbPath => GetResourceBasePath("DBFiles") + "FeederComponents.csv";

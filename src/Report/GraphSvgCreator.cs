@@ -1,4 +1,4 @@
-using RALRANOR_3RW.View.ViewModel;
+using STS_3RW.View.ViewModel;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 using System.ComponentModel.DataAnnotations;
-using STS_3RW.Adapter.Measurement;
 using STS_3RW.Helpers;
 using STS_3RW.Model;
 using STS_3RW.ViewAbstraction;
@@ -93,7 +92,7 @@ namespace Ralranor.Engine.VirtualUI
             this.CancelButtonElement
                 = (BooleanInputElement)this.elementBuilder
                                            .New("AdditionalFunctions.CancelButton",
-                                                Locale.Label_button_Cancel)
+                                                this.Localized("CancelButton_Description"))
                                            .WithUpdateAction(Presenter.CancelButtonClicked);
 
             this.mountingConditionsElement

@@ -1,5 +1,5 @@
 using System;
-using RALRANOR_3RW.Presenter;
+using STS_3RW.Presenter;
 
 namespace Ralranor.Engine.VirtualUI
 {

@@ -1,4 +1,3 @@
-using Ralranor.Engine.ViewModels.VirtualUI.Elements;
 using STS_3RW.Helpers;
 using STS_3RW.ViewAbstraction;
 using System;
@@ -14,7 +13,7 @@ namespace Ralranor.Engine.VirtualUI
     /// change to MotorDataFormPresenter, and the presenter drives units, decimal places, curves and
     /// enabled state through IMotorDataForm.
     /// </summary>
-    public class MotorDataFormVirtual : BaseFormVirtual<MotorDataFormPresenter>, IMotorDataForm
+    public class MotorDataFormVirtual : BaseFormVirtual<MotorDataFormPresenter>, IMotorDataForm, IVirtualUI
     {
         #region Elements
 

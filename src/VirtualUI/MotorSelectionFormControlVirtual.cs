@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Ralranor.Engine.VirtualUI.Elements;
 using STS_3RW;
 using STS_3RW.Helpers;
 using STS_3RW.Model;
@@ -11,7 +10,7 @@ using STS_3RW.ViewAbstraction;
 
 namespace Ralranor.Engine.VirtualUI
 {
-    public class MotorSelectionFormControlVirtual : BaseFormVirtual<MotorSelectionFormPresenter>, IMotorSelectionForm
+    public class MotorSelectionFormControlVirtual : BaseFormVirtual<MotorSelectionFormPresenter>, IMotorSelectionForm, IVirtualUI
     {
         // General
         private CollectionElement<MotorElement> motorCollection;
@@ -253,8 +252,8 @@ namespace Ralranor.Engine.VirtualUI
                 .WithUpdateAction(Presenter.SelectedTabChanged);
             // The whole tab strip starts hidden and disabled. Other code has to make it visible or
             // enable it explicitly.
-            tabs.Invisible();
-            tabs.Disabled();
+            tabs.IsVisible = false;
+            tabs.IsEnabled = false;
         }
 
         /// <summary>

@@ -1,11 +1,11 @@
 using System;
 using System.Linq;
-using RALRANOR_3RW.Core;
-using RALRANOR_3RW.Helpers;
-using RALRANOR_3RW.Model.Application;
-using RALRANOR_3RW.Presenter;
-using RALRANOR_3RW.Presenter.Commands;
-using RALRANOR_3RW.ViewAbstraction;
+using STS_3RW.Core;
+using STS_3RW.Helpers;
+using STS_3RW.Model.Application;
+using STS_3RW.Presenter;
+using STS_3RW.Presenter.Commands;
+using STS_3RW.ViewAbstraction;
 
 namespace Ralranor.Engine.VirtualUI
 {
@@ -94,7 +94,7 @@ namespace Ralranor.Engine.VirtualUI
             // answering no does nothing.
             Action OkAction = () =>
             {
-                var filePath = FileDialogService.GetOpenFilePath(settings.ProjectFileFolder, settings.RalranorFilesFilter);
+                var filePath = FileDialogService.GetOpenFilePath(settings.ProjectFileFolder, settings.StsFilesFilter);
                 OpenProjectFile(filePath);
             };
             AskYesOrNo(header, question, OkAction,() => { });

@@ -13,7 +13,7 @@ namespace Ralranor.Engine.VirtualUI
     /// the presenter through its update action, and the interface properties read and write the
     /// element values as raw strings.
     /// </summary>
-    public class LoadDataFormVirtual : BaseFormVirtual<LoadDataFormPresenter>, ILoadDataForm
+    public class LoadDataFormVirtual : BaseFormVirtual<LoadDataFormPresenter>, ILoadDataForm, IVirtualUI
     {
         private TextInputElement headerElement;
         private BooleanInputElement isMetricSystemSIElement;

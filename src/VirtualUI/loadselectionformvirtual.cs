@@ -13,7 +13,7 @@ namespace Ralranor.Engine.VirtualUI
     /// Headless view that lists saved loads and exposes the create, copy, edit, delete, import and
     /// select actions.
     /// </summary>
-    internal class LoadSelectionFormVirtual : BaseFormVirtual<LoadSelectionFormPresenter>, ILoadSelectionForm
+    internal class LoadSelectionFormVirtual : BaseFormVirtual<LoadSelectionFormPresenter>, ILoadSelectionForm, IVirtualUI
     {
         private CollectionElement<LoadElement> loadCollection;
         private TextInputElement loadSelectionHeader;
@@ -83,8 +83,8 @@ namespace Ralranor.Engine.VirtualUI
             // disabled and read-only.
             var tabsSelectionViewModel = new List<TextInputElement>
             {
-                ((TextInputElement) elementBuilder.New("LoadSelection.CustomTab",
-                    LocalizationHelper.GetString("MyLoads_Description"))).WithValue("0").Readonly(),
+                (TextInputElement) elementBuilder.New("LoadSelection.CustomTab",
+                    LocalizationHelper.GetString("MyLoads_Description")).WithValue("0").Readonly(),
             };
 
             tabs = (TabsElement) elementBuilder.New("LoadSelection.Tabs", "")

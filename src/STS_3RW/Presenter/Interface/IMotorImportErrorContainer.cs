@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+using STS_3RW.Model;
+
+namespace STS_3RW.Presenter.Interface
+{
+    /// <summary>
+    /// Rows of the last motor template import that were not added, shared by the import command
+    /// (writes) and the motor selection form (shows them).
+    /// </summary>
+    public interface IMotorImportErrorContainer
+    {
+        IList<MotorImportError> Errors { get; }
+
+        void Clear();
+    }
+}

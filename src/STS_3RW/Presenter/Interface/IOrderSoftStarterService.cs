@@ -1,0 +1,12 @@
+namespace STS_3RW.Presenter.Interface
+{
+    /// <summary>
+    /// Supplied by the host: opens (or otherwise hands on) the shop address at which the chosen
+    /// soft starter can be ordered.
+    /// </summary>
+    public interface IOrderSoftStarterService
+    {
+        /// <summary>Receives the complete order address (article number and language filled in).</summary>
+        void Order(string orderAddress);
+    }
+}

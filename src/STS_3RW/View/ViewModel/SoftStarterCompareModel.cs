@@ -1,0 +1,90 @@
+using System.Collections.Generic;
+using System.Linq;
+using STS_3RW.Helpers;
+using STS_3RW.Model;
+
+namespace STS_3RW.View.ViewModel
+{
+    /// <summary>
+    /// The data of one starter for the host's comparison table: its id, base article number and
+    /// a list of property name texts with value texts. Every starter gives the same rows in the
+    /// same order, so several starters line up side by side.
+    /// </summary>
+    public class SoftStarterCompareModel
+    {
+        public SoftStarterCompareModel(SoftStarter starter)
+        {
+            ArgumentHelper.IsArgumentNull(starter);
+
+            this.Model = starter.Model;
+            this.ArticleNumber = starter.ArticleNumber;
+            this.Properties = BuildProperties(starter);
+        }
+
+        public string Model { get; }
+
+        public string ArticleNumber { get; }
+
+        public IList<KeyValuePair<string, string>> Properties { get; }
+
+        private static IList<KeyValuePair<string, string>> BuildProperties(SoftStarter starter)
+        {
+            var rows = new List<KeyValuePair<string, string>>
+            {
+                Row("Compare_Family_Description", starter.Family),
+                Row("RatedCurrent_Description", starter.RatedCurrent.ToDisplayString(1) + " A"),
+                Row("Compare_MinCurrent_Description", starter.MinCurrent.ToDisplayString(1) + " A"),
+                Row("Compare_VoltageRange_Description", Range(starter.MinVoltage, starter.MaxVoltage, 0, " V")),
+                Row("Compare_StartingVoltageRange_Description", Range(starter.MinStartingVoltage * 100, starter.MaxStartingVoltage * 100, 0, " %")),
+                Row("Compare_MaxRampTime_Description", starter.MaxRampTime.ToDisplayString(0) + " s"),
+                Row("Compare_CurrentLimiting_Description", starter.HasCurrentLimiting ? starter.MaxCurrentLimit.ToDisplayString(1) + " x Ie" : YesNo(false)),
+                Row("Compare_MaxTemperature_Description", starter.MaxTemperature.ToDisplayString(0) + " °C"),
+                Row("Compare_MaxAltitude_Description", starter.MaxAltitude.ToDisplayString(0) + " m"),
+                Row("SelectionTab_OLType_Description", starter.IsOverloadClassApplicable ? starter.OverloadClass : "-"),
+                Row("Compare_ITNetwork_Description", YesNo(starter.SupportsITNetwork)),
+                Row("Compare_FailSafe_Description", YesNo(starter.IsFailSafe)),
+                Row("Compare_AdditionalFan_Description", YesNo(starter.HasAdditionalFan)),
+                Row("Compare_InsideDelta_Description", YesNo(starter.IsInsideDelta)),
+                Row("Compare_Rba_Description", YesNo(starter.HasRba)),
+                Row("AdditionalForm_groupBoxStoppingMode_Description", List(starter.StoppingModes, name => Describe<StoppingMode>(name))),
+                Row("AdditionalForm_CommunicationModule_Description", List(starter.CommunicationModules, name => name)),
+                Row("AdditionalForm_SafetyLevel_Description", List(starter.SafetyLevels, name => Describe<SafetyLevel>(name))),
+                Row("AdditionalForm_groupBoxHMIType_Description", List(starter.HMITypes, name => Describe<HMIType>(name)))
+            };
+
+            // One row per additional function option, so missing functions show as "no".
+            rows.AddRange(AdditionalFunctions.OptionNames.Select(name =>
+                Row(AdditionalFunctions.TextId(name), YesNo(starter.Functions != null && starter.Functions.Contains(name)))));
+
+            return rows;
+        }
+
+        private static KeyValuePair<string, string> Row(string nameId, string value)
+        {
+            return new KeyValuePair<string, string>(LocalizationHelper.GetString(nameId), value ?? string.Empty);
+        }
+
+        private static string Range(double min, double max, int decimals, string unit)
+        {
+            return min.ToDisplayString(decimals) + " - " + max.ToDisplayString(decimals) + unit;
+        }
+
+        private static string YesNo(bool value)
+        {
+            return LocalizationHelper.GetString(value ? "Yes_Description" : "No_Description");
+        }
+
+        private static string List(string[] values, System.Func<string, string> text)
+        {
+            return values == null || values.Length == 0 ? "-" : string.Join(", ", values.Select(text));
+        }
+
+        /// <summary>
+        /// The enum member's description text, or the name itself when it is no member.
+        /// </summary>
+        private static string Describe<TEnum>(string name) where TEnum : struct, System.Enum
+        {
+            return System.Enum.TryParse(name, out TEnum value) ? LocalizationHelper.GetDescription(value) : name;
+        }
+    }
+}

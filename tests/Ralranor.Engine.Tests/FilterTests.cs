@@ -1,0 +1,270 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using STS_3RW.Model;
+using STS_3RW.Model.Application;
+using STS_3RW.Model.SoftStarterFilter;
+using STS_3RW.Model.ThermalData;
+using Xunit;
+using AF = STS_3RW.Model.AdditionalFunctions;
+
+namespace Ralranor.Engine.Tests
+{
+    /// <summary>
+    /// Area D: filter rules, thermal check, starts maximizer, MLFB and the filterer, on starters
+    /// built here and a simulated 11 kW, 21 A motor.
+    /// </summary>
+    [Collection(FrameCultureCollection.Name)]
+    public class FilterTests
+    {
+        private static readonly ThermalValidator Validator = new ThermalValidator(new ThermalDllInvoker());
+
+        private static SoftStarter S(string id, double ie = 38, Action<SoftStarter> change = null, string family = "3RW40")
+        {
+            var s = new SoftStarter
+            {
+                Model = id, Family = family, RatedCurrent = ie, MinCurrent = ie * 0.2, MinVoltage = 200, MaxVoltage = 480,
+                MaxAltitude = 1000, MaxTemperature = 40, MinStartingVoltage = 0.3, MaxStartingVoltage = 1, MaxRampTime = 60,
+                HasCurrentLimiting = true, MaxCurrentLimit = 5, OverloadClass = "10", IsOverloadClassApplicable = true,
+                ThermalTimeConstant = 900, ThermalCapacity = 2e7
+            };
+            change?.Invoke(s);
+            return s;
+        }
+
+        private static SoftStarter S(string id, Action<SoftStarter> change) => S(id, 38, change);
+
+        private static CalculationModel M(Action<CalculationModel> change = null)
+        {
+            var m = new CalculationModel(MetricSystem.SI);
+            m.Supply.Voltage = 400;
+            m.EnvironmentalCondition.Temperature = 40;
+            m.EnvironmentalCondition.Altitude = 1000;
+            m.SetMotor(new Motor
+            {
+                OrderNo = "T11", RatedPower = 11, RatedCurrent = 21, RatedTorque = 72, RatedSpeed = 1460, MomentOfInertia = 0.07,
+                StartingCurrentFactor = 7, RelStartingTorque = 2.3, RelPullUpTorque = 2, RelPullUpSpeed = 0.25,
+                RelBreakdownTorque = 3, RelBreakdownSpeed = 0.85, Voltage = 400, Frequency = 50, NumberOfPoles = 4,
+                ServiceFactor = 1
+            });
+            m.LoadTorqueAtRatedSpeed = 50;
+            m.StartsPerHour = 10;
+            change?.Invoke(m);
+            return m;
+        }
+
+        private static void Keeps(string[] expected, ISoftStarterFilter filter, CalculationModel model, AF functions, params SoftStarter[] starters)
+            => Assert.Equal(expected, Kept(filter, model, functions, starters));
+
+        private static string[] Kept(ISoftStarterFilter filter, CalculationModel model, AF functions, params SoftStarter[] starters)
+        {
+            var context = new FilterContext(model, functions);
+            return filter.Filter(starters.Select(s => new FilteredSoftStarter(s)).ToList(), context).Select(s => s.Starter.Model).ToArray();
+        }
+
+        private static IApplicationSettings Settings(StsApplicationPlatform platform) => new StsEngineSetting("1.0", new MemoryStorage(), platform);
+
+        [Fact]
+        public void SupplyAndSiteFiltersFollowSupplyAndSite()
+        {
+            var it = S("IT", s => s.SupportsITNetwork = true);
+            var plain = S("Plain");
+            var small = S("Small", 25);
+
+            Keeps(new[] { "IT" }, new ITNetworkFilter(), M(m => m.Supply.IsITNetwork = true), null, it, plain);
+            Keeps(new[] { "Plain" }, new SupplyVoltageFilter(), M(), null, plain, S("HV", s => s.MinVoltage = 500));
+            Assert.Empty(Kept(new SiteAltitudeFilter(), M(m => m.EnvironmentalCondition.Altitude = 4500), null, plain));
+            // 3000 m derates by 20 %: 25 A still carries 21 A at 1000 m, not at 3000 m.
+            Keeps(new[] { "Small" }, new SiteAltitudeFilter(), M(), null, small);
+            Assert.Empty(Kept(new SiteAltitudeFilter(), M(m => m.EnvironmentalCondition.Altitude = 3000), null, small));
+        }
+
+        [Fact]
+        public void CurrentFiltersDerateAndCompareWithTheMotor()
+        {
+            var exact = S("Exact", 22);
+            var delta = S("Delta", 13, s => s.IsInsideDelta = true);
+            var big = S("Big", 200, s => s.MinCurrent = 40);
+
+            Keeps(new[] { "Exact", "Delta", "Big" }, new RatedCurrentFilter(), M(), null, exact, delta, big);
+            // 50 degC derates by 10 % (19.8 A < 21 A); a service factor of 1.15 needs 24.15 A.
+            Keeps(new[] { "Big" }, new RatedCurrentFilter(), M(m => m.EnvironmentalCondition.Temperature = 50), null, exact, big);
+            Keeps(new[] { "Big" }, new RatedCurrentFilter(), M(m => m.Motor.ServiceFactor = 1.15), null, exact, big);
+            Keeps(new[] { "Exact", "Delta" }, new MinimumSupportedCurrentFilter(), M(), null, exact, delta, big);
+        }
+
+        [Fact]
+        public void ApplicationFiltersFollowTheStartParameters()
+        {
+            var ok = S("Ok");
+            var limited = M(m => { m.IsCurrentLimiting = true; m.CurrentLimit = 3; });
+
+            Keeps(new[] { "Ok" }, new CurrentLimitingFilter(), limited, null,
+                ok, S("NoLimiting", s => s.HasCurrentLimiting = false), S("LowLimit", s => s.MaxCurrentLimit = 1.5));
+            Keeps(new[] { "Ok" }, new StartingVoltageFilter(), M(), null, ok, S("HighU", s => s.MinStartingVoltage = 0.5));
+            Keeps(new[] { "Ok" }, new StartingTimeFilter(), M(), null, ok, S("ShortRamp", s => s.MaxRampTime = 0.5));
+            Assert.Empty(Kept(new RelativeStartingCurrentLimitFilter(), M(m => m.RelStartingCurrentLimit = 1), null, ok));
+            Keeps(new[] { "Ok" }, new RelativeStartingCurrentLimitFilter(), M(m => m.RelStartingCurrentLimit = 20), null, ok);
+        }
+
+        [Fact]
+        public void AdditionalFunctionsFilterKeepsStartersOfferingEveryChoice()
+        {
+            var rich = S("Rich", s =>
+            {
+                s.Functions = new[] { "TorqueControl", "PumpCleaning" };
+                s.StoppingModes = new[] { "PumpStop" };
+                s.CommunicationModules = new[] { "PROFINET" };
+                s.HMITypes = new[] { "HighFeature" };
+            });
+            var bare = S("Bare");
+            var model = M();
+            var f = new AdditionalFunctionsFilter();
+
+            Keeps(new[] { "Rich", "Bare" }, f, model, new AF(), rich, bare);
+            foreach (var chosen in new[]
+            {
+                new AF { TorqueControl = true, PumpCleaning = true }, new AF { StoppingMode = StoppingMode.PumpStop, RampDownTime = 10 },
+                new AF { CommunicationModule = "PROFINET" }, new AF { HMIType = HMIType.HighFeature }
+            })
+            {
+                Keeps(new[] { "Rich" }, f, model, chosen, rich, bare);
+            }
+
+            Assert.Empty(Kept(f, model, new AF { SoftTorque = true }, rich, bare));
+            Assert.Empty(Kept(f, model, new AF { StoppingMode = StoppingMode.PumpStop, RampDownTime = 100 }, rich));
+        }
+
+        [Fact]
+        public void SafetyPlatformAndLoadClassFiltersFollowTheirSettings()
+        {
+            var std = S("Std", 45, null, "3RW55");
+            var safe = S("Safe", 45, s => s.IsFailSafe = true, "3RW55F");
+            var bigSafe = S("BigSafe", 90, s => s.IsFailSafe = true, "3RW55F");
+            var model = M();
+
+            Keeps(new[] { "Safe", "BigSafe" }, new FailSafesFilter(), model, new AF { SafetyLevel = SafetyLevel.SIL1 }, std, safe, bigSafe);
+            Keeps(new[] { "Std", "Safe", "BigSafe" }, new FailSafesFilter(), model, null, std, safe, bigSafe);
+            Keeps(new[] { "Std", "BigSafe" }, new ReplaceFailSafeFilter(), model, null, std, safe, bigSafe);
+
+            var s51 = S("S51", 38, null, "3RW51");
+            Keeps(new[] { "Std" }, new SoftStarter3RW51Filter(Settings(StsApplicationPlatform.OX1)), model, null, std, s51);
+            Keeps(new[] { "Std", "S51" }, new SoftStarter3RW51Filter(Settings(StsApplicationPlatform.Standard)), model, null, std, s51);
+
+            var heavy = M(m => { m.IsSimulationBasedOnLoadClass = true; m.LoadClass = ReducedOverLoadClassType.Heavy; });
+            var class20 = S("C20", s => { s.OverloadClass = "10E/20E"; s.HasRba = true; });
+            Keeps(new[] { "C20" }, new OverloadClassFilter(), heavy, null, class20, S("C10"));
+            Keeps(new[] { "C20" }, new RbaFilter(), heavy, null, class20, S("C10"));
+        }
+
+        [Fact]
+        public void VariantFiltersPreferTheSimplerVariantAndTheListIsSortedByFamilyAndCurrent()
+        {
+            var model = M();
+            Keeps(new[] { "NoFan", "LoneFan" }, new WithAdditionalFanFilter(), model, null,
+                S("NoFan"), S("Fan", s => s.HasAdditionalFan = true), S("LoneFan", 72, s => s.HasAdditionalFan = true));
+            Keeps(new[] { "A30", "B40", "C40", "D55" }, new OrderByFamilyFilter(), model, null,
+                S("D55", 10, null, "3RW55"), S("C40", 72), S("A30", 90, null, "3RW30"), S("B40", 38));
+        }
+
+        [Fact]
+        public void ThermalLoadRisesWithStartsPerHourStartingCurrentAndAmbient()
+        {
+            var model = M();
+            double[] loads = new[] { 5.0, 20, 60 }.Select(n => Validator.ThermalLoadPercentage(S("T"), model, n)).ToArray();
+            Assert.True(loads[0] > 0 && loads[0] < loads[1] && loads[1] < loads[2]);
+
+            var invoker = new ThermalDllInvoker();
+            double Load(double current, double ambient) => invoker.CalculateThermalLoad(current, 5, 21, 0.5, 10, 2e6, 900, ambient, 40, 1000, 1000);
+            Assert.True(Load(60, 40) < Load(90, 40));
+            Assert.True(Load(60, 40) < Load(60, 50));
+            Assert.Equal(double.PositiveInfinity, Load(60, 70));
+        }
+
+        [Fact]
+        public void MaximizerFindsTheLargestPassingStartsPerHour()
+        {
+            var model = M();
+            var maximizer = new NumberOfStartsMaximizer(Validator);
+            // The load is inversely proportional to the capacity: this one gives 100 % at 30.5 starts.
+            double capacity = 2e7 * Validator.ThermalLoadPercentage(S("R"), model, 30.5) / 100;
+
+            Assert.Equal(30, maximizer.MaxStartsPerHour(S("M", s => s.ThermalCapacity = capacity), model));
+            Assert.Equal(NumberOfStartsMaximizer.UpperLimit, maximizer.MaxStartsPerHour(S("Big", s => s.ThermalCapacity = 1e12), model));
+            Assert.Equal(0, maximizer.MaxStartsPerHour(S("Tiny", s => s.ThermalCapacity = 10), model));
+        }
+
+        [Fact]
+        public void MlfbFillsThePlaceholdersFromTheChosenOptions()
+        {
+            var starter = S("M", s =>
+            {
+                s.ArticleNumber = "3RW4026-*B*4*";
+                s.ControlSupplyVoltages = new List<KeyValuePair<string, string>> { new("0", "24 V"), new("1", "110-230 V") };
+                s.TerminalTypes = new List<KeyValuePair<string, string>> { new("1", "Screw"), new("2", "Spring") };
+                s.MainVoltages = new List<KeyValuePair<string, string>> { new("4", "200-480 V") };
+            });
+
+            Assert.Equal("3RW4026-1B244", new MLFBCalculator().Calculate(starter, "1", "2", "4"));
+            Assert.Throws<ArgumentException>(() => new MLFBCalculator().Calculate(starter, "9", "2", "4"));
+        }
+
+        [Fact]
+        public void FiltererRunsOnEachCalculationAndOnChangedAdditionalFunctions()
+        {
+            var model = M();
+            ISoftStarterFilter[] filters =
+            {
+                new ITNetworkFilter(), new FailSafesFilter(), new SoftStarter3RW51Filter(Settings(StsApplicationPlatform.Standard)),
+                new CurrentLimitingFilter(), new AdditionalFunctionsFilter(), new RbaFilter(), new SiteAltitudeFilter(),
+                new StartingVoltageFilter(), new StartingTimeFilter(), new RatedCurrentFilter(), new MinimumSupportedCurrentFilter(),
+                new RelativeStartingCurrentLimitFilter(), new SupplyVoltageFilter(), new SelectStarterFilter(Validator),
+                new OverloadClassFilter(), new WithAdditionalFanFilter(), new ReplaceFailSafeFilter(), new OrderByFamilyFilter()
+            };
+            var filterer = new SoftStarterFilterer(model, filters, new NumberOfStartsMaximizer(Validator));
+            int runs = 0;
+            filterer.Filtered += (s, e) => runs++;
+            var torque = new[] { "TorqueControl" };
+            filterer.SetCatalogue(new[]
+            {
+                S("S55F", 45, s => { s.IsFailSafe = true; s.SafetyLevels = new[] { "SIL1" }; s.Functions = torque; }, "3RW55F"),
+                S("S55", 45, s => s.Functions = torque, "3RW55"), S("S40Fan", s => s.HasAdditionalFan = true), S("S40"),
+                S("S30", 18, null, "3RW30")
+            });
+
+            Assert.Equal(new[] { "S40", "S55" }, filterer.Starters.Select(s => s.Starter.Model));
+            Assert.All(filterer.Starters, s => Assert.True(s.MaxStartsPerHour >= 10 && s.ThermalLoadPercentage <= 100));
+
+            filterer.AdditionalFunctions = new AF { TorqueControl = true, SafetyLevel = SafetyLevel.SIL1 };
+            Assert.Equal(new[] { "S55F" }, filterer.Starters.Select(s => s.Starter.Model));
+            Assert.Equal(2, filterer.ActiveFilterCount);
+
+            int before = runs;
+            model.EnvironmentalCondition.Altitude = 4500;
+            Assert.True(runs > before);
+            Assert.Empty(filterer.Starters);
+
+            // A relative starting current limit below the soft start's current removes all; the
+            // search finds a lower, helping limit with current limiting and restores the model.
+            model.EnvironmentalCondition.Altitude = 1000;
+            double current = model.StartingCurrent;
+            model.RelStartingCurrentLimit = 2.5;
+            Assert.Empty(filterer.Starters);
+            Assert.InRange(filterer.ExpectedMinimumRelStartingCurrentLimit, 1.4, current / 21);
+            Assert.False(model.IsCurrentLimiting);
+            Assert.Equal(current, model.StartingCurrent, 6);
+
+            filterer.Unsubscribe();
+            before = runs;
+            model.RelStartingCurrentLimit = 0;
+            Assert.Equal(before, runs);
+        }
+
+        private sealed class MemoryStorage : IApplicationSettingStorage
+        {
+            private readonly Dictionary<string, object> values = new Dictionary<string, object>();
+            public void SaveKey<T>(string key, T value) => this.values[key] = value;
+            public T GetKey<T>(string key) where T : class => this.values.TryGetValue(key, out var v) ? v as T : null;
+        }
+    }
+}
