@@ -103,15 +103,15 @@ namespace Ralranor.Engine.Host
             switch (parts[0])
             {
                 case "list":
-                    foreach (var element in Elements(engine).Where(e => e.Id != null && e.Id.StartsWith(argument)))
+                    foreach (var listed in Elements(engine).Where(e => e.Id != null && e.Id.StartsWith(argument)))
                     {
-                        Console.WriteLine($"{element.Id} ({element.ElementType})");
+                        Console.WriteLine($"{listed.Id} ({listed.ElementType})");
                     }
                     break;
                 case "show":
-                    foreach (var element in Elements(engine).Where(e => e.Id == argument))
+                    foreach (var shown in Elements(engine).Where(e => e.Id == argument))
                     {
-                        Console.WriteLine(JsonSerializer.Serialize<object>(element, JsonOptions));
+                        Console.WriteLine(JsonSerializer.Serialize<object>(shown, JsonOptions));
                     }
                     break;
                 case "set":
