@@ -28,6 +28,8 @@ namespace STS_3RW.Presenter
         private Action<double[]> curveChanged;
         private bool isOpen;
 
+        /// <param name="controller">Taken for the container's uniform wiring; this form starts no
+        /// further command.</param>
         public CurveDataFormPresenter(ICurveDataForm view, IApplicationController controller)
         {
             ArgumentHelper.IsArgumentNull(view);

@@ -36,6 +36,11 @@ namespace STS_3RW.Presenter
 
             // Builds the view's elements, which StsEngine registers right after construction.
             view.Presenter = this;
+
+            // The view builds its OK element with the value false, which the host reads as
+            // "shown"; one open-and-close pair gives it the closed state before the first Open.
+            _ = view.Run();
+            view.CloseForm();
         }
 
         /// <summary>

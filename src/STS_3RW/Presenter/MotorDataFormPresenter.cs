@@ -44,6 +44,9 @@ namespace STS_3RW.Presenter
         private MetricSystem metric = MetricSystem.SI;
         private bool isOpen;
 
+        /// <param name="controller">Taken for the container's uniform wiring; this form starts no
+        /// further command.</param>
+        /// <param name="importErrors">A motor saved here drops its entry from the import error list.</param>
         public MotorDataFormPresenter(IMotorDataForm view, ICustomMotorRepository repository, IApplicationController controller, IMotorImportErrorContainer importErrors)
         {
             ArgumentHelper.IsArgumentNull(view);

@@ -55,6 +55,7 @@ namespace STS_3RW.Presenter
 
             // Builds the view's elements, which StsEngine registers right after construction.
             view.Presenter = this;
+            MarkClosed();
             view.HideBeideMotors();
             if (customRepository == null)
             {
@@ -356,6 +357,16 @@ namespace STS_3RW.Presenter
             {
                 _ = view.Run();
             }
+        }
+
+        /// <summary>
+        /// The view builds its OK element with the value false, which the host reads as "shown";
+        /// one open-and-close pair gives the element the closed state before the first Open.
+        /// </summary>
+        private void MarkClosed()
+        {
+            _ = view.Run();
+            view.CloseForm();
         }
 
         private void Close()

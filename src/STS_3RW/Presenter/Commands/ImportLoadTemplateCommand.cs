@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using STS_3RW.Helpers;
 using STS_3RW.Model;
 using STS_3RW.Model.Application;

@@ -8,7 +8,8 @@ namespace STS_3RW.Model.SaveProject.UpdateRules
 {
     /// <summary>
     /// Before 01.00 a load had only its type; since then it carries its curve type: a predefined
-    /// type's own, for a custom load "Custom" when it has a full curve and "Linear" otherwise.
+    /// type's own (with its inertia factor), for a custom load "Custom" when it has a full curve
+    /// and "Linear" otherwise.
     /// </summary>
     public class LoadTypeUpdateRule : SaveModelUpdateRule
     {
@@ -30,6 +31,11 @@ namespace STS_3RW.Model.SaveProject.UpdateRules
             var hasCurve = load[nameof(Load.CurvePoints)] is JsonArray points && points.Count == Load.CurvePointCount;
             var curveType = predefined?.CurveType ?? (hasCurve ? LoadCurveType.Custom : LoadCurveType.Linear);
             load[nameof(Load.CurveType)] = curveType.ToString();
+            if (predefined != null)
+            {
+                SetIfMissing(load, nameof(Load.InertiaFactor), predefined.InertiaFactor);
+            }
+
             return true;
         }
     }
