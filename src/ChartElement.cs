@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using STS_3RW.View.ViewModel;
@@ -7,88 +6,26 @@ namespace Ralranor.Engine
 {
     /// <summary>
     /// A line chart with a fixed number of series. Value holds the points of all series in the
-    /// order they were added, so the host gets them as JSON and GraphSvgCreator can draw them.
-    /// Every change of the points raises a change notice for Value.
+    /// order they were added, for the host (as JSON) and GraphSvgCreator.
     /// </summary>
-    public class ChartElement : InputElement<List<ChartSeriePoint>>
+    public class ChartElement : CollectionElement<ChartSeriePoint>
     {
-        private string xLabel;
-
-        private string yLabel;
-
-        private List<Legend> legends = new List<Legend>();
-
         private readonly List<string> seriesLabels;
 
-        /// <summary>
-        /// Creates an empty chart with <paramref name="seriesCount"/> series.
-        /// </summary>
         public ChartElement(int seriesCount)
         {
-            if (seriesCount < 0)
-            {
-                throw new ArgumentOutOfRangeException(nameof(seriesCount), seriesCount, "A chart cannot have a negative number of series.");
-            }
-
-            SeriesCount = seriesCount;
             seriesLabels = Enumerable.Repeat(string.Empty, seriesCount).ToList();
             Value = new List<ChartSeriePoint>();
         }
 
-        /// <summary>
-        /// Number of series; AddDataPointToSeries accepts the indexes 0 to SeriesCount - 1.
-        /// </summary>
-        public int SeriesCount { get; }
+        public string XLabel { get; set; }
+
+        public string YLabel { get; set; }
 
         /// <summary>
-        /// Title of the x axis.
+        /// One legend per series; a series without a visible one has no name on its points.
         /// </summary>
-        public string XLabel
-        {
-            get => xLabel;
-            set
-            {
-                if (string.Equals(value, xLabel, StringComparison.Ordinal))
-                {
-                    return;
-                }
-
-                xLabel = value;
-                OnPropertyChanged(nameof(XLabel));
-            }
-        }
-
-        /// <summary>
-        /// Title of the y axis.
-        /// </summary>
-        public string YLabel
-        {
-            get => yLabel;
-            set
-            {
-                if (string.Equals(value, yLabel, StringComparison.Ordinal))
-                {
-                    return;
-                }
-
-                yLabel = value;
-                OnPropertyChanged(nameof(YLabel));
-            }
-        }
-
-        /// <summary>
-        /// One legend per series, by index. A series without a legend, or with an invisible one,
-        /// gets an empty series name on its points. Null is kept as an empty list.
-        /// </summary>
-        public List<Legend> Legends
-        {
-            get => legends;
-            set
-            {
-                legends = value ?? new List<Legend>();
-                OnPropertyChanged(nameof(Legends));
-            }
-        }
+        public List<Legend> Legends { get; set; } = new List<Legend>();
 
         /// <summary>
         /// A short text per series shown beside it (e.g. the duration of a phase in the soft start
@@ -96,27 +33,19 @@ namespace Ralranor.Engine
         /// </summary>
         public IReadOnlyList<string> SeriesLabels => seriesLabels;
 
-        /// <summary>
-        /// Removes all points, before a new curve is added point by point.
-        /// </summary>
         public void ClearAndStart()
         {
             Value.Clear();
             OnPropertyChanged(nameof(Value));
         }
 
-        /// <summary>
-        /// Appends one point to the series <paramref name="seriesIndex"/>; the series name is taken
-        /// from its legend.
-        /// </summary>
         public void AddDataPointToSeries(int seriesIndex, double xValue, double yValue, bool showMarker, bool showValue, string value)
         {
-            CheckSeriesIndex(seriesIndex);
-
+            var legend = seriesIndex < Legends.Count ? Legends[seriesIndex] : null;
             Value.Add(new ChartSeriePoint
             {
                 SerieId = seriesIndex,
-                SerieName = LegendText(seriesIndex),
+                SerieName = legend != null && legend.IsVisible ? legend.Text ?? string.Empty : string.Empty,
                 XValue = xValue,
                 YValue = yValue,
                 ShowMarker = showMarker,
@@ -126,59 +55,19 @@ namespace Ralranor.Engine
             OnPropertyChanged(nameof(Value));
         }
 
-        /// <summary>
-        /// Sets the label of one series; null clears it.
-        /// </summary>
         public void SetSeriesLabel(int seriesIndex, string label)
         {
-            CheckSeriesIndex(seriesIndex);
-
             label ??= string.Empty;
-            if (string.Equals(seriesLabels[seriesIndex], label, StringComparison.Ordinal))
+            if (seriesLabels[seriesIndex] != label)
             {
-                return;
-            }
-
-            seriesLabels[seriesIndex] = label;
-            OnPropertyChanged(nameof(SeriesLabels));
-        }
-
-        /// <summary>
-        /// The points are produced by the view, so the host can only hand back a list of points;
-        /// anything else is ignored and leaves the points as they are.
-        /// </summary>
-        public override void UpdateValue(object value)
-        {
-            if (value is IEnumerable<ChartSeriePoint> points)
-            {
-                Value = points.ToList();
-                UpdateAction?.Invoke();
-            }
-        }
-
-        private string LegendText(int seriesIndex)
-        {
-            if (seriesIndex >= legends.Count || legends[seriesIndex] == null || !legends[seriesIndex].IsVisible)
-            {
-                return string.Empty;
-            }
-
-            return legends[seriesIndex].Text ?? string.Empty;
-        }
-
-        private void CheckSeriesIndex(int seriesIndex)
-        {
-            if (seriesIndex < 0 || seriesIndex >= SeriesCount)
-            {
-                throw new ArgumentOutOfRangeException(nameof(seriesIndex), seriesIndex,
-                    $"The chart '{Id}' has {SeriesCount} series.");
+                seriesLabels[seriesIndex] = label;
+                OnPropertyChanged(nameof(SeriesLabels));
             }
         }
     }
 
     /// <summary>
-    /// The legend entry of one chart series. A plain text converts to a visible legend, so a
-    /// legend list can be written as a list of texts.
+    /// The legend entry of one chart series; a plain text converts to a visible legend.
     /// </summary>
     public class Legend
     {

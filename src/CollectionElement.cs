@@ -5,14 +5,12 @@ namespace Ralranor.Engine
 {
     /// <summary>
     /// A table of rows (e.g. motors, loads, soft starters) that the view fills by assigning Value;
-    /// each row groups the display elements of one item. Selection is done through a separate
-    /// element, so the rows only change through the view.
+    /// each row groups the display elements of one item.
     /// </summary>
     public class CollectionElement<T> : InputElement<List<T>>
     {
         /// <summary>
-        /// Accepts only a sequence of rows; anything else from a host is ignored and leaves the
-        /// rows as they are, so Value never becomes null through input.
+        /// The view produces the rows, so anything but a sequence of rows from the host is ignored.
         /// </summary>
         public override void UpdateValue(object value)
         {

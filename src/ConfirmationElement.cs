@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using System.Text.Json;
 using System.Text.Json.Serialization;
 
 namespace Ralranor.Engine
@@ -14,8 +13,7 @@ namespace Ralranor.Engine
         private Confirmation confirmation;
 
         /// <summary>
-        /// The pending question, or null when none is open. Each assignment raises PropertyChanged
-        /// for Value, even for the same question.
+        /// The open question, or null; each assignment raises PropertyChanged.
         /// </summary>
         public Confirmation Value
         {
@@ -27,67 +25,35 @@ namespace Ralranor.Engine
             }
         }
 
-        /// <summary>
-        /// Runs when the host answers yes; may be null.
-        /// </summary>
         [JsonIgnore]
         public Action OkAction { get; set; }
 
-        /// <summary>
-        /// Runs when the host answers no; may be null.
-        /// </summary>
         [JsonIgnore]
         public Action NoAction { get; set; }
 
         /// <summary>
-        /// True while a question is open. The engine sets it on every change notice of this
-        /// element; an answer sets it back to false, so a later question (e.g. a second Exit
-        /// click) is asked again. A plain property, so setting it raises no notice.
+        /// True while a question is open: the engine sets it on every change notice of this
+        /// element, an answer sets it back.
         /// </summary>
         public bool Locked { get; set; }
 
         /// <summary>
-        /// Takes the host's answer: a bool, the texts "true"/"false" (any letter case), or a JSON
-        /// boolean. An answer without an open question is ignored. The question is cleared and
-        /// the element unlocked before the chosen action runs, so the action may ask a new one.
+        /// Takes the host's answer (a bool or its text). The question is cleared before the chosen
+        /// action runs, so the action may ask a new one.
         /// </summary>
         public override void UpdateValue(object value)
         {
-            var isYes = ToAnswer(value);
-
             if (Value == null)
             {
                 return;
             }
 
-            var action = isYes ? OkAction : NoAction;
+            var action = Convert.ToBoolean(value, CultureInfo.InvariantCulture) ? OkAction : NoAction;
             OkAction = null;
             NoAction = null;
             Value = null;
             Locked = false;
-
             action?.Invoke();
-        }
-
-        private static bool ToAnswer(object value)
-        {
-            switch (value)
-            {
-                case bool answer:
-                    return answer;
-                case string text:
-                    return bool.Parse(text.Trim());
-                case JsonElement { ValueKind: JsonValueKind.True }:
-                    return true;
-                case JsonElement { ValueKind: JsonValueKind.False }:
-                    return false;
-                case JsonElement { ValueKind: JsonValueKind.String } json:
-                    return bool.Parse(json.GetString().Trim());
-                case null:
-                    throw new ArgumentNullException(nameof(value), "A confirmation needs a yes or no answer.");
-                default:
-                    return Convert.ToBoolean(value, CultureInfo.InvariantCulture);
-            }
         }
     }
 

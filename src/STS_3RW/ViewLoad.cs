@@ -9,35 +9,29 @@ namespace STS_3RW
     /// </summary>
     public class ViewLoad
     {
+        private readonly Load load;
+
         public ViewLoad(Load load)
         {
-            ArgumentHelper.IsArgumentNull(load);
-            Load = load;
+            this.load = load;
         }
 
-        /// <summary>The load shown.</summary>
-        public Load Load { get; }
+        public string Designation => load.DisplayName;
 
-        public string Designation => Load.DisplayName;
+        public double RatedPower => Math.Round(Shown(load.RatedPower, Quantity.Power), 2);
 
-        /// <summary>Rated power in kW or hp.</summary>
-        public double RatedPower => Math.Round(Shown(Load.RatedPower, Quantity.Power), 2);
+        public double RatedSpeed => Math.Round(load.RatedSpeed, 0);
 
-        /// <summary>Rated speed in rpm.</summary>
-        public double RatedSpeed => Math.Round(Load.RatedSpeed, 0);
+        public double AbsTorqueAtRatedSpeed => Math.Round(Shown(load.AbsTorqueAtRatedSpeed, Quantity.Torque), 1);
 
-        /// <summary>Torque at rated speed in Nm or lb ft.</summary>
-        public double AbsTorqueAtRatedSpeed => Math.Round(Shown(Load.AbsTorqueAtRatedSpeed, Quantity.Torque), 1);
-
-        /// <summary>Moment of inertia in kgm² or lb ft².</summary>
-        public double MomentOfInertia => Math.Round(Shown(Load.MomentOfInertia, Quantity.MomentOfInertia), 4);
+        public double MomentOfInertia => Math.Round(Shown(load.MomentOfInertia, Quantity.MomentOfInertia), 4);
 
         /// <summary>Localized name of the curve type.</summary>
-        public string CurveType => LocalizationHelper.GetString("LoadCurveType_" + Load.CurveType + "_Description");
+        public string CurveType => LocalizationHelper.GetString("LoadCurveType_" + load.CurveType + "_Description");
 
         private double Shown(double si, Quantity quantity)
         {
-            return UnitConverter.ToDisplay(si, quantity, Load.Metric);
+            return UnitConverter.ToDisplay(si, quantity, load.Metric);
         }
     }
 }

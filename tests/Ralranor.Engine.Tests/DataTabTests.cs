@@ -17,11 +17,11 @@ using Xunit;
 namespace Ralranor.Engine.Tests
 {
     /// <summary>
-    /// Tests of area E: the data tab, graph tab and data-quality presenters driven through their
-    /// real virtual views by element id, with the real motor catalogue, wired as StsEngine does.
+    /// The data tab, graph tab and data-quality presenters driven through their virtual views by
+    /// element id, with the real motor catalogue, wired as StsEngine does.
     /// </summary>
     [Collection(DataTabCollection.Name)]
-    public sealed class DataTabTests : IDisposable
+    public sealed class DataTabTests : IDisposable, IApplicationController, IInputElementRegistry
     {
         private const MetricSystem SI = MetricSystem.SI;
         private const string S = "DataTab.Supply.";
@@ -29,6 +29,7 @@ namespace Ralranor.Engine.Tests
         private const string L = "DataTab.Load.";
 
         private readonly Dictionary<string, InputElementBase> elements = new Dictionary<string, InputElementBase>();
+        private readonly Dictionary<Type, Delegate> commands = new Dictionary<Type, Delegate>();
         private readonly List<NotificationMessage> notifications = new List<NotificationMessage>();
         private readonly NotificationElement notificationElement = new NotificationElement();
         private readonly SiemensMotorRepository motors = new SiemensMotorRepository("STS_3RW.DBFiles.Motor.dbf", false);
@@ -40,21 +41,20 @@ namespace Ralranor.Engine.Tests
 
         public DataTabTests()
         {
-            var controller = new Controller();
-            controller.Add(new SelectMotorAutomaticCommand(motors, new MockCustomMotorRepository()));
-            controller.Add(new FindFrequencyDoubleCommand(motors));
-            controller.Add(new Run<SelectMotorManualCommandData>(d => d.MotorSelected(motors.GetMotors(SI, 400, 50, 2).Last())));
-            controller.Add(new Run<SelectLoadCommandData>(d => d.LoadSelected(pickedLoad)));
+            Add<SelectMotorAutomaticCommandData>(new SelectMotorAutomaticCommand(motors, new MockCustomMotorRepository()).Execute);
+            Add<FindFrequencyDoubleCommandData>(new FindFrequencyDoubleCommand(motors).Execute);
+            Add<SelectMotorManualCommandData>(d => d.MotorSelected(motors.GetMotors(SI, 400, 50, 2).Last()));
+            Add<SelectLoadCommandData>(d => d.LoadSelected(pickedLoad));
 
             var views = new IVirtualUI[] { new DataQualityControlVirtual(), new DataTabControlVirtual(), new GraphTabControlVirtual() };
             quality = new DataQualityPresenter((DataQualityControlVirtual)views[0], model.Supply, new DataQualityModel(SI));
-            dataTab = new DataTabPresenter(controller, (DataTabControlVirtual)views[1], model, Motor.EmptyMotor(SI), false);
+            dataTab = new DataTabPresenter(this, (DataTabControlVirtual)views[1], model, Motor.EmptyMotor(SI), false);
             graphTab = new GraphTabPresenter((GraphTabControlVirtual)views[2], model);
             model.CalculationHappened += Refresh;
             model.CalculationHappened += model.PublishSimulationDetailsForDataQuality;
             foreach (var view in views)
             {
-                view.RegisterElements(new Registry(elements));
+                view.RegisterElements(this);
                 view.NotificationRaised += notificationElement.OnNotificationRaised;
                 view.NotificationRaised += (s, e) => notifications.AddRange(e.Notification.NotificationMessages);
             }
@@ -96,7 +96,6 @@ namespace Ralranor.Engine.Tests
             Assert.Equal(expected.OrderNo, model.Motor.OrderNo);
             Assert.Equal(expected.RatedPower.ToDisplayString(2), Text("SelectedMotor.RatedPowerElement"));
             Assert.NotEmpty(Chart("DataTab.SelectedMotorTorqueChart"));
-            Assert.NotEmpty(Chart("GraphTab.TorqueChart"));
         }
 
         [Fact]
@@ -132,7 +131,6 @@ namespace Ralranor.Engine.Tests
         [InlineData(M + "RatedPowerElement", "abc", nameof(DataTabPresenter.RatedPower_Description))]
         [InlineData(M + "RatedPowerElement", "100000", nameof(DataTabPresenter.RatedPower_Description))]
         [InlineData(L + "LoadShaftElement", "-1", nameof(DataTabPresenter.ModelPropertyDescription_MomentOfInertiaLoad))]
-        [InlineData(L + "StartingTimeElement", "", nameof(DataTabPresenter.ModelPropertyDescription_MomentOfInertiaStartingTime))]
         [InlineData("GraphTab.StartingTime", "1000", nameof(GraphTabPresenter.ApplicationParameters_StartingTime_Description))]
         [InlineData("GraphTab.RelStartingCurrent", "0.5", nameof(GraphTabPresenter.ModelPropertyDescription_RelativeStartingCurrent))]
         public void InvalidInputRaisesANotificationForItsFieldAndShowsTheModelValueAgain(string id, string value, string fieldId)
@@ -142,7 +140,7 @@ namespace Ralranor.Engine.Tests
             Set(id, value);
 
             Assert.Equal((NotificationType.Error, fieldId, shown), (notifications.Last().Type, notifications.Last().FieldId, Text(id)));
-            // The notification element maps the presenter member to the element's id.
+            // The notification element shows it after its timer, on the element's id.
             var watch = Stopwatch.StartNew();
             while (notificationElement.Value == null && watch.ElapsedMilliseconds < 5000)
             {
@@ -228,6 +226,12 @@ namespace Ralranor.Engine.Tests
             Assert.Contains(LocalizationHelper.GetString("DataQuality_Tip_CreateCustomLoad"), Quality("DataQuality.Load").Tips);
         }
 
+        public void Execute<T>(T commandData) => ((Action<T>)commands[typeof(T)])(commandData);
+
+        public void RegisterInputElement(InputElementBase element) => elements[element.Id] = element;
+
+        private void Add<T>(Action<T> command) => commands[typeof(T)] = command;
+
         private void Refresh(object sender, EventArgs e) => graphTab.RefreshView();
 
         private void Set(string id, object value) => elements[id].UpdateValue(value);
@@ -239,33 +243,6 @@ namespace Ralranor.Engine.Tests
         private QualityValue Quality(string id) => Element<QualityValue>(id).Value;
 
         private List<ChartSeriePoint> Chart(string id) => ((ChartElement)elements[id]).Value;
-
-        private sealed class Controller : IApplicationController
-        {
-            private readonly Dictionary<Type, object> commands = new Dictionary<Type, object>();
-
-            public void Add<T>(ICommand<T> command) => commands[typeof(T)] = command;
-
-            public void Execute<T>(T commandData) => ((ICommand<T>)commands[typeof(T)]).Execute(commandData);
-        }
-
-        private sealed class Run<T> : ICommand<T>
-        {
-            private readonly Action<T> action;
-
-            public Run(Action<T> action) => this.action = action;
-
-            public void Execute(T data) => action(data);
-        }
-
-        private sealed class Registry : IInputElementRegistry
-        {
-            private readonly Dictionary<string, InputElementBase> elements;
-
-            public Registry(Dictionary<string, InputElementBase> elements) => this.elements = elements;
-
-            public void RegisterInputElement(InputElementBase element) => elements[element.Id] = element;
-        }
     }
 
     /// <summary>

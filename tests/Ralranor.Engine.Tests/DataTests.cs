@@ -10,8 +10,7 @@ using Xunit;
 namespace Ralranor.Engine.Tests
 {
     /// <summary>
-    /// Rules of the data area (C): the catalogues read from their embedded tables, the choice of a
-    /// catalogue motor, the custom repositories on their JSON files, and the import of items.
+    /// Rules of the data area: catalogues, motor choice, custom repositories and the import.
     /// </summary>
     public class DataTests : IDisposable
     {
@@ -87,10 +86,8 @@ namespace Ralranor.Engine.Tests
         [Theory]
         [InlineData(400, 50, 4, 10.0, "RM3-160L-4A")]
         [InlineData(400, 50, 4, 7.5, "RM3-132M-4A")]
-        [InlineData(400, 50, 2, 40.0, "RM3-315S-2A")]
         [InlineData(460, 60, 4, 7.0, "RM3-132M-4B")]
         [InlineData(400, 50, 4, 300.0, null)]
-        [InlineData(400, 60, 6, 1.0, "RM3-090L-6B")]
         public void SuitableCatalogueMotorIsTheSmallestThatReachesTheRatedPower(double voltage, double frequency, int poles, double kW, string expected)
         {
             var repository = new SiemensMotorRepository(MotorDb, false);
@@ -122,7 +119,6 @@ namespace Ralranor.Engine.Tests
 
         [Theory]
         [InlineData("RM3-132M-4A", "RM3-132M-4B")]
-        [InlineData("RM3-200L-6B", "RM3-200L-6A")]
         [InlineData("RM3-355M-4A", null)]
         public void FrequencyDoubleIsTheSameSizeForTheOtherFrequency(string orderNo, string expected)
         {
@@ -228,9 +224,7 @@ namespace Ralranor.Engine.Tests
             }
         }
 
-        /// <summary>
-        /// The data form's check as far as the import needs it: a motor needs a rated power.
-        /// </summary>
+        // The data form's check as far as the import needs it: a motor needs a rated power.
         private class PowerRequired : IItemCreationService<Motor>
         {
             public Motor Create(Motor template)

@@ -10,10 +10,7 @@ using Xunit;
 
 namespace Ralranor.Engine.Tests
 {
-    /// <summary>
-    /// Tests of the application defaults form (area H, issue K), driven through its elements as
-    /// the host does.
-    /// </summary>
+    /// <summary>Tests of the defaults form, driven through its elements as the host does.</summary>
     [Collection(ReportAndDefaultsCollection.Name)]
     public class DefaultsTests
     {
@@ -25,9 +22,9 @@ namespace Ralranor.Engine.Tests
         [InlineData(MetricSystem.ASMS, "480", "460", 400d)]
         public void SavedVoltageAndLoadAreStoredForThatUnitSystemOnly(MetricSystem metric, string voltage, string builtInVoltage, double otherSystemVoltage)
         {
-            OpenForm(out var settings, out var elements);
+            OpenForm(out var settings, out var elements, out _);
             var suffix = metric == MetricSystem.SI ? ".SI" : ".ASMS";
-            Assert.Equal(builtInVoltage, elements["DataDefaults.Supply.VoltageElement" + suffix].Value());
+            Assert.Equal(builtInVoltage, ((InputElement<string>)elements["DataDefaults.Supply.VoltageElement" + suffix]).Value);
 
             elements["DataDefaults.MetricSystem"].UpdateValue(metric == MetricSystem.SI);
             elements["DataDefaults.Supply.VoltageElement" + suffix].UpdateValue(voltage);
@@ -61,7 +58,7 @@ namespace Ralranor.Engine.Tests
         [Fact]
         public void ResetRestoresTheBuiltInDefaults()
         {
-            var form = OpenForm(out var settings, out var elements);
+            var form = OpenForm(out var settings, out var elements, out _);
             elements["DataDefaults.Supply.VoltageElement.SI"].UpdateValue("690");
             elements["DataDefaults.Environment.TemperatureElement.SI"].UpdateValue("55");
             elements["DataDefaults.Load.LoadTypeElement"].UpdateValue(PumpLoadId);
@@ -70,7 +67,7 @@ namespace Ralranor.Engine.Tests
             elements["ApplicationDefaultsForm.SaveButton"].UpdateValue(true);
 
             form.Presenter.Execute(new ApplicationDefaultsCommandData(LoadOptions()));
-            Assert.Equal("690", elements["DataDefaults.Supply.VoltageElement.SI"].Value());
+            Assert.Equal("690", ((InputElement<string>)elements["DataDefaults.Supply.VoltageElement.SI"]).Value);
             elements["DataDefaults.ResetButton"].UpdateValue(true);
             elements["ReportTabDefaults.ResetButton"].UpdateValue(true);
             elements["ApplicationDefaultsForm.SaveButton"].UpdateValue(true);
@@ -82,14 +79,9 @@ namespace Ralranor.Engine.Tests
                 (saved.Supply.Voltage, saved.EnvironmentalCondition.Temperature, saved.LoadId, saved.MotorSelectionTypeIsRatedCurrent, saved.ReportHeaderData.ProjectName ?? ""));
         }
 
-        private static ApplicationDefaultsFormVirtual OpenForm(out StsEngineSetting settings, out Dictionary<string, InputElementBase> elements)
-        {
-            return OpenForm(out settings, out elements, out _);
-        }
-
         /// <summary>
-        /// Creates the form with its presenter on fresh settings, registers its elements and opens
-        /// it as the engine's defaults button does.
+        /// Creates the form on fresh settings, registers its elements and opens it as the engine's
+        /// defaults button does.
         /// </summary>
         private static ApplicationDefaultsFormVirtual OpenForm(out StsEngineSetting settings, out Dictionary<string, InputElementBase> elements, out TestSettingStorage storage)
         {
@@ -117,18 +109,14 @@ namespace Ralranor.Engine.Tests
         }
     }
 
-    /// <summary>
-    /// Runs alone: StsEngineSetting sets the static text and number cultures.
-    /// </summary>
+    /// <summary>Runs alone: StsEngineSetting sets the static text and number cultures.</summary>
     [CollectionDefinition(Name, DisableParallelization = true)]
     public class ReportAndDefaultsCollection
     {
         public const string Name = "Report and defaults";
     }
 
-    /// <summary>
-    /// Collects registered elements by id, as the engine does.
-    /// </summary>
+    /// <summary>Collects registered elements by id, as the engine does.</summary>
     internal sealed class TestRegistry : IInputElementRegistry
     {
         public Dictionary<string, InputElementBase> Elements { get; } = new Dictionary<string, InputElementBase>();
@@ -139,9 +127,7 @@ namespace Ralranor.Engine.Tests
         }
     }
 
-    /// <summary>
-    /// Keeps settings as JSON text, like a host's storage, so stored objects round-trip.
-    /// </summary>
+    /// <summary>Keeps settings as JSON text, like a host's storage, so stored objects round-trip.</summary>
     internal sealed class TestSettingStorage : IApplicationSettingStorage
     {
         private readonly Dictionary<string, string> values = new Dictionary<string, string>();
@@ -156,15 +142,6 @@ namespace Ralranor.Engine.Tests
         public T GetKey<T>(string key) where T : class
         {
             return values.TryGetValue(key, out var json) ? JsonSerializer.Deserialize<T>(json) : null;
-        }
-    }
-
-    internal static class TestElementExtensions
-    {
-        /// <summary>The value of a text or list element.</summary>
-        public static string Value(this InputElementBase element)
-        {
-            return ((InputElement<string>)element).Value;
         }
     }
 }

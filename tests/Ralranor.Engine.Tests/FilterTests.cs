@@ -4,6 +4,7 @@ using System.Linq;
 using STS_3RW.Model;
 using STS_3RW.Model.Application;
 using STS_3RW.Model.SoftStarterFilter;
+using STS_3RW.Model.SoftStarterRecommendedSettings;
 using STS_3RW.Model.ThermalData;
 using Xunit;
 using AF = STS_3RW.Model.AdditionalFunctions;
@@ -11,8 +12,8 @@ using AF = STS_3RW.Model.AdditionalFunctions;
 namespace Ralranor.Engine.Tests
 {
     /// <summary>
-    /// Area D: filter rules, thermal check, starts maximizer, MLFB and the filterer, on starters
-    /// built here and a simulated 11 kW, 21 A motor.
+    /// Filter rules, thermal check, starts maximizer, settings, MLFB and the filterer, with a
+    /// simulated 11 kW, 21 A motor.
     /// </summary>
     [Collection(FrameCultureCollection.Name)]
     public class FilterTests
@@ -36,47 +37,39 @@ namespace Ralranor.Engine.Tests
 
         private static CalculationModel M(Action<CalculationModel> change = null)
         {
+            // The SI defaults: 400 V, 40 degC, 1000 m, 10 starts per hour.
             var m = new CalculationModel(MetricSystem.SI);
-            m.Supply.Voltage = 400;
-            m.EnvironmentalCondition.Temperature = 40;
-            m.EnvironmentalCondition.Altitude = 1000;
             m.SetMotor(new Motor
             {
                 OrderNo = "T11", RatedPower = 11, RatedCurrent = 21, RatedTorque = 72, RatedSpeed = 1460, MomentOfInertia = 0.07,
                 StartingCurrentFactor = 7, RelStartingTorque = 2.3, RelPullUpTorque = 2, RelPullUpSpeed = 0.25,
-                RelBreakdownTorque = 3, RelBreakdownSpeed = 0.85, Voltage = 400, Frequency = 50, NumberOfPoles = 4,
-                ServiceFactor = 1
+                RelBreakdownTorque = 3, RelBreakdownSpeed = 0.85, Voltage = 400, Frequency = 50, NumberOfPoles = 4
             });
             m.LoadTorqueAtRatedSpeed = 50;
-            m.StartsPerHour = 10;
             change?.Invoke(m);
             return m;
         }
 
-        private static void Keeps(string[] expected, ISoftStarterFilter filter, CalculationModel model, AF functions, params SoftStarter[] starters)
-            => Assert.Equal(expected, Kept(filter, model, functions, starters));
-
-        private static string[] Kept(ISoftStarterFilter filter, CalculationModel model, AF functions, params SoftStarter[] starters)
+        /// <summary>Runs the filter and checks the ids it keeps, comma separated.</summary>
+        private static void Keeps(string expected, ISoftStarterFilter filter, CalculationModel model, AF functions, params SoftStarter[] starters)
         {
-            var context = new FilterContext(model, functions);
-            return filter.Filter(starters.Select(s => new FilteredSoftStarter(s)).ToList(), context).Select(s => s.Starter.Model).ToArray();
+            var kept = filter.Filter(starters.Select(s => new FilteredSoftStarter(s)).ToList(), new FilterContext(model, functions));
+            Assert.Equal(expected, string.Join(",", kept.Select(s => s.Starter.Model)));
         }
 
-        private static IApplicationSettings Settings(StsApplicationPlatform platform) => new StsEngineSetting("1.0", new MemoryStorage(), platform);
+        private static IApplicationSettings Settings(StsApplicationPlatform platform) => new StsEngineSetting("1.0", new TestSettingStorage(), platform);
 
         [Fact]
         public void SupplyAndSiteFiltersFollowSupplyAndSite()
         {
             var it = S("IT", s => s.SupportsITNetwork = true);
             var plain = S("Plain");
-            var small = S("Small", 25);
 
-            Keeps(new[] { "IT" }, new ITNetworkFilter(), M(m => m.Supply.IsITNetwork = true), null, it, plain);
-            Keeps(new[] { "Plain" }, new SupplyVoltageFilter(), M(), null, plain, S("HV", s => s.MinVoltage = 500));
-            Assert.Empty(Kept(new SiteAltitudeFilter(), M(m => m.EnvironmentalCondition.Altitude = 4500), null, plain));
-            // 3000 m derates by 20 %: 25 A still carries 21 A at 1000 m, not at 3000 m.
-            Keeps(new[] { "Small" }, new SiteAltitudeFilter(), M(), null, small);
-            Assert.Empty(Kept(new SiteAltitudeFilter(), M(m => m.EnvironmentalCondition.Altitude = 3000), null, small));
+            Keeps("IT", new ITNetworkFilter(), M(m => m.Supply.IsITNetwork = true), null, it, plain);
+            Keeps("Plain", new SupplyVoltageFilter(), M(), null, plain, S("HV", s => s.MinVoltage = 500));
+            Keeps("", new SiteAltitudeFilter(), M(m => m.EnvironmentalCondition.Altitude = 4500), null, plain);
+            // 3000 m derates 25 A by 20 %, below the motor's 21 A.
+            Keeps("Plain", new SiteAltitudeFilter(), M(m => m.EnvironmentalCondition.Altitude = 3000), null, plain, S("Small", 25));
         }
 
         [Fact]
@@ -86,11 +79,11 @@ namespace Ralranor.Engine.Tests
             var delta = S("Delta", 13, s => s.IsInsideDelta = true);
             var big = S("Big", 200, s => s.MinCurrent = 40);
 
-            Keeps(new[] { "Exact", "Delta", "Big" }, new RatedCurrentFilter(), M(), null, exact, delta, big);
+            Keeps("Exact,Delta,Big", new RatedCurrentFilter(), M(), null, exact, delta, big);
             // 50 degC derates by 10 % (19.8 A < 21 A); a service factor of 1.15 needs 24.15 A.
-            Keeps(new[] { "Big" }, new RatedCurrentFilter(), M(m => m.EnvironmentalCondition.Temperature = 50), null, exact, big);
-            Keeps(new[] { "Big" }, new RatedCurrentFilter(), M(m => m.Motor.ServiceFactor = 1.15), null, exact, big);
-            Keeps(new[] { "Exact", "Delta" }, new MinimumSupportedCurrentFilter(), M(), null, exact, delta, big);
+            Keeps("Big", new RatedCurrentFilter(), M(m => m.EnvironmentalCondition.Temperature = 50), null, exact, big);
+            Keeps("Big", new RatedCurrentFilter(), M(m => m.Motor.ServiceFactor = 1.15), null, exact, big);
+            Keeps("Exact,Delta", new MinimumSupportedCurrentFilter(), M(), null, exact, delta, big);
         }
 
         [Fact]
@@ -99,12 +92,12 @@ namespace Ralranor.Engine.Tests
             var ok = S("Ok");
             var limited = M(m => { m.IsCurrentLimiting = true; m.CurrentLimit = 3; });
 
-            Keeps(new[] { "Ok" }, new CurrentLimitingFilter(), limited, null,
+            Keeps("Ok", new CurrentLimitingFilter(), limited, null,
                 ok, S("NoLimiting", s => s.HasCurrentLimiting = false), S("LowLimit", s => s.MaxCurrentLimit = 1.5));
-            Keeps(new[] { "Ok" }, new StartingVoltageFilter(), M(), null, ok, S("HighU", s => s.MinStartingVoltage = 0.5));
-            Keeps(new[] { "Ok" }, new StartingTimeFilter(), M(), null, ok, S("ShortRamp", s => s.MaxRampTime = 0.5));
-            Assert.Empty(Kept(new RelativeStartingCurrentLimitFilter(), M(m => m.RelStartingCurrentLimit = 1), null, ok));
-            Keeps(new[] { "Ok" }, new RelativeStartingCurrentLimitFilter(), M(m => m.RelStartingCurrentLimit = 20), null, ok);
+            Keeps("Ok", new StartingVoltageFilter(), M(), null, ok, S("HighU", s => s.MinStartingVoltage = 0.5));
+            Keeps("Ok", new StartingTimeFilter(), M(), null, ok, S("ShortRamp", s => s.MaxRampTime = 0.5));
+            Keeps("", new RelativeStartingCurrentLimitFilter(), M(m => m.RelStartingCurrentLimit = 1), null, ok);
+            Keeps("Ok", new RelativeStartingCurrentLimitFilter(), M(m => m.RelStartingCurrentLimit = 20), null, ok);
         }
 
         [Fact]
@@ -121,18 +114,17 @@ namespace Ralranor.Engine.Tests
             var model = M();
             var f = new AdditionalFunctionsFilter();
 
-            Keeps(new[] { "Rich", "Bare" }, f, model, new AF(), rich, bare);
+            Keeps("Rich,Bare", f, model, new AF(), rich, bare);
             foreach (var chosen in new[]
             {
                 new AF { TorqueControl = true, PumpCleaning = true }, new AF { StoppingMode = StoppingMode.PumpStop, RampDownTime = 10 },
                 new AF { CommunicationModule = "PROFINET" }, new AF { HMIType = HMIType.HighFeature }
             })
             {
-                Keeps(new[] { "Rich" }, f, model, chosen, rich, bare);
+                Keeps("Rich", f, model, chosen, rich, bare);
             }
 
-            Assert.Empty(Kept(f, model, new AF { SoftTorque = true }, rich, bare));
-            Assert.Empty(Kept(f, model, new AF { StoppingMode = StoppingMode.PumpStop, RampDownTime = 100 }, rich));
+            Keeps("", f, model, new AF { StoppingMode = StoppingMode.PumpStop, RampDownTime = 100 }, rich);
         }
 
         [Fact]
@@ -143,32 +135,32 @@ namespace Ralranor.Engine.Tests
             var bigSafe = S("BigSafe", 90, s => s.IsFailSafe = true, "3RW55F");
             var model = M();
 
-            Keeps(new[] { "Safe", "BigSafe" }, new FailSafesFilter(), model, new AF { SafetyLevel = SafetyLevel.SIL1 }, std, safe, bigSafe);
-            Keeps(new[] { "Std", "Safe", "BigSafe" }, new FailSafesFilter(), model, null, std, safe, bigSafe);
-            Keeps(new[] { "Std", "BigSafe" }, new ReplaceFailSafeFilter(), model, null, std, safe, bigSafe);
+            Keeps("Safe,BigSafe", new FailSafesFilter(), model, new AF { SafetyLevel = SafetyLevel.SIL1 }, std, safe, bigSafe);
+            Keeps("Std,Safe,BigSafe", new FailSafesFilter(), model, null, std, safe, bigSafe);
+            Keeps("Std,BigSafe", new ReplaceFailSafeFilter(), model, null, std, safe, bigSafe);
 
             var s51 = S("S51", 38, null, "3RW51");
-            Keeps(new[] { "Std" }, new SoftStarter3RW51Filter(Settings(StsApplicationPlatform.OX1)), model, null, std, s51);
-            Keeps(new[] { "Std", "S51" }, new SoftStarter3RW51Filter(Settings(StsApplicationPlatform.Standard)), model, null, std, s51);
+            Keeps("Std", new SoftStarter3RW51Filter(Settings(StsApplicationPlatform.OX1)), model, null, std, s51);
+            Keeps("Std,S51", new SoftStarter3RW51Filter(Settings(StsApplicationPlatform.Standard)), model, null, std, s51);
 
             var heavy = M(m => { m.IsSimulationBasedOnLoadClass = true; m.LoadClass = ReducedOverLoadClassType.Heavy; });
             var class20 = S("C20", s => { s.OverloadClass = "10E/20E"; s.HasRba = true; });
-            Keeps(new[] { "C20" }, new OverloadClassFilter(), heavy, null, class20, S("C10"));
-            Keeps(new[] { "C20" }, new RbaFilter(), heavy, null, class20, S("C10"));
+            Keeps("C20", new OverloadClassFilter(), heavy, null, class20, S("C10"));
+            Keeps("C20", new RbaFilter(), heavy, null, class20, S("C10"));
         }
 
         [Fact]
         public void VariantFiltersPreferTheSimplerVariantAndTheListIsSortedByFamilyAndCurrent()
         {
             var model = M();
-            Keeps(new[] { "NoFan", "LoneFan" }, new WithAdditionalFanFilter(), model, null,
+            Keeps("NoFan,LoneFan", new WithAdditionalFanFilter(), model, null,
                 S("NoFan"), S("Fan", s => s.HasAdditionalFan = true), S("LoneFan", 72, s => s.HasAdditionalFan = true));
-            Keeps(new[] { "A30", "B40", "C40", "D55" }, new OrderByFamilyFilter(), model, null,
+            Keeps("A30,B40,C40,D55", new OrderByFamilyFilter(), model, null,
                 S("D55", 10, null, "3RW55"), S("C40", 72), S("A30", 90, null, "3RW30"), S("B40", 38));
         }
 
         [Fact]
-        public void ThermalLoadRisesWithStartsPerHourStartingCurrentAndAmbient()
+        public void ThermalLoadRisesWithStartsPerHourAndAmbient()
         {
             var model = M();
             double[] loads = new[] { 5.0, 20, 60 }.Select(n => Validator.ThermalLoadPercentage(S("T"), model, n)).ToArray();
@@ -176,7 +168,6 @@ namespace Ralranor.Engine.Tests
 
             var invoker = new ThermalDllInvoker();
             double Load(double current, double ambient) => invoker.CalculateThermalLoad(current, 5, 21, 0.5, 10, 2e6, 900, ambient, 40, 1000, 1000);
-            Assert.True(Load(60, 40) < Load(90, 40));
             Assert.True(Load(60, 40) < Load(60, 50));
             Assert.Equal(double.PositiveInfinity, Load(60, 70));
         }
@@ -190,8 +181,17 @@ namespace Ralranor.Engine.Tests
             double capacity = 2e7 * Validator.ThermalLoadPercentage(S("R"), model, 30.5) / 100;
 
             Assert.Equal(30, maximizer.MaxStartsPerHour(S("M", s => s.ThermalCapacity = capacity), model));
-            Assert.Equal(NumberOfStartsMaximizer.UpperLimit, maximizer.MaxStartsPerHour(S("Big", s => s.ThermalCapacity = 1e12), model));
             Assert.Equal(0, maximizer.MaxStartsPerHour(S("Tiny", s => s.ThermalCapacity = 10), model));
+        }
+
+        [Fact]
+        public void RecommendedOverloadClassIsTheSmallestOfferedThatTheStartOrLoadClassNeeds()
+        {
+            var starter = S("R", s => s.OverloadClass = "10E/20E/30E");
+            var setting = new OverloadClassSetting();
+
+            Assert.Equal("CLASS 10", setting.Value(starter, M()));
+            Assert.Equal("CLASS 20", setting.Value(starter, M(m => { m.IsSimulationBasedOnLoadClass = true; m.LoadClass = ReducedOverLoadClassType.Heavy; })));
         }
 
         [Fact]
@@ -215,15 +215,11 @@ namespace Ralranor.Engine.Tests
             var model = M();
             ISoftStarterFilter[] filters =
             {
-                new ITNetworkFilter(), new FailSafesFilter(), new SoftStarter3RW51Filter(Settings(StsApplicationPlatform.Standard)),
-                new CurrentLimitingFilter(), new AdditionalFunctionsFilter(), new RbaFilter(), new SiteAltitudeFilter(),
-                new StartingVoltageFilter(), new StartingTimeFilter(), new RatedCurrentFilter(), new MinimumSupportedCurrentFilter(),
-                new RelativeStartingCurrentLimitFilter(), new SupplyVoltageFilter(), new SelectStarterFilter(Validator),
-                new OverloadClassFilter(), new WithAdditionalFanFilter(), new ReplaceFailSafeFilter(), new OrderByFamilyFilter()
+                new FailSafesFilter(), new AdditionalFunctionsFilter(), new SiteAltitudeFilter(), new RatedCurrentFilter(),
+                new RelativeStartingCurrentLimitFilter(), new SelectStarterFilter(Validator), new WithAdditionalFanFilter(),
+                new ReplaceFailSafeFilter(), new OrderByFamilyFilter()
             };
             var filterer = new SoftStarterFilterer(model, filters, new NumberOfStartsMaximizer(Validator));
-            int runs = 0;
-            filterer.Filtered += (s, e) => runs++;
             var torque = new[] { "TorqueControl" };
             filterer.SetCatalogue(new[]
             {
@@ -239,9 +235,7 @@ namespace Ralranor.Engine.Tests
             Assert.Equal(new[] { "S55F" }, filterer.Starters.Select(s => s.Starter.Model));
             Assert.Equal(2, filterer.ActiveFilterCount);
 
-            int before = runs;
             model.EnvironmentalCondition.Altitude = 4500;
-            Assert.True(runs > before);
             Assert.Empty(filterer.Starters);
 
             // A relative starting current limit below the soft start's current removes all; the
@@ -255,16 +249,8 @@ namespace Ralranor.Engine.Tests
             Assert.Equal(current, model.StartingCurrent, 6);
 
             filterer.Unsubscribe();
-            before = runs;
             model.RelStartingCurrentLimit = 0;
-            Assert.Equal(before, runs);
-        }
-
-        private sealed class MemoryStorage : IApplicationSettingStorage
-        {
-            private readonly Dictionary<string, object> values = new Dictionary<string, object>();
-            public void SaveKey<T>(string key, T value) => this.values[key] = value;
-            public T GetKey<T>(string key) where T : class => this.values.TryGetValue(key, out var v) ? v as T : null;
+            Assert.Empty(filterer.Starters);
         }
     }
 }

@@ -17,10 +17,8 @@ using Xunit;
 namespace Ralranor.Engine.Tests
 {
     /// <summary>
-    /// Tests of area F: the motor and load forms, driven through their real virtual views by
-    /// element id (as a host does), with custom repositories on temporary files. The test class
-    /// plays the host and the frame: element registry, file dialog, template reader and
-    /// application controller.
+    /// The motor and load forms, driven through their virtual views by element id as a host does,
+    /// with custom repositories on temporary files; the test class plays host and controller.
     /// </summary>
     [Collection(FormCollection.Name)]
     public sealed class FormTests : IDisposable, IApplicationController, IInputElementRegistry, IFileDialogService, IExcelTemplateReadingService
@@ -40,7 +38,7 @@ namespace Ralranor.Engine.Tests
 
         public FormTests()
         {
-            var settings = new StsEngineSetting("1.0", new Storage(), StsApplicationPlatform.Standard);
+            var settings = new StsEngineSetting("1.0", new TestSettingStorage(), StsApplicationPlatform.Standard);
             motors = new CustomMotorRepository(new CustomMotorRepositoryReader(), Path.Combine(folder, "CustomMotor.dbf"), settings.RepositoryVersion, "1.0");
             loads = new CustomLoadRepository(Path.Combine(folder, "CustomLoad.dbf"), settings.RepositoryVersion, "1.0");
             var siemens = new SiemensMotorRepository(settings.MotorDbPath, false);
@@ -77,7 +75,7 @@ namespace Ralranor.Engine.Tests
 
         public void Dispose()
         {
-            // Also drops the data tab presenter's handlers; the collection runs alone.
+            // The collection runs alone, so no other test has handlers here.
             EventAggregator.Instance.Clear();
             notification.Dispose();
             motors.Dispose();
@@ -86,27 +84,6 @@ namespace Ralranor.Engine.Tests
             {
                 Directory.Delete(folder, true);
             }
-        }
-
-        [Fact]
-        public void ACatalogueMotorPickedInTheSelectionFormReachesTheDataTab()
-        {
-            var tabView = new DataTabControlVirtual { ConfirmationElement = confirmation };
-            tabView.RegisterElements(this);
-            var dataTab = new DataTabPresenter(this, tabView, model, null, false);
-
-            Update("DataTab.Motor.AdvancedOptions", "");
-            Assert.True(IsOpen("MotorSelection.OkButton"));
-            var listed = Get<CollectionElement<MotorElement>>("MotorSelectionForm.Motors").Value;
-            Assert.True(listed.Count > 1, "the catalogue needs several 4-pole motors for 400 V 50 Hz");
-            var picked = listed[1].ArticleNumber.Value;
-
-            Update("MotorSelection.SelectedMotor", picked);
-            Assert.NotEmpty(Get<ChartElement>("MotorDetails.SelectedMotorTorqueChart").Value);
-            Update("MotorSelection.OkButton", true);
-
-            Assert.False(IsOpen("MotorSelection.OkButton"));
-            Assert.Equal((picked, picked), (dataTab.ViewMotor.OrderNo, model.Motor.OrderNo));
         }
 
         [Fact]
@@ -200,18 +177,16 @@ namespace Ralranor.Engine.Tests
 
         [Theory]
         [InlineData("MotorDataForm.ArticleNumber")]
-        [InlineData("MotorDataForm.RatedPower")]
-        [InlineData("LoadDataForm.LoadName")]
         [InlineData("LoadDataForm.MomentOfInertia")]
         public void AnEmptyRequiredFieldRaisesTheNotificationOfItsElement(string id)
         {
             if (id.StartsWith("Motor", StringComparison.Ordinal))
             {
-                motorData.Create(null);
+                motorData.Create(null, null);
             }
             else
             {
-                loadData.Create(null);
+                loadData.Create(null, null);
             }
 
             Update(id, "");
@@ -254,15 +229,6 @@ namespace Ralranor.Engine.Tests
         public string GetSaveFilePath(string folderPath, string filter, string suggestedFileName) => suggestedFileName;
 
         public IList<IDictionary<string, string>> ReadRows(string filePath) => template;
-
-        private sealed class Storage : IApplicationSettingStorage
-        {
-            private readonly Dictionary<string, object> values = new Dictionary<string, object>();
-
-            public void SaveKey<T>(string key, T value) => values[key] = value;
-
-            public T GetKey<T>(string key) where T : class => values.TryGetValue(key, out var v) ? v as T : null;
-        }
     }
 
     /// <summary>

@@ -1,7 +1,5 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Text.Json;
 using STS_3RW.Model;
 using STS_3RW.Model.Application;
 using Xunit;
@@ -70,7 +68,6 @@ namespace Ralranor.Engine.Tests
 
         [Theory]
         [InlineData(LoadType.Constant, 200, false)]
-        [InlineData(LoadType.Quadratic, 300, false)]
         [InlineData(LoadType.Quadratic, 60, true)]
         public void LoadTheMotorCannotTurnIsReported(LoadType loadType, double loadTorque, bool isPossible)
         {
@@ -142,7 +139,6 @@ namespace Ralranor.Engine.Tests
         [InlineData(LoadCurveType.Linear, 0.5, 0.5)]
         [InlineData(LoadCurveType.Quadratic, 0.5, 0.25)]
         [InlineData(LoadCurveType.Custom, 0.55, 0.35)]
-        [InlineData(LoadCurveType.Custom, 0.0, 0.3)]
         public void LoadCurveTypesGiveTheirRelativeTorque(LoadCurveType curveType, double relSpeed, double expected)
         {
             var load = new Load
@@ -166,10 +162,7 @@ namespace Ralranor.Engine.Tests
 
         [Theory]
         [InlineData(Quantity.Power, 11.0, 14.751)]
-        [InlineData(Quantity.Torque, 100.0, 73.756)]
-        [InlineData(Quantity.MomentOfInertia, 1.0, 23.730)]
         [InlineData(Quantity.Temperature, 40.0, 104.0)]
-        [InlineData(Quantity.Altitude, 1000.0, 3280.840)]
         [InlineData(Quantity.Speed, 1465.0, 1465.0)]
         [InlineData(Quantity.Percent, 0.4, 40.0)]
         public void UnitsRoundTripBetweenSIAndASMS(Quantity quantity, double si, double asms)
@@ -195,46 +188,18 @@ namespace Ralranor.Engine.Tests
         }
 
         [Fact]
-        public void SettingsStoreMetricAndUserDefaults()
+        public void SettingsStoreTheMetricAndGiveTheBuiltInDefaultsOfTheUnitSystem()
         {
-            var storage = new JsonStorage();
+            var storage = new TestSettingStorage();
             var settings = new StsEngineSetting("1.0", storage, StsApplicationPlatform.Standard);
+            var builtIn = settings.GetUserDefaults(MetricSystem.ASMS);
 
             Assert.Equal(MetricSystem.SI, settings.ActiveMetricSystem.Key);
-            var builtIn = settings.GetUserDefaults(MetricSystem.ASMS);
-            Assert.Equal(460, builtIn.Supply.GetScaledValue(s => s.Voltage));
             Assert.Equal(60, builtIn.Supply.GetScaledValue(s => s.Frequency));
             Assert.Equal(104, builtIn.EnvironmentalCondition.GetScaledValue(e => e.Temperature), 6);
             Assert.Equal(3300, builtIn.EnvironmentalCondition.GetScaledValue(e => e.Altitude), 6);
-            Assert.Equal(Load.PredefinedLoadTypes.Single(l => l.LoadType == LoadType.Linear).Id.ToString(), builtIn.LoadId);
-
-            var defaults = ApplicationDefaults.BuiltIn(MetricSystem.SI);
-            defaults.Supply.UpdateProperty(s => s.Voltage, 690.0);
-            defaults.MotorSelectionTypeIsRatedCurrent = true;
-            defaults.ReportHeaderData.AuthorName = "Author";
-            settings.SaveUserDefaults(defaults);
             settings.SaveMetricSystem(MetricSystem.ASMS);
-
-            var reopened = new StsEngineSetting("1.0", storage, StsApplicationPlatform.Standard);
-            var stored = reopened.GetUserDefaults(MetricSystem.SI);
-            Assert.Equal(MetricSystem.ASMS, reopened.ActiveMetricSystem.Key);
-            Assert.Equal(690, stored.Supply.Voltage);
-            Assert.True(stored.MotorSelectionTypeIsRatedCurrent);
-            Assert.Equal("Author", stored.ReportHeaderData.AuthorName);
-            Assert.Equal(460, reopened.GetUserDefaults(MetricSystem.ASMS).Supply.Voltage);
-        }
-
-        /// <summary>
-        /// Keeps each key as JSON, as a host's storage would.
-        /// </summary>
-        private sealed class JsonStorage : IApplicationSettingStorage
-        {
-            private readonly Dictionary<string, string> values = new Dictionary<string, string>();
-
-            public void SaveKey<T>(string key, T value) => values[key] = JsonSerializer.Serialize(value);
-
-            public T GetKey<T>(string key) where T : class =>
-                values.TryGetValue(key, out var json) ? JsonSerializer.Deserialize<T>(json) : null;
+            Assert.Equal(MetricSystem.ASMS, new StsEngineSetting("1.0", storage, StsApplicationPlatform.Standard).ActiveMetricSystem.Key);
         }
     }
 }

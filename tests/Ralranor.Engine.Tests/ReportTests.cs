@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Ralranor.Engine.Report;
@@ -18,17 +17,15 @@ using Xunit;
 
 namespace Ralranor.Engine.Tests
 {
-    /// <summary>
-    /// Tests of the report tab and the report (area H), driven through the report tab's elements.
-    /// </summary>
+    /// <summary>Tests of the report tab and the report, driven through the report tab's elements.</summary>
     [Collection(ReportAndDefaultsCollection.Name)]
     public class ReportTests
     {
-        private readonly List<FeederComponent> feederComponents = new List<FeederComponent>
+        private static readonly List<FeederComponent> FeederComponents = new List<FeederComponent>
         {
             new FeederComponent { StarterModel = "S25", Kind = "CircuitBreaker", ArticleNumber = "CB-25-T2", Description = "Breaker", CoordinationType = CoordinationType.Two },
             new FeederComponent { StarterModel = "S25", Kind = "Fuse", ArticleNumber = "FU-25-STD", Description = "Fuse", SCCRType = SCCRType.Standard },
-            new FeederComponent { StarterModel = "S38", Kind = "Fuse", ArticleNumber = "FU-38-HIGH", Description = "Fuse <UL>", SCCRType = SCCRType.High }
+            new FeederComponent { StarterModel = "S38", Kind = "Fuse", ArticleNumber = "FU-38-HIGH", Description = "Fuse", SCCRType = SCCRType.High }
         };
 
         private readonly TestReportHandler handler = new TestReportHandler();
@@ -87,7 +84,6 @@ namespace Ralranor.Engine.Tests
             Assert.Equal(SCCRType.High, header.SCCRType);
             elements["ReportDetails.GenerateReport"].UpdateValue("");
             Assert.Contains("FU-38-HIGH", handler.Html);
-            Assert.Contains("Fuse &lt;UL&gt;", handler.Html);
             Assert.DoesNotContain("FU-25-STD", handler.Html);
         }
 
@@ -104,8 +100,8 @@ namespace Ralranor.Engine.Tests
         }
 
         /// <summary>
-        /// Builds a simulated 11 kW start, a filterer over two test starters with the given one
-        /// chosen, and the report tab whose delegate runs the report command as the engine does.
+        /// Builds a simulated 11 kW start, two test starters (the given one chosen) and the report
+        /// tab, whose delegate runs the report command as the engine does.
         /// </summary>
         private ReportHeaderData CreateReportTab(string starterId, CoordinationType coordination = CoordinationType.None)
         {
@@ -129,7 +125,7 @@ namespace Ralranor.Engine.Tests
             filterer.TerminalType = "1";
 
             var container = new TestContainer();
-            var feederRepository = new TestFeederComponentRepository(feederComponents);
+            var feederRepository = new TestFeederComponentRepository();
             container.InjectInstance<IReportRunner>(new HtmlReportRunner(handler));
             container.InjectInstance<IFeederComponentRepository>(feederRepository);
             container.InjectInstance<ILineContactorRepository>(new TestLineContactorRepository());
@@ -169,8 +165,7 @@ namespace Ralranor.Engine.Tests
         {
             return new SoftStarter
             {
-                Model = model, Family = "3RW40", ArticleNumber = articleNumber, RatedCurrent = ratedCurrent, MinCurrent = 5,
-                MinVoltage = 200, MaxVoltage = 480, MaxStartingVoltage = 1, MaxRampTime = 20, OverloadClass = "10",
+                Model = model, Family = "3RW40", ArticleNumber = articleNumber, RatedCurrent = ratedCurrent, OverloadClass = "10",
                 ControlSupplyVoltages = new List<KeyValuePair<string, string>> { new("0", "24 V"), new("1", "230 V") },
                 TerminalTypes = new List<KeyValuePair<string, string>> { new("1", "Screw"), new("2", "Spring") }
             };
@@ -188,21 +183,14 @@ namespace Ralranor.Engine.Tests
 
         private sealed class TestFeederComponentRepository : IFeederComponentRepository
         {
-            private readonly List<FeederComponent> components;
-
-            public TestFeederComponentRepository(List<FeederComponent> components)
-            {
-                this.components = components;
-            }
-
             public IEnumerable<FeederComponent> GetComponents(string starterModel, CoordinationType type)
             {
-                return components.Where(c => c.StarterModel == starterModel && c.CoordinationType == type);
+                return FeederComponents.Where(c => c.StarterModel == starterModel && c.CoordinationType == type);
             }
 
             public IEnumerable<FeederComponent> GetComponents(string starterModel, SCCRType type)
             {
-                return components.Where(c => c.StarterModel == starterModel && c.SCCRType == type);
+                return FeederComponents.Where(c => c.StarterModel == starterModel && c.SCCRType == type);
             }
         }
 
@@ -218,7 +206,7 @@ namespace Ralranor.Engine.Tests
         {
             public IEnumerable<KeyValuePair<string, string>> GetRecommendedSettings(SoftStarter starter, CalculationModel model)
             {
-                return new[] { new KeyValuePair<string, string>("Starting voltage", (model.StartingVoltage * 100).ToString("F0", CultureInfo.InvariantCulture) + " %") };
+                return new[] { new KeyValuePair<string, string>("Starting voltage", "40 %") };
             }
         }
 

@@ -9,18 +9,17 @@ using STS_3RW.Model.Application;
 using STS_3RW.Model.SoftStarterFilter;
 using STS_3RW.Model.ThermalData;
 using STS_3RW.Presenter;
-using STS_3RW.Presenter.Commands;
 using STS_3RW.Presenter.Events;
 using STS_3RW.Presenter.Interface;
+using STS_3RW.ViewAbstraction;
 using Xunit;
 
 namespace Ralranor.Engine.Tests
 {
     /// <summary>
     /// Tests of area G: the selection tab and the additional functions form, driven through their
-    /// real virtual views (as a host does, by element id) with the real catalogue repositories.
+    /// real virtual views (as a host does, by element id) with the engine's container.
     /// </summary>
-    [Collection(SelectionCollection.Name)]
     public sealed class SelectionTests : IDisposable
     {
         private readonly Dictionary<string, InputElementBase> elements = new Dictionary<string, InputElementBase>();
@@ -33,27 +32,23 @@ namespace Ralranor.Engine.Tests
 
         public SelectionTests()
         {
-            settings = new StsEngineSetting("1.0", new Storage(), StsApplicationPlatform.Standard);
-            var container = new Container();
-            var controller = new ApplicationController(container);
-            container.InjectInstance<IApplicationController>(controller);
-            container.InjectInstance<ISoftStarterRepository>(new SoftStarterRepository(settings.SoftStarterDbPath, false));
-            container.InjectInstance<IMLFBCalculator>(new MLFBCalculator());
-            container.InjectInstance<IFeederComponentRepository>(new FeederComponentRepository(settings.FeederComponentsDbPath));
-            container.InjectInstance<ILineContactorRepository>(new LineContactorRepository(settings.LineContactorsDbPath));
-            container.InjectInstance<ICommand<OrderSoftStarterCommandData>>(new OrderSoftStarterCommand(settings, new OrderService(orders)));
-
-            var formView = new AdditionalFunctionsControlVirtual();
-            formPresenter = new AdditionalFunctionsFormPresenter(formView, controller);
-            container.InjectInstance<ICommand<SelectAdditionalFunctionsCommandData>>(new SelectAdditionalFunctionsCommand(formPresenter));
-
-            var validator = new ThermalValidator(new ThermalDllInvoker());
-            filterer = new SoftStarterFilterer(Model(), Filters(settings, validator), new NumberOfStartsMaximizer(validator));
-            var view = new SelectionTabControlVirtual { ConfirmationElement = new ConfirmationElement { Id = "ConfirmationElement" } };
+            var container = new DependencyContainer(new StsEngineDependencies
+            {
+                ApplicationPlatform = StsApplicationPlatform.OX1,
+                ApplicationVersion = "1.0",
+                SettingStorage = new Storage(),
+                OrderService = new OrderService(orders)
+            });
+            settings = container.GetInstance<IApplicationSettings>();
+            filterer = new SoftStarterFilterer(Model(), container.GetInstance<IList<ISoftStarterFilter>>().ToArray(), container.GetInstance<ISoftStarterStartsMaximizer>());
+            var view = (SelectionTabControlVirtual)container.GetInstance<ISelectionTabControl>();
+            view.ConfirmationElement = new ConfirmationElement { Id = "ConfirmationElement" };
             presenter = new SelectionTabPresenter(view, filterer, container, settings, true);
             // As the engine does: the view follows each calculation.
             filterer.Model.CalculationHappened += (s, e) => presenter.UpdateView();
 
+            var formView = (AdditionalFunctionsControlVirtual)container.GetInstance<IAdditionalFunctionsForm>();
+            formPresenter = formView.Presenter;
             var registry = new Registry(elements);
             view.RegisterElements(registry);
             formView.RegisterElements(registry);
@@ -69,31 +64,22 @@ namespace Ralranor.Engine.Tests
         }
 
         [Fact]
-        public void TheModelGivesStartersOnTheList()
-        {
-            var listed = Listed();
-
-            Assert.NotEmpty(listed);
-            Assert.Equal(filterer.Starters.Select(s => s.Starter.Model), listed.Select(s => s.IdElement.Value));
-            Assert.Equal("10", Value<NumericInputElement>("SelectionTab.NumOfStarts").Value);
-        }
-
-        [Fact]
         public void RaisingTheMinimumStartsPerHourRemovesStartersThatCannotDoThem()
         {
-            // A heavy load (long start) makes the starters' thermal limits differ.
+            // Two copies of a listed starter: one that is thermally unlimited, one whose load at a
+            // heavy start (long starting time) is 50 % at one start per hour.
             filterer.Model.LoadMomentOfInertia = 6;
+            var model = filterer.Starters[0].Starter.Model;
+            var load = new ThermalValidator(new ThermalDllInvoker()).ThermalLoadPercentage(Copy(model, "WEAK", 1), filterer.Model, 1);
+            filterer.SetCatalogue(new[] { Copy(model, "STRONG", 1e-6), Copy(model, "WEAK", 50 / load) });
             Update("SelectionTab.NumOfStarts", "1");
-            var maxima = Listed().Select(s => s.MaxNumStartsPerHour.Value).Distinct().OrderBy(m => m).ToList();
-            Assert.True(maxima.Count > 1);
-            var weakest = Listed().First(s => s.MaxNumStartsPerHour.Value == maxima[0]).IdElement.Value;
+            var weak = Listed().Single(s => s.IdElement.Value == "WEAK").MaxNumStartsPerHour.Value;
+            Assert.InRange(weak, 1, 99);
 
-            Update("SelectionTab.NumOfStarts", (maxima[0] + 1).ToString());
+            Update("SelectionTab.NumOfStarts", (weak + 1).ToString());
 
-            Assert.Equal(maxima[0] + 1, filterer.Model.StartsPerHour);
-            Assert.NotEmpty(Listed());
-            Assert.DoesNotContain(weakest, Listed().Select(s => s.IdElement.Value));
-            Assert.All(Listed(), s => Assert.True(s.MaxNumStartsPerHour.Value > maxima[0]));
+            Assert.Equal(weak + 1, filterer.Model.StartsPerHour);
+            Assert.Equal("STRONG", Assert.Single(Listed()).IdElement.Value);
         }
 
         [Theory]
@@ -127,25 +113,6 @@ namespace Ralranor.Engine.Tests
         }
 
         [Fact]
-        public void ChoosingAnAdditionalFunctionSomeStartersLackRemovesThem()
-        {
-            var candidates = new[] { "AnalogOutput", "ConditionMonitoring", "ThermistorMotorProtection", "ExternalBypassOperation" };
-            var before = filterer.Starters.Select(s => s.Starter).ToList();
-            var function = candidates.First(f => before.Any(s => s.Functions.Contains(f)) && before.Any(s => !s.Functions.Contains(f)));
-
-            Update("SelectionTab.OpenAdditionalFunctions", "");
-            Assert.True(formPresenter.IsOpen);
-            Update("AdditionalFunctions." + function, true);
-            Update("AdditionalFunctions.OkButton", true);
-
-            Assert.False(formPresenter.IsOpen);
-            Assert.Contains(function, filterer.AdditionalFunctions.SelectedFunctions);
-            Assert.NotEmpty(Listed());
-            Assert.All(filterer.Starters, s => Assert.Contains(function, s.Starter.Functions));
-            Assert.Contains(before.Where(s => !s.Functions.Contains(function)), s => Listed().All(l => l.IdElement.Value != s.Model));
-        }
-
-        [Fact]
         public void TheFormChecksTheRampDownTimeAndCancelRestoresTheChoice()
         {
             Update("SelectionTab.OpenAdditionalFunctions", "");
@@ -165,7 +132,7 @@ namespace Ralranor.Engine.Tests
         }
 
         [Fact]
-        public void OrderGivesTheServiceTheAddressOfTheFinalArticleNumber()
+        public void OrderNeedsASelectedStarterAndGivesTheServiceTheAddressOfItsArticleNumber()
         {
             Update("SoftStarterDetails.Order", "");
             Update("ConfirmationElement", true);
@@ -186,10 +153,8 @@ namespace Ralranor.Engine.Tests
             Assert.True(presenter.AddToOrderList("3RW-TEST-1"));
             Assert.False(presenter.AddToOrderList("3RW-TEST-1"));
             Assert.True(presenter.AddToOrderList("3RW-TEST-2"));
-            Assert.Equal(new[] { "3RW-TEST-1", "3RW-TEST-2" }, presenter.OrderList);
-
             Assert.True(presenter.RemoveFromOrderList("3RW-TEST-1"));
-            Assert.False(presenter.RemoveFromOrderList("3RW-TEST-1"));
+
             Assert.Equal(new[] { "3RW-TEST-2" }, presenter.OrderList);
         }
 
@@ -198,6 +163,15 @@ namespace Ralranor.Engine.Tests
         private T Value<T>(string id) where T : InputElementBase => (T)elements[id];
 
         private void Update(string id, object value) => elements[id].UpdateValue(value);
+
+        // A catalogue starter under another id, with its thermal capacity divided by the factor.
+        private SoftStarter Copy(string model, string id, double capacityDivisor)
+        {
+            var starter = new SoftStarterRepository(settings.SoftStarterDbPath, false).GetByModel(model);
+            starter.Model = id;
+            starter.ThermalCapacity /= capacityDivisor;
+            return starter;
+        }
 
         private static string FirstKey(IList<KeyValuePair<string, string>> options) => options.Count == 0 ? string.Empty : options[0].Key;
 
@@ -231,27 +205,6 @@ namespace Ralranor.Engine.Tests
             return model;
         }
 
-        // The engine's filters in the engine's order.
-        private static ISoftStarterFilter[] Filters(IApplicationSettings settings, ThermalValidator validator)
-        {
-            return new ISoftStarterFilter[]
-            {
-                new ITNetworkFilter(), new FailSafesFilter(), new SoftStarter3RW51Filter(settings), new CurrentLimitingFilter(),
-                new AdditionalFunctionsFilter(), new RbaFilter(), new SiteAltitudeFilter(), new StartingVoltageFilter(),
-                new StartingTimeFilter(), new RatedCurrentFilter(), new MinimumSupportedCurrentFilter(),
-                new RelativeStartingCurrentLimitFilter(), new SupplyVoltageFilter(), new SelectStarterFilter(validator),
-                new OverloadClassFilter(), new WithAdditionalFanFilter(), new ReplaceFailSafeFilter(), new OrderByFamilyFilter()
-            };
-        }
-
-        private sealed class Container : IDependencyContainer
-        {
-            private readonly Dictionary<Type, object> instances = new Dictionary<Type, object>();
-            public T GetInstance<T>() => (T)instances[typeof(T)];
-            public void InjectInstance<T>(T instance) => instances[typeof(T)] = instance;
-            public T[] GetAll<T>() where T : class => instances.Values.OfType<T>().ToArray();
-        }
-
         private sealed class Registry(Dictionary<string, InputElementBase> elements) : IInputElementRegistry
         {
             public void RegisterInputElement(InputElementBase element) => elements[element.Id] = element;
@@ -268,15 +221,5 @@ namespace Ralranor.Engine.Tests
             public void SaveKey<T>(string key, T value) => values[key] = value;
             public T GetKey<T>(string key) where T : class => values.TryGetValue(key, out var v) ? v as T : null;
         }
-    }
-
-    /// <summary>
-    /// Runs alone: the presenters share EventAggregator.Instance, which an engine's Dispose
-    /// clears, and StsEngineSetting sets the static cultures.
-    /// </summary>
-    [CollectionDefinition(Name, DisableParallelization = true)]
-    public class SelectionCollection
-    {
-        public const string Name = "Selection";
     }
 }

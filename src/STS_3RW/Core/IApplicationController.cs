@@ -5,10 +5,6 @@ namespace STS_3RW.Core
     /// </summary>
     public interface IApplicationController
     {
-        /// <summary>
-        /// Runs the ICommand registered for <typeparamref name="TCommandData"/> with
-        /// <paramref name="commandData"/>.
-        /// </summary>
         void Execute<TCommandData>(TCommandData commandData);
     }
 }

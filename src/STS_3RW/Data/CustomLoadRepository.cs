@@ -1,8 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Linq;
-using STS_3RW.Data.Json;
 using STS_3RW.Model;
 
 namespace STS_3RW.Data
@@ -12,18 +9,11 @@ namespace STS_3RW.Data
     /// </summary>
     public class CustomLoadRepository : CustomRepository<Load>, ICustomLoadRepository
     {
-        /// <summary>
-        /// Initializes an instance of the type <see cref="CustomLoadRepository"/>.
-        /// </summary>
-        /// <param name="dbPath">The path of the repository file.</param>
-        /// <param name="repositoryVersion">The repository version this application writes.</param>
-        /// <param name="applicationVersion">The application version, written into the file.</param>
         public CustomLoadRepository(string dbPath, string repositoryVersion, string applicationVersion)
-            : base(dbPath, repositoryVersion, applicationVersion, Read)
+            : base(dbPath, repositoryVersion, applicationVersion, Repair)
         {
         }
 
-        /// <inheritdoc/>
         public IEnumerable<Load> GetLoads(MetricSystem metric)
         {
             var loads = CopyOfItems();
@@ -35,31 +25,26 @@ namespace STS_3RW.Data
             return loads;
         }
 
-        /// <inheritdoc/>
         public Load GetByDesignation(string designation)
         {
-            return CopyOfItems().FirstOrDefault(l => SameKey(l.Designation, designation));
+            return Find(designation);
         }
 
-        /// <inheritdoc/>
         protected override string PrimaryKeyOf(Load item)
         {
             return item.Designation;
         }
 
-        /// <inheritdoc/>
         protected override Guid IdOf(Load item)
         {
             return item.Id;
         }
 
-        /// <inheritdoc/>
         protected override Load Copy(Load item)
         {
             return new Load(item, false);
         }
 
-        /// <inheritdoc/>
         protected override Load Stored(Load item)
         {
             var stored = new Load(item, false);
@@ -69,32 +54,20 @@ namespace STS_3RW.Data
         }
 
         /// <summary>
-        /// The file's content, or null when there is no file. Loads without designation are
-        /// dropped; a missing id or a curve without its 11 points gets the default.
+        /// A load read from the file gets an id when it has none, and the default curve when its
+        /// curve lacks the 11 points.
         /// </summary>
-        private static RepositoryFile<Load> Read(string dbPath)
+        private static void Repair(Load load)
         {
-            if (!File.Exists(dbPath))
+            if (load.Id == Guid.Empty)
             {
-                return null;
+                load.Id = Guid.NewGuid();
             }
 
-            var file = RepositoryFile<Load>.Parse(File.ReadAllText(dbPath));
-            file.Items.RemoveAll(l => string.IsNullOrWhiteSpace(l.Designation));
-            foreach (var load in file.Items)
+            if (load.CurvePoints == null || load.CurvePoints.Length != Load.CurvePointCount)
             {
-                if (load.Id == Guid.Empty)
-                {
-                    load.Id = Guid.NewGuid();
-                }
-
-                if (load.CurvePoints == null || load.CurvePoints.Length != Load.CurvePointCount)
-                {
-                    load.CurvePoints = Load.DefaultCurvePoints(load.CurveType);
-                }
+                load.CurvePoints = Load.DefaultCurvePoints(load.CurveType);
             }
-
-            return file;
         }
     }
 }

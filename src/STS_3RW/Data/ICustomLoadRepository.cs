@@ -9,13 +9,10 @@ namespace STS_3RW.Data
     public interface ICustomLoadRepository : ICustomRepository<Load>
     {
         /// <summary>
-        /// Copies of all custom loads, changed to the asked metric.
+        /// All custom loads, changed to the asked metric.
         /// </summary>
         IEnumerable<Load> GetLoads(MetricSystem metric);
 
-        /// <summary>
-        /// A copy of the load with this designation, or null.
-        /// </summary>
         Load GetByDesignation(string designation);
     }
 }

@@ -11,35 +11,25 @@ namespace STS_3RW.Data
     /// </summary>
     public interface ICustomMotorRepository : ICustomRepository<Motor>
     {
-        /// <summary>
-        /// All custom motors.
-        /// </summary>
         IEnumerable<Motor> GetMotors(MetricSystem metric);
 
         /// <summary>
-        /// The custom motors with this rated voltage (V), frequency (Hz) and number of poles.
+        /// The custom motors for this supply voltage (V), frequency (Hz) and number of poles.
         /// </summary>
         IEnumerable<Motor> GetMotors(MetricSystem metric, double voltage, double frequency, double numberOfPoles);
 
         /// <summary>
-        /// Of the motors for the supply and poles, the one with the smallest selector value that is at
-        /// least ratedValue (SI, e.g. kW or A); null when none is large enough.
+        /// As <see cref="ISiemensMotorRepository.GetSuitableMotor"/>, over the custom motors.
         /// </summary>
         Motor GetSuitableMotor(MetricSystem metric, double voltage, double frequency, double numberOfPoles, double ratedValue, Expression<Func<Motor, double>> selector);
 
         /// <summary>
-        /// The largest selector value (SI) of the motors for the supply and poles, 0 when there are none.
+        /// As <see cref="ISiemensMotorRepository.MaxValue"/>, over the custom motors.
         /// </summary>
         double MaxValue(MetricSystem metric, double voltage, double frequency, double numberOfPoles, Expression<Func<Motor, double>> selector);
 
-        /// <summary>
-        /// A copy of the motor with this order number, or null.
-        /// </summary>
         Motor GetByOrderNo(string orderNo);
 
-        /// <summary>
-        /// True when no custom motor has this order number, so a new motor may take it.
-        /// </summary>
         bool OrderNoAvailable(string orderNo);
     }
 }

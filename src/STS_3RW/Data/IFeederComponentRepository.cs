@@ -9,12 +9,12 @@ namespace STS_3RW.Data
     public interface IFeederComponentRepository
     {
         /// <summary>
-        /// The components of the starter for an IEC coordination type; empty for None.
+        /// The components for an IEC coordination type; empty for None.
         /// </summary>
         IEnumerable<FeederComponent> GetComponents(string starterModel, CoordinationType type);
 
         /// <summary>
-        /// The components of the starter for a UL short-circuit current rating; empty for None.
+        /// The components for a UL short-circuit current rating; empty for None.
         /// </summary>
         IEnumerable<FeederComponent> GetComponents(string starterModel, SCCRType type);
     }

@@ -9,7 +9,7 @@ namespace STS_3RW.Data
     public interface ILineContactorRepository
     {
         /// <summary>
-        /// The contactors that go with the starter (mandatory ones first).
+        /// The contactors that go with the starter, mandatory ones first.
         /// </summary>
         IEnumerable<LineContactor> GetContactors(string starterModel);
     }

@@ -11,15 +11,11 @@ namespace STS_3RW.Data
     /// </summary>
     public interface ISiemensMotorRepository
     {
-        /// <summary>
-        /// All catalogue motors as listed.
-        /// </summary>
         IEnumerable<Motor> GetMotors(MetricSystem metric);
 
         /// <summary>
-        /// The catalogue motors for a supply frequency (Hz) and number of poles, wound for the supply
-        /// voltage (V): a motor listed for another voltage is given with that voltage and its rated
-        /// current scaled by listed voltage / supply voltage. Ordered by rated power.
+        /// The motors for a supply frequency (Hz) and number of poles, ordered by rated power and wound
+        /// for the supply voltage (V): rated current scaled by listed voltage / supply voltage.
         /// </summary>
         IEnumerable<Motor> GetMotors(MetricSystem metric, double voltage, double frequency, double numberOfPoles);
 
@@ -40,9 +36,8 @@ namespace STS_3RW.Data
         Motor GetByOrderNo(string orderNo);
 
         /// <summary>
-        /// The catalogue motor of the same frame size and poles for the other frequency (50 Hz for
-        /// 60 Hz and back), in the motor's Metric; null when the motor is not from the catalogue or
-        /// has no such partner.
+        /// The catalogue motor of the same frame and poles for the other frequency (50/60 Hz), in the
+        /// motor's Metric; null for a custom motor or when there is none.
         /// </summary>
         Motor FindFrequencyDouble(Motor motor);
     }

@@ -8,9 +8,6 @@ namespace STS_3RW.Data
     /// </summary>
     public interface ISoftStarterRepository
     {
-        /// <summary>
-        /// All starters in catalogue order.
-        /// </summary>
         IEnumerable<SoftStarter> GetSoftStarters();
 
         /// <summary>

@@ -12,10 +12,17 @@ namespace STS_3RW.Data
     internal static class MotorSelection
     {
         /// <summary>
-        /// Relative tolerance so that a value converted from shown units (e.g. hp to kW and back)
-        /// still reaches the motor it names.
+        /// Supply and motor frequencies closer than this (Hz) are the same.
         /// </summary>
+        public const double FrequencyTolerance = 0.5;
+
+        // So that a value converted from shown units (e.g. hp to kW and back) still reaches the motor it names.
         private const double RelativeTolerance = 1e-6;
+
+        public static bool Fits(Motor motor, double frequency, double numberOfPoles)
+        {
+            return Math.Abs(motor.Frequency - frequency) <= FrequencyTolerance && Math.Abs(motor.NumberOfPoles - numberOfPoles) < 0.5;
+        }
 
         /// <summary>
         /// The motor with the smallest selector value that is at least ratedValue (ties: the
@@ -23,33 +30,17 @@ namespace STS_3RW.Data
         /// </summary>
         public static Motor Suitable(IEnumerable<Motor> motors, double ratedValue, Expression<Func<Motor, double>> selector)
         {
-            if (selector == null)
-            {
-                throw new ArgumentNullException(nameof(selector));
-            }
-
             var value = selector.Compile();
             double threshold = ratedValue - (RelativeTolerance * Math.Max(1.0, Math.Abs(ratedValue)));
-            return motors.Select(m => new { Motor = m, Value = value(m) })
-                         .Where(m => m.Value >= threshold)
-                         .OrderBy(m => m.Value)
-                         .ThenBy(m => m.Motor.RatedPower)
-                         .Select(m => m.Motor)
+            return motors.Where(m => value(m) >= threshold)
+                         .OrderBy(value)
+                         .ThenBy(m => m.RatedPower)
                          .FirstOrDefault();
         }
 
-        /// <summary>
-        /// The largest selector value of the motors, 0 when there are none.
-        /// </summary>
         public static double Max(IEnumerable<Motor> motors, Expression<Func<Motor, double>> selector)
         {
-            if (selector == null)
-            {
-                throw new ArgumentNullException(nameof(selector));
-            }
-
-            var value = selector.Compile();
-            return motors.Select(value).DefaultIfEmpty(0).Max();
+            return motors.Select(selector.Compile()).DefaultIfEmpty(0).Max();
         }
     }
 }

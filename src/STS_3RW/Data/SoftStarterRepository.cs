@@ -1,56 +1,33 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
-using STS_3RW.Helpers;
 using STS_3RW.Model;
 
 namespace STS_3RW.Data
 {
     /// <summary>
-    /// The soft starter catalogue, read from the dBase table SoftStarter.dbf, one row per starter.
-    /// Lists are '|'-separated; option lists are "code=text" pairs. The supported functions take
-    /// two fields (FUNCS_A, FUNCS_B), because a dBase III character field holds at most 254
-    /// characters.
+    /// The soft starter catalogue, read from SoftStarter.dbf, one row per starter. The supported
+    /// functions take two fields (FUNCS_A, FUNCS_B): a dBase III field holds at most 254 characters.
     /// </summary>
     public class SoftStarterRepository : ISoftStarterRepository
     {
         private readonly BackgroundLoad<IList<SoftStarter>> starters;
 
-        /// <summary>
-        /// Initializes an instance of the type <see cref="SoftStarterRepository"/>.
-        /// </summary>
-        /// <param name="dbPath">The embedded resource name (or file path) of the starter table.</param>
-        /// <param name="loadAsync">True to read the table on a background task.</param>
         public SoftStarterRepository(string dbPath, bool loadAsync)
         {
-            dbPath.IsArgumentNull();
-            starters = new BackgroundLoad<IList<SoftStarter>>(() => Read(dbPath), loadAsync);
+            starters = new BackgroundLoad<IList<SoftStarter>>(() => DbaseTable.Read(dbPath).Select(ToStarter).ToList(), loadAsync);
         }
 
-        /// <inheritdoc/>
         public IEnumerable<SoftStarter> GetSoftStarters()
         {
             return starters.Value;
         }
 
-        /// <inheritdoc/>
         public SoftStarter GetByModel(string model)
         {
-            return starters.Value.FirstOrDefault(s => string.Equals(s.Model, model, StringComparison.Ordinal));
+            return starters.Value.FirstOrDefault(s => s.Model == model);
         }
 
-        private static IList<SoftStarter> Read(string dbPath)
-        {
-            DbaseTable table;
-            using (var stream = DataFile.Open(dbPath))
-            {
-                table = DbaseTable.Read(stream);
-            }
-
-            return table.Records.Select(ToStarter).ToList().AsReadOnly();
-        }
-
-        private static SoftStarter ToStarter(DbaseRecord record)
+        private static SoftStarter ToStarter(DataRecord record)
         {
             return new SoftStarter
             {

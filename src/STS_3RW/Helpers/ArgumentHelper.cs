@@ -9,9 +9,7 @@ namespace STS_3RW.Helpers
     public static class ArgumentHelper
     {
         /// <summary>
-        /// Throws ArgumentNullException when <paramref name="argument"/> is null. Callable as
-        /// ArgumentHelper.IsArgumentNull(x) or x.IsArgumentNull(); the exception names the
-        /// expression passed in.
+        /// Throws ArgumentNullException naming the expression passed in when it is null.
         /// </summary>
         public static void IsArgumentNull(this object argument,
             [CallerArgumentExpression(nameof(argument))] string argumentName = null)

@@ -9,7 +9,6 @@ namespace STS_3RW.Helpers
     {
         /// <summary>
         /// Wraps one value in a sequence, e.g. a single selection exposed as a list of selections.
-        /// A null value gives a sequence holding null.
         /// </summary>
         public static IEnumerable<T> GetSingleValueAsEnumerable<T>(this T value)
         {

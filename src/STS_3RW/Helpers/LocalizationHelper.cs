@@ -13,39 +13,22 @@ namespace STS_3RW.Helpers
     /// </summary>
     public static class LocalizationHelper
     {
-        /// <summary>
-        /// Logical name of the embedded strings resource (src/Resources/Strings.resx).
-        /// </summary>
-        private const string ResourceBaseName = "Ralranor.Engine.Resources.Strings";
-
-        private static readonly CultureInfo DefaultCulture = CultureInfo.GetCultureInfo("en");
-
         private static readonly ResourceManager Resources =
-            new ResourceManager(ResourceBaseName, typeof(LocalizationHelper).Assembly);
-
-        private static CultureInfo cultureInf = DefaultCulture;
+            new ResourceManager("Ralranor.Engine.Resources.Strings", typeof(LocalizationHelper).Assembly);
 
         /// <summary>
-        /// The UI culture texts are looked up in; null sets English.
+        /// The UI culture texts are looked up in.
         /// </summary>
-        public static CultureInfo CultureInf
-        {
-            get => cultureInf;
-            set => cultureInf = value ?? DefaultCulture;
-        }
+        public static CultureInfo CultureInf { get; set; } = CultureInfo.GetCultureInfo("en");
 
-        /// <summary>
-        /// The text for <paramref name="id"/> in CultureInf, or the id itself when there is none.
-        /// </summary>
         public static string GetString(string id)
         {
             return GetString(id, null);
         }
 
         /// <summary>
-        /// The text for <paramref name="id"/> in <paramref name="culture"/> (null = CultureInf),
-        /// falling back to English and then to the id itself. A null or empty id comes back as
-        /// it is.
+        /// The text for the id in the culture (null = CultureInf), falling back to English and
+        /// then to the id itself.
         /// </summary>
         public static string GetString(string id, CultureInfo culture)
         {
@@ -58,20 +41,13 @@ namespace STS_3RW.Helpers
         }
 
         /// <summary>
-        /// The text of the [Description] id on an enum member, or the member name when it has
-        /// none (also for values that are no single member).
+        /// The text of the [Description] id on an enum member, or the member name when it has none.
         /// </summary>
         public static string GetDescription(Enum value)
         {
-            ArgumentHelper.IsArgumentNull(value);
-
             var name = value.ToString();
-            var field = value.GetType().GetField(name, BindingFlags.Public | BindingFlags.Static);
-            var description = field?.GetCustomAttribute<DescriptionAttribute>();
-
-            return description == null || string.IsNullOrEmpty(description.Description)
-                ? name
-                : GetString(description.Description);
+            var description = value.GetType().GetField(name)?.GetCustomAttribute<DescriptionAttribute>()?.Description;
+            return string.IsNullOrEmpty(description) ? name : GetString(description);
         }
     }
 }

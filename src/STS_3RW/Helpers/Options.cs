@@ -10,8 +10,8 @@ namespace STS_3RW.Helpers
     public static class Options
     {
         /// <summary>
-        /// One item per member of <typeparamref name="TEnum"/>, in declaration order: key = member
-        /// name (read back with AsEnum), value = its localized description.
+        /// One item per member, in declaration order: key = member name (read back with AsEnum),
+        /// value = its localized description.
         /// </summary>
         public static IEnumerable<KeyValuePair<string, string>> Of<TEnum>() where TEnum : struct, Enum
         {

@@ -8,26 +8,11 @@ namespace STS_3RW.Helpers
     public static class StringEnumExtensions
     {
         /// <summary>
-        /// Returns the member of <typeparamref name="T"/> named <paramref name="value"/> (exact
-        /// name, as Enum.ToString writes it). Throws ArgumentNullException for null and
-        /// ArgumentException for a text that names no member, numbers included.
+        /// The member of that name; throws ArgumentException for a text that names none.
         /// </summary>
         public static T AsEnum<T>(this string value) where T : struct, Enum
         {
-            ArgumentHelper.IsArgumentNull(value);
-
-            var name = value.Trim();
-            if (Enum.TryParse(name, false, out T result) && Enum.IsDefined(result) && !IsNumber(name))
-            {
-                return result;
-            }
-
-            throw new ArgumentException($"'{value}' is not a member of {typeof(T).Name}.", nameof(value));
-        }
-
-        private static bool IsNumber(string name)
-        {
-            return name.Length > 0 && (char.IsDigit(name[0]) || name[0] == '-' || name[0] == '+');
+            return Enum.Parse<T>(value);
         }
     }
 }

@@ -1,13 +1,14 @@
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
+using System.Reflection;
 using System.Text.Json.Serialization;
 
 namespace STS_3RW.Model
 {
     /// <summary>
-    /// How the motor is brought to standstill. The DC braking modes come last, because the
-    /// additional functions view offers only the first four entries when DC braking is disabled.
+    /// How the motor is stopped. The DC braking modes come last: without DC braking the form offers
+    /// only the first four.
     /// </summary>
     public enum StoppingMode
     {
@@ -31,8 +32,7 @@ namespace STS_3RW.Model
     }
 
     /// <summary>
-    /// The operator panel asked for. NA means no panel; the view hides its list instead of
-    /// offering NA as an entry.
+    /// The operator panel asked for; NA means none.
     /// </summary>
     public enum HMIType
     {
@@ -47,8 +47,7 @@ namespace STS_3RW.Model
     }
 
     /// <summary>
-    /// The functional safety level asked for. Any level other than Without needs a fail-safe
-    /// starter.
+    /// The functional safety level asked for; any level but Without needs a fail-safe starter.
     /// </summary>
     public enum SafetyLevel
     {
@@ -63,18 +62,18 @@ namespace STS_3RW.Model
     }
 
     /// <summary>
-    /// The options chosen in the additional functions form. The soft-starter filters read it to
-    /// keep only starters that offer every chosen option. Each bool has the name of the matching
-    /// IAdditionalFunctionsForm option, because SoftStarter.Functions lists supported options by
-    /// these names.
+    /// The options chosen in the additional functions form. Each bool has the name of the matching
+    /// form option, because SoftStarter.Functions lists supported options by these names.
     /// </summary>
     public class AdditionalFunctions
     {
-        /// <summary>
-        /// Communication module value that means "no module asked for"; an empty value means the
-        /// same.
-        /// </summary>
+        // An empty communication module means "none" as well.
         public const string NoCommunicationModule = "None";
+
+        // The options are the settable bools; the computed flags below have no setter.
+        private static readonly PropertyInfo[] BoolOptions = typeof(AdditionalFunctions).GetProperties()
+            .Where(p => p.PropertyType == typeof(bool) && p.CanWrite)
+            .ToArray();
 
         public bool SideBySideMounting { get; set; }
 
@@ -136,14 +135,8 @@ namespace STS_3RW.Model
 
         public SafetyLevel SafetyLevel { get; set; } = SafetyLevel.Without;
 
-        /// <summary>
-        /// Key of the chosen communication module; null, empty or NoCommunicationModule for none.
-        /// </summary>
         public string CommunicationModule { get; set; }
 
-        /// <summary>
-        /// Key of the chosen display connection cable (only meaningful with an external display).
-        /// </summary>
         public string DisplayConnectionCable { get; set; }
 
         /// <summary>
@@ -152,20 +145,14 @@ namespace STS_3RW.Model
         public double RampDownTime { get; set; }
 
         /// <summary>
-        /// Names of the bool options that are switched on, in declaration order.
+        /// Names of the bool options that are on, in declaration order.
         /// </summary>
         [JsonIgnore]
         public IEnumerable<string> SelectedFunctions
         {
-            get
-            {
-                return this.Options().Where(o => o.Value).Select(o => o.Key).ToList();
-            }
+            get { return BoolOptions.Where(p => (bool)p.GetValue(this)).Select(p => p.Name).ToList(); }
         }
 
-        /// <summary>
-        /// True when a communication module other than "none" is chosen.
-        /// </summary>
         [JsonIgnore]
         public bool HasCommunicationModule
         {
@@ -176,37 +163,19 @@ namespace STS_3RW.Model
             }
         }
 
-        /// <summary>
-        /// True when a safety level is asked for, which needs a fail-safe starter.
-        /// </summary>
         [JsonIgnore]
         public bool IsSafetyRequired
         {
             get { return this.SafetyLevel != SafetyLevel.Without; }
         }
 
-        /// <summary>
-        /// Number of choices that restrict the starter list: the selected bool options plus a
-        /// stopping mode other than coasting, a communication module, a safety level and an HMI.
-        /// The selection tab shows it as the count of active filters.
-        /// </summary>
-        [JsonIgnore]
-        public int ActiveOptionCount
+        public static IEnumerable<string> OptionNames
         {
-            get
-            {
-                int count = this.SelectedFunctions.Count();
-                count += this.StoppingMode != StoppingMode.Coasting ? 1 : 0;
-                count += this.HasCommunicationModule ? 1 : 0;
-                count += this.IsSafetyRequired ? 1 : 0;
-                count += this.HMIType != HMIType.NA ? 1 : 0;
-                return count;
-            }
+            get { return BoolOptions.Select(p => p.Name).ToList(); }
         }
 
         /// <summary>
-        /// The text id the additional functions form shows for a bool option name, e.g.
-        /// "AdditionalForm_TorqueControl_Description"; a few options have older ids.
+        /// The form's text id for an option; a few options have older ids.
         /// </summary>
         public static string TextId(string optionName)
         {
@@ -227,55 +196,9 @@ namespace STS_3RW.Model
             }
         }
 
-        /// <summary>
-        /// Names of all bool options, in declaration order.
-        /// </summary>
-        public static IEnumerable<string> OptionNames
-        {
-            get { return new AdditionalFunctions().Options().Select(o => o.Key).ToList(); }
-        }
-
-        /// <summary>
-        /// A copy, so the form can be edited and cancelled without touching the applied options.
-        /// </summary>
         public AdditionalFunctions Clone()
         {
             return (AdditionalFunctions)this.MemberwiseClone();
-        }
-
-        /// <summary>
-        /// Every bool option with its name. Written out rather than found by reflection, so that a
-        /// renamed option is a compile error here and not a silently missing filter.
-        /// </summary>
-        private IEnumerable<KeyValuePair<string, bool>> Options()
-        {
-            yield return new KeyValuePair<string, bool>(nameof(this.SideBySideMounting), this.SideBySideMounting);
-            yield return new KeyValuePair<string, bool>(nameof(this.HorizontalMounting), this.HorizontalMounting);
-            yield return new KeyValuePair<string, bool>(nameof(this.MotorOverloadProtection), this.MotorOverloadProtection);
-            yield return new KeyValuePair<string, bool>(nameof(this.ThermistorMotorProtection), this.ThermistorMotorProtection);
-            yield return new KeyValuePair<string, bool>(nameof(this.DeviceOverloadProtection), this.DeviceOverloadProtection);
-            yield return new KeyValuePair<string, bool>(nameof(this.MotorHeating), this.MotorHeating);
-            yield return new KeyValuePair<string, bool>(nameof(this.SlowSpeedMode), this.SlowSpeedMode);
-            yield return new KeyValuePair<string, bool>(nameof(this.Autoparameterization), this.Autoparameterization);
-            yield return new KeyValuePair<string, bool>(nameof(this.PumpCleaning), this.PumpCleaning);
-            yield return new KeyValuePair<string, bool>(nameof(this.AnalogOutput), this.AnalogOutput);
-            yield return new KeyValuePair<string, bool>(nameof(this.ConditionMonitoring), this.ConditionMonitoring);
-            yield return new KeyValuePair<string, bool>(nameof(this.FullSpeedReverse), this.FullSpeedReverse);
-            yield return new KeyValuePair<string, bool>(nameof(this.IntegratedDisplay), this.IntegratedDisplay);
-            yield return new KeyValuePair<string, bool>(nameof(this.ExternalDisplay), this.ExternalDisplay);
-            yield return new KeyValuePair<string, bool>(nameof(this.IP65DoorMountingKit), this.IP65DoorMountingKit);
-            yield return new KeyValuePair<string, bool>(nameof(this.ATEXCertification), this.ATEXCertification);
-            yield return new KeyValuePair<string, bool>(nameof(this.TorqueControl), this.TorqueControl);
-            yield return new KeyValuePair<string, bool>(nameof(this.BreakawayTorque), this.BreakawayTorque);
-            yield return new KeyValuePair<string, bool>(nameof(this.SoftTorque), this.SoftTorque);
-            yield return new KeyValuePair<string, bool>(nameof(this.SafetyFunctionality), this.SafetyFunctionality);
-            yield return new KeyValuePair<string, bool>(nameof(this.ExternalBypassOperation), this.ExternalBypassOperation);
-            yield return new KeyValuePair<string, bool>(nameof(this.AlternativeStoppingFunction), this.AlternativeStoppingFunction);
-            yield return new KeyValuePair<string, bool>(nameof(this.WebServer), this.WebServer);
-            yield return new KeyValuePair<string, bool>(nameof(this.OpcUaServer), this.OpcUaServer);
-            yield return new KeyValuePair<string, bool>(nameof(this.AtexCertificationWithMotorOverloadProtection), this.AtexCertificationWithMotorOverloadProtection);
-            yield return new KeyValuePair<string, bool>(nameof(this.AtexCertificationWithThermistorMotorProtection), this.AtexCertificationWithThermistorMotorProtection);
-            yield return new KeyValuePair<string, bool>(nameof(this.AtexCertificationWithCompleteMotorProtection), this.AtexCertificationWithCompleteMotorProtection);
         }
     }
 }

@@ -10,22 +10,15 @@ namespace STS_3RW.Model
 {
     /// <summary>
     /// The simulation: supply, site, motor, load and the soft starter's application parameters,
-    /// and the start computed from them (DESIGN.md section 5). Every parameter change recomputes
-    /// the start and raises <see cref="CalculationHappened"/>; changes of Supply and
-    /// EnvironmentalCondition do too. Values are SI; Metric only says how they are shown.
+    /// and the start computed from them (DESIGN.md section 5). Every change of them recomputes the
+    /// start and raises <see cref="CalculationHappened"/>. Values are SI.
     /// </summary>
     public class CalculationModel
     {
-        /// <summary>
-        /// A start that has not ended this long after the voltage reached its final value is
-        /// reported as impossible.
-        /// </summary>
+        /// <summary>A start that has not ended this long after the ramp is impossible.</summary>
         public const double MaxStartTimeAfterRamp = 120;
 
-        /// <summary>
-        /// Floor of the total inertia, so motor data without an inertia still give a finite
-        /// acceleration.
-        /// </summary>
+        // Floor of the total inertia, so motor data without an inertia still give a finite acceleration.
         private const double MinimumInertia = 1e-4;
 
         private static readonly IReadOnlyList<SimulationPoint> NoPoints = new SimulationPoint[0];
@@ -38,9 +31,9 @@ namespace STS_3RW.Model
         private double loadMomentOfInertia;
         private MomentOfInertiaEstimatorType estimatorType = MomentOfInertiaEstimatorType.MomentOfInertiaEstimatorWithKnownTypeOfLoad;
         private double measuredStartingTime = 5;
-        private StartingTimeType measuredStartingType = StartingTimeType.DOL;
+        private StartingTimeType measuredStartingType;
         private bool isSimulationBasedOnLoadClass;
-        private ReducedOverLoadClassType loadClass = ReducedOverLoadClassType.None;
+        private ReducedOverLoadClassType loadClass;
         private double relStartingCurrentLimit;
         private double startingVoltage = 0.4;
         private double rampTime = 10;
@@ -49,16 +42,10 @@ namespace STS_3RW.Model
         private double startsPerHour = 10;
         private double onPeriod = 0.3;
 
-        /// <summary>
-        /// True while the load torque is the default that follows the motor's rated torque (a
-        /// predefined load whose torque the user has not set).
-        /// </summary>
+        // True while the load torque follows the motor's rated torque (a predefined load whose
+        // torque the user has not set).
         private bool loadTorqueFollowsMotor = true;
 
-        /// <summary>
-        /// A simulation with the built-in supply and site of the unit system, the empty motor and
-        /// the linear load.
-        /// </summary>
         public CalculationModel(MetricSystem metric)
         {
             Metric = metric;
@@ -72,158 +59,73 @@ namespace STS_3RW.Model
             Calculate();
         }
 
-        /// <summary>
-        /// Raised after every calculation.
-        /// </summary>
         public event EventHandler CalculationHappened;
 
-        /// <summary>
-        /// Raised when the selection switches between simulation and load class (true = load
-        /// class).
-        /// </summary>
+        /// <summary>Raised when the selection switches between simulation (false) and load class (true).</summary>
         public event EventHandler<bool> SimulationTypeChanged;
 
         public MetricSystem Metric { get; }
 
-        /// <summary>
-        /// The mains supply; replacing it, or changing one of its values, recalculates.
-        /// </summary>
         public Supply Supply
         {
             get => supply;
-            set
-            {
-                supply.PropertyChanged -= OnConditionChanged;
-                supply = value ?? new Supply(Metric);
-                supply.PropertyChanged += OnConditionChanged;
-                Calculate();
-            }
+            set => ReplaceCondition(ref supply, value);
         }
 
-        /// <summary>
-        /// The site; replacing it, or changing one of its values, recalculates.
-        /// </summary>
         public EnvironmentalCondition EnvironmentalCondition
         {
             get => environmentalCondition;
-            set
-            {
-                environmentalCondition.PropertyChanged -= OnConditionChanged;
-                environmentalCondition = value ?? new EnvironmentalCondition(Metric);
-                environmentalCondition.PropertyChanged += OnConditionChanged;
-                Calculate();
-            }
+            set => ReplaceCondition(ref environmentalCondition, value);
         }
 
-        /// <summary>
-        /// The motor (the empty motor until one is chosen); setting it is <see cref="SetMotor"/>.
-        /// </summary>
-        public Motor Motor
-        {
-            get => motor;
-            set => SetMotor(value);
-        }
+        public Motor Motor => motor;
 
-        /// <summary>
-        /// The load; setting it is <see cref="SetLoad"/>.
-        /// </summary>
-        public Load Load
-        {
-            get => load;
-            set => SetLoad(value);
-        }
+        public Load Load => load;
 
-        /// <summary>
-        /// Load torque at the motor's rated speed in Nm at the motor shaft.
-        /// </summary>
+        /// <summary>Load torque at the motor's rated speed in Nm at the motor shaft.</summary>
         public double LoadTorqueAtRatedSpeed
         {
             get => loadTorqueAtRatedSpeed;
-            set
-            {
-                if (SetParameter(ref loadTorqueAtRatedSpeed, Math.Max(0, value)))
-                {
-                    loadTorqueFollowsMotor = false;
-                    Calculate();
-                }
-            }
+            set => SetParameter(ref loadTorqueAtRatedSpeed, Math.Max(0, value), () => loadTorqueFollowsMotor = false);
         }
 
         /// <summary>
-        /// Load moment of inertia in kgm² referred to the motor shaft. While an estimator is on,
-        /// each calculation replaces it with the estimate; entering a different value turns the
-        /// estimator off, since the user then knows the inertia.
+        /// Load moment of inertia at the motor shaft. While an estimator is on, each calculation
+        /// replaces it; entering a different value turns the estimator off.
         /// </summary>
         public double LoadMomentOfInertia
         {
             get => loadMomentOfInertia;
-            set
-            {
-                if (SetParameter(ref loadMomentOfInertia, Math.Max(0, value)))
-                {
-                    estimatorType = MomentOfInertiaEstimatorType.NoMomentOfInertiaEstimator;
-                    Calculate();
-                }
-            }
+            set => SetParameter(ref loadMomentOfInertia, Math.Max(0, value),
+                () => estimatorType = MomentOfInertiaEstimatorType.NoMomentOfInertiaEstimator);
         }
 
         public MomentOfInertiaEstimatorType EstimatorType
         {
             get => estimatorType;
-            set
-            {
-                if (estimatorType != value)
-                {
-                    estimatorType = value;
-                    Calculate();
-                }
-            }
+            set => SetParameter(ref estimatorType, value);
         }
 
-        /// <summary>
-        /// Measured starting time in s for <see cref="MomentOfInertiaEstimatorType.MomentOfInertiaEstimatorWithKnownStartingTime"/>.
-        /// </summary>
         public double MeasuredStartingTime
         {
             get => measuredStartingTime;
-            set
-            {
-                if (SetParameter(ref measuredStartingTime, Math.Max(0, value)))
-                {
-                    Calculate();
-                }
-            }
+            set => SetParameter(ref measuredStartingTime, Math.Max(0, value));
         }
 
-        /// <summary>
-        /// How the measured start was made (direct on line or star-delta).
-        /// </summary>
         public StartingTimeType MeasuredStartingType
         {
             get => measuredStartingType;
-            set
-            {
-                if (measuredStartingType != value)
-                {
-                    measuredStartingType = value;
-                    Calculate();
-                }
-            }
+            set => SetParameter(ref measuredStartingType, value);
         }
 
-        /// <summary>
-        /// True: starters are chosen by <see cref="LoadClass"/> rather than by the simulated
-        /// start. A change raises <see cref="SimulationTypeChanged"/>.
-        /// </summary>
+        /// <summary>True: starters are chosen by <see cref="LoadClass"/>, not by the simulated start.</summary>
         public bool IsSimulationBasedOnLoadClass
         {
             get => isSimulationBasedOnLoadClass;
             set
             {
-                if (isSimulationBasedOnLoadClass != value)
+                if (SetParameter(ref isSimulationBasedOnLoadClass, value))
                 {
-                    isSimulationBasedOnLoadClass = value;
-                    Calculate();
                     InvokeSimulationTypeChangedHandlers(value);
                 }
             }
@@ -232,175 +134,97 @@ namespace STS_3RW.Model
         public ReducedOverLoadClassType LoadClass
         {
             get => loadClass;
-            set
-            {
-                if (loadClass != value)
-                {
-                    loadClass = value;
-                    Calculate();
-                }
-            }
+            set => SetParameter(ref loadClass, value);
         }
 
-        /// <summary>
-        /// Starting current the supply allows, as a factor of the motor's rated current; 0 = no
-        /// limit.
-        /// </summary>
+        /// <summary>Starting current the supply allows over the motor's rated current; 0 = no limit.</summary>
         public double RelStartingCurrentLimit
         {
             get => relStartingCurrentLimit;
-            set
-            {
-                if (SetParameter(ref relStartingCurrentLimit, Math.Max(0, value)))
-                {
-                    Calculate();
-                }
-            }
+            set => SetParameter(ref relStartingCurrentLimit, Math.Max(0, value));
         }
 
-        /// <summary>
-        /// Voltage at the start of the ramp as a factor of the supply voltage (0..1).
-        /// </summary>
+        /// <summary>Voltage at the start of the ramp as a factor of the supply voltage.</summary>
         public double StartingVoltage
         {
             get => startingVoltage;
-            set
-            {
-                if (SetParameter(ref startingVoltage, Math.Min(1, Math.Max(0, value))))
-                {
-                    Calculate();
-                }
-            }
+            set => SetParameter(ref startingVoltage, Math.Min(1, Math.Max(0, value)));
         }
 
-        /// <summary>
-        /// Time in s the voltage takes from the starting voltage to full voltage.
-        /// </summary>
         public double RampTime
         {
             get => rampTime;
-            set
-            {
-                if (SetParameter(ref rampTime, Math.Max(0, value)))
-                {
-                    Calculate();
-                }
-            }
+            set => SetParameter(ref rampTime, Math.Max(0, value));
         }
 
         public bool IsCurrentLimiting
         {
             get => isCurrentLimiting;
-            set
-            {
-                if (isCurrentLimiting != value)
-                {
-                    isCurrentLimiting = value;
-                    Calculate();
-                }
-            }
+            set => SetParameter(ref isCurrentLimiting, value);
         }
 
-        /// <summary>
-        /// Current limit as a factor of the motor's rated current, used while
-        /// <see cref="IsCurrentLimiting"/>.
-        /// </summary>
+        /// <summary>Current limit over the motor's rated current.</summary>
         public double CurrentLimit
         {
             get => currentLimit;
-            set
-            {
-                if (SetParameter(ref currentLimit, Math.Max(0, value)))
-                {
-                    Calculate();
-                }
-            }
+            set => SetParameter(ref currentLimit, Math.Max(0, value));
         }
 
         public double StartsPerHour
         {
             get => startsPerHour;
-            set
-            {
-                if (SetParameter(ref startsPerHour, Math.Max(0, value)))
-                {
-                    Calculate();
-                }
-            }
+            set => SetParameter(ref startsPerHour, Math.Max(0, value));
         }
 
-        /// <summary>
-        /// Share of the cycle the motor runs (0..1).
-        /// </summary>
+        /// <summary>Share of the cycle the motor runs.</summary>
         public double OnPeriod
         {
             get => onPeriod;
-            set
-            {
-                if (SetParameter(ref onPeriod, Math.Min(1, Math.Max(0, value))))
-                {
-                    Calculate();
-                }
-            }
+            set => SetParameter(ref onPeriod, Math.Min(1, Math.Max(0, value)));
         }
 
         /// <summary>
-        /// Starting torque of the soft start over rated torque: Ma/Mn × StartingVoltage². Setting
-        /// it sets the starting voltage that gives it.
+        /// Soft start torque over rated torque, Ma/Mn × StartingVoltage²; setting it sets the starting voltage.
         /// </summary>
         public double RelStartingTorque
         {
-            get => (motor?.RelStartingTorque ?? 0) * startingVoltage * startingVoltage;
+            get => motor.RelStartingTorque * startingVoltage * startingVoltage;
             set
             {
-                var motorStartingTorque = motor?.RelStartingTorque ?? 0;
-                if (motorStartingTorque > 0)
+                if (motor.RelStartingTorque > 0)
                 {
-                    StartingVoltage = Math.Sqrt(Math.Max(0, value) / motorStartingTorque);
+                    StartingVoltage = Math.Sqrt(Math.Max(0, value) / motor.RelStartingTorque);
                 }
             }
         }
 
-        /// <summary>
-        /// Total moment of inertia at the motor shaft in kgm² (motor + load) used by the last
-        /// calculation.
-        /// </summary>
-        public double TotalMomentOfInertia => (motor?.MomentOfInertia ?? 0) + loadMomentOfInertia;
+        public IReadOnlyList<SimulationPoint> SoftStartCurve { get; private set; }
 
-        /// <summary>Soft start: motor torque and current over speed and time.</summary>
-        public IReadOnlyList<SimulationPoint> SoftStartCurve { get; private set; } = NoPoints;
+        public IReadOnlyList<SimulationPoint> DolCurve { get; private set; }
 
-        /// <summary>Direct-on-line start: motor torque and current over speed and time.</summary>
-        public IReadOnlyList<SimulationPoint> DolCurve { get; private set; } = NoPoints;
+        public IReadOnlyList<SimulationPoint> LoadCurve { get; private set; }
 
-        /// <summary>Load torque over speed from standstill to synchronous speed.</summary>
-        public IReadOnlyList<SimulationPoint> LoadCurve { get; private set; } = NoPoints;
-
-        /// <summary>Duration of the soft start in s (0 when it is impossible).</summary>
+        /// <summary>Duration of the soft start in s, 0 when it is impossible.</summary>
         public double RealStartingTime { get; private set; }
 
-        /// <summary>Duration of the direct-on-line start in s (0 when it is impossible).</summary>
         public double DolStartingTime { get; private set; }
 
-        /// <summary>Highest current of the soft start in A.</summary>
         public double StartingCurrent { get; private set; }
 
-        /// <summary>Highest current of the direct-on-line start in A.</summary>
         public double DolStartingCurrent { get; private set; }
 
-        /// <summary>False when the soft start stalls or does not end in time.</summary>
-        public bool IsStartPossible { get; private set; } = true;
+        public bool IsStartPossible { get; private set; }
 
-        /// <summary>What the last calculation found worth telling (stall, overload, ...).</summary>
-        public IList<NotificationMessage> Messages { get; private set; } = new List<NotificationMessage>();
+        public IList<NotificationMessage> Messages { get; private set; }
 
-        /// <summary>
-        /// Sets the motor (null = the empty motor). A load torque that follows the motor takes the
-        /// new motor's rated torque.
-        /// </summary>
+        private double TotalInertia => Math.Max(MinimumInertia, motor.MomentOfInertia + loadMomentOfInertia);
+
+        private double LoadGearRatio => load.GearRatio > 0 ? load.GearRatio : 1;
+
+        /// <summary>A load torque that follows the motor takes the new motor's rated torque.</summary>
         public void SetMotor(Motor newMotor)
         {
-            motor = newMotor ?? Motor.EmptyMotor(Metric);
+            motor = newMotor;
             if (loadTorqueFollowsMotor)
             {
                 loadTorqueAtRatedSpeed = DefaultLoadTorque();
@@ -410,19 +234,17 @@ namespace STS_3RW.Model
         }
 
         /// <summary>
-        /// Sets the load (null = the linear load). A custom load brings its torque and inertia,
-        /// referred to the motor shaft through the gear ratio; a predefined load's torque follows
-        /// the motor's rated torque (none for the no-load type).
+        /// A custom load brings its torque and inertia, referred to the motor shaft through the
+        /// gear ratio; a predefined load's torque follows the motor's rated torque.
         /// </summary>
         public void SetLoad(Load newLoad)
         {
-            load = newLoad ?? Load.PredefinedLoadTypes.Single(l => l.LoadType == LoadType.Linear);
+            load = newLoad;
             if (load.IsCustom)
             {
-                var gearRatio = load.GearRatio > 0 ? load.GearRatio : 1;
                 loadTorqueFollowsMotor = false;
-                loadTorqueAtRatedSpeed = load.AbsTorqueAtRatedSpeed / gearRatio;
-                loadMomentOfInertia = load.MomentOfInertia / (gearRatio * gearRatio);
+                loadTorqueAtRatedSpeed = load.AbsTorqueAtRatedSpeed / LoadGearRatio;
+                loadMomentOfInertia = load.MomentOfInertia / (LoadGearRatio * LoadGearRatio);
             }
             else
             {
@@ -433,10 +255,7 @@ namespace STS_3RW.Model
             Calculate();
         }
 
-        /// <summary>
-        /// Sets the ramp time so the soft start takes the given time, as far as the ramp can do
-        /// it (a start shorter than with no ramp gives ramp time 0).
-        /// </summary>
+        /// <summary>Sets the ramp time so the soft start takes the given time, as far as a ramp can.</summary>
         public void SetRealStartingTime(double seconds)
         {
             var simulator = CreateSimulator();
@@ -451,7 +270,7 @@ namespace STS_3RW.Model
                 return;
             }
 
-            var inertia = Math.Max(MinimumInertia, TotalMomentOfInertia);
+            var inertia = TotalInertia;
             double StartingTimeWithRamp(double ramp)
             {
                 var run = RunSoftStart(simulator, inertia, ramp, endSpeed);
@@ -472,38 +291,22 @@ namespace STS_3RW.Model
                 high *= 2;
             }
 
-            for (var i = 0; i < 30; i++)
-            {
-                var middle = (low + high) / 2;
-                if (StartingTimeWithRamp(middle) < seconds)
-                {
-                    low = middle;
-                }
-                else
-                {
-                    high = middle;
-                }
-            }
-
-            RampTime = Math.Round((low + high) / 2, 2);
+            RampTime = Math.Round(StartSimulator.Bisect(low, high, 30, middle => StartingTimeWithRamp(middle) < seconds), 2);
         }
 
-        /// <summary>
-        /// The load's moment of inertia (kgm², at the motor shaft) by the estimator: the load type's
-        /// inertia factor times the motor's inertia (a custom load's own inertia), or the inertia
-        /// for which a direct-on-line or star-delta start takes the measured time. Without an
-        /// estimator, or when the measured start cannot be reproduced, the current value.
-        /// </summary>
-        public double EstimateLoadMomentOfInertia()
+        /// <summary>Lets the data quality follow each calculation.</summary>
+        public void PublishSimulationDetailsForDataQuality(object sender, EventArgs e)
         {
-            return EstimateLoadMomentOfInertia(out _);
+            EventAggregator.Instance.Publish(new SimulationHappened(this));
         }
 
-        /// <summary>
-        /// Recomputes the start and raises <see cref="CalculationHappened"/>. An empty motor gives
-        /// empty results and no message.
-        /// </summary>
-        public void Calculate()
+        public void InvokeSimulationTypeChangedHandlers(bool value)
+        {
+            SimulationTypeChanged?.Invoke(this, value);
+        }
+
+        /// <summary>An empty motor gives empty results and no message.</summary>
+        private void Calculate()
         {
             var messages = new List<NotificationMessage>();
             ClearResults();
@@ -512,7 +315,7 @@ namespace STS_3RW.Model
             {
                 if (estimatorType != MomentOfInertiaEstimatorType.NoMomentOfInertiaEstimator)
                 {
-                    loadMomentOfInertia = EstimateLoadMomentOfInertia(out var isEstimated);
+                    loadMomentOfInertia = EstimateLoadMomentOfInertia(simulator, out var isEstimated);
                     if (!isEstimated)
                     {
                         messages.Add(Message(NotificationType.Warning, "Simulation_InertiaEstimationNotPossible_Warning"));
@@ -524,22 +327,6 @@ namespace STS_3RW.Model
 
             Messages = messages;
             CalculationHappened?.Invoke(this, EventArgs.Empty);
-        }
-
-        /// <summary>
-        /// Publishes <see cref="SimulationHappened"/> so the data quality follows each calculation.
-        /// </summary>
-        public void PublishSimulationDetailsForDataQuality(object sender, EventArgs e)
-        {
-            EventAggregator.Instance.Publish(new SimulationHappened(this));
-        }
-
-        /// <summary>
-        /// Raises <see cref="SimulationTypeChanged"/> (true = selection by load class).
-        /// </summary>
-        public void InvokeSimulationTypeChangedHandlers(bool value)
-        {
-            SimulationTypeChanged?.Invoke(this, value);
         }
 
         private void Simulate(StartSimulator simulator, List<NotificationMessage> messages)
@@ -565,7 +352,7 @@ namespace STS_3RW.Model
                 messages.Add(Message(NotificationType.Warning, "Simulation_MotorOverloaded_Warning"));
             }
 
-            var inertia = Math.Max(MinimumInertia, TotalMomentOfInertia);
+            var inertia = TotalInertia;
             var dol = simulator.Run(new StartRun(), inertia, t => 1, 1, 0, endSpeed, MaxStartTimeAfterRamp);
             DolCurve = dol.Points;
             DolStartingCurrent = dol.MaxCurrent;
@@ -576,22 +363,16 @@ namespace STS_3RW.Model
             StartingCurrent = soft.MaxCurrent;
             IsStartPossible = runsUp && soft.IsFinished;
             RealStartingTime = IsStartPossible ? soft.Time : 0;
-            if (!runsUp)
+            var error = soft.Outcome switch
             {
-                return;
-            }
-
-            switch (soft.Outcome)
+                StartOutcome.Stalled => "Simulation_StartNotPossible_Stall_Error",
+                StartOutcome.StalledAtCurrentLimit => "Simulation_StartNotPossible_CurrentLimit_Error",
+                StartOutcome.TooLong => "Simulation_StartNotPossible_TooLong_Error",
+                _ => null
+            };
+            if (runsUp && error != null)
             {
-                case StartOutcome.Stalled:
-                    messages.Add(Message(NotificationType.Error, "Simulation_StartNotPossible_Stall_Error"));
-                    break;
-                case StartOutcome.StalledAtCurrentLimit:
-                    messages.Add(Message(NotificationType.Error, "Simulation_StartNotPossible_CurrentLimit_Error"));
-                    break;
-                case StartOutcome.TooLong:
-                    messages.Add(Message(NotificationType.Error, "Simulation_StartNotPossible_TooLong_Error"));
-                    break;
+                messages.Add(Message(NotificationType.Error, error));
             }
         }
 
@@ -605,21 +386,22 @@ namespace STS_3RW.Model
             return simulator.Run(new StartRun(), inertia, voltage, 1, limit, endSpeed, ramp + MaxStartTimeAfterRamp);
         }
 
-        private double EstimateLoadMomentOfInertia(out bool isEstimated)
+        /// <summary>
+        /// The load's moment of inertia by the estimator: the load type's inertia factor times the
+        /// motor's inertia (a custom load's own inertia), or the inertia for which the measured
+        /// start takes the measured time; otherwise the current value.
+        /// </summary>
+        private double EstimateLoadMomentOfInertia(StartSimulator simulator, out bool isEstimated)
         {
             isEstimated = true;
             switch (estimatorType)
             {
                 case MomentOfInertiaEstimatorType.MomentOfInertiaEstimatorWithKnownTypeOfLoad:
-                    if (load.IsCustom)
-                    {
-                        var gearRatio = load.GearRatio > 0 ? load.GearRatio : 1;
-                        return load.MomentOfInertia / (gearRatio * gearRatio);
-                    }
-
-                    return load.InertiaFactor * (motor?.MomentOfInertia ?? 0);
+                    return load.IsCustom
+                        ? load.MomentOfInertia / (LoadGearRatio * LoadGearRatio)
+                        : load.InertiaFactor * motor.MomentOfInertia;
                 case MomentOfInertiaEstimatorType.MomentOfInertiaEstimatorWithKnownStartingTime:
-                    return EstimateFromStartingTime(out isEstimated);
+                    return EstimateFromStartingTime(simulator, out isEstimated);
                 default:
                     return loadMomentOfInertia;
             }
@@ -627,14 +409,13 @@ namespace STS_3RW.Model
 
         /// <summary>
         /// With a constant voltage the starting time is proportional to the total inertia, so one
-        /// start with a reference inertia inverts the measured time exactly. Star-delta runs up in star (1/√3
-        /// of the voltage) to its operating point, then in delta.
+        /// start with a reference inertia inverts the measured time exactly. Star-delta runs up in
+        /// star (1/√3 of the voltage) to its operating point, then in delta.
         /// </summary>
-        private double EstimateFromStartingTime(out bool isEstimated)
+        private double EstimateFromStartingTime(StartSimulator simulator, out bool isEstimated)
         {
             isEstimated = false;
-            var simulator = CreateSimulator();
-            if (simulator == null || measuredStartingTime <= 0)
+            if (measuredStartingTime <= 0)
             {
                 return loadMomentOfInertia;
             }
@@ -674,13 +455,10 @@ namespace STS_3RW.Model
             return Math.Max(0, measuredStartingTime / run.Time * referenceInertia - motor.MomentOfInertia);
         }
 
-        /// <summary>
-        /// A simulator for the motor and load, or null when the motor is empty or lacks the data
-        /// a start needs.
-        /// </summary>
+        /// <summary>Null when the motor is empty or lacks the data a start needs.</summary>
         private StartSimulator CreateSimulator()
         {
-            if (motor == null || motor.IsEmpty || motor.SynchronousSpeed <= 0 || motor.EffectiveRatedTorque <= 0 || motor.RatedCurrent <= 0)
+            if (motor.IsEmpty || motor.SynchronousSpeed <= 0 || motor.EffectiveRatedTorque <= 0 || motor.RatedCurrent <= 0)
             {
                 return null;
             }
@@ -693,12 +471,7 @@ namespace STS_3RW.Model
 
         private double DefaultLoadTorque()
         {
-            if (load == null || load.LoadType == LoadType.None || motor == null)
-            {
-                return 0;
-            }
-
-            return motor.EffectiveRatedTorque;
+            return load.LoadType == LoadType.None ? 0 : motor.EffectiveRatedTorque;
         }
 
         private void ClearResults()
@@ -713,20 +486,33 @@ namespace STS_3RW.Model
             IsStartPossible = true;
         }
 
-        private static bool SetParameter(ref double field, double value)
+        /// <summary>Sets a parameter and recalculates when it changed; onChange runs before the calculation.</summary>
+        private bool SetParameter<T>(ref T field, T value, Action onChange = null)
         {
-            if (field.Equals(value))
+            if (EqualityComparer<T>.Default.Equals(field, value))
             {
                 return false;
             }
 
             field = value;
+            onChange?.Invoke();
+            Calculate();
             return true;
         }
 
         private static NotificationMessage Message(NotificationType type, string id)
         {
             return new NotificationMessage(type, LocalizationHelper.GetString(id));
+        }
+
+        /// <summary>Replacing the supply or site, and each change of its values, recalculates.</summary>
+        private void ReplaceCondition<T>(ref T condition, T value)
+            where T : INotifyPropertyChanged
+        {
+            condition.PropertyChanged -= OnConditionChanged;
+            condition = value;
+            condition.PropertyChanged += OnConditionChanged;
+            Calculate();
         }
 
         private void OnConditionChanged(object sender, PropertyChangedEventArgs e)

@@ -5,10 +5,9 @@ using System.Linq;
 namespace STS_3RW.Model
 {
     /// <summary>
-    /// How trustworthy the simulation's input data are, in percent: the motor data, the load data,
-    /// the load's moment of inertia, and a weighted total (motor 40 %, load 30 %, inertia 30 %).
-    /// The figures follow simple rules: catalogue data beat custom data, more curve points beat
-    /// fewer, given or measured values beat estimates.
+    /// How trustworthy the simulation's input data are, in percent: motor data, load data, the
+    /// load's moment of inertia and a weighted total. Catalogue data beat custom data, more curve
+    /// points beat fewer, given or measured values beat estimates.
     /// </summary>
     public class DataQualityModel
     {
@@ -31,41 +30,21 @@ namespace STS_3RW.Model
 
         public MetricSystem Metric { get; }
 
-        /// <summary>Quality of the motor data in percent.</summary>
         public int MotorQuality { get; private set; }
 
-        /// <summary>Quality of the load data in percent.</summary>
         public int LoadQuality { get; private set; }
 
-        /// <summary>Quality of the load's moment of inertia in percent.</summary>
         public int MomentOfInertiaQuality { get; private set; }
 
-        /// <summary>Weighted total in percent.</summary>
         public int TotalQuality => (int)Math.Round(MotorWeight * MotorQuality + LoadWeight * LoadQuality + MomentOfInertiaWeight * MomentOfInertiaQuality);
 
-        /// <summary>
-        /// Text ids of what would raise the figures (motor, load, then inertia tips).
-        /// </summary>
-        public IEnumerable<string> Tips
-        {
-            get
-            {
-                var tips = new List<string>(motorTips);
-                tips.AddRange(loadTips);
-                tips.AddRange(momentOfInertiaTips);
-                return tips;
-            }
-        }
+        /// <summary>Text ids of what would raise the figures: motor, then load, then inertia tips.</summary>
+        public IEnumerable<string> Tips => motorTips.Concat(loadTips).Concat(momentOfInertiaTips).ToList();
 
-        /// <summary>
-        /// Rates the motor: none 0 %, catalogue 100 %; a custom motor by the curve points it gives
-        /// (pull-up and breakdown 90 %, breakdown 75 %, starting torque only 55 %), 20 points less
-        /// without a moment of inertia.
-        /// </summary>
         public void Update(Motor motor)
         {
             motorTips.Clear();
-            if (motor == null || motor.IsEmpty)
+            if (motor.IsEmpty)
             {
                 MotorQuality = 0;
                 motorTips.Add("DataQuality_Tip_SelectMotor");
@@ -78,19 +57,11 @@ namespace STS_3RW.Model
                 return;
             }
 
-            switch (motor.CurveType)
+            MotorQuality = motor.CurveType == MotorCurveType.WithPullUpAndBreakdownTorque ? 90
+                : motor.CurveType == MotorCurveType.WithBreakdownTorque ? 75 : 55;
+            if (MotorQuality < 90)
             {
-                case MotorCurveType.WithPullUpAndBreakdownTorque:
-                    MotorQuality = 90;
-                    break;
-                case MotorCurveType.WithBreakdownTorque:
-                    MotorQuality = 75;
-                    motorTips.Add("DataQuality_Tip_AddMotorCurvePoints");
-                    break;
-                default:
-                    MotorQuality = 55;
-                    motorTips.Add("DataQuality_Tip_AddMotorCurvePoints");
-                    break;
+                motorTips.Add("DataQuality_Tip_AddMotorCurvePoints");
             }
 
             if (motor.MomentOfInertia <= 0)
@@ -102,26 +73,15 @@ namespace STS_3RW.Model
             motorTips.Add("DataQuality_Tip_UseCatalogueMotor");
         }
 
-        /// <summary>
-        /// Rates the load: a custom load with its own 11-point curve 100 %, a custom load with a
-        /// standard curve 85 %, a predefined machine type (pump, fan, ...) 70 %, a generic curve
-        /// (linear, constant, quadratic) 50 %, no load 30 %.
-        /// </summary>
         public void Update(Load load)
         {
             loadTips.Clear();
-            if (load == null)
-            {
-                LoadQuality = 0;
-                loadTips.Add("DataQuality_Tip_SelectLoad");
-                return;
-            }
-
             if (load.IsCustom)
             {
-                LoadQuality = load.CurveType == LoadCurveType.Custom ? 100 : 85;
+                LoadQuality = 100;
                 if (load.CurveType != LoadCurveType.Custom)
                 {
+                    LoadQuality = 85;
                     loadTips.Add("DataQuality_Tip_EnterLoadCurve");
                 }
 
@@ -146,18 +106,9 @@ namespace STS_3RW.Model
             loadTips.Add("DataQuality_Tip_CreateCustomLoad");
         }
 
-        /// <summary>
-        /// Rates motor and load of the model and the load's moment of inertia: from custom load
-        /// data or entered 100 % (an entered 0 only 40 %), inverted from a measured starting time
-        /// 80 %, estimated from the load type 50 % (a custom load's own inertia 100 %).
-        /// </summary>
+        /// <summary>Rates motor, load and the load's moment of inertia.</summary>
         public void Update(CalculationModel model)
         {
-            if (model == null)
-            {
-                return;
-            }
-
             Update(model.Motor);
             Update(model.Load);
             momentOfInertiaTips.Clear();
@@ -167,10 +118,10 @@ namespace STS_3RW.Model
                     MomentOfInertiaQuality = 80;
                     break;
                 case MomentOfInertiaEstimatorType.MomentOfInertiaEstimatorWithKnownTypeOfLoad:
-                    MomentOfInertiaQuality = model.Load != null && model.Load.IsCustom ? 100 : 50;
+                    MomentOfInertiaQuality = model.Load.IsCustom ? 100 : 50;
                     break;
                 default:
-                    MomentOfInertiaQuality = model.LoadMomentOfInertia > 0 || model.Load?.LoadType == LoadType.None ? 100 : 40;
+                    MomentOfInertiaQuality = model.LoadMomentOfInertia > 0 || model.Load.LoadType == LoadType.None ? 100 : 40;
                     break;
             }
 

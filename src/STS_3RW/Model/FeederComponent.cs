@@ -12,7 +12,7 @@ namespace STS_3RW.Model
         public string StarterModel { get; set; }
 
         /// <summary>
-        /// The kind of component, e.g. "CircuitBreaker", "Fuse" or "Contactor".
+        /// E.g. "CircuitBreaker", "Fuse" or "Contactor".
         /// </summary>
         public string Kind { get; set; }
 

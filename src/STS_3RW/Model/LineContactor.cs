@@ -15,8 +15,7 @@ namespace STS_3RW.Model
         public string Description { get; set; }
 
         /// <summary>
-        /// True when the starter must have this contactor (e.g. inside-delta connection), false when
-        /// it is optional.
+        /// True when the starter must have this contactor (e.g. inside-delta connection).
         /// </summary>
         public bool IsMandatory { get; set; }
     }

@@ -6,10 +6,7 @@ using STS_3RW.Helpers;
 
 namespace STS_3RW.Model
 {
-    /// <summary>
-    /// Kinds of load. The predefined loads (<see cref="Load.PredefinedLoadTypes"/>) have one each;
-    /// every load the user creates is <see cref="Custom"/>.
-    /// </summary>
+    /// <summary>Kinds of load: one per predefined load, Custom for every load the user creates.</summary>
     public enum LoadType
     {
         None,
@@ -26,28 +23,19 @@ namespace STS_3RW.Model
         Custom
     }
 
-    /// <summary>
-    /// Shape of the load torque over speed, relative to the torque at rated speed.
-    /// </summary>
+    /// <summary>Shape of the load torque over speed; Custom takes <see cref="Load.CurvePoints"/>.</summary>
     public enum LoadCurveType
     {
-        /// <summary>The same torque at every speed.</summary>
         Constant,
-
-        /// <summary>Torque rises in proportion to speed.</summary>
         Linear,
-
-        /// <summary>Torque rises with the square of speed (pumps, fans).</summary>
         Quadratic,
-
-        /// <summary>Eleven points given by the user (<see cref="Load.CurvePoints"/>).</summary>
         Custom
     }
 
     /// <summary>
-    /// The driven machine. Values are SI (kW, rpm, Nm, kgm²) at the load shaft; GearRatio is
-    /// motor speed over load speed. Predefined loads carry only a curve type and an inertia
-    /// factor, since their torque and inertia follow from the chosen motor.
+    /// The driven machine. Values are SI at the load shaft; GearRatio is motor speed over load
+    /// speed. Predefined loads carry only a curve type and an inertia factor (load inertia over
+    /// motor inertia), since their torque and inertia follow from the motor.
     /// </summary>
     public class Load
     {
@@ -69,9 +57,6 @@ namespace STS_3RW.Model
             Predefined("c13a0297-fee1-40e0-8f1d-9b3fe40549be", LoadType.Crusher, LoadCurveType.Constant, 10)
         };
 
-        /// <summary>
-        /// A new custom load with a new Id, a linear curve and gear ratio 1.
-        /// </summary>
         public Load()
         {
             Id = Guid.NewGuid();
@@ -83,12 +68,9 @@ namespace STS_3RW.Model
             CurvePoints = DefaultCurvePoints(LoadCurveType.Linear);
         }
 
-        /// <summary>
-        /// A copy of source; createNewId false keeps its Id (the same load), true makes a new one.
-        /// </summary>
+        /// <summary>A copy of source, with a new Id if createNewId.</summary>
         public Load(Load source, bool createNewId)
         {
-            ArgumentHelper.IsArgumentNull(source);
             Id = createNewId ? Guid.NewGuid() : source.Id;
             Designation = source.Designation;
             LoadType = source.LoadType;
@@ -106,10 +88,7 @@ namespace STS_3RW.Model
 
         public Guid Id { get; set; }
 
-        /// <summary>
-        /// Name of a custom load (its primary key), or the text id of a predefined one (see
-        /// <see cref="DisplayName"/>).
-        /// </summary>
+        /// <summary>Name of a custom load, or the text id of a predefined one.</summary>
         public string Designation { get; set; }
 
         public LoadType LoadType { get; set; }
@@ -118,58 +97,37 @@ namespace STS_3RW.Model
 
         public bool IsCustom { get; set; }
 
-        /// <summary>Rated power of the load in kW.</summary>
         public double RatedPower { get; set; }
 
-        /// <summary>Rated speed of the load shaft in rpm.</summary>
         public double RatedSpeed { get; set; }
 
-        /// <summary>Torque at rated speed at the load shaft in Nm.</summary>
         public double AbsTorqueAtRatedSpeed { get; set; }
 
-        /// <summary>Moment of inertia at the load shaft in kgm².</summary>
         public double MomentOfInertia { get; set; }
 
-        /// <summary>Motor speed over load speed (1 without a gear).</summary>
         public double GearRatio { get; set; }
 
-        /// <summary>
-        /// For predefined loads: the load's moment of inertia as a multiple of the motor's.
-        /// </summary>
         public double InertiaFactor { get; set; }
 
-        /// <summary>
-        /// Torque relative to the torque at rated speed at n/n_rated = 0, 0.1 .. 1.0; used by
-        /// <see cref="LoadCurveType.Custom"/>.
-        /// </summary>
+        /// <summary>Relative torque at n/n_rated = 0, 0.1 .. 1.0 of a custom curve.</summary>
         public double[] CurvePoints { get; set; }
 
-        /// <summary>Unit system the load is shown in.</summary>
         public MetricSystem Metric { get; set; }
 
-        /// <summary>
-        /// Text to show: the designation of a custom load, the localized text of a predefined one.
-        /// </summary>
         [JsonIgnore]
         public string DisplayName => IsCustom ? Designation : LocalizationHelper.GetString(Designation);
 
-        /// <summary>
-        /// The predefined load types (fixed Ids, so stored defaults and files find them again).
-        /// Each call gives new copies.
-        /// </summary>
+        /// <summary>New copies of the predefined loads, whose Ids are fixed so stored files find them again.</summary>
         public static IEnumerable<Load> PredefinedLoadTypes => predefinedLoads.Select(l => new Load(l, false));
 
-        /// <summary>
-        /// Sets the unit system the load is shown in; values stay SI.
-        /// </summary>
         public void ChangeMetric(MetricSystem metric)
         {
             Metric = metric;
         }
 
         /// <summary>
-        /// Load torque relative to the torque at rated speed at relSpeed = n/n_rated. Above rated
-        /// speed the curve continues with its last slope; it never goes below zero.
+        /// Torque over the torque at rated speed at n/n_rated; above rated speed the curve goes on
+        /// with its last slope.
         /// </summary>
         public double RelTorqueAt(double relSpeed)
         {
@@ -177,17 +135,11 @@ namespace STS_3RW.Model
             return CurveType == LoadCurveType.Custom ? CustomRelTorqueAt(x) : StandardRelTorqueAt(CurveType, x);
         }
 
-        /// <summary>
-        /// The eleven points of a standard curve type, so a custom curve can start from it.
-        /// </summary>
         public static double[] DefaultCurvePoints(LoadCurveType curveType)
         {
             return Enumerable.Range(0, CurvePointCount).Select(i => StandardRelTorqueAt(curveType, i / 10.0)).ToArray();
         }
 
-        /// <summary>
-        /// Constant 1, linear x or quadratic x²; a custom type counts as linear here.
-        /// </summary>
         private static double StandardRelTorqueAt(LoadCurveType curveType, double x)
         {
             switch (curveType)

@@ -1,8 +1,7 @@
 namespace STS_3RW.Model
 {
     /// <summary>
-    /// The unit system values are shown in. Model objects always hold SI values; the metric only
-    /// decides how they are shown and parsed (see <see cref="UnitConverter"/>).
+    /// The unit system values are shown in; model objects always hold SI values.
     /// </summary>
     public enum MetricSystem
     {

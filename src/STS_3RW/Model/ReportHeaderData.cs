@@ -3,8 +3,7 @@ using System;
 namespace STS_3RW.Model
 {
     /// <summary>
-    /// The header of the report: project, customer and author data, report language and the kind
-    /// of feeder components listed.
+    /// The header of the report: project, customer and author data, language and feeder kind.
     /// </summary>
     public class ReportHeaderData
     {
@@ -12,7 +11,6 @@ namespace STS_3RW.Model
 
         public string ProjectName { get; set; }
 
-        /// <summary>Culture name the report is written in.</summary>
         public string ActiveCulture { get; set; }
 
         public CoordinationType CoordinationType { get; set; }
@@ -55,9 +53,6 @@ namespace STS_3RW.Model
 
         public string AuthorReferenceNo { get; set; }
 
-        /// <summary>
-        /// A field-by-field copy.
-        /// </summary>
         public ReportHeaderData Clone()
         {
             return (ReportHeaderData)MemberwiseClone();

@@ -1,82 +1,69 @@
 using System;
+using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq.Expressions;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 
 namespace STS_3RW.Model
 {
     /// <summary>
-    /// Reads and writes a property named by a selector such as <c>s =&gt; s.Voltage</c> in shown
-    /// units: double properties marked with <see cref="QuantityAttribute"/> pass through
-    /// <see cref="UnitConverter"/>, every other property is read and written as it is.
+    /// A model object whose properties can be read and written in shown units by a selector such
+    /// as <c>s =&gt; s.Voltage</c>: properties marked with <see cref="QuantityAttribute"/> pass
+    /// through <see cref="UnitConverter"/>, the others are taken as they are.
     /// </summary>
-    internal static class ScaledProperty
+    public abstract class ScaledModel<TOwner> : INotifyPropertyChanged
     {
-        /// <summary>
-        /// The property the selector names; a selector that is not a plain property access of the
-        /// owner is a programming error.
-        /// </summary>
-        public static PropertyInfo GetProperty<TOwner, TProp>(Expression<Func<TOwner, TProp>> selector)
+        protected ScaledModel(MetricSystem metric)
         {
-            if (selector == null)
-            {
-                throw new ArgumentNullException(nameof(selector));
-            }
-
-            var body = selector.Body;
-            if (body is UnaryExpression unary && unary.NodeType == ExpressionType.Convert)
-            {
-                body = unary.Operand;
-            }
-
-            if (body is MemberExpression member && member.Member is PropertyInfo property && property.CanWrite)
-            {
-                return property;
-            }
-
-            throw new ArgumentException("The selector must name a settable property.", nameof(selector));
+            Metric = metric;
         }
 
-        /// <summary>
-        /// The value of the property in shown units.
-        /// </summary>
-        public static TProp Get<TOwner, TProp>(TOwner owner, Expression<Func<TOwner, TProp>> selector, MetricSystem metric)
-        {
-            var property = GetProperty(selector);
-            var value = property.GetValue(owner);
-            var quantity = property.GetCustomAttribute<QuantityAttribute>()?.Quantity ?? Quantity.None;
-            if (value is double si && quantity != Quantity.None)
-            {
-                value = UnitConverter.ToDisplay(si, quantity, metric);
-            }
+        public event PropertyChangedEventHandler PropertyChanged;
 
-            return value is TProp typed ? typed : (TProp)Convert.ChangeType(value, typeof(TProp));
-        }
+        public MetricSystem Metric { get; }
 
-        /// <summary>
-        /// Converts the shown value to SI and sets it. Returns the property name when the stored
-        /// value changed, otherwise null.
-        /// </summary>
-        public static string Set<TOwner, TProp>(TOwner owner, Expression<Func<TOwner, TProp>> selector, TProp shownValue, MetricSystem metric)
+        // The setter raises PropertyChanged when the value changed.
+        public void UpdateProperty<T>(Expression<Func<TOwner, T>> selector, T shownValue)
         {
-            var property = GetProperty(selector);
+            var property = Property(selector, out var quantity);
             object value = shownValue;
-            var quantity = property.GetCustomAttribute<QuantityAttribute>()?.Quantity ?? Quantity.None;
-            if (property.PropertyType == typeof(double) && quantity != Quantity.None)
+            if (quantity != Quantity.None)
             {
-                value = UnitConverter.FromDisplay(Convert.ToDouble(shownValue), quantity, metric);
-            }
-            else if (value != null && !property.PropertyType.IsInstanceOfType(value))
-            {
-                value = Convert.ChangeType(value, property.PropertyType);
+                value = UnitConverter.FromDisplay((double)value, quantity, Metric);
             }
 
-            if (Equals(property.GetValue(owner), value))
+            property.SetValue(this, value);
+        }
+
+        public T GetScaledValue<T>(Expression<Func<TOwner, T>> selector)
+        {
+            var property = Property(selector, out var quantity);
+            var value = property.GetValue(this);
+            if (quantity != Quantity.None)
             {
-                return null;
+                value = UnitConverter.ToDisplay((double)value, quantity, Metric);
             }
 
-            property.SetValue(owner, value);
-            return property.Name;
+            return (T)value;
+        }
+
+        protected void SetField<T>(ref T field, T value, [CallerMemberName] string propertyName = null)
+        {
+            if (EqualityComparer<T>.Default.Equals(field, value))
+            {
+                return;
+            }
+
+            field = value;
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+
+        private static PropertyInfo Property<T>(Expression<Func<TOwner, T>> selector, out Quantity quantity)
+        {
+            var property = (PropertyInfo)((MemberExpression)selector.Body).Member;
+            quantity = property.GetCustomAttribute<QuantityAttribute>()?.Quantity ?? Quantity.None;
+            return property;
         }
     }
 }

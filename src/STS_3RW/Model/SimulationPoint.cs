@@ -1,8 +1,7 @@
 namespace STS_3RW.Model
 {
     /// <summary>
-    /// One point of a simulated start: speed (rpm), motor torque (Nm), motor current (A) and the
-    /// time since the start (s).
+    /// One point of a simulated start: speed (rpm), motor torque (Nm), current (A), time (s).
     /// </summary>
     public class SimulationPoint
     {

@@ -3,14 +3,13 @@ using System.Collections.Generic;
 namespace STS_3RW.Model
 {
     /// <summary>
-    /// One soft starter of the catalogue, as read from the soft starter table. The values are those
-    /// the filters, the thermal check, the article number calculator and the views read; all physical
-    /// values are SI, relative values are plain factors (1.0 = 100 %).
+    /// One soft starter of the catalogue. Physical values are SI, relative values plain factors
+    /// (1.0 = 100 %).
     /// </summary>
     public class SoftStarter
     {
         /// <summary>
-        /// The identifier of the starter in the catalogue (unique).
+        /// The unique identifier of the starter in the catalogue.
         /// </summary>
         public string Model { get; set; }
 
@@ -39,7 +38,7 @@ namespace STS_3RW.Model
         public double MaxVoltage { get; set; }
 
         /// <summary>
-        /// The installation altitude in m up to which no derating is needed.
+        /// The altitude in m up to which no derating is needed.
         /// </summary>
         public double MaxAltitude { get; set; }
 
@@ -49,13 +48,10 @@ namespace STS_3RW.Model
         public double MaxTemperature { get; set; }
 
         /// <summary>
-        /// The smallest starting voltage the starter can be set to, as factor of the supply voltage.
+        /// The starting voltage range, as factors of the supply voltage.
         /// </summary>
         public double MinStartingVoltage { get; set; }
 
-        /// <summary>
-        /// The largest starting voltage the starter can be set to, as factor of the supply voltage.
-        /// </summary>
         public double MaxStartingVoltage { get; set; }
 
         /// <summary>
@@ -92,7 +88,7 @@ namespace STS_3RW.Model
         public string OverloadClass { get; set; }
 
         /// <summary>
-        /// False when the starter has no motor overload protection, so the overload class does not apply.
+        /// False when the starter has no motor overload protection.
         /// </summary>
         public bool IsOverloadClassApplicable { get; set; }
 
@@ -107,40 +103,25 @@ namespace STS_3RW.Model
         public double ThermalCapacity { get; set; }
 
         /// <summary>
-        /// The names of the additional function options (AdditionalFunctions bool members) it supports.
+        /// The names of the AdditionalFunctions bool options it supports.
         /// </summary>
         public string[] Functions { get; set; } = new string[0];
 
-        /// <summary>
-        /// The names of the stopping modes it supports.
-        /// </summary>
         public string[] StoppingModes { get; set; } = new string[0];
 
         public string[] CommunicationModules { get; set; } = new string[0];
 
-        /// <summary>
-        /// The names of the safety levels it supports.
-        /// </summary>
         public string[] SafetyLevels { get; set; } = new string[0];
 
-        /// <summary>
-        /// The names of the HMI types it supports.
-        /// </summary>
         public string[] HMITypes { get; set; } = new string[0];
 
         /// <summary>
-        /// The control supply voltages; key = the code in the article number, value = the text.
+        /// Key = the code in the article number, value = the text (so too for the two lists below).
         /// </summary>
         public IList<KeyValuePair<string, string>> ControlSupplyVoltages { get; set; } = new List<KeyValuePair<string, string>>();
 
-        /// <summary>
-        /// The terminal types; key = the code in the article number, value = the text.
-        /// </summary>
         public IList<KeyValuePair<string, string>> TerminalTypes { get; set; } = new List<KeyValuePair<string, string>>();
 
-        /// <summary>
-        /// The main voltage ranges; key = the code in the article number, value = the text.
-        /// </summary>
         public IList<KeyValuePair<string, string>> MainVoltages { get; set; } = new List<KeyValuePair<string, string>>();
 
         public override string ToString()

@@ -4,38 +4,23 @@ using System.Linq;
 
 namespace STS_3RW.Model
 {
-    /// <summary>
-    /// How a simulated start ended.
-    /// </summary>
     internal enum StartOutcome
     {
-        /// <summary>The motor reached its end speed.</summary>
         Finished,
-
-        /// <summary>No acceleration although the voltage had reached its final value.</summary>
         Stalled,
-
-        /// <summary>No acceleration while the current limit held the voltage down.</summary>
         StalledAtCurrentLimit,
-
-        /// <summary>No end within the time allowed.</summary>
         TooLong
     }
 
-    /// <summary>
-    /// State and result of a (possibly continued) simulated start.
-    /// </summary>
+    /// <summary>State and result of a (possibly continued) simulated start.</summary>
     internal sealed class StartRun
     {
         public List<SimulationPoint> Points { get; } = new List<SimulationPoint>();
 
-        /// <summary>Time reached in s (the starting time when finished).</summary>
         public double Time { get; set; }
 
-        /// <summary>Speed reached in rpm.</summary>
         public double Speed { get; set; }
 
-        /// <summary>Highest motor current in A.</summary>
         public double MaxCurrent { get; set; }
 
         public StartOutcome Outcome { get; set; }
@@ -56,17 +41,13 @@ namespace STS_3RW.Model
         private const double RecordInterval = 0.5;
         private const double RpmPerRadPerSecond = 30.0 / Math.PI;
 
-        /// <summary>
-        /// A motor that gains less than 0.1 % of n0 in 5 s while its voltage cannot rise any more
-        /// hangs at a balance of torques below its end speed.
-        /// </summary>
+        // A motor that gains less than 0.1 % of n0 in 5 s while its voltage cannot rise any more
+        // hangs at a balance of torques below its end speed.
         private const double ProgressWindow = 5;
         private const double MinProgressShare = 0.001;
 
-        /// <summary>
-        /// The start counts as finished this share of the rated slip below the operating point,
-        /// since the speed only approaches the operating point asymptotically.
-        /// </summary>
+        // The start counts as finished this share of the rated slip below the operating point,
+        // since the speed only approaches the operating point asymptotically.
         private const double EndSlipShare = 0.2;
 
         private readonly IList<KeyValuePair<double, double>> torquePoints;
@@ -75,10 +56,7 @@ namespace STS_3RW.Model
         private readonly double ratedCurrent;
         private readonly Func<double, double> loadTorque;
 
-        /// <summary>
-        /// The motor's curves at full voltage; loadTorque gives the load torque in Nm at the motor
-        /// shaft for a speed in rpm.
-        /// </summary>
+        /// <summary>loadTorque gives the load torque in Nm at the motor shaft for a speed in rpm.</summary>
         public StartSimulator(Motor motor, Func<double, double> loadTorque)
         {
             torquePoints = motor.TorquePoints().ToArray();
@@ -91,30 +69,13 @@ namespace STS_3RW.Model
             this.loadTorque = loadTorque;
         }
 
-        /// <summary>n0 in rpm.</summary>
         public double SynchronousSpeed { get; }
 
-        /// <summary>Rated speed in rpm.</summary>
         public double RatedSpeed { get; }
 
-        /// <summary>
-        /// Speed of the highest motor torque in rpm; below it a motor cannot keep running.
-        /// </summary>
+        /// <summary>Speed of the highest motor torque; below it a motor cannot keep running.</summary>
         public double BreakdownSpeed { get; }
 
-        /// <summary>Motor torque in Nm at speed n (rpm) and voltage factor u.</summary>
-        public double MotorTorque(double n, double u)
-        {
-            return ratedTorque * Motor.Interpolate(torquePoints, n / SynchronousSpeed) * u * u;
-        }
-
-        /// <summary>Motor current in A at speed n (rpm) and voltage factor u.</summary>
-        public double MotorCurrent(double n, double u)
-        {
-            return ratedCurrent * Motor.Interpolate(currentPoints, n / SynchronousSpeed) * u;
-        }
-
-        /// <summary>Load torque in Nm at speed n (rpm).</summary>
         public double LoadTorque(double n)
         {
             return loadTorque(n);
@@ -141,49 +102,27 @@ namespace STS_3RW.Model
                     continue;
                 }
 
-                var high = low + step;
-                for (var i = 0; i < 40; i++)
-                {
-                    var middle = (low + high) / 2;
-                    if (Acceleration(middle, u) >= 0)
-                    {
-                        low = middle;
-                    }
-                    else
-                    {
-                        high = middle;
-                    }
-                }
-
-                return low;
+                return Bisect(low, low + step, 40, middle => Acceleration(middle, u) >= 0);
             }
 
             return double.NaN;
         }
 
-        /// <summary>
-        /// Speed at which a start at voltage factor u counts as finished; NaN when there is no
-        /// operating point.
-        /// </summary>
+        /// <summary>Speed at which a start at voltage factor u counts as finished.</summary>
         public double EndSpeed(double u)
         {
             return EndSpeedAt(OperatingSpeed(u));
         }
 
-        /// <summary>
-        /// Speed at which a start towards the given operating point counts as finished.
-        /// </summary>
         public double EndSpeedAt(double operatingSpeed)
         {
             return Math.Max(0, operatingSpeed - EndSlipShare * (SynchronousSpeed - RatedSpeed));
         }
 
         /// <summary>
-        /// Runs (or continues, from the time and speed of run) a start with total inertia J
-        /// (kgm²) until endSpeed. voltageAtTime gives the voltage factor over time and reaches
-        /// finalVoltage at the end of its ramp; with currentLimit (A, 0 = none) the voltage is cut
-        /// so the current stays at the limit. The start fails when the motor does not accelerate
-        /// although the voltage can no longer rise, or when it takes longer than maxTime (s).
+        /// Runs (or continues) a start until endSpeed. voltageAtTime reaches finalVoltage at the end
+        /// of its ramp; a currentLimit (A, 0 = none) cuts the voltage. The start fails when the motor
+        /// does not accelerate although the voltage can no longer rise, or after maxTime.
         /// </summary>
         public StartRun Run(StartRun run, double inertia, Func<double, double> voltageAtTime, double finalVoltage,
             double currentLimit, double endSpeed, double maxTime)
@@ -218,27 +157,16 @@ namespace STS_3RW.Model
                     return run;
                 }
 
-                if (acceleration <= 0 && isLimited)
+                var isWindowOver = t - progressTime >= ProgressWindow;
+                var isStuck = acceleration <= 0 || (isWindowOver && n - progressSpeed < MinProgressShare * SynchronousSpeed);
+                if (isStuck && (isLimited || voltageAtTime(t) >= finalVoltage - 1e-9))
                 {
-                    run.Outcome = StartOutcome.StalledAtCurrentLimit;
+                    run.Outcome = isLimited ? StartOutcome.StalledAtCurrentLimit : StartOutcome.Stalled;
                     return run;
                 }
 
-                var isVoltageFinal = voltageAtTime(t) >= finalVoltage - 1e-9;
-                if (acceleration <= 0 && isVoltageFinal)
+                if (isWindowOver)
                 {
-                    run.Outcome = StartOutcome.Stalled;
-                    return run;
-                }
-
-                if (t - progressTime >= ProgressWindow)
-                {
-                    if (n - progressSpeed < MinProgressShare * SynchronousSpeed && (isLimited || isVoltageFinal))
-                    {
-                        run.Outcome = isLimited ? StartOutcome.StalledAtCurrentLimit : StartOutcome.Stalled;
-                        return run;
-                    }
-
                     progressTime = t;
                     progressSpeed = n;
                 }
@@ -265,14 +193,41 @@ namespace STS_3RW.Model
             }
         }
 
+        /// <summary>Halves [low, high] steps times, keeping low where isLow holds.</summary>
+        internal static double Bisect(double low, double high, int steps, Func<double, bool> isLow)
+        {
+            for (var i = 0; i < steps; i++)
+            {
+                var middle = (low + high) / 2;
+                if (isLow(middle))
+                {
+                    low = middle;
+                }
+                else
+                {
+                    high = middle;
+                }
+            }
+
+            return low;
+        }
+
+        private double MotorTorque(double n, double u)
+        {
+            return ratedTorque * Motor.Interpolate(torquePoints, n / SynchronousSpeed) * u * u;
+        }
+
+        private double MotorCurrent(double n, double u)
+        {
+            return ratedCurrent * Motor.Interpolate(currentPoints, n / SynchronousSpeed) * u;
+        }
+
         private double Acceleration(double n, double u)
         {
             return MotorTorque(n, u) - LoadTorque(n);
         }
 
-        /// <summary>
-        /// Speed change in rpm/s.
-        /// </summary>
+        /// <summary>Speed change in rpm/s.</summary>
         private double SpeedRate(double t, double n, double inertia, Func<double, double> voltageAtTime, double currentLimit)
         {
             var u = Voltage(t, n, voltageAtTime, currentLimit, out _);

@@ -18,46 +18,39 @@ namespace STS_3RW.Model
         private static readonly double[] serviceFactors = { 1.0, 1.15, 1.25 };
         private static readonly double[] relStartingCurrentLimits = { 2, 2.5, 3, 3.5, 4, 4.5, 5, 5.5, 6 };
 
-        /// <summary>Line voltages in V.</summary>
         public static IEnumerable<KeyValuePair<string, string>> Voltages(MetricSystem metric)
         {
             return Options(metric == MetricSystem.SI ? voltagesSI : voltagesASMS, 0);
         }
 
-        /// <summary>Frequencies in Hz, the usual one of the unit system first.</summary>
+        /// <summary>Frequencies, the usual one of the unit system first.</summary>
         public static IEnumerable<KeyValuePair<string, string>> Frequencies(MetricSystem metric)
         {
             return Options(metric == MetricSystem.SI ? new double[] { 50, 60 } : new double[] { 60, 50 }, 0);
         }
 
-        /// <summary>Ambient temperatures in °C (SI) or the same steps in °F (ASMS).</summary>
+        /// <summary>The same temperature steps in °C or °F.</summary>
         public static IEnumerable<KeyValuePair<string, string>> Temperatures(MetricSystem metric)
         {
             return Options(temperaturesSI.Select(t => UnitConverter.ToDisplay(t, Quantity.Temperature, metric)), 0);
         }
 
-        /// <summary>Site altitudes in m or ft.</summary>
         public static IEnumerable<KeyValuePair<string, string>> Altitudes(MetricSystem metric)
         {
             return Options(metric == MetricSystem.SI ? altitudesSI : altitudesASMS, 0);
         }
 
-        /// <summary>Motor pole numbers.</summary>
         public static IEnumerable<KeyValuePair<string, string>> NumberOfPoles()
         {
-            return new[] { 2, 4, 6, 8 }.Select(p => new KeyValuePair<string, string>(p.ToString(), p.ToString()));
+            return Options(new double[] { 2, 4, 6, 8 }, 0);
         }
 
-        /// <summary>Motor service factors.</summary>
         public static IEnumerable<KeyValuePair<string, string>> ServiceFactors()
         {
             return Options(serviceFactors, 2);
         }
 
-        /// <summary>
-        /// Starting current the supply allows, as a factor of the motor's rated current; the first
-        /// entry, 0, means no limit.
-        /// </summary>
+        /// <summary>The first entry, 0, means no limit.</summary>
         public static IEnumerable<KeyValuePair<string, string>> RelStartingCurrentLimits()
         {
             var noLimit = new KeyValuePair<string, string>(0.0.ToDisplayString(1), LocalizationHelper.GetString("RelStartingCurrentLimit_NoLimit_Description"));

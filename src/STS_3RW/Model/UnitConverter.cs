@@ -1,11 +1,9 @@
 using System;
+using System.Collections.Generic;
 
 namespace STS_3RW.Model
 {
-    /// <summary>
-    /// The physical quantity a value stands for; it decides how the value is converted between the
-    /// SI value the model holds and the value shown in a unit system.
-    /// </summary>
+    /// <summary>The physical quantity a value stands for; it decides how the value is shown.</summary>
     public enum Quantity
     {
         None,
@@ -22,10 +20,7 @@ namespace STS_3RW.Model
         Percent
     }
 
-    /// <summary>
-    /// Marks a model property with the quantity it holds, so UpdateProperty and GetScaledValue can
-    /// convert it from a property selector alone.
-    /// </summary>
+    /// <summary>Marks a model property with the quantity it holds.</summary>
     [AttributeUsage(AttributeTargets.Property)]
     public sealed class QuantityAttribute : Attribute
     {
@@ -38,28 +33,28 @@ namespace STS_3RW.Model
     }
 
     /// <summary>
-    /// The one place where values are converted between SI (held by the model) and the shown unit
-    /// system. Power, torque, moment of inertia, temperature and altitude differ between SI and
-    /// ASMS; the other quantities are shown the same in both. Percent values are held as factors
-    /// (1.0 = 100 %) and shown in percent.
+    /// Converts values between SI (held by the model) and the shown unit system. Percent values
+    /// are held as factors (1.0 = 100 %).
     /// </summary>
     public static class UnitConverter
     {
-        /// <summary>kW per hp (mechanical horsepower).</summary>
-        private const double KilowattPerHorsepower = 0.745699872;
+        // Temperature is not a plain factor, so its factor is unused.
+        private static readonly Dictionary<Quantity, (string SIUnit, string ASMSUnit, double SIPerASMSUnit)> Units = new()
+        {
+            [Quantity.None] = (string.Empty, string.Empty, 1),
+            [Quantity.Power] = ("kW", "hp", 0.745699872),
+            [Quantity.Torque] = ("Nm", "lb ft", 1.3558179483),
+            [Quantity.MomentOfInertia] = ("kgm²", "lb ft²", 0.0421401101),
+            [Quantity.Temperature] = ("°C", "°F", 1),
+            [Quantity.Altitude] = ("m", "ft", 0.3048),
+            [Quantity.Speed] = ("rpm", "rpm", 1),
+            [Quantity.Current] = ("A", "A", 1),
+            [Quantity.Voltage] = ("V", "V", 1),
+            [Quantity.Frequency] = ("Hz", "Hz", 1),
+            [Quantity.Time] = ("s", "s", 1),
+            [Quantity.Percent] = ("%", "%", 1)
+        };
 
-        /// <summary>Nm per lb ft.</summary>
-        private const double NewtonMetrePerPoundFoot = 1.3558179483;
-
-        /// <summary>kgm² per lb ft².</summary>
-        private const double KilogramSquareMetrePerPoundSquareFoot = 0.0421401101;
-
-        /// <summary>m per ft.</summary>
-        private const double MetrePerFoot = 0.3048;
-
-        /// <summary>
-        /// Converts an SI value to the value shown in the given unit system.
-        /// </summary>
         public static double ToDisplay(double si, Quantity quantity, MetricSystem metric)
         {
             if (quantity == Quantity.Percent)
@@ -72,26 +67,9 @@ namespace STS_3RW.Model
                 return si;
             }
 
-            switch (quantity)
-            {
-                case Quantity.Power:
-                    return si / KilowattPerHorsepower;
-                case Quantity.Torque:
-                    return si / NewtonMetrePerPoundFoot;
-                case Quantity.MomentOfInertia:
-                    return si / KilogramSquareMetrePerPoundSquareFoot;
-                case Quantity.Temperature:
-                    return si * 9.0 / 5.0 + 32.0;
-                case Quantity.Altitude:
-                    return si / MetrePerFoot;
-                default:
-                    return si;
-            }
+            return quantity == Quantity.Temperature ? si * 9.0 / 5.0 + 32.0 : si / Units[quantity].SIPerASMSUnit;
         }
 
-        /// <summary>
-        /// Converts a value shown in the given unit system back to SI.
-        /// </summary>
         public static double FromDisplay(double shown, Quantity quantity, MetricSystem metric)
         {
             if (quantity == Quantity.Percent)
@@ -104,56 +82,12 @@ namespace STS_3RW.Model
                 return shown;
             }
 
-            switch (quantity)
-            {
-                case Quantity.Power:
-                    return shown * KilowattPerHorsepower;
-                case Quantity.Torque:
-                    return shown * NewtonMetrePerPoundFoot;
-                case Quantity.MomentOfInertia:
-                    return shown * KilogramSquareMetrePerPoundSquareFoot;
-                case Quantity.Temperature:
-                    return (shown - 32.0) * 5.0 / 9.0;
-                case Quantity.Altitude:
-                    return shown * MetrePerFoot;
-                default:
-                    return shown;
-            }
+            return quantity == Quantity.Temperature ? (shown - 32.0) * 5.0 / 9.0 : shown * Units[quantity].SIPerASMSUnit;
         }
 
-        /// <summary>
-        /// The unit text of a quantity in a unit system; empty for <see cref="Quantity.None"/>.
-        /// </summary>
         public static string Unit(Quantity quantity, MetricSystem metric)
         {
-            var isSI = metric == MetricSystem.SI;
-            switch (quantity)
-            {
-                case Quantity.Power:
-                    return isSI ? "kW" : "hp";
-                case Quantity.Torque:
-                    return isSI ? "Nm" : "lb ft";
-                case Quantity.MomentOfInertia:
-                    return isSI ? "kgm²" : "lb ft²";
-                case Quantity.Temperature:
-                    return isSI ? "°C" : "°F";
-                case Quantity.Altitude:
-                    return isSI ? "m" : "ft";
-                case Quantity.Speed:
-                    return "rpm";
-                case Quantity.Current:
-                    return "A";
-                case Quantity.Voltage:
-                    return "V";
-                case Quantity.Frequency:
-                    return "Hz";
-                case Quantity.Time:
-                    return "s";
-                case Quantity.Percent:
-                    return "%";
-                default:
-                    return string.Empty;
-            }
+            return metric == MetricSystem.SI ? Units[quantity].SIUnit : Units[quantity].ASMSUnit;
         }
     }
 }

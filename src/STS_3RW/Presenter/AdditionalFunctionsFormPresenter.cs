@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using STS_3RW.Core;
 using STS_3RW.Helpers;
 using STS_3RW.Model;
@@ -10,25 +11,9 @@ using STS_3RW.ViewAbstraction;
 namespace STS_3RW.Presenter
 {
     /// <summary>
-    /// Presenter of the additional functions form. The form shows a copy of the functions the
-    /// starters are filtered with; OK publishes the edited functions (AdditionalFunctionsSelected),
-    /// Cancel puts the previous ones back. The rules that tie options together:
-    /// <list type="bullet">
-    /// <item>Motor overload protection (and ATEX with it) can only be chosen when the simulation is
-    /// based on a load class, the load class being the trip class of that protection.</item>
-    /// <item>Soft torque belongs to other devices than torque control, breakaway torque, motor
-    /// heating and slow speed mode: choosing one side disables the other.</item>
-    /// <item>ATEX certification is one of three variants (with motor overload, thermistor or
-    /// complete motor protection); a variant switches on the protections it certifies, and these
-    /// cannot be switched off while it is chosen.</item>
-    /// <item>Pump cleaning runs its own pump stop, so the stopping mode is then fixed to pump stop.
-    /// Fail-safe operation does not offer the DC braking modes. Every mode but coasting needs a
-    /// ramp-down time.</item>
-    /// <item>The HMI type, the display connection cable and the door mounting kit belong to the
-    /// external display.</item>
-    /// <item>A safety level needs the safety functionality and the other way round.</item>
-    /// <item>Web server and OPC UA server need a communication module.</item>
-    /// </list>
+    /// Presenter of the additional functions form. The form edits a copy of the filterer's
+    /// functions; OK publishes them (AdditionalFunctionsSelected), Cancel puts the previous ones
+    /// back. ApplyRules keeps the options that depend on each other consistent.
     /// </summary>
     public class AdditionalFunctionsFormPresenter : PresenterBase
     {
@@ -36,35 +21,26 @@ namespace STS_3RW.Presenter
         /// without a valid time.</summary>
         public const double DefaultRampDownTime = 10;
 
-        /// <summary>Longest ramp-down time in s accepted.</summary>
-        public const double MaxRampDownTime = 360;
-
+        private const double MaxRampDownTime = 360;
         private const int RampDownTimeDecimals = 1;
 
-        /// <summary>
-        /// The cables that connect an external display (key = length in m, value = text).
-        /// </summary>
-        private static readonly List<KeyValuePair<string, string>> DisplayConnectionCables = new List<KeyValuePair<string, string>>
-        {
-            new KeyValuePair<string, string>("1.0", "1.0 m"),
-            new KeyValuePair<string, string>("2.5", "2.5 m"),
-            new KeyValuePair<string, string>("5.0", "5.0 m")
-        };
+        private static readonly List<KeyValuePair<string, string>> DisplayConnectionCables = new[] { "1.0", "2.5", "5.0" }
+            .Select(length => new KeyValuePair<string, string>(length, length + " m"))
+            .ToList();
+
+        // The bool options have the same names on the form and on AdditionalFunctions.
+        private static readonly PropertyInfo[] BoolOptions = typeof(IAdditionalFunctionsForm).GetProperties()
+            .Where(p => p.PropertyType == typeof(bool))
+            .ToArray();
 
         private readonly IAdditionalFunctionsForm view;
         private readonly List<KeyValuePair<string, string>> stoppingModes;
         private AdditionalFunctions previous = new AdditionalFunctions();
         private bool isSimulationBasedOnLoadClass;
-        private bool isOpen;
 
-        /// <remarks>
-        /// The form runs no commands of its own; the controller is taken like every form
-        /// presenter's, so the container builds them alike.
-        /// </remarks>
+        /// <remarks>The form runs no commands; the controller is taken like every form presenter's.</remarks>
         public AdditionalFunctionsFormPresenter(IAdditionalFunctionsForm view, IApplicationController controller)
         {
-            ArgumentHelper.IsArgumentNull(view);
-
             this.view = view;
             // The view builds its elements here.
             view.Presenter = this;
@@ -74,46 +50,35 @@ namespace STS_3RW.Presenter
             view.InitStoppingMode(stoppingModes);
             view.InitSafetyLevel(Options.Of<SafetyLevel>().ToList());
             view.InitDisplayConnectionCable(DisplayConnectionCables.ToList());
-            view.InitCommunicationModule(CommunicationModuleItems(null));
+            view.InitCommunicationModule(CommunicationModuleItems(Enumerable.Empty<string>()));
             view.SetTextBoxProperties(f => f.RampDownTime, false, RampDownTimeDecimals, RampDownTimeValueChanged);
             view.SetRampDownUnit(UnitConverter.Unit(Quantity.Time, MetricSystem.SI));
-
-            WriteToView(previous);
-            ApplyRules();
+            Show(previous);
         }
 
         public string RampDownTime_Description => LocalizationHelper.GetString("RampDownTime_Description");
 
-        /// <summary>
-        /// True while the form is shown.
-        /// </summary>
-        public bool IsOpen => isOpen;
+        public bool IsOpen { get; private set; }
 
         /// <summary>
-        /// Fills the form with <paramref name="current"/> and shows it. The form's task is not
-        /// awaited: OK or Cancel close it later.
+        /// OK or Cancel close the form later. Motor overload protection can only be chosen when the
+        /// simulation is based on a load class, which is the trip class of that protection.
         /// </summary>
         public void Open(AdditionalFunctions current, bool isSimulationBasedOnLoadClass, IEnumerable<string> communicationModules)
         {
-            previous = (current ?? new AdditionalFunctions()).Clone();
+            previous = current.Clone();
             this.isSimulationBasedOnLoadClass = isSimulationBasedOnLoadClass;
 
             view.InitCommunicationModule(CommunicationModuleItems(communicationModules));
-            WriteToView(previous);
-            ApplyRules();
-            ClearNotification();
-
-            if (!isOpen)
+            Show(previous);
+            if (!IsOpen)
             {
-                isOpen = true;
+                IsOpen = true;
                 _ = view.Run();
             }
         }
 
-        /// <summary>
-        /// Publishes the chosen functions and closes the form; an invalid ramp-down time keeps it
-        /// open.
-        /// </summary>
+        /// <summary>An invalid ramp-down time keeps the form open.</summary>
         public void OkButtonClicked()
         {
             if (NeedsRampDownTime(view.StoppingMode) && !CheckRampDownTime())
@@ -121,46 +86,23 @@ namespace STS_3RW.Presenter
                 return;
             }
 
-            var chosen = ReadFromView();
-            previous = chosen.Clone();
-            EventAggregator.Instance.Publish(new AdditionalFunctionsSelected(chosen));
+            EventAggregator.Instance.Publish(new AdditionalFunctionsSelected(ReadFromView()));
             Close();
         }
 
-        /// <summary>
-        /// Puts the functions the form was opened with back and closes it.
-        /// </summary>
         public void CancelButtonClicked()
         {
-            WriteToView(previous);
-            ApplyRules();
-            ClearNotification();
+            Show(previous);
             Close();
         }
 
-        /// <summary>
-        /// Re-applies the rules after any option changed.
-        /// </summary>
-        public void ConfigurationChanged()
-        {
-            ApplyRules();
-        }
+        public void ConfigurationChanged() => ApplyRules();
 
-        public void TorqueControlConfigurationChanged()
-        {
-            if (view.TorqueControl)
-            {
-                view.SoftTorque = false;
-            }
-        }
+        // Soft torque belongs to other devices than torque control, breakaway torque, motor
+        // heating and slow speed mode; ApplyRules drops it when one of those is chosen.
+        public void TorqueControlConfigurationChanged() => ApplyRules();
 
-        public void BreakawayTorqueConfigurationChanged()
-        {
-            if (view.BreakawayTorque)
-            {
-                view.SoftTorque = false;
-            }
-        }
+        public void BreakawayTorqueConfigurationChanged() => ApplyRules();
 
         public void SoftTorqueConfigurationChanged()
         {
@@ -173,34 +115,24 @@ namespace STS_3RW.Presenter
             }
         }
 
-        /// <summary>
-        /// Switching the protection off also drops the ATEX variants that certify it.
-        /// </summary>
+        // Switching a protection off also drops the ATEX variants that certify it.
         public void MotorOverloadProtectionChanged()
         {
             if (!view.MotorOverloadProtection)
             {
-                view.AtexCertificationWithMotorOverloadProtection = false;
-                view.AtexCertificationWithCompleteMotorProtection = false;
+                SetAtexVariant(false, view.AtexCertificationWithThermistorMotorProtection, false);
             }
         }
 
-        /// <summary>
-        /// Switching the protection off also drops the ATEX variants that certify it.
-        /// </summary>
         public void ThermistorMotorProtectionChanged()
         {
             if (!view.ThermistorMotorProtection)
             {
-                view.AtexCertificationWithThermistorMotorProtection = false;
-                view.AtexCertificationWithCompleteMotorProtection = false;
+                SetAtexVariant(view.AtexCertificationWithMotorOverloadProtection, false, false);
             }
         }
 
-        /// <summary>
-        /// Pump cleaning fixes the stopping mode to pump stop (see ApplyRules), which needs a
-        /// ramp-down time; without it the mode is free again and stays as it is.
-        /// </summary>
+        /// <summary>Pump cleaning runs its own pump stop (see ApplyRules), which needs a ramp-down time.</summary>
         public void PumpCleaningOptionChanged()
         {
             if (view.PumpCleaning)
@@ -227,14 +159,9 @@ namespace STS_3RW.Presenter
             }
         }
 
-        public void CommunicationModuleChanged()
-        {
-            ApplyRules();
-        }
+        public void CommunicationModuleChanged() => ApplyRules();
 
-        /// <summary>
-        /// A safety level other than "without" switches the safety functionality on.
-        /// </summary>
+        /// <summary>A safety level needs the safety functionality.</summary>
         public void SafetyLevelChanged()
         {
             if (SelectedSafetyLevel() != SafetyLevel.Without)
@@ -245,10 +172,7 @@ namespace STS_3RW.Presenter
             ApplyRules();
         }
 
-        /// <summary>
-        /// The safety functionality asks for a safety level: the first one above "without" is
-        /// chosen when none is.
-        /// </summary>
+        /// <summary>The safety functionality needs a safety level.</summary>
         public void SafetyFunctionalityActivated()
         {
             if (view.SafetyFunctionality && SelectedSafetyLevel() == SafetyLevel.Without)
@@ -260,123 +184,67 @@ namespace STS_3RW.Presenter
         }
 
         /// <summary>
-        /// ATEX is always one of its variants: switching it on picks the variant that fits the
-        /// chosen protections, switching it off drops the variant.
+        /// ATEX is always one of its variants (with motor overload, thermistor or complete motor
+        /// protection): switching it on picks the variant that fits the chosen protections.
         /// </summary>
         public void ATEXOptionChanged()
         {
             if (!view.ATEXCertification)
             {
-                view.AtexCertificationWithMotorOverloadProtection = false;
-                view.AtexCertificationWithThermistorMotorProtection = false;
-                view.AtexCertificationWithCompleteMotorProtection = false;
-                return;
+                SetAtexVariant(false, false, false);
             }
-
-            if (HasAtexVariant())
+            else if (!HasAtexVariant())
             {
-                return;
-            }
-
-            var overloadPossible = isSimulationBasedOnLoadClass;
-            if (overloadPossible && view.MotorOverloadProtection && view.ThermistorMotorProtection)
-            {
-                view.AtexCertificationWithCompleteMotorProtection = true;
-            }
-            else if (overloadPossible && view.MotorOverloadProtection)
-            {
-                view.AtexCertificationWithMotorOverloadProtection = true;
-            }
-            else
-            {
-                view.AtexCertificationWithThermistorMotorProtection = true;
+                var overload = isSimulationBasedOnLoadClass && view.MotorOverloadProtection;
+                var thermistor = view.ThermistorMotorProtection;
+                SetAtexVariant(overload && !thermistor, !overload, overload && thermistor);
             }
         }
 
-        public void IntegratedDisplayOptionChanged()
-        {
-            ApplyRules();
-        }
+        public void IntegratedDisplayOptionChanged() => ApplyRules();
 
-        public void ExternalDisplayOptionChanged()
-        {
-            ApplyRules();
-        }
+        public void ExternalDisplayOptionChanged() => ApplyRules();
 
-        public void WebServerChanged()
-        {
-            if (view.WebServer && !HasCommunicationModule())
-            {
-                view.WebServer = false;
-                RaiseCommunicationModuleRequired();
-            }
+        public void WebServerChanged() => ServerOptionChanged();
 
-            ApplyRules();
-        }
+        public void OpcUaServerChanged() => ServerOptionChanged();
 
-        public void OpcUaServerChanged()
-        {
-            if (view.OpcUaServer && !HasCommunicationModule())
-            {
-                view.OpcUaServer = false;
-                RaiseCommunicationModuleRequired();
-            }
-
-            ApplyRules();
-        }
-
+        // The view re-applies the rules after each variant, which sets ATEXCertification.
         public void AtexCertificationWithMotorOverloadProtectionChanged()
         {
-            AtexVariantChanged(view.AtexCertificationWithMotorOverloadProtection, () =>
+            if (view.AtexCertificationWithMotorOverloadProtection)
             {
-                view.AtexCertificationWithThermistorMotorProtection = false;
-                view.AtexCertificationWithCompleteMotorProtection = false;
-            });
+                SetAtexVariant(true, false, false);
+            }
         }
 
         public void AtexCertificationWithThermistorMotorProtectionChanged()
         {
-            AtexVariantChanged(view.AtexCertificationWithThermistorMotorProtection, () =>
+            if (view.AtexCertificationWithThermistorMotorProtection)
             {
-                view.AtexCertificationWithMotorOverloadProtection = false;
-                view.AtexCertificationWithCompleteMotorProtection = false;
-            });
+                SetAtexVariant(false, true, false);
+            }
         }
 
         public void AtexCertificationWithCompleteMotorProtectionChanged()
         {
-            AtexVariantChanged(view.AtexCertificationWithCompleteMotorProtection, () =>
+            if (view.AtexCertificationWithCompleteMotorProtection)
             {
-                view.AtexCertificationWithMotorOverloadProtection = false;
-                view.AtexCertificationWithThermistorMotorProtection = false;
-            });
-        }
-
-        private void AtexVariantChanged(bool isChosen, Action clearOtherVariants)
-        {
-            if (isChosen)
-            {
-                clearOtherVariants();
+                SetAtexVariant(false, false, true);
             }
-
-            view.ATEXCertification = HasAtexVariant();
         }
 
-        /// <summary>
-        /// Brings the form into a consistent state with the current choices (see the class
-        /// summary) and enables or disables the options accordingly.
-        /// </summary>
         private void ApplyRules()
         {
-            // Motor overload protection and the ATEX variants that need it.
+            // A chosen ATEX variant switches on the protections it certifies and keeps them on.
             if (!isSimulationBasedOnLoadClass)
             {
                 view.MotorOverloadProtection = false;
-                view.AtexCertificationWithMotorOverloadProtection = false;
-                view.AtexCertificationWithCompleteMotorProtection = false;
+                SetAtexVariant(false, view.AtexCertificationWithThermistorMotorProtection, false);
             }
 
-            if (view.AtexCertificationWithMotorOverloadProtection || view.AtexCertificationWithCompleteMotorProtection)
+            var overloadVariant = view.AtexCertificationWithMotorOverloadProtection || view.AtexCertificationWithCompleteMotorProtection;
+            if (overloadVariant)
             {
                 view.MotorOverloadProtection = true;
             }
@@ -388,63 +256,31 @@ namespace STS_3RW.Presenter
 
             view.ATEXCertification = HasAtexVariant();
             view.SetAtexCertWithMotorOverLoadProtectionEnability(isSimulationBasedOnLoadClass);
-            view.SetMotorOverloadProtectionEnability(isSimulationBasedOnLoadClass);
-            if (isSimulationBasedOnLoadClass && !view.AtexCertificationWithMotorOverloadProtection && !view.AtexCertificationWithCompleteMotorProtection)
-            {
-                view.EnableMotorOverloadProtection();
-            }
-            else
-            {
-                view.DisableMotorOverloadProtection();
-            }
+            SetEnabled(isSimulationBasedOnLoadClass && !overloadVariant, view.EnableMotorOverloadProtection, view.DisableMotorOverloadProtection);
 
-            // Soft torque against the functions of the torque-controlled devices.
             var torqueControlled = view.TorqueControl || view.BreakawayTorque || view.MotorHeating || view.SlowSpeedMode;
-            if (view.SoftTorque && torqueControlled)
+            if (torqueControlled)
             {
                 view.SoftTorque = false;
             }
 
-            if (view.SoftTorque)
-            {
-                view.DisableTorqueControl();
-                view.DisableBreakawayTorque();
-                view.DisableMotorHeating();
-                view.DisableSlowSpeedMode();
-            }
-            else
-            {
-                view.EnableTorqueControl();
-                view.EnableBreakawayTorque();
-                view.EnableMotorHeating();
-                view.EnableSlowSpeedMode();
-            }
+            SetEnabled(!view.SoftTorque, view.EnableTorqueControl, view.DisableTorqueControl);
+            SetEnabled(!view.SoftTorque, view.EnableBreakawayTorque, view.DisableBreakawayTorque);
+            SetEnabled(!view.SoftTorque, view.EnableMotorHeating, view.DisableMotorHeating);
+            SetEnabled(!view.SoftTorque, view.EnableSlowSpeedMode, view.DisableSlowSpeedMode);
+            SetEnabled(!torqueControlled, view.EnableSoftTorque, view.DisableSoftTorque);
 
-            if (torqueControlled)
-            {
-                view.DisableSoftTorque();
-            }
-            else
-            {
-                view.EnableSoftTorque();
-            }
-
-            // Safety level and safety functionality.
-            if (view.SafetyFunctionality)
-            {
-                view.EnableSafetyLevelDisplay();
-            }
-            else
+            if (!view.SafetyFunctionality)
             {
                 view.SafetyLevel = SafetyLevel.Without.ToString();
-                view.DisableSafetyLevelDisplay();
             }
 
-            // Stopping mode and ramp-down time.
-            var isDcBrakingDisabled = view.SafetyFunctionality;
-            view.UpdateStoppingModeItems(stoppingModes, isDcBrakingDisabled);
+            SetEnabled(view.SafetyFunctionality, view.EnableSafetyLevelDisplay, view.DisableSafetyLevelDisplay);
+
+            // Fail-safe operation offers no DC braking; pump cleaning fixes the mode to pump stop.
+            view.UpdateStoppingModeItems(stoppingModes, view.SafetyFunctionality);
             var mode = view.StoppingMode;
-            if (isDcBrakingDisabled && IsDcBraking(mode))
+            if (view.SafetyFunctionality && (mode == StoppingMode.DCBraking || mode == StoppingMode.DynamicDCBraking))
             {
                 mode = StoppingMode.Coasting;
             }
@@ -452,24 +288,14 @@ namespace STS_3RW.Presenter
             if (view.PumpCleaning)
             {
                 mode = StoppingMode.PumpStop;
-                view.DisableStoppingMode();
-            }
-            else
-            {
-                view.EnableStoppingMode();
             }
 
+            SetEnabled(!view.PumpCleaning, view.EnableStoppingMode, view.DisableStoppingMode);
             view.StoppingMode = mode;
-            if (NeedsRampDownTime(mode))
-            {
-                view.EnableRampDownTimeInput();
-            }
-            else
-            {
-                view.DisableRampDownTimeInput();
-            }
+            SetEnabled(NeedsRampDownTime(mode), view.EnableRampDownTimeInput, view.DisableRampDownTimeInput);
 
-            // External display with its HMI, cable and door mounting kit.
+            // The HMI type, the cable and the door mounting kit belong to the external display;
+            // setting ExternalDisplay again shows or hides them.
             var externalDisplay = view.ExternalDisplay;
             view.ExternalDisplay = externalDisplay;
             if (externalDisplay)
@@ -490,7 +316,6 @@ namespace STS_3RW.Presenter
                 view.IP65DoorMountingKit = false;
             }
 
-            // Servers of the communication module.
             if (!HasCommunicationModule())
             {
                 view.WebServer = false;
@@ -498,94 +323,58 @@ namespace STS_3RW.Presenter
             }
         }
 
-        private void WriteToView(AdditionalFunctions functions)
+        private void Show(AdditionalFunctions functions)
         {
-            view.SideBySideMounting = functions.SideBySideMounting;
-            view.HorizontalMounting = functions.HorizontalMounting;
-            view.MotorOverloadProtection = functions.MotorOverloadProtection;
-            view.ThermistorMotorProtection = functions.ThermistorMotorProtection;
-            view.DeviceOverloadProtection = functions.DeviceOverloadProtection;
-            view.MotorHeating = functions.MotorHeating;
-            view.SlowSpeedMode = functions.SlowSpeedMode;
-            view.Autoparameterization = functions.Autoparameterization;
-            view.PumpCleaning = functions.PumpCleaning;
-            view.AnalogOutput = functions.AnalogOutput;
-            view.ConditionMonitoring = functions.ConditionMonitoring;
-            view.FullSpeedReverse = functions.FullSpeedReverse;
-            view.IntegratedDisplay = functions.IntegratedDisplay;
-            view.ExternalDisplay = functions.ExternalDisplay;
+            foreach (var option in BoolOptions)
+            {
+                option.SetValue(view, typeof(AdditionalFunctions).GetProperty(option.Name).GetValue(functions));
+            }
+
             view.HMIType = functions.HMIType;
             view.DisplayConnectionCable = functions.DisplayConnectionCable ?? string.Empty;
-            view.IP65DoorMountingKit = functions.IP65DoorMountingKit;
-            view.ATEXCertification = functions.ATEXCertification;
-            view.TorqueControl = functions.TorqueControl;
-            view.BreakawayTorque = functions.BreakawayTorque;
-            view.SoftTorque = functions.SoftTorque;
             view.StoppingMode = functions.StoppingMode;
             view.CommunicationModule = functions.HasCommunicationModule ? functions.CommunicationModule : AdditionalFunctions.NoCommunicationModule;
-            view.SafetyFunctionality = functions.SafetyFunctionality;
             view.SafetyLevel = functions.SafetyLevel.ToString();
-            view.ExternalBypassOperation = functions.ExternalBypassOperation;
-            view.AlternativeStoppingFunction = functions.AlternativeStoppingFunction;
             view.RampDownTime = functions.RampDownTime.ToDisplayString(RampDownTimeDecimals);
-            view.WebServer = functions.WebServer;
-            view.OpcUaServer = functions.OpcUaServer;
-            view.AtexCertificationWithMotorOverloadProtection = functions.AtexCertificationWithMotorOverloadProtection;
-            view.AtexCertificationWithThermistorMotorProtection = functions.AtexCertificationWithThermistorMotorProtection;
-            view.AtexCertificationWithCompleteMotorProtection = functions.AtexCertificationWithCompleteMotorProtection;
+            ApplyRules();
+            ClearNotification();
         }
 
         private AdditionalFunctions ReadFromView()
         {
-            var stoppingMode = view.StoppingMode;
-            var rampDownTime = NeedsRampDownTime(stoppingMode) && view.RampDownTime.TryParseDouble(out var time) ? time : 0;
-            var externalDisplay = view.ExternalDisplay;
-
-            return new AdditionalFunctions
+            var functions = new AdditionalFunctions
             {
-                SideBySideMounting = view.SideBySideMounting,
-                HorizontalMounting = view.HorizontalMounting,
-                MotorOverloadProtection = view.MotorOverloadProtection,
-                ThermistorMotorProtection = view.ThermistorMotorProtection,
-                DeviceOverloadProtection = view.DeviceOverloadProtection,
-                MotorHeating = view.MotorHeating,
-                SlowSpeedMode = view.SlowSpeedMode,
-                Autoparameterization = view.Autoparameterization,
-                PumpCleaning = view.PumpCleaning,
-                AnalogOutput = view.AnalogOutput,
-                ConditionMonitoring = view.ConditionMonitoring,
-                FullSpeedReverse = view.FullSpeedReverse,
-                IntegratedDisplay = view.IntegratedDisplay,
-                ExternalDisplay = externalDisplay,
                 HMIType = view.HMIType,
-                DisplayConnectionCable = externalDisplay ? view.DisplayConnectionCable : null,
-                IP65DoorMountingKit = view.IP65DoorMountingKit,
-                ATEXCertification = view.ATEXCertification,
-                TorqueControl = view.TorqueControl,
-                BreakawayTorque = view.BreakawayTorque,
-                SoftTorque = view.SoftTorque,
-                StoppingMode = stoppingMode,
+                DisplayConnectionCable = view.ExternalDisplay ? view.DisplayConnectionCable : null,
+                StoppingMode = view.StoppingMode,
                 CommunicationModule = HasCommunicationModule() ? view.CommunicationModule : AdditionalFunctions.NoCommunicationModule,
-                SafetyFunctionality = view.SafetyFunctionality,
                 SafetyLevel = SelectedSafetyLevel(),
-                ExternalBypassOperation = view.ExternalBypassOperation,
-                AlternativeStoppingFunction = view.AlternativeStoppingFunction,
-                RampDownTime = rampDownTime,
-                WebServer = view.WebServer,
-                OpcUaServer = view.OpcUaServer,
-                AtexCertificationWithMotorOverloadProtection = view.AtexCertificationWithMotorOverloadProtection,
-                AtexCertificationWithThermistorMotorProtection = view.AtexCertificationWithThermistorMotorProtection,
-                AtexCertificationWithCompleteMotorProtection = view.AtexCertificationWithCompleteMotorProtection
+                RampDownTime = NeedsRampDownTime(view.StoppingMode) && view.RampDownTime.TryParseDouble(out var time) ? time : 0
             };
+
+            foreach (var option in BoolOptions)
+            {
+                typeof(AdditionalFunctions).GetProperty(option.Name).SetValue(functions, option.GetValue(view));
+            }
+
+            return functions;
         }
 
-        /// <summary>
-        /// Checks the ramp-down time (0 &lt; t &lt;= MaxRampDownTime s) and raises the field's
-        /// notification when it is not valid.
-        /// </summary>
+        /// <summary>Web server and OPC UA server need a communication module (ApplyRules drops them without).</summary>
+        private void ServerOptionChanged()
+        {
+            if ((view.WebServer || view.OpcUaServer) && !HasCommunicationModule())
+            {
+                RaiseNotification(new NotificationMessage(NotificationType.Warning,
+                    LocalizationHelper.GetString("AdditionalFunctions_CommunicationModuleRequired_Warning")));
+            }
+
+            ApplyRules();
+        }
+
         private bool CheckRampDownTime()
         {
-            if (view.RampDownTime.TryParseDouble(out var time) && time > 0 && time <= MaxRampDownTime)
+            if (HasValidRampDownTime())
             {
                 return true;
             }
@@ -596,39 +385,36 @@ namespace STS_3RW.Presenter
             return false;
         }
 
-        /// <summary>
-        /// Puts the default ramp-down time in when the shown one is not valid.
-        /// </summary>
         private void EnsureRampDownTime()
         {
-            if (!view.RampDownTime.TryParseDouble(out var time) || time <= 0 || time > MaxRampDownTime)
+            if (!HasValidRampDownTime())
             {
                 view.RampDownTime = DefaultRampDownTime.ToDisplayString(RampDownTimeDecimals);
                 ClearNotification();
             }
         }
 
-        private void RaiseCommunicationModuleRequired()
-        {
-            RaiseNotification(new NotificationMessage(NotificationType.Warning,
-                LocalizationHelper.GetString("AdditionalFunctions_CommunicationModuleRequired_Warning")));
-        }
+        private bool HasValidRampDownTime() => view.RampDownTime.TryParseDouble(out var time) && time > 0 && time <= MaxRampDownTime;
 
         private void Close()
         {
-            if (isOpen)
+            if (IsOpen)
             {
-                isOpen = false;
+                IsOpen = false;
                 view.CloseForm();
             }
         }
 
-        private bool HasAtexVariant()
+        private void SetAtexVariant(bool withMotorOverload, bool withThermistor, bool withComplete)
         {
-            return view.AtexCertificationWithMotorOverloadProtection
-                   || view.AtexCertificationWithThermistorMotorProtection
-                   || view.AtexCertificationWithCompleteMotorProtection;
+            view.AtexCertificationWithMotorOverloadProtection = withMotorOverload;
+            view.AtexCertificationWithThermistorMotorProtection = withThermistor;
+            view.AtexCertificationWithCompleteMotorProtection = withComplete;
         }
+
+        private bool HasAtexVariant() => view.AtexCertificationWithMotorOverloadProtection
+            || view.AtexCertificationWithThermistorMotorProtection
+            || view.AtexCertificationWithCompleteMotorProtection;
 
         private bool HasCommunicationModule()
         {
@@ -636,24 +422,23 @@ namespace STS_3RW.Presenter
             return !string.IsNullOrWhiteSpace(module) && module != AdditionalFunctions.NoCommunicationModule;
         }
 
-        private SafetyLevel SelectedSafetyLevel()
+        private SafetyLevel SelectedSafetyLevel() => Enum.TryParse(view.SafetyLevel, out SafetyLevel level) ? level : SafetyLevel.Without;
+
+        private static bool NeedsRampDownTime(StoppingMode mode) => mode != StoppingMode.Coasting;
+
+        private static void SetEnabled(bool enabled, Action enable, Action disable)
         {
-            return Enum.TryParse(view.SafetyLevel, out SafetyLevel level) && Enum.IsDefined(level) ? level : SafetyLevel.Without;
+            if (enabled)
+            {
+                enable();
+            }
+            else
+            {
+                disable();
+            }
         }
 
-        private static bool NeedsRampDownTime(StoppingMode mode)
-        {
-            return mode != StoppingMode.Coasting;
-        }
-
-        private static bool IsDcBraking(StoppingMode mode)
-        {
-            return mode == StoppingMode.DCBraking || mode == StoppingMode.DynamicDCBraking;
-        }
-
-        /// <summary>
-        /// "Without module" first, then the modules of the catalogue (key = text = module name).
-        /// </summary>
+        /// <summary>"Without module" first, then the catalogue's modules.</summary>
         private static List<KeyValuePair<string, string>> CommunicationModuleItems(IEnumerable<string> modules)
         {
             var items = new List<KeyValuePair<string, string>>
@@ -661,10 +446,7 @@ namespace STS_3RW.Presenter
                 new KeyValuePair<string, string>(AdditionalFunctions.NoCommunicationModule,
                     LocalizationHelper.GetString("AdditionalForm_CommunicationModule_None_Description"))
             };
-            items.AddRange((modules ?? Enumerable.Empty<string>())
-                .Where(m => !string.IsNullOrWhiteSpace(m) && m != AdditionalFunctions.NoCommunicationModule)
-                .Distinct()
-                .Select(m => new KeyValuePair<string, string>(m, m)));
+            items.AddRange(modules.Where(m => m != AdditionalFunctions.NoCommunicationModule).Select(m => new KeyValuePair<string, string>(m, m)));
             return items;
         }
     }

@@ -1,9 +1,7 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using STS_3RW.Core;
 using STS_3RW.Data;
-using STS_3RW.Helpers;
 using STS_3RW.Model;
 using STS_3RW.Model.Application;
 using STS_3RW.Presenter.Commands;
@@ -13,8 +11,8 @@ namespace STS_3RW.Presenter
 {
     /// <summary>
     /// Presenter of the application defaults form, and the command that opens it. The form edits
-    /// the stored defaults of both unit systems (data tab) and the report header defaults (report
-    /// tab); Save stores them for the next new simulation, Cancel drops the edits.
+    /// the defaults of both unit systems and the report header defaults; Save stores them for the
+    /// next new simulation, Cancel drops the edits.
     /// </summary>
     public class ApplicationDefaultsFormPresenter : PresenterBase, ICommand<ApplicationDefaultsCommandData>
     {
@@ -24,20 +22,12 @@ namespace STS_3RW.Presenter
         private readonly DataTabDefaultsControlPresenter dataTabPresenter;
         private readonly ReportTabDefaultsControlPresenter reportTabPresenter;
 
-        /// <summary>
-        /// True between Execute and Save/Cancel; the form can be closed only once per opening.
-        /// </summary>
+        /// <summary>True between Execute and Save/Cancel, so the form is closed once per opening.</summary>
         private bool isOpen;
 
-        /// <summary>
-        /// The customLoadRepository may be null (platforms without custom loads). The form runs
-        /// no other command, so the controller is not kept.
-        /// </summary>
+        /// <summary>The customLoadRepository is null on platforms without custom loads.</summary>
         public ApplicationDefaultsFormPresenter(IApplicationsDefaultsForm view, IApplicationController controller, IApplicationSettings settings, ICustomLoadRepository customLoadRepository)
         {
-            ArgumentHelper.IsArgumentNull(view);
-            ArgumentHelper.IsArgumentNull(settings);
-
             this.view = view;
             this.settings = settings;
             this.customLoadRepository = customLoadRepository;
@@ -47,10 +37,9 @@ namespace STS_3RW.Presenter
             dataTabPresenter = new DataTabDefaultsControlPresenter(view.DataTabDefaultsControl);
             reportTabPresenter = new ReportTabDefaultsControlPresenter(view.ReportTabDefaultsControl);
 
-            // The tab views are not wired to the engine themselves, so their presenters'
-            // notifications go out through this form.
+            // The tab views are not wired to the engine, so their notifications go out through
+            // this form.
             dataTabPresenter.NotificationRaised += ForwardNotification;
-            reportTabPresenter.NotificationRaised += ForwardNotification;
         }
 
         /// <summary>
@@ -60,11 +49,8 @@ namespace STS_3RW.Presenter
         public void Execute(ApplicationDefaultsCommandData data)
         {
             var activeMetric = settings.ActiveMetricSystem.Key;
-            var siDefaults = settings.GetUserDefaults(MetricSystem.SI);
-            var asmsDefaults = settings.GetUserDefaults(MetricSystem.ASMS);
-
-            dataTabPresenter.Show(siDefaults, asmsDefaults, activeMetric, LoadTypeOptions(data?.LoadTypeOptions, activeMetric));
-            reportTabPresenter.Show(dataTabPresenter.GetDefaults(activeMetric).ReportHeaderData ?? new ReportHeaderData());
+            dataTabPresenter.Show(settings.GetUserDefaults(MetricSystem.SI), settings.GetUserDefaults(MetricSystem.ASMS), activeMetric, LoadTypeOptions(data.LoadTypeOptions, activeMetric));
+            reportTabPresenter.Show(dataTabPresenter.GetDefaults(activeMetric).ReportHeaderData);
             view.ActiveTab = 0;
 
             if (!isOpen)
@@ -74,10 +60,7 @@ namespace STS_3RW.Presenter
             }
         }
 
-        /// <summary>
-        /// Stores the defaults of both unit systems (the report defaults go to both) and closes
-        /// the form.
-        /// </summary>
+        /// <summary>Stores the defaults of both unit systems (the report defaults go to both).</summary>
         public void SaveButtonClicked()
         {
             if (!isOpen)
@@ -85,35 +68,17 @@ namespace STS_3RW.Presenter
                 return;
             }
 
-            var header = reportTabPresenter.ReportHeaderData;
             foreach (var metric in new[] { MetricSystem.SI, MetricSystem.ASMS })
             {
                 var defaults = dataTabPresenter.GetDefaults(metric);
-                if (defaults.ReportHeaderData == null)
-                {
-                    defaults.ReportHeaderData = new ReportHeaderData();
-                }
-
-                if (!ReferenceEquals(defaults.ReportHeaderData, header))
-                {
-                    ReportTabDefaultsControlPresenter.CopyTexts(header, defaults.ReportHeaderData);
-                }
-
+                ReportTabDefaultsControlPresenter.CopyTexts(reportTabPresenter.ReportHeaderData, defaults.ReportHeaderData);
                 settings.SaveUserDefaults(defaults);
             }
 
-            Close();
+            CancelButtonClicked();
         }
 
-        /// <summary>
-        /// Closes the form; nothing is stored, the next opening reads the stored defaults again.
-        /// </summary>
         public void CancelButtonClicked()
-        {
-            Close();
-        }
-
-        private void Close()
         {
             if (!isOpen)
             {
@@ -124,22 +89,11 @@ namespace STS_3RW.Presenter
             view.CloseForm();
         }
 
-        /// <summary>
-        /// The data tab's load options, plus the custom loads of the repository it lacks (by Id).
-        /// Without any given options the predefined loads are offered.
-        /// </summary>
+        /// <summary>The data tab's load options plus the stored custom loads it lacks (by Id).</summary>
         private IEnumerable<KeyValuePair<string, string>> LoadTypeOptions(IEnumerable<KeyValuePair<string, string>> given, MetricSystem metric)
         {
-            var options = given?.ToList() ?? new List<KeyValuePair<string, string>>();
-            if (!options.Any())
-            {
-                options.AddRange(Load.PredefinedLoadTypes
-                    .Where(l => l.LoadType != LoadType.None)
-                    .Select(l => new KeyValuePair<string, string>(l.Id.ToString(), string.IsNullOrEmpty(l.Designation) ? LocalizationHelper.GetDescription(l.LoadType) : LocalizationHelper.GetString(l.Designation))));
-            }
-
-            var customLoads = customLoadRepository?.GetLoads(metric) ?? Enumerable.Empty<Load>();
-            foreach (var load in customLoads)
+            var options = given.ToList();
+            foreach (var load in customLoadRepository?.GetLoads(metric) ?? Enumerable.Empty<Load>())
             {
                 var key = load.Id.ToString();
                 if (!options.Any(o => o.Key == key))
@@ -153,14 +107,12 @@ namespace STS_3RW.Presenter
 
         private void ForwardNotification(object sender, NotificationRaisedEventArgs args)
         {
-            var messages = args?.Notification?.NotificationMessages;
-            if (messages == null || !messages.Any())
+            var message = args.Notification.NotificationMessages.FirstOrDefault();
+            if (message == null)
             {
                 ClearNotification();
-                return;
             }
-
-            foreach (var message in messages)
+            else
             {
                 RaiseNotification(message);
             }

@@ -10,29 +10,22 @@ using STS_3RW.ViewAbstraction;
 namespace STS_3RW.Presenter
 {
     /// <summary>
-    /// Drives the load curve form: the eleven torque points of a custom load curve at 0, 10 ..
-    /// 100 % of the rated speed, shown in percent of the torque at rated speed. Picking a standard
-    /// curve type fills the points with its shape; editing a point makes the curve custom. OK hands
-    /// the points (as factors) to the caller.
+    /// Drives the load curve form: the eleven torque points at 0, 10 .. 100 % of the rated speed,
+    /// shown in percent of the torque at rated speed; OK hands them (as factors) to the caller.
     /// </summary>
-    public class CurveDataFormPresenter : PresenterBase
+    public class CurveDataFormPresenter : FormPresenter
     {
         private const int PointDecimals = 1;
-        private const double MaxPointPercent = 1000;
-        private const string PointFieldIdFormat = "CurveDataForm.LoadTorquePoints.";
 
         private readonly ICurveDataForm view;
 
         private double[] points = Load.DefaultCurvePoints(LoadCurveType.Linear);
         private double[] speeds = new double[Load.CurvePointCount];
         private Action<double[]> curveChanged;
-        private bool isOpen;
 
-        /// <param name="controller">Taken for the container's uniform wiring; this form starts no
-        /// further command.</param>
         public CurveDataFormPresenter(ICurveDataForm view, IApplicationController controller)
+            : base(view.Run, view.CloseForm)
         {
-            ArgumentHelper.IsArgumentNull(view);
             this.view = view;
 
             // Builds the view's elements, which StsEngine registers right after construction.
@@ -40,14 +33,10 @@ namespace STS_3RW.Presenter
         }
 
         /// <summary>
-        /// Opens the form with the load's curve: its custom points, or the shape of its standard
-        /// curve type. The speeds are in rpm when the load has a rated speed, else in percent.
+        /// The speeds are in rpm when the load has a rated speed, else in percent.
         /// </summary>
         public void Open(EditCurveCommandData data)
         {
-            ArgumentHelper.IsArgumentNull(data);
-            ArgumentHelper.IsArgumentNull(data.Load);
-
             var load = data.Load;
             curveChanged = data.CurveChanged;
             points = load.CurveType == LoadCurveType.Custom && LoadDataFormPresenter.IsCurveValid(load.CurvePoints)
@@ -62,17 +51,13 @@ namespace STS_3RW.Presenter
             view.UpdateCurveTypeOptions(Enum.GetValues<LoadCurveType>()
                 .Select(t => new KeyValuePair<string, string>(t.ToString(), LocalizationHelper.GetString("LoadCurveType_" + t + "_Description"))));
             view.CurveType = load.CurveType.ToString();
-            view.SetDataUnits(
-                hasRatedSpeed ? UnitConverter.Unit(Quantity.Speed, data.Metric) : UnitConverter.Unit(Quantity.Percent, data.Metric),
-                UnitConverter.Unit(Quantity.Percent, data.Metric));
+            view.SetDataUnits(UnitConverter.Unit(hasRatedSpeed ? Quantity.Speed : Quantity.Percent, data.Metric), UnitConverter.Unit(Quantity.Percent, data.Metric));
             view.SetTextBoxProperties(f => f.ActualPoints, PointDecimals);
             view.InitPoints(speeds.Select(s => s.ToDisplayString(0)).ToArray(), PointTexts());
             ClearNotification();
             DrawCurve();
 
-            isOpen = true;
-            // Not awaited: the form stays open until OK or Cancel closes it.
-            _ = view.Run();
+            Run();
         }
 
         /// <summary>
@@ -80,46 +65,32 @@ namespace STS_3RW.Presenter
         /// </summary>
         public void CurveTypeChanged()
         {
-            if (!Enum.TryParse<LoadCurveType>(view.CurveType, out var curveType) || curveType == LoadCurveType.Custom)
+            if (Enum.TryParse<LoadCurveType>(view.CurveType, out var curveType) && curveType != LoadCurveType.Custom)
             {
-                return;
+                points = Load.DefaultCurvePoints(curveType);
+                view.ActualPoints = PointTexts();
+                ClearNotification();
+                DrawCurve();
             }
-
-            points = Load.DefaultCurvePoints(curveType);
-            view.ActualPoints = PointTexts();
-            ClearNotification();
-            DrawCurve();
         }
 
         /// <summary>
-        /// Takes a typed point (percent, 0 to 1000) and makes the curve custom; a bad one is
-        /// reported on its field.
+        /// A typed point makes the curve custom.
         /// </summary>
         public void ValueChanged(int index)
         {
-            if (index < 0 || index >= Load.CurvePointCount)
+            if (TryReadPoint(index, out var point))
             {
-                return;
+                points[index] = point;
+                view.CurveType = LoadCurveType.Custom.ToString();
+                ClearNotification();
+                DrawCurve();
             }
-
-            if (!TryReadPoint(index, out var value))
-            {
-                return;
-            }
-
-            points[index] = value;
-            view.CurveType = LoadCurveType.Custom.ToString();
-            ClearNotification();
-            DrawCurve();
         }
 
-        /// <summary>
-        /// Checks all points; a bad one is reported and the form stays open. Otherwise the form
-        /// closes and the caller gets the points as factors of the torque at rated speed.
-        /// </summary>
         public void OkButtonClicked()
         {
-            if (!isOpen)
+            if (!IsOpen)
             {
                 return;
             }
@@ -129,54 +100,28 @@ namespace STS_3RW.Presenter
             {
                 if (!TryReadPoint(i, out result[i]))
                 {
-                    // The OK click already set the OK element to true, which the host reads as closed.
-                    _ = view.Run();
+                    Run();
                     return;
                 }
             }
 
-            points = result;
-            var callback = curveChanged;
-            Close();
-            callback?.Invoke(result.ToArray());
+            CancelButtonClicked();
+            curveChanged?.Invoke(result);
         }
 
-        public void CancelButtonClicked()
-        {
-            Close();
-        }
-
+        /// <summary>
+        /// A point is 0 to 1000 %.
+        /// </summary>
         private bool TryReadPoint(int index, out double value)
         {
-            value = 0;
-            var texts = view.ActualPointsArray();
-            var text = index < texts.Length ? texts[index] : null;
-            string errorId = null;
-            if (string.IsNullOrWhiteSpace(text))
+            var errorId = ReadShown(view.ActualPointsArray().ElementAtOrDefault(index), Quantity.Percent, MetricSystem.SI, v => v >= 0 && v <= 10, out value);
+            if (errorId != null)
             {
-                errorId = "Validation_FieldEmpty_Error";
-            }
-            else if (!text.TryParseDouble(out var percent))
-            {
-                errorId = "Validation_NotANumber_Error";
-            }
-            else if (percent < 0 || percent > MaxPointPercent)
-            {
-                errorId = "Validation_OutOfRange_Error";
-            }
-            else
-            {
-                value = UnitConverter.FromDisplay(percent, Quantity.Percent, MetricSystem.SI);
+                // No field map exists for this form, so the element id itself is the field id.
+                RaiseFieldError("CurveDataForm.LoadTorquePoints." + index, errorId);
             }
 
-            if (errorId == null)
-            {
-                return true;
-            }
-
-            // No field map exists for this form, so the element id itself is the field id.
-            RaiseNotification(new NotificationMessage(NotificationType.Error, LocalizationHelper.GetString(errorId), PointFieldIdFormat + index));
-            return false;
+            return errorId == null;
         }
 
         private string[] PointTexts()
@@ -191,18 +136,6 @@ namespace STS_3RW.Presenter
             {
                 view.AddDataPointToLoadTorqueCurve(Math.Round(speeds[i], 1), UnitConverter.ToDisplay(points[i], Quantity.Percent, MetricSystem.SI), true, false);
             }
-        }
-
-        private void Close()
-        {
-            if (!isOpen)
-            {
-                return;
-            }
-
-            isOpen = false;
-            curveChanged = null;
-            view.CloseForm();
         }
     }
 }

@@ -12,21 +12,15 @@ using STS_3RW.ViewAbstraction;
 namespace STS_3RW.Presenter
 {
     /// <summary>
-    /// Presenter of the data-quality panel. It follows the motor choice, the load changes and
-    /// each simulation, updates the DataQualityModel and gives the view four messages (total,
-    /// motor, load, moment of inertia), each: a heading ending in "&lt;percent&gt; %", a blank
-    /// line, the summary lines, and when there are tips a blank line, a caption and one tip per
-    /// line prefixed with two tabs and a dash.
+    /// Presenter of the data-quality panel: follows motor, load and each simulation and gives the
+    /// view the four messages IDataQualityControl.SetInfoMessage describes.
     /// </summary>
     public class DataQualityPresenter : PresenterBase, IVisitablePresenter
     {
         /// <summary>Prefix of a tip line, which the view removes again.</summary>
         private const string TipPrefix = "\t\t- ";
 
-        /// <summary>
-        /// Relative difference of the motor's rated voltage from the supply's that counts as a
-        /// mismatch.
-        /// </summary>
+        /// <summary>Relative difference of motor and supply voltage that counts as a mismatch.</summary>
         private const double VoltageTolerance = 0.05;
 
         private const int InertiaDecimals = 4;
@@ -39,9 +33,6 @@ namespace STS_3RW.Presenter
 
         public DataQualityPresenter(IDataQualityControl view, Supply supply, DataQualityModel model)
         {
-            ArgumentHelper.IsArgumentNull(view);
-            ArgumentHelper.IsArgumentNull(model);
-
             this.view = view;
             this.supply = supply;
             Model = model;
@@ -60,17 +51,11 @@ namespace STS_3RW.Presenter
 
         public void Accept(IPresenterVisitor visitor)
         {
-            ArgumentHelper.IsArgumentNull(visitor);
             visitor.Visit(this);
         }
 
         public void HandleMotorSelection(MotorSelected e)
         {
-            if (e == null)
-            {
-                return;
-            }
-
             motor = e.Motor;
             Model.Update(e.Motor);
             RefreshView();
@@ -78,11 +63,6 @@ namespace STS_3RW.Presenter
 
         public void HandleLoadChange(SelectedLoadChanged e)
         {
-            if (e == null)
-            {
-                return;
-            }
-
             load = e.Load;
             Model.Update(e.Load);
             RefreshView();
@@ -90,11 +70,6 @@ namespace STS_3RW.Presenter
 
         public void HandleSimulationHappened(SimulationHappened e)
         {
-            if (e?.Model == null)
-            {
-                return;
-            }
-
             calculationModel = e.Model;
             motor = e.Model.Motor;
             load = e.Model.Load;
@@ -102,15 +77,14 @@ namespace STS_3RW.Presenter
             RefreshView();
         }
 
-        /// <summary>
-        /// Gives the view the total and the four messages from the model.
-        /// </summary>
         private void RefreshView()
         {
+            // The model gives one list of tips; their ids name the motor, the load, or else concern
+            // the moment of inertia.
             var tips = Model.Tips.ToList();
-            var motorTips = tips.Where(t => SectionOf(t) == Section.Motor).ToList();
-            var loadTips = tips.Where(t => SectionOf(t) == Section.Load).ToList();
-            var inertiaTips = tips.Where(t => SectionOf(t) == Section.MomentOfInertia).ToList();
+            var motorTips = tips.Where(t => t.Contains("Motor", StringComparison.Ordinal)).ToList();
+            var loadTips = tips.Except(motorTips).Where(t => t.Contains("Load", StringComparison.Ordinal)).ToList();
+            var inertiaTips = tips.Except(motorTips).Except(loadTips).ToList();
 
             // A motor rated for another supply is simulated with data that do not hold.
             var supplyLine = MotorSupplyMismatch();
@@ -143,17 +117,12 @@ namespace STS_3RW.Presenter
                 return new[] { LocalizationHelper.GetString("DataQuality_Motor_NoMotor_Summary") };
             }
 
-            var lines = new List<string>
+            return new[]
             {
                 LocalizationHelper.GetString(motor.IsCustom ? "DataQuality_Motor_Custom_Summary" : "DataQuality_Motor_Catalogue_Summary"),
-                string.Join(" ", new[] { motor.Manufacturer, motor.OrderNo }.Where(s => !string.IsNullOrWhiteSpace(s)))
+                string.Join(" ", new[] { motor.Manufacturer, motor.OrderNo }.Where(s => !string.IsNullOrWhiteSpace(s))),
+                supplyLine
             };
-            if (supplyLine != null)
-            {
-                lines.Add(supplyLine);
-            }
-
-            return lines;
         }
 
         private IEnumerable<string> LoadSummary()
@@ -197,7 +166,7 @@ namespace STS_3RW.Presenter
         /// </summary>
         private string MotorSupplyMismatch()
         {
-            if (supply == null || motor == null || motor.IsEmpty)
+            if (motor == null || motor.IsEmpty)
             {
                 return null;
             }
@@ -214,9 +183,6 @@ namespace STS_3RW.Presenter
             return SummaryLine("DataQuality_Motor_RatedForOtherSupply_Summary", rating);
         }
 
-        /// <summary>
-        /// One section message in the form the view parses.
-        /// </summary>
         private static string Message(string headingId, int percent, IEnumerable<string> summary, IEnumerable<string> tipIds)
         {
             var lines = new List<string>
@@ -225,14 +191,8 @@ namespace STS_3RW.Presenter
                 string.Empty
             };
 
-            // Empty lines would end the summary block early.
-            var summaryLines = summary.Where(s => !string.IsNullOrWhiteSpace(s)).ToList();
-            if (summaryLines.Count == 0)
-            {
-                summaryLines.Add(LocalizationHelper.GetString(headingId));
-            }
-
-            lines.AddRange(summaryLines);
+            // Empty lines would end the summary block early; missing ones are left out.
+            lines.AddRange(summary.Where(s => !string.IsNullOrWhiteSpace(s)));
 
             var tips = tipIds.Distinct().Select(LocalizationHelper.GetString).ToList();
             if (tips.Count > 0)
@@ -253,28 +213,6 @@ namespace STS_3RW.Presenter
         private static string Percent(int percent)
         {
             return percent.ToString(CultureInfo.InvariantCulture) + " %";
-        }
-
-        private enum Section
-        {
-            Motor,
-            Load,
-            MomentOfInertia
-        }
-
-        /// <summary>
-        /// The section a tip of DataQualityModel.Tips belongs to. The model gives one list; its
-        /// tip ids name their subject (motor, load, otherwise the moment of inertia: starting
-        /// time or inertia).
-        /// </summary>
-        private static Section SectionOf(string tipId)
-        {
-            if (tipId.Contains("Motor", StringComparison.Ordinal))
-            {
-                return Section.Motor;
-            }
-
-            return tipId.Contains("Load", StringComparison.Ordinal) ? Section.Load : Section.MomentOfInertia;
         }
     }
 }

@@ -12,34 +12,17 @@ using STS_3RW.ViewAbstraction;
 namespace STS_3RW.Presenter
 {
     /// <summary>
-    /// Presenter of the data tab: environment and supply, the motor chosen by rating (or picked in
-    /// the motor selection form) and the load. Every input goes into the calculation model, which
-    /// recalculates; the tab then shows the model's values again. The motor is chosen by the
-    /// requested rated power or, with the auto-selection toggle, by the requested rated current;
-    /// the requested values are kept here because the model only knows the chosen motor.
+    /// Presenter of the data tab. The requested rated power and current are kept here because the
+    /// model only knows the chosen motor.
     /// </summary>
     public class DataTabPresenter : PresenterBase, IVisitablePresenter
     {
-        /// <summary>
-        /// Unit of the relative starting current limit: a factor of the motor's rated current.
-        /// </summary>
-        public const string RelativeCurrentUnit = "x In";
+        private const string RelativeCurrentUnit = "x In";
+        private const double MaxLoadMomentOfInertia = 100000;
+        private const double MaxLoadTorque = 100000;
+        private const double MinMeasuredStartingTime = 0.1;
 
-        /// <summary>Largest load moment of inertia in kgm² the field accepts.</summary>
-        public const double MaxLoadMomentOfInertia = 100000;
-
-        /// <summary>Largest load torque in Nm the field accepts while no motor is chosen.</summary>
-        public const double MaxLoadTorque = 100000;
-
-        /// <summary>
-        /// Shortest measured starting time in s; the longest is what the model can still simulate
-        /// (<see cref="CalculationModel.MaxStartTimeAfterRamp"/>).
-        /// </summary>
-        public const double MinMeasuredStartingTime = 0.1;
-
-        /// <summary>
-        /// Breakdown torque assumed for the torque limit when the motor's data lack it.
-        /// </summary>
+        /// <summary>Breakdown torque assumed for the torque limit when the motor's data lack it.</summary>
         private const double AssumedRelBreakdownTorque = 2.5;
 
         private const int DefaultNumberOfPoles = 4;
@@ -49,64 +32,37 @@ namespace STS_3RW.Presenter
         private const int RelTorqueDecimals = 2;
         private const int InertiaDecimals = 4;
         private const int StartingTimeDecimals = 1;
-        private const int VoltageDecimals = 0;
-        private const int FrequencyDecimals = 0;
-        private const int TemperatureDecimals = 0;
-        private const int AltitudeDecimals = 0;
+        private const int SupplyDecimals = 0;
         private const int ServiceFactorDecimals = 2;
         private const int RelStartingCurrentLimitDecimals = 1;
 
-        /// <summary>Speed steps (in % of rated speed) of the load chart.</summary>
         private const int LoadChartStep = 5;
 
         private readonly IApplicationController controller;
         private readonly IDataTabControl view;
-
-        /// <summary>
-        /// The custom loads offered in the load type list: the model's load when it is custom,
-        /// those picked through the load selection form, kept in step with their repository events.
-        /// </summary>
         private readonly List<Load> customLoads = new List<Load>();
 
-        /// <summary>Requested rated power in kW (0 = none).</summary>
         private double requestedRatedPower;
-
-        /// <summary>Requested rated current in A (0 = none).</summary>
         private double requestedRatedCurrent;
-
         private int numberOfPoles;
         private double serviceFactor;
 
-        /// <summary>
-        /// True while a frequency-double query of this presenter is running, so answers to
-        /// queries of others are ignored.
-        /// </summary>
+        /// <summary>Set while this presenter's query runs; answers to others' queries are ignored.</summary>
         private bool isFrequencyDoubleQueried;
 
         public DataTabPresenter(IApplicationController controller, IDataTabControl view, CalculationModel model, Motor viewMotor, bool isAutoSelectionWrtRatedCurrent)
         {
-            ArgumentHelper.IsArgumentNull(view);
-            ArgumentHelper.IsArgumentNull(model);
-
             this.controller = controller;
             this.view = view;
             Model = model;
             IsAutoSelectionWrtRatedCurrent = isAutoSelectionWrtRatedCurrent;
 
-            // A project file brings the shown motor along; a new simulation brings the empty motor.
-            ViewMotor = viewMotor ?? (model.Motor != null && !model.Motor.IsEmpty ? model.Motor : Placeholder());
+            // The model's motor from a project file, or the empty motor of a new simulation.
+            ViewMotor = viewMotor ?? model.Motor;
             numberOfPoles = ViewMotor.NumberOfPoles > 0 ? ViewMotor.NumberOfPoles : DefaultNumberOfPoles;
             serviceFactor = ViewMotor.ServiceFactor > 0 ? ViewMotor.ServiceFactor : 1.0;
             requestedRatedPower = ViewMotor.IsEmpty ? 0 : ViewMotor.RatedPower;
             requestedRatedCurrent = ViewMotor.IsEmpty ? 0 : ViewMotor.RatedCurrent;
-            if (!ViewMotor.IsEmpty && (model.Motor == null || model.Motor.IsEmpty))
-            {
-                model.SetMotor(ViewMotor);
-            }
-
-            RememberCustomLoad(model.Load);
-
-            // Builds the view's elements for form views; the data tab's exist already.
             view.Presenter = this;
 
             // StsEngine unsubscribes these handlers when it replaces the presenters.
@@ -124,21 +80,12 @@ namespace STS_3RW.Presenter
 
         public CalculationModel Model { get; }
 
-        /// <summary>
-        /// The motor the tab shows: the chosen motor, or the empty motor carrying the chosen
-        /// poles and service factor while none is chosen.
-        /// </summary>
+        /// <summary>The chosen motor, or the empty motor with the chosen poles and service factor.</summary>
         public Motor ViewMotor { get; private set; }
 
-        /// <summary>
-        /// True: the motor is chosen by rated current, false: by rated power.
-        /// </summary>
         public bool IsAutoSelectionWrtRatedCurrent { get; private set; }
 
-        /// <summary>
-        /// The load type list: key = load Id, value = text; the predefined loads (the first one
-        /// is "no load") followed by the known custom loads.
-        /// </summary>
+        /// <summary>Key = load Id: the predefined loads ("no load" first), then the custom ones.</summary>
         public IEnumerable<KeyValuePair<string, string>> LoadTypeOptions =>
             LoadCandidates().Select(l => new KeyValuePair<string, string>(l.Id.ToString(), l.DisplayName)).ToList();
 
@@ -154,11 +101,8 @@ namespace STS_3RW.Presenter
 
         public void Accept(IPresenterVisitor visitor)
         {
-            ArgumentHelper.IsArgumentNull(visitor);
             visitor.Visit(this);
         }
-
-        #region Environment and supply
 
         public void TemperatureValueChanged()
         {
@@ -180,10 +124,7 @@ namespace STS_3RW.Presenter
             ShowSupply();
         }
 
-        /// <summary>
-        /// A catalogue motor is replaced by its frequency double (the answer comes through
-        /// HandleFrequencyDoubleQueried); another motor is chosen anew by rating.
-        /// </summary>
+        /// <summary>A catalogue motor is replaced by its frequency double.</summary>
         public void FrequencyValueChanged()
         {
             if (view.Frequency.TryParseDouble(out var shown))
@@ -198,14 +139,8 @@ namespace STS_3RW.Presenter
                     else
                     {
                         isFrequencyDoubleQueried = true;
-                        try
-                        {
-                            controller.Execute(new FindFrequencyDoubleCommandData(ViewMotor));
-                        }
-                        finally
-                        {
-                            isFrequencyDoubleQueried = false;
-                        }
+                        controller.Execute(new FindFrequencyDoubleCommandData(ViewMotor));
+                        isFrequencyDoubleQueried = false;
                     }
                 }
             }
@@ -214,10 +149,7 @@ namespace STS_3RW.Presenter
             ShowSupply();
         }
 
-        /// <summary>
-        /// The catalogue gives its motors wound for the supply voltage, so the motor is chosen
-        /// anew by rating.
-        /// </summary>
+        /// <summary>Catalogue motors are wound for the supply voltage, so the motor is chosen anew.</summary>
         public void VoltageValueChanged()
         {
             if (view.Voltage.TryParseDouble(out var shown))
@@ -238,10 +170,6 @@ namespace STS_3RW.Presenter
             Model.Supply.IsITNetwork = view.IsITNetwork;
             ShowSupply();
         }
-
-        #endregion
-
-        #region Motor
 
         public void AutoSelectionTypeChecked()
         {
@@ -291,81 +219,39 @@ namespace STS_3RW.Presenter
 
         public void RatedPowerValueChanged()
         {
-            if (!view.RatedPower.TryParseDouble(out var shown) || shown <= 0)
-            {
-                RaiseFieldError("DataTab_RatedPower_OutOfRange_Error", nameof(RatedPower_Description));
-                ShowMotor();
-                return;
-            }
-
-            SelectByRating(UnitConverter.FromDisplay(shown, Quantity.Power, Model.Metric), false);
+            RatingValueChanged(view.RatedPower, Quantity.Power, false, "DataTab_RatedPower_OutOfRange_Error");
         }
 
         public void RatedCurrentValueChanged()
         {
-            if (!view.RatedCurrent.TryParseDouble(out var shown) || shown <= 0)
-            {
-                RaiseFieldError("DataTab_RatedCurrent_OutOfRange_Error", nameof(RatedCurrent_Description));
-                ShowMotor();
-                return;
-            }
-
-            SelectByRating(UnitConverter.FromDisplay(shown, Quantity.Current, Model.Metric), true);
+            RatingValueChanged(view.RatedCurrent, Quantity.Current, true, "DataTab_RatedCurrent_OutOfRange_Error");
         }
 
-        /// <summary>
-        /// Opens the motor selection form; the motor picked with OK becomes the tab's motor and
-        /// its ratings the requested ones.
-        /// </summary>
         public void SelectMotorClicked()
         {
             controller.Execute(new SelectMotorManualCommandData(Model, ViewMotor, motor =>
             {
-                if (motor == null)
-                {
-                    return;
-                }
-
-                requestedRatedPower = motor.RatedPower;
-                requestedRatedCurrent = motor.RatedCurrent;
                 ClearNotification();
-                ApplyMotor(motor);
+                ApplyRequestedMotor(motor);
             }));
         }
 
-        /// <summary>
-        /// Shows the motor section again from the model; a motor set on the model by others
-        /// becomes the tab's motor with its ratings as the requested ones.
-        /// </summary>
         public void MotorSummaryClicked()
         {
-            var motor = Model.Motor;
-            if (motor != null && !motor.IsEmpty && !ReferenceEquals(motor, ViewMotor))
-            {
-                ViewMotor = motor;
-                numberOfPoles = motor.NumberOfPoles > 0 ? motor.NumberOfPoles : numberOfPoles;
-                requestedRatedPower = motor.RatedPower;
-                requestedRatedCurrent = motor.RatedCurrent;
-            }
-
             ShowMotor();
         }
 
-        /// <summary>
-        /// A catalogue motor's frequency double replaces it (wound for the supply voltage, as the
-        /// catalogue gives its motors); without one the motor is chosen anew by rating.
-        /// </summary>
         public void HandleFrequencyDoubleQueried(FrequencyDoubleQueried e)
         {
-            if (!isFrequencyDoubleQueried || e == null)
+            if (!isFrequencyDoubleQueried)
             {
                 return;
             }
 
             if (e.Motor != null)
             {
-                // The double comes as listed; the smallest motor of its power for the supply is
-                // the same motor wound for the supply voltage.
+                // The double comes as listed; the smallest motor of its power for the supply is the
+                // same motor wound for the supply voltage.
                 ApplyMotor(FindMotor(e.Motor.RatedPower, false) ?? e.Motor);
             }
             else
@@ -374,62 +260,30 @@ namespace STS_3RW.Presenter
             }
         }
 
-        /// <summary>
-        /// When the shown custom motor was deleted, a motor is chosen anew by rating.
-        /// </summary>
         public void HandleMotorDelete(ItemDeleted<Motor> e)
         {
-            if (e?.Item != null && IsShownCustomMotor(e.Item))
+            if (IsShownCustomMotor(e.Item))
             {
                 SelectAgain();
             }
         }
 
-        /// <summary>
-        /// When the shown custom motor was edited, its new data are used.
-        /// </summary>
         public void HandleMotorUpdate(ItemUpdated<Motor> e)
         {
-            if (e?.Item != null && IsShownCustomMotor(e.Item))
+            if (IsShownCustomMotor(e.Item))
             {
-                requestedRatedPower = e.Item.RatedPower;
-                requestedRatedCurrent = e.Item.RatedCurrent;
-                ApplyMotor(e.Item);
+                ApplyRequestedMotor(e.Item);
             }
         }
 
-        #endregion
-
-        #region Load
-
-        /// <summary>
-        /// Opens the load selection form; the load picked with OK becomes the model's load and
-        /// joins the load type list.
-        /// </summary>
         public void CustomLoadsClicked()
         {
-            controller.Execute(new SelectLoadCommandData(Model.Metric, Model.Load, load =>
-            {
-                if (load == null)
-                {
-                    return;
-                }
-
-                RememberCustomLoad(load);
-                ApplyLoad(load);
-            }));
+            controller.Execute(new SelectLoadCommandData(Model.Metric, Model.Load, ApplyLoad));
         }
 
         public void SelectedLoadChanged()
         {
-            var load = LoadCandidates().FirstOrDefault(l => l.Id.ToString() == view.LoadType);
-            if (load == null)
-            {
-                ShowLoad();
-                return;
-            }
-
-            ApplyLoad(load);
+            ApplyLoad(LoadCandidates().FirstOrDefault(l => l.Id.ToString() == view.LoadType));
         }
 
         public void SimulationTypeChecked()
@@ -440,20 +294,15 @@ namespace STS_3RW.Presenter
 
         public void SelectedLoadClassChanged()
         {
-            var loadClass = Model.LoadClass;
-            if (!string.IsNullOrEmpty(view.SelectedLoadClass) && Enum.TryParse(view.SelectedLoadClass, out ReducedOverLoadClassType chosen)
-                && Enum.IsDefined(chosen))
+            if (Enum.TryParse(view.SelectedLoadClass, out ReducedOverLoadClassType chosen))
             {
-                loadClass = chosen;
+                Model.LoadClass = chosen;
             }
 
-            Model.LoadClass = loadClass;
             ShowLoad();
         }
 
-        /// <summary>
-        /// The list keys are factors of the motor's rated current; 0 means no limit.
-        /// </summary>
+        /// <summary>The list keys are factors of the motor's rated current; 0 means no limit.</summary>
         public void RelativeStartingCurrentValueChanged()
         {
             if (view.RelStartingCurrentLimit.TryParseDouble(out var factor) && factor >= 0)
@@ -466,38 +315,21 @@ namespace STS_3RW.Presenter
 
         public void LoadTorqueAtRatedSpeedValueChanged()
         {
-            if (!view.TorqueAtRatedSpeed.TryParseDouble(out var shown)
-                || shown < view.TorqueAtRatedSpeedLowerLimit || shown > view.TorqueAtRatedSpeedUpperLimit)
-            {
-                RaiseFieldError("DataTab_LoadTorqueAtRatedSpeed_OutOfRange_Error", nameof(LoadTorqueAtRatedSpeed_Description));
-                ShowLoad();
-                return;
-            }
-
-            ClearNotification();
-            Model.LoadTorqueAtRatedSpeed = UnitConverter.FromDisplay(shown, Quantity.Torque, Model.Metric);
-            ShowLoad();
+            SetLoadValue(view.TorqueAtRatedSpeed, view.TorqueAtRatedSpeedLowerLimit, view.TorqueAtRatedSpeedUpperLimit,
+                "DataTab_LoadTorqueAtRatedSpeed_OutOfRange_Error", nameof(LoadTorqueAtRatedSpeed_Description),
+                shown => Model.LoadTorqueAtRatedSpeed = UnitConverter.FromDisplay(shown, Quantity.Torque, Model.Metric));
         }
 
         public void LoadMomentOfInertiaValueChanged()
         {
-            var upper = UnitConverter.ToDisplay(MaxLoadMomentOfInertia, Quantity.MomentOfInertia, Model.Metric);
-            if (!view.MomentOfInertia.TryParseDouble(out var shown) || shown < 0 || shown > upper)
-            {
-                RaiseFieldError("DataTab_MomentOfInertiaLoad_OutOfRange_Error", nameof(ModelPropertyDescription_MomentOfInertiaLoad));
-                ShowLoad();
-                return;
-            }
-
-            ClearNotification();
-            Model.LoadMomentOfInertia = UnitConverter.FromDisplay(shown, Quantity.MomentOfInertia, Model.Metric);
-            ShowLoad();
+            SetLoadValue(view.MomentOfInertia, 0, UnitConverter.ToDisplay(MaxLoadMomentOfInertia, Quantity.MomentOfInertia, Model.Metric),
+                "DataTab_MomentOfInertiaLoad_OutOfRange_Error", nameof(ModelPropertyDescription_MomentOfInertiaLoad),
+                shown => Model.LoadMomentOfInertia = UnitConverter.FromDisplay(shown, Quantity.MomentOfInertia, Model.Metric));
         }
 
         public void LoadMomentOfInertiaEstimatorTypeChanged()
         {
-            if (!string.IsNullOrEmpty(view.EstimationMethod) && Enum.TryParse(view.EstimationMethod, out MomentOfInertiaEstimatorType estimator)
-                && Enum.IsDefined(estimator))
+            if (Enum.TryParse(view.EstimationMethod, out MomentOfInertiaEstimatorType estimator))
             {
                 Model.EstimatorType = estimator;
             }
@@ -505,22 +337,11 @@ namespace STS_3RW.Presenter
             ShowLoad();
         }
 
-        /// <summary>
-        /// Measured starting time for the inertia estimation from a known starting time.
-        /// </summary>
         public void StartingTimeValueChanged()
         {
-            if (!view.StartingTime.TryParseDouble(out var seconds)
-                || seconds < MinMeasuredStartingTime || seconds > CalculationModel.MaxStartTimeAfterRamp)
-            {
-                RaiseFieldError("DataTab_MomentOfInertiaStartingTime_OutOfRange_Error", nameof(ModelPropertyDescription_MomentOfInertiaStartingTime));
-                ShowLoad();
-                return;
-            }
-
-            ClearNotification();
-            Model.MeasuredStartingTime = seconds;
-            ShowLoad();
+            SetLoadValue(view.StartingTime, MinMeasuredStartingTime, CalculationModel.MaxStartTimeAfterRamp,
+                "DataTab_MomentOfInertiaStartingTime_OutOfRange_Error", nameof(ModelPropertyDescription_MomentOfInertiaStartingTime),
+                seconds => Model.MeasuredStartingTime = seconds);
         }
 
         public void StartingTypeDOLChecked()
@@ -529,63 +350,26 @@ namespace STS_3RW.Presenter
             ShowLoad();
         }
 
-        /// <summary>
-        /// Shows the load section again from the model.
-        /// </summary>
         public void LoadSummaryClicked()
         {
             ShowLoad();
         }
 
-        /// <summary>
-        /// A deleted custom load leaves the list; when it is the model's load, the linear load
-        /// takes its place.
-        /// </summary>
+        /// <summary>A deleted model load gives way to the linear load.</summary>
         public void HandleLoadDelete(ItemDeleted<Load> e)
         {
-            if (e?.Item == null)
-            {
-                return;
-            }
-
+            var isModelLoad = IsModelLoad(e.Item);
             customLoads.RemoveAll(l => IsSameLoad(l, e.Item));
-            if (Model.Load != null && Model.Load.IsCustom && IsSameLoad(Model.Load, e.Item))
-            {
-                ApplyLoad(Load.PredefinedLoadTypes.Single(l => l.LoadType == LoadType.Linear));
-            }
-            else
-            {
-                ShowLoad();
-            }
+            ApplyLoad(isModelLoad ? Load.PredefinedLoadTypes.Single(l => l.LoadType == LoadType.Linear) : null);
         }
 
-        /// <summary>
-        /// An edited custom load replaces its old version in the list, and in the model when it
-        /// is the model's load.
-        /// </summary>
         public void HandleLoadUpdate(ItemUpdated<Load> e)
         {
-            if (e?.Item == null || !e.Item.IsCustom)
-            {
-                return;
-            }
-
-            var isModelLoad = Model.Load != null && Model.Load.IsCustom && IsSameLoad(Model.Load, e.Item);
+            var isModelLoad = IsModelLoad(e.Item);
             customLoads.RemoveAll(l => IsSameLoad(l, e.Item));
             RememberCustomLoad(e.Item);
-            if (isModelLoad)
-            {
-                ApplyLoad(e.Item);
-            }
-            else
-            {
-                ShowLoad();
-            }
+            ApplyLoad(isModelLoad ? e.Item : null);
         }
-
-        #endregion
-
-        #region Showing
 
         private void InitView()
         {
@@ -607,26 +391,18 @@ namespace STS_3RW.Presenter
             view.SetTextBoxProperties(v => v.StartingTime, false, StartingTimeDecimals, StartingTimeValueChanged);
         }
 
-        /// <summary>
-        /// Environment and supply in shown units; a value missing from the options (e.g. from a
-        /// project file) is added to them so it can be shown.
-        /// </summary>
         private void ShowSupply()
         {
             var metric = Model.Metric;
-            var temperature = Model.EnvironmentalCondition.GetScaledValue(e => e.Temperature).ToDisplayString(TemperatureDecimals);
-            var altitude = Model.EnvironmentalCondition.GetScaledValue(e => e.Altitude).ToDisplayString(AltitudeDecimals);
-            var frequency = Model.Supply.GetScaledValue(s => s.Frequency).ToDisplayString(FrequencyDecimals);
-            var voltage = Model.Supply.GetScaledValue(s => s.Voltage).ToDisplayString(VoltageDecimals);
-
-            view.InitTemperature(UnitConverter.Unit(Quantity.Temperature, metric), OptionsWith(SupplyOptions.Temperatures(metric), temperature));
-            view.InitAltitude(UnitConverter.Unit(Quantity.Altitude, metric), OptionsWith(SupplyOptions.Altitudes(metric), altitude));
-            view.InitFrequency(UnitConverter.Unit(Quantity.Frequency, metric), OptionsWith(SupplyOptions.Frequencies(metric), frequency));
-            view.InitVoltage(UnitConverter.Unit(Quantity.Voltage, metric), OptionsWith(SupplyOptions.Voltages(metric), voltage));
-            view.Temperature = temperature;
-            view.Altitude = altitude;
-            view.Frequency = frequency;
-            view.Voltage = voltage;
+            var site = Model.EnvironmentalCondition;
+            view.Temperature = ShowInList(view.InitTemperature, UnitConverter.Unit(Quantity.Temperature, metric),
+                SupplyOptions.Temperatures(metric), site.GetScaledValue(e => e.Temperature).ToDisplayString(SupplyDecimals));
+            view.Altitude = ShowInList(view.InitAltitude, UnitConverter.Unit(Quantity.Altitude, metric),
+                SupplyOptions.Altitudes(metric), site.GetScaledValue(e => e.Altitude).ToDisplayString(SupplyDecimals));
+            view.Frequency = ShowInList(view.InitFrequency, UnitConverter.Unit(Quantity.Frequency, metric),
+                SupplyOptions.Frequencies(metric), Model.Supply.GetScaledValue(s => s.Frequency).ToDisplayString(SupplyDecimals));
+            view.Voltage = ShowInList(view.InitVoltage, UnitConverter.Unit(Quantity.Voltage, metric),
+                SupplyOptions.Voltages(metric), Model.Supply.GetScaledValue(s => s.Voltage).ToDisplayString(SupplyDecimals));
             view.IsITNetwork = Model.Supply.IsITNetwork;
         }
 
@@ -634,6 +410,7 @@ namespace STS_3RW.Presenter
         {
             var metric = Model.Metric;
             var motor = ViewMotor;
+            var hasMotor = !motor.IsEmpty;
 
             view.IsAutoSelectionWrtRatedCurrent = IsAutoSelectionWrtRatedCurrent;
             view.NumberOfPoles = numberOfPoles.ToString();
@@ -641,36 +418,25 @@ namespace STS_3RW.Presenter
             view.RatedPower = requestedRatedPower > 0 ? PowerText(requestedRatedPower) : string.Empty;
             view.RatedCurrent = requestedRatedCurrent > 0 ? CurrentText(requestedRatedCurrent) : string.Empty;
 
-            view.ClearMotorTorqueCurve();
-            view.ClearMotorCurrentCurve();
-            if (motor.IsEmpty)
-            {
-                view.Manufacturer = string.Empty;
-                view.MotorLabel = LocalizationHelper.GetString("Motor_NoMotorSelected_Description");
-                view.ActualRatedPower = string.Empty;
-                view.ActualRatedCurrent = string.Empty;
-                view.ActualRatedTorque = string.Empty;
-                view.ActualRelBreakDownTorque = string.Empty;
-                view.ActualRelPullupTorque = string.Empty;
-                return;
-            }
-
-            view.Manufacturer = motor.Manufacturer ?? string.Empty;
-            view.MotorLabel = MotorLabel(motor);
-            view.ActualRatedPower = PowerText(motor.RatedPower);
-            view.ActualRatedCurrent = CurrentText(motor.RatedCurrent);
-            view.ActualRatedTorque = UnitConverter.ToDisplay(motor.EffectiveRatedTorque, Quantity.Torque, metric).ToDisplayString(TorqueDecimals);
-            view.ActualRelBreakDownTorque = motor.CurveType != MotorCurveType.StartingTorqueOnly && motor.RelBreakdownTorque > 0
+            view.Manufacturer = hasMotor ? motor.Manufacturer ?? string.Empty : string.Empty;
+            view.MotorLabel = hasMotor ? MotorLabel(motor) : LocalizationHelper.GetString("Motor_NoMotorSelected_Description");
+            view.ActualRatedPower = hasMotor ? PowerText(motor.RatedPower) : string.Empty;
+            view.ActualRatedCurrent = hasMotor ? CurrentText(motor.RatedCurrent) : string.Empty;
+            view.ActualRatedTorque = hasMotor
+                ? UnitConverter.ToDisplay(motor.EffectiveRatedTorque, Quantity.Torque, metric).ToDisplayString(TorqueDecimals)
+                : string.Empty;
+            view.ActualRelBreakDownTorque = hasMotor && motor.CurveType != MotorCurveType.StartingTorqueOnly && motor.RelBreakdownTorque > 0
                 ? motor.RelBreakdownTorque.ToDisplayString(RelTorqueDecimals)
                 : string.Empty;
-            view.ActualRelPullupTorque = motor.CurveType == MotorCurveType.WithPullUpAndBreakdownTorque && motor.RelPullUpTorque > 0
+            view.ActualRelPullupTorque = hasMotor && motor.CurveType == MotorCurveType.WithPullUpAndBreakdownTorque && motor.RelPullUpTorque > 0
                 ? motor.RelPullUpTorque.ToDisplayString(RelTorqueDecimals)
                 : string.Empty;
 
-            // The curves are straight lines between the characteristic points, so these points
-            // draw them exactly.
+            // The curves are straight lines between these points.
+            view.ClearMotorTorqueCurve();
+            view.ClearMotorCurrentCurve();
             var synchronousSpeed = motor.SynchronousSpeed;
-            if (synchronousSpeed > 0)
+            if (hasMotor && synchronousSpeed > 0)
             {
                 foreach (var point in motor.TorquePoints())
                 {
@@ -702,16 +468,14 @@ namespace STS_3RW.Presenter
             view.TorqueAtRatedSpeed = UnitConverter.ToDisplay(Model.LoadTorqueAtRatedSpeed, Quantity.Torque, metric).ToDisplayString(TorqueDecimals);
             view.MomentOfInertia = UnitConverter.ToDisplay(Model.LoadMomentOfInertia, Quantity.MomentOfInertia, metric).ToDisplayString(InertiaDecimals);
 
-            var limit = Model.RelStartingCurrentLimit.ToDisplayString(RelStartingCurrentLimitDecimals);
-            view.InitRelStartingCurrentLimitList(RelativeCurrentUnit, OptionsWith(SupplyOptions.RelStartingCurrentLimits(), limit));
-            view.RelStartingCurrentLimit = limit;
+            view.RelStartingCurrentLimit = ShowInList(view.InitRelStartingCurrentLimitList, RelativeCurrentUnit,
+                SupplyOptions.RelStartingCurrentLimits(), Model.RelStartingCurrentLimit.ToDisplayString(RelStartingCurrentLimitDecimals));
 
             view.EstimationMethod = Model.EstimatorType.ToString();
             view.StartingTime = Model.MeasuredStartingTime.ToDisplayString(StartingTimeDecimals);
             view.IsDOLStartingType = Model.MeasuredStartingType == StartingTimeType.DOL;
 
-            // A selection by load class needs no load data; the no-load type has none; a custom
-            // load brings its own torque.
+            // A selection by load class needs no load data; a custom load brings its own torque.
             var byLoadClass = Model.IsSimulationBasedOnLoadClass;
             var hasLoad = load.LoadType != LoadType.None;
             var byStartingTime = Model.EstimatorType == MomentOfInertiaEstimatorType.MomentOfInertiaEstimatorWithKnownStartingTime;
@@ -721,8 +485,7 @@ namespace STS_3RW.Presenter
             view.StartingTimeSectionVisible = byStartingTime;
             view.StartingTimeSectionEnabled = !byLoadClass && byStartingTime;
 
-            // In % of the torque at rated speed over % of rated speed; the view adds the 100 %
-            // reference line.
+            // In % of the torque at rated speed over % of rated speed.
             view.ClearLoadTorqueCurve();
             var isCustomCurve = load.CurveType == LoadCurveType.Custom;
             var step = isCustomCurve ? 100 / (Load.CurvePointCount - 1) : LoadChartStep;
@@ -733,43 +496,40 @@ namespace STS_3RW.Presenter
             }
         }
 
-        #endregion
-
-        #region Helpers
-
-        /// <summary>
-        /// Chooses the motor for a requested rating; without a motor large enough the request is
-        /// refused and the previous one shown again.
-        /// </summary>
-        private void SelectByRating(double ratedValue, bool isRatedCurrent)
+        private void SetLoadValue(string text, double lower, double upper, string messageId, string fieldId, Action<double> apply)
         {
-            var motor = FindMotor(ratedValue, isRatedCurrent);
+            if (text.TryParseDouble(out var shown) && shown >= lower && shown <= upper)
+            {
+                ClearNotification();
+                apply(shown);
+            }
+            else
+            {
+                RaiseFieldError(messageId, fieldId);
+            }
+
+            ShowLoad();
+        }
+
+        /// <summary>Without a motor large enough the request is refused and the previous one shown again.</summary>
+        private void RatingValueChanged(string text, Quantity quantity, bool isRatedCurrent, string outOfRangeMessageId)
+        {
+            var ratedValue = text.TryParseDouble(out var shown) && shown > 0 ? UnitConverter.FromDisplay(shown, quantity, Model.Metric) : 0;
+            var motor = ratedValue > 0 ? FindMotor(ratedValue, isRatedCurrent) : null;
             if (motor == null)
             {
-                RaiseFieldError("DataTab_NoSuitableMotor_Error", isRatedCurrent ? nameof(RatedCurrent_Description) : nameof(RatedPower_Description));
+                RaiseFieldError(ratedValue > 0 ? "DataTab_NoSuitableMotor_Error" : outOfRangeMessageId, RatingFieldId(isRatedCurrent));
                 ShowMotor();
                 return;
             }
 
             ClearNotification();
-            if (isRatedCurrent)
-            {
-                requestedRatedCurrent = ratedValue;
-                requestedRatedPower = motor.RatedPower;
-            }
-            else
-            {
-                requestedRatedPower = ratedValue;
-                requestedRatedCurrent = motor.RatedCurrent;
-            }
-
+            requestedRatedPower = isRatedCurrent ? motor.RatedPower : ratedValue;
+            requestedRatedCurrent = isRatedCurrent ? ratedValue : motor.RatedCurrent;
             ApplyMotor(motor);
         }
 
-        /// <summary>
-        /// After a change of supply, poles or the motor repository: the motor for the requested
-        /// rating, or none (with a notice) when there is no such motor.
-        /// </summary>
+        /// <summary>The motor for the requested rating, or none (with a notice).</summary>
         private void SelectAgain()
         {
             var requested = RequestedValue();
@@ -782,7 +542,7 @@ namespace STS_3RW.Presenter
 
             if (!ViewMotor.IsEmpty || requested > 0)
             {
-                RaiseFieldError("DataTab_NoSuitableMotor_Error", IsAutoSelectionWrtRatedCurrent ? nameof(RatedCurrent_Description) : nameof(RatedPower_Description));
+                RaiseFieldError("DataTab_NoSuitableMotor_Error", RatingFieldId(IsAutoSelectionWrtRatedCurrent));
             }
 
             ApplyMotor(null);
@@ -791,25 +551,22 @@ namespace STS_3RW.Presenter
         private Motor FindMotor(double ratedValue, bool isRatedCurrent)
         {
             Motor found = null;
-            controller.Execute(new SelectMotorAutomaticCommandData(Model, ratedValue, isRatedCurrent, motor => found = motor)
-            {
-                NumberOfPoles = numberOfPoles
-            });
+            controller.Execute(new SelectMotorAutomaticCommandData(Model, ratedValue, isRatedCurrent, motor => found = motor) { NumberOfPoles = numberOfPoles });
             return found;
         }
 
-        /// <summary>
-        /// Makes a copy of the motor (null = none) the tab's and the model's motor with the chosen
-        /// service factor, and tells the others.
-        /// </summary>
+        private void ApplyRequestedMotor(Motor motor)
+        {
+            requestedRatedPower = motor.RatedPower;
+            requestedRatedCurrent = motor.RatedCurrent;
+            ApplyMotor(motor);
+        }
+
+        /// <summary>Makes a copy of the motor (null = none) the tab's and the model's motor.</summary>
         private void ApplyMotor(Motor motor)
         {
-            Motor chosen;
-            if (motor == null || motor.IsEmpty)
-            {
-                chosen = Placeholder();
-            }
-            else
+            var chosen = Placeholder();
+            if (motor != null && !motor.IsEmpty)
             {
                 chosen = motor.Clone();
                 chosen.Metric = Model.Metric;
@@ -828,11 +585,15 @@ namespace STS_3RW.Presenter
             ShowLoad();
         }
 
-        /// <summary>
-        /// Makes a copy of the load in the model's units the model's load and tells the others.
-        /// </summary>
+        /// <summary>Makes a copy of the load the model's load; null only shows the load.</summary>
         private void ApplyLoad(Load load)
         {
+            if (load == null)
+            {
+                ShowLoad();
+                return;
+            }
+
             var chosen = new Load(load, false);
             chosen.ChangeMetric(Model.Metric);
             Model.SetLoad(chosen);
@@ -842,16 +603,15 @@ namespace STS_3RW.Presenter
 
         private void RememberCustomLoad(Load load)
         {
-            if (load != null && load.IsCustom && !customLoads.Any(l => IsSameLoad(l, load)))
+            if (load.IsCustom && !customLoads.Any(l => IsSameLoad(l, load)))
             {
                 customLoads.Add(new Load(load, false));
             }
         }
 
-        private IEnumerable<Load> LoadCandidates()
-        {
-            return Load.PredefinedLoadTypes.Concat(customLoads);
-        }
+        private IEnumerable<Load> LoadCandidates() => Load.PredefinedLoadTypes.Concat(customLoads);
+
+        private bool IsModelLoad(Load load) => Model.Load.IsCustom && IsSameLoad(Model.Load, load);
 
         private static bool IsSameLoad(Load a, Load b)
         {
@@ -864,19 +624,15 @@ namespace STS_3RW.Presenter
                 && (ViewMotor.Id == motor.Id || (!string.IsNullOrEmpty(motor.OrderNo) && motor.OrderNo == ViewMotor.OrderNo));
         }
 
-        private double RequestedValue()
-        {
-            return IsAutoSelectionWrtRatedCurrent ? requestedRatedCurrent : requestedRatedPower;
-        }
+        private double RequestedValue() => IsAutoSelectionWrtRatedCurrent ? requestedRatedCurrent : requestedRatedPower;
 
-        /// <summary>
-        /// The empty motor with the chosen poles and service factor, for the model's supply.
-        /// </summary>
+        private static string RatingFieldId(bool isRatedCurrent) => isRatedCurrent ? nameof(RatedCurrent_Description) : nameof(RatedPower_Description);
+
         private Motor Placeholder()
         {
             var motor = Motor.EmptyMotor(Model.Metric);
-            motor.NumberOfPoles = numberOfPoles > 0 ? numberOfPoles : DefaultNumberOfPoles;
-            motor.ServiceFactor = serviceFactor > 0 ? serviceFactor : 1.0;
+            motor.NumberOfPoles = numberOfPoles;
+            motor.ServiceFactor = serviceFactor;
             motor.Voltage = Model.Supply.Voltage;
             motor.Frequency = Model.Supply.Frequency;
             return motor;
@@ -890,14 +646,11 @@ namespace STS_3RW.Presenter
             }
         }
 
-        /// <summary>
-        /// Upper limit of the load torque at rated speed in Nm: the motor's breakdown torque, as
-        /// a larger load torque stops the motor at any speed.
-        /// </summary>
+        /// <summary>The motor's breakdown torque: a larger load torque stops the motor at any speed.</summary>
         private double LoadTorqueLimit()
         {
             var motor = Model.Motor;
-            if (motor == null || motor.IsEmpty || motor.EffectiveRatedTorque <= 0)
+            if (motor.IsEmpty || motor.EffectiveRatedTorque <= 0)
             {
                 return MaxLoadTorque;
             }
@@ -911,22 +664,11 @@ namespace STS_3RW.Presenter
             return UnitConverter.ToDisplay(kilowatt, Quantity.Power, Model.Metric).ToDisplayString(PowerDecimals);
         }
 
-        private static string CurrentText(double ampere)
-        {
-            return ampere.ToDisplayString(CurrentDecimalDigits(ampere));
-        }
+        private static string CurrentText(double ampere) => ampere.ToDisplayString(CurrentDecimalDigits(ampere));
 
-        /// <summary>
-        /// Decimal digits of a rated current: small currents need more of them.
-        /// </summary>
         private static int CurrentDecimalDigits(double ampere)
         {
-            if (ampere < 10)
-            {
-                return CurrentDecimals;
-            }
-
-            return ampere < 100 ? 1 : 0;
+            return ampere < 10 ? CurrentDecimals : ampere < 100 ? 1 : 0;
         }
 
         private static string MotorLabel(Motor motor)
@@ -935,22 +677,22 @@ namespace STS_3RW.Presenter
             return string.IsNullOrEmpty(label) ? LocalizationHelper.GetString("Motor_CustomMotor_Description") : label;
         }
 
-        private static IEnumerable<KeyValuePair<string, string>> OptionsWith(IEnumerable<KeyValuePair<string, string>> options, string key)
+        /// <summary>Adds the value to the options when they lack it (e.g. from a project file).</summary>
+        private static string ShowInList(Action<string, IEnumerable<KeyValuePair<string, string>>> init, string unit, IEnumerable<KeyValuePair<string, string>> options, string value)
         {
             var list = options.ToList();
-            if (!list.Any(o => o.Key == key))
+            if (!list.Any(o => o.Key == value))
             {
-                list.Add(new KeyValuePair<string, string>(key, key));
+                list.Add(new KeyValuePair<string, string>(value, value));
             }
 
-            return list;
+            init(unit, list);
+            return value;
         }
 
         private void RaiseFieldError(string messageId, string fieldId)
         {
             RaiseNotification(new NotificationMessage(NotificationType.Error, LocalizationHelper.GetString(messageId), fieldId));
         }
-
-        #endregion
     }
 }

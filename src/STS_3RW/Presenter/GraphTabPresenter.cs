@@ -9,33 +9,20 @@ using STS_3RW.ViewAbstraction;
 namespace STS_3RW.Presenter
 {
     /// <summary>
-    /// Presenter of the graph tab: the soft starter's application parameters (starting voltage,
-    /// ramp time, current limiting, starting torque, real starting time) and the charts of the
-    /// soft start against the direct-on-line start. Inputs go into the calculation model; after
-    /// each calculation StsEngine calls RefreshView, which shows the results and reports a start
-    /// that is not possible. Relative currents and torques are factors of the motor's rated
-    /// values, the starting voltage is in percent of the supply voltage.
+    /// Presenter of the graph tab: application parameters and the charts of soft start against
+    /// direct-on-line start. Relative currents and torques are factors of the motor's rated values.
     /// </summary>
     public class GraphTabPresenter : PresenterBase, IVisitablePresenter
     {
-        /// <summary>Limits of the starting voltage in percent of the supply voltage.</summary>
-        public const double MinStartingVoltagePercent = 10;
-        public const double MaxStartingVoltagePercent = 100;
+        private const double MinStartingVoltagePercent = 10;
+        private const double MaxStartingVoltagePercent = 100;
+        private const double MinRampTime = 0;
+        private const double MaxRampTime = 360;
+        private const double MinRelCurrentLimit = 1;
 
-        /// <summary>Limits of the ramp time in s.</summary>
-        public const double MinRampTime = 0;
-        public const double MaxRampTime = 360;
+        /// <summary>Without a motor; with one, its starting current factor, as a higher limit cannot act.</summary>
+        private const double MaxRelCurrentLimit = 10;
 
-        /// <summary>Lowest current limit as a factor of the motor's rated current.</summary>
-        public const double MinRelCurrentLimit = 1;
-
-        /// <summary>
-        /// Highest current limit while no motor is chosen; with a motor it is the motor's own
-        /// starting current factor, since a higher limit cannot act.
-        /// </summary>
-        public const double MaxRelCurrentLimit = 10;
-
-        /// <summary>Most points drawn per chart series.</summary>
         private const int MaxChartPoints = 100;
 
         private const int StartingVoltageDecimals = 0;
@@ -49,19 +36,17 @@ namespace STS_3RW.Presenter
 
         public GraphTabPresenter(IGraphTabControl view, CalculationModel model)
         {
-            ArgumentHelper.IsArgumentNull(view);
-            ArgumentHelper.IsArgumentNull(model);
-
             this.view = view;
             Model = model;
 
             view.Presenter = this;
 
-            view.SetAbsStartingCurrentUnit(UnitConverter.Unit(Quantity.Current, model.Metric));
-            view.SetStartingTimeUnit(UnitConverter.Unit(Quantity.Time, model.Metric));
-            view.SetRealStartingTimeUnit(UnitConverter.Unit(Quantity.Time, model.Metric));
-            view.SetStartingVoltageUnit(UnitConverter.Unit(Quantity.Percent, model.Metric));
-            view.SetAbsStartingTorqueUnit(UnitConverter.Unit(Quantity.Torque, model.Metric));
+            var metric = model.Metric;
+            view.SetAbsStartingCurrentUnit(UnitConverter.Unit(Quantity.Current, metric));
+            view.SetStartingTimeUnit(UnitConverter.Unit(Quantity.Time, metric));
+            view.SetRealStartingTimeUnit(UnitConverter.Unit(Quantity.Time, metric));
+            view.SetStartingVoltageUnit(UnitConverter.Unit(Quantity.Percent, metric));
+            view.SetAbsStartingTorqueUnit(UnitConverter.Unit(Quantity.Torque, metric));
 
             view.StartingVoltageLowerLimit = MinStartingVoltagePercent;
             view.StartingVoltageUpperLimit = MaxStartingVoltagePercent;
@@ -95,18 +80,14 @@ namespace STS_3RW.Presenter
 
         public string ApplicationParameters_AbsoluteStartingTorque_Description => LocalizationHelper.GetString("ApplicationParameters_AbsoluteStartingTorque_Description");
 
-        private bool HasMotor => Model.Motor != null && !Model.Motor.IsEmpty && Model.Motor.RatedCurrent > 0;
+        private bool HasMotor => !Model.Motor.IsEmpty && Model.Motor.RatedCurrent > 0;
 
         public void Accept(IPresenterVisitor visitor)
         {
-            ArgumentHelper.IsArgumentNull(visitor);
             visitor.Visit(this);
         }
 
-        /// <summary>
-        /// Shows the parameters and results of the last calculation, redraws both charts and
-        /// reports what the calculation found (e.g. a stalling start).
-        /// </summary>
+        /// <summary>Called by StsEngine after each calculation.</summary>
         public void RefreshView()
         {
             ShowParameters();
@@ -114,9 +95,6 @@ namespace STS_3RW.Presenter
             ReportSimulationMessages();
         }
 
-        /// <summary>
-        /// Shows the application parameters again from the model.
-        /// </summary>
         public void ApplicationParametersSummaryClicked()
         {
             ShowParameters();
@@ -130,119 +108,80 @@ namespace STS_3RW.Presenter
 
         public void StartingVoltageValueChanged()
         {
-            if (!view.StartingVoltage.TryParseDouble(out var percent)
-                || percent < view.StartingVoltageLowerLimit || percent > view.StartingVoltageUpperLimit)
-            {
-                RaiseFieldError("GraphTab_StartingVoltage_OutOfRange_Error", nameof(ApplicationParameters_StartingVoltage_Description));
-                ShowParameters();
-                return;
-            }
-
-            ClearNotification();
-            Model.StartingVoltage = UnitConverter.FromDisplay(percent, Quantity.Percent, Model.Metric);
-            ShowParameters();
+            var valid = view.StartingVoltage.TryParseDouble(out var percent) && percent >= MinStartingVoltagePercent && percent <= MaxStartingVoltagePercent;
+            SetParameter(valid, "GraphTab_StartingVoltage_OutOfRange_Error", nameof(ApplicationParameters_StartingVoltage_Description),
+                () => Model.StartingVoltage = UnitConverter.FromDisplay(percent, Quantity.Percent, Model.Metric));
         }
 
-        /// <summary>
-        /// The ramp time.
-        /// </summary>
+        /// <summary>The ramp time.</summary>
         public void StartingTimeValueChanged()
         {
-            if (!view.StartingTime.TryParseDouble(out var seconds)
-                || seconds < view.StartingTimeLowerLimit || seconds > view.StartingTimeUpperLimit)
-            {
-                RaiseFieldError("GraphTab_StartingTime_OutOfRange_Error", nameof(ApplicationParameters_StartingTime_Description));
-                ShowParameters();
-                return;
-            }
-
-            ClearNotification();
-            Model.RampTime = seconds;
-            ShowParameters();
+            var valid = view.StartingTime.TryParseDouble(out var seconds) && seconds >= MinRampTime && seconds <= MaxRampTime;
+            SetParameter(valid, "GraphTab_StartingTime_OutOfRange_Error", nameof(ApplicationParameters_StartingTime_Description),
+                () => Model.RampTime = seconds);
         }
 
-        /// <summary>
-        /// Sets the ramp time so the soft start takes the given time.
-        /// </summary>
+        /// <summary>Sets the ramp time so the soft start takes the given time.</summary>
         public void RealStartingTimeValueChanged()
         {
-            if (!HasMotor || !view.RealStartingTime.TryParseDouble(out var seconds) || seconds <= 0 || seconds > MaxRampTime)
-            {
-                RaiseFieldError("GraphTab_RealStartingTime_OutOfRange_Error", nameof(ApplicationParameters_RealStartingTime_Description));
-                ShowParameters();
-                return;
-            }
-
-            ClearNotification();
-            Model.SetRealStartingTime(seconds);
-            ShowParameters();
+            var valid = view.RealStartingTime.TryParseDouble(out var seconds) && HasMotor && seconds > 0 && seconds <= MaxRampTime;
+            SetParameter(valid, "GraphTab_RealStartingTime_OutOfRange_Error", nameof(ApplicationParameters_RealStartingTime_Description),
+                () => Model.SetRealStartingTime(seconds));
         }
 
         public void RelativeStartingCurrentValueChanged()
         {
-            if (!view.RelStartingCurrent.TryParseDouble(out var factor)
-                || factor < view.RelStartingCurrentLowerLimit || factor > view.RelStartingCurrentUpperLimit)
-            {
-                RaiseFieldError("GraphTab_RelativeStartingCurrent_OutOfRange_Error", nameof(ModelPropertyDescription_RelativeStartingCurrent));
-                ShowParameters();
-                return;
-            }
-
-            ClearNotification();
-            Model.CurrentLimit = factor;
-            ShowParameters();
+            var valid = view.RelStartingCurrent.TryParseDouble(out var factor) && IsCurrentLimitInRange(factor);
+            SetParameter(valid, "GraphTab_RelativeStartingCurrent_OutOfRange_Error", nameof(ModelPropertyDescription_RelativeStartingCurrent),
+                () => Model.CurrentLimit = factor);
         }
 
         public void AbsoluteStartingCurrentValueChanged()
         {
-            var ratedCurrent = HasMotor ? Model.Motor.RatedCurrent : 0;
-            var factor = 0.0;
-            if (ratedCurrent <= 0 || !view.AbsStartingCurrent.TryParseDouble(out var ampere)
-                || (factor = ampere / ratedCurrent) < view.RelStartingCurrentLowerLimit || factor > view.RelStartingCurrentUpperLimit)
-            {
-                RaiseFieldError("GraphTab_AbsoluteStartingCurrent_OutOfRange_Error", nameof(ModelPropertyDescription_AbsoluteStartingCurrentLimit));
-                ShowParameters();
-                return;
-            }
-
-            ClearNotification();
-            Model.CurrentLimit = factor;
-            ShowParameters();
+            var valid = view.AbsStartingCurrent.TryParseDouble(out var ampere) && HasMotor && IsCurrentLimitInRange(ampere / Model.Motor.RatedCurrent);
+            SetParameter(valid, "GraphTab_AbsoluteStartingCurrent_OutOfRange_Error", nameof(ModelPropertyDescription_AbsoluteStartingCurrentLimit),
+                () => Model.CurrentLimit = ampere / Model.Motor.RatedCurrent);
         }
 
         public void RelativeStartingTorqueValueChanged()
         {
-            if (!view.RelStartingTorque.TryParseDouble(out var factor) || !SetStartingTorque(factor))
-            {
-                RaiseFieldError("GraphTab_RelativeStartingTorque_OutOfRange_Error", nameof(ApplicationParameters_RelativeStartingTorque_Description));
-                ShowParameters();
-                return;
-            }
-
-            ClearNotification();
-            ShowParameters();
+            var valid = view.RelStartingTorque.TryParseDouble(out var factor) && IsStartingTorqueReachable(factor);
+            SetParameter(valid, "GraphTab_RelativeStartingTorque_OutOfRange_Error", nameof(ApplicationParameters_RelativeStartingTorque_Description),
+                () => Model.RelStartingTorque = factor);
         }
 
         public void AbsoluteStartingTorqueValueChanged()
         {
             var ratedTorque = HasMotor ? Model.Motor.EffectiveRatedTorque : 0;
-            if (ratedTorque <= 0 || !view.AbsStartingTorque.TryParseDouble(out var shown)
-                || !SetStartingTorque(UnitConverter.FromDisplay(shown, Quantity.Torque, Model.Metric) / ratedTorque))
+            var factor = view.AbsStartingTorque.TryParseDouble(out var shown) && ratedTorque > 0
+                ? UnitConverter.FromDisplay(shown, Quantity.Torque, Model.Metric) / ratedTorque
+                : 0;
+            SetParameter(IsStartingTorqueReachable(factor), "GraphTab_AbsoluteStartingTorque_OutOfRange_Error", nameof(ApplicationParameters_AbsoluteStartingTorque_Description),
+                () => Model.RelStartingTorque = factor);
+        }
+
+        private void SetParameter(bool isValid, string messageId, string fieldId, Action apply)
+        {
+            if (isValid)
             {
-                RaiseFieldError("GraphTab_AbsoluteStartingTorque_OutOfRange_Error", nameof(ApplicationParameters_AbsoluteStartingTorque_Description));
-                ShowParameters();
-                return;
+                ClearNotification();
+                apply();
+            }
+            else
+            {
+                RaiseFieldError(messageId, fieldId);
             }
 
-            ClearNotification();
             ShowParameters();
         }
 
-        /// <summary>
-        /// Sets the starting voltage that gives the relative starting torque, when that voltage is
-        /// within the field's limits.
-        /// </summary>
-        private bool SetStartingTorque(double relTorque)
+        private bool IsCurrentLimitInRange(double factor)
+        {
+            return factor >= view.RelStartingCurrentLowerLimit && factor <= view.RelStartingCurrentUpperLimit;
+        }
+
+        /// <summary>True when the starting voltage giving this torque is within its limits.</summary>
+        private bool IsStartingTorqueReachable(double relTorque)
         {
             var motorStartingTorque = HasMotor ? Model.Motor.RelStartingTorque : 0;
             if (motorStartingTorque <= 0 || relTorque <= 0)
@@ -251,13 +190,7 @@ namespace STS_3RW.Presenter
             }
 
             var percent = UnitConverter.ToDisplay(Math.Sqrt(relTorque / motorStartingTorque), Quantity.Percent, Model.Metric);
-            if (percent < view.StartingVoltageLowerLimit - 1e-9 || percent > view.StartingVoltageUpperLimit + 1e-9)
-            {
-                return false;
-            }
-
-            Model.RelStartingTorque = relTorque;
-            return true;
+            return percent >= MinStartingVoltagePercent - 1e-9 && percent <= MaxStartingVoltagePercent + 1e-9;
         }
 
         private void ShowParameters()
@@ -289,49 +222,29 @@ namespace STS_3RW.Presenter
             view.SetRealStartingTimeEnability(!hasMotor);
         }
 
-        /// <summary>
-        /// Torque (soft start, direct on line, load) and current (soft start, direct on line)
-        /// over speed in rpm, in shown units.
-        /// </summary>
         private void DrawCharts()
         {
-            var metric = Model.Metric;
-
             view.ClearTorqueOverSpeedCurve();
-            foreach (var point in Thin(Model.SoftStartCurve))
-            {
-                view.AddDataPointToSeriesSOSTTorqueOverSpeed(point.Speed, UnitConverter.ToDisplay(point.Torque, Quantity.Torque, metric), false, false);
-            }
-
-            foreach (var point in Thin(Model.DolCurve))
-            {
-                view.AddDataPointToSeriesDOLTorqueOverSpeed(point.Speed, UnitConverter.ToDisplay(point.Torque, Quantity.Torque, metric), false, false);
-            }
-
-            foreach (var point in Thin(Model.LoadCurve))
-            {
-                view.AddDataPointToSeriesLoadTorqueOverSpeed(point.Speed, UnitConverter.ToDisplay(point.Torque, Quantity.Torque, metric), false, false);
-            }
-
+            Draw(Model.SoftStartCurve, view.AddDataPointToSeriesSOSTTorqueOverSpeed, true);
+            Draw(Model.DolCurve, view.AddDataPointToSeriesDOLTorqueOverSpeed, true);
+            Draw(Model.LoadCurve, view.AddDataPointToSeriesLoadTorqueOverSpeed, true);
             view.ClearCurrentOverSpeedCurve();
-            foreach (var point in Thin(Model.SoftStartCurve))
-            {
-                view.AddDataPointToSeriesSOSTCurrentOverSpeed(point.Speed, point.Current, false, false);
-            }
+            Draw(Model.SoftStartCurve, view.AddDataPointToSeriesSOSTCurrentOverSpeed, false);
+            Draw(Model.DolCurve, view.AddDataPointToSeriesDOLCurrentOverSpeed, false);
+        }
 
-            foreach (var point in Thin(Model.DolCurve))
+        private void Draw(IReadOnlyList<SimulationPoint> curve, Action<double, double, bool, bool, string> addPoint, bool isTorque)
+        {
+            foreach (var point in Thin(curve))
             {
-                view.AddDataPointToSeriesDOLCurrentOverSpeed(point.Speed, point.Current, false, false);
+                addPoint(point.Speed, isTorque ? UnitConverter.ToDisplay(point.Torque, Quantity.Torque, Model.Metric) : point.Current, false, false, string.Empty);
             }
         }
 
-        /// <summary>
-        /// Raises the most severe message of the last calculation on the real starting time field,
-        /// or drops a pending one when the calculation found nothing.
-        /// </summary>
+        /// <summary>The most severe message of the last calculation, by default on the real starting time.</summary>
         private void ReportSimulationMessages()
         {
-            var message = Model.Messages?.OrderBy(m => m.Type).FirstOrDefault();
+            var message = Model.Messages.OrderBy(m => m.Type).FirstOrDefault();
             if (message == null)
             {
                 ClearNotification();
@@ -343,26 +256,11 @@ namespace STS_3RW.Presenter
                 message.NotificationId));
         }
 
-        /// <summary>
-        /// At most MaxChartPoints points of a curve, evenly taken, always with its last point.
-        /// </summary>
+        /// <summary>At most MaxChartPoints points, evenly taken, always with the last one.</summary>
         private static IEnumerable<SimulationPoint> Thin(IReadOnlyList<SimulationPoint> curve)
         {
-            if (curve == null || curve.Count == 0)
-            {
-                yield break;
-            }
-
-            var step = (curve.Count + MaxChartPoints - 1) / MaxChartPoints;
-            for (var i = 0; i < curve.Count; i += step)
-            {
-                yield return curve[i];
-            }
-
-            if ((curve.Count - 1) % step != 0)
-            {
-                yield return curve[curve.Count - 1];
-            }
+            var step = Math.Max(1, (curve.Count + MaxChartPoints - 1) / MaxChartPoints);
+            return curve.Where((point, i) => i % step == 0 || i == curve.Count - 1);
         }
 
         private void RaiseFieldError(string messageId, string fieldId)

@@ -13,10 +13,9 @@ namespace STS_3RW.Presenter
 {
     /// <summary>
     /// Drives the load selection form: lists the custom loads and hands the load picked with OK to
-    /// the caller. Creating, copying and editing go to the load data form through
-    /// CreateItemCommandData; deleting and importing are done from here.
+    /// the caller.
     /// </summary>
-    public class LoadSelectionFormPresenter : PresenterBase
+    public class LoadSelectionFormPresenter : FormPresenter
     {
         private readonly ILoadSelectionForm view;
         private readonly ICustomLoadRepository repository;
@@ -25,31 +24,24 @@ namespace STS_3RW.Presenter
         private List<Load> listedLoads = new List<Load>();
         private Action<Load> loadSelected;
         private MetricSystem metric = MetricSystem.SI;
-        private bool isOpen;
 
         public LoadSelectionFormPresenter(ILoadSelectionForm view, ICustomLoadRepository repository, IApplicationController controller)
+            : base(view.Run, view.CloseForm)
         {
-            ArgumentHelper.IsArgumentNull(view);
             this.view = view;
             this.repository = repository;
             this.controller = controller;
 
             // Builds the view's elements, which StsEngine registers right after construction.
             view.Presenter = this;
-
-            // The view builds its OK element with the value false, which the host reads as
-            // "shown"; one open-and-close pair gives it the closed state before the first Open.
-            _ = view.Run();
-            view.CloseForm();
+            MarkClosed();
         }
 
         /// <summary>
-        /// Opens the form with the current load picked when it is a custom one; the load chosen
-        /// with OK goes to data.LoadSelected.
+        /// Opens the form with the current load picked when it is a custom one.
         /// </summary>
         public void Open(SelectLoadCommandData data)
         {
-            ArgumentHelper.IsArgumentNull(data);
             loadSelected = data.LoadSelected;
             metric = data.Metric;
             view.InsertUnitsIntoDataGridViewHeaders(
@@ -57,131 +49,15 @@ namespace STS_3RW.Presenter
                 UnitConverter.Unit(Quantity.Speed, metric),
                 UnitConverter.Unit(Quantity.Torque, metric),
                 UnitConverter.Unit(Quantity.MomentOfInertia, metric));
+            RefreshLoads(data.Current?.IsCustom == true ? data.Current.Designation : null);
 
-            var current = data.Current;
-            RefreshLoads(current != null && current.IsCustom ? current.Designation : null);
-
-            isOpen = true;
-            // Not awaited: the form stays open until OK or Cancel closes it.
-            _ = view.Run();
+            Run();
         }
 
         /// <summary>
         /// Copy, edit and delete need a picked load.
         /// </summary>
         public void LoadSelectionChanged()
-        {
-            UpdateButtons();
-        }
-
-        /// <summary>
-        /// Hands the picked load to the caller and closes the form; without a pick the form stays
-        /// open with a notice.
-        /// </summary>
-        public void OkButtonClicked()
-        {
-            var load = SelectedLoad();
-            if (load == null)
-            {
-                RaiseNotification(new NotificationMessage(NotificationType.Error, LocalizationHelper.GetString("Error_NoSuitableCustomLoad")));
-                KeepOpen();
-                return;
-            }
-
-            Close();
-            loadSelected?.Invoke(new Load(load, false));
-        }
-
-        public void CancelButtonClicked()
-        {
-            Close();
-        }
-
-        public void CreateNewButtonClicked()
-        {
-            if (!CanChangeCustomLoads())
-            {
-                return;
-            }
-
-            var template = new Load { Metric = metric };
-            controller.Execute(new CreateItemCommandData<Load>(template, LoadSaved));
-        }
-
-        public void CreateCopyButtonClicked()
-        {
-            var load = SelectedLoad();
-            if (load == null || !CanChangeCustomLoads())
-            {
-                return;
-            }
-
-            controller.Execute(new CreateItemCommandData<Load>(new Load(load, false), LoadSaved));
-        }
-
-        public void EditButtonClicked()
-        {
-            var load = SelectedLoad();
-            if (load == null || !CanChangeCustomLoads())
-            {
-                return;
-            }
-
-            controller.Execute(new CreateItemCommandData<Load>(new Load(load, false), LoadSaved, true));
-        }
-
-        /// <summary>
-        /// Asks first, then removes the picked load and tells the data tab (ItemDeleted).
-        /// </summary>
-        public void DeleteButtonClicked()
-        {
-            var load = SelectedLoad();
-            if (load == null || !CanChangeCustomLoads())
-            {
-                return;
-            }
-
-            view.AskYesOrNo(
-                LocalizationHelper.GetString("DeleteButton_Description"),
-                LocalizationHelper.GetString("LoadSelection_DeleteLoad_Question"),
-                () => DeleteLoad(load));
-        }
-
-        public void ImportButtonClicked()
-        {
-            if (!CanChangeCustomLoads())
-            {
-                return;
-            }
-
-            controller.Execute(new ImportLoadTemplateCommandData(view, metric, () => RefreshLoads(SelectedDesignation())));
-        }
-
-        private void DeleteLoad(Load load)
-        {
-            repository.Delete(load.Designation);
-            EventAggregator.Instance.Publish(new ItemDeleted<Load>(load));
-            RefreshLoads(null);
-        }
-
-        private void LoadSaved(Load load)
-        {
-            if (load != null)
-            {
-                RefreshLoads(load.Designation);
-            }
-        }
-
-        private void RefreshLoads(string designationToSelect)
-        {
-            listedLoads = repository == null ? new List<Load>() : repository.GetLoads(metric).ToList();
-            view.SetLoads(listedLoads.Select(l => new ViewLoad(l)).ToList());
-            var match = listedLoads.FirstOrDefault(l => SameDesignation(l.Designation, designationToSelect));
-            view.SelectedCustomLoads = match == null ? Enumerable.Empty<string>() : new[] { match.Designation };
-            UpdateButtons();
-        }
-
-        private void UpdateButtons()
         {
             var canChange = repository != null && !repository.IsReadOnly;
             var hasPick = SelectedLoad() != null;
@@ -192,26 +68,105 @@ namespace STS_3RW.Presenter
             view.DeleteEnabled = canChange && hasPick;
         }
 
+        public void OkButtonClicked()
+        {
+            var load = SelectedLoad();
+            if (load == null)
+            {
+                RaiseNotification(new NotificationMessage(NotificationType.Error, LocalizationHelper.GetString("Error_NoSuitableCustomLoad")));
+                if (IsOpen)
+                {
+                    Run();
+                }
+
+                return;
+            }
+
+            CancelButtonClicked();
+            loadSelected?.Invoke(new Load(load, false));
+        }
+
+        public void CreateNewButtonClicked()
+        {
+            if (CanChangeCustomLoads())
+            {
+                controller.Execute(new CreateItemCommandData<Load>(new Load { Metric = metric }, LoadSaved));
+            }
+        }
+
+        public void CreateCopyButtonClicked()
+        {
+            var load = SelectedLoad();
+            if (load != null && CanChangeCustomLoads())
+            {
+                controller.Execute(new CreateItemCommandData<Load>(new Load(load, false), LoadSaved));
+            }
+        }
+
+        public void EditButtonClicked()
+        {
+            var load = SelectedLoad();
+            if (load != null && CanChangeCustomLoads())
+            {
+                controller.Execute(new CreateItemCommandData<Load>(new Load(load, false), LoadSaved, true));
+            }
+        }
+
+        /// <summary>
+        /// Asks first; the data tab learns of the deletion through ItemDeleted.
+        /// </summary>
+        public void DeleteButtonClicked()
+        {
+            var load = SelectedLoad();
+            if (load != null && CanChangeCustomLoads())
+            {
+                view.AskYesOrNo(
+                    LocalizationHelper.GetString("DeleteButton_Description"),
+                    LocalizationHelper.GetString("LoadSelection_DeleteLoad_Question"),
+                    () =>
+                    {
+                        repository.Delete(load.Designation);
+                        EventAggregator.Instance.Publish(new ItemDeleted<Load>(load));
+                        RefreshLoads(null);
+                    });
+            }
+        }
+
+        public void ImportButtonClicked()
+        {
+            if (CanChangeCustomLoads())
+            {
+                controller.Execute(new ImportLoadTemplateCommandData(view, metric, () => RefreshLoads(SelectedDesignation())));
+            }
+        }
+
+        private void LoadSaved(Load load)
+        {
+            RefreshLoads(load.Designation);
+        }
+
+        private void RefreshLoads(string designationToSelect)
+        {
+            listedLoads = repository == null ? new List<Load>() : repository.GetLoads(metric).ToList();
+            view.SetLoads(listedLoads.Select(l => new ViewLoad(l)).ToList());
+            var match = Find(designationToSelect);
+            view.SelectedCustomLoads = match == null ? Enumerable.Empty<string>() : new[] { match.Designation };
+            LoadSelectionChanged();
+        }
+
         private bool CanChangeCustomLoads()
         {
-            if (repository == null)
-            {
-                return false;
-            }
-
-            if (repository.IsReadOnly)
+            if (repository?.IsReadOnly == true)
             {
                 RaiseNotification(new NotificationMessage(NotificationType.Error, LocalizationHelper.GetString("CustomLoadRepository_ReadOnly_Error")));
-                return false;
             }
 
-            return true;
+            return repository?.IsReadOnly == false;
         }
 
         private Load SelectedLoad()
         {
-            var designation = SelectedDesignation();
-            return string.IsNullOrEmpty(designation) ? null : listedLoads.FirstOrDefault(l => SameDesignation(l.Designation, designation));
+            return Find(SelectedDesignation());
         }
 
         private string SelectedDesignation()
@@ -219,32 +174,9 @@ namespace STS_3RW.Presenter
             return view.SelectedCustomLoads?.FirstOrDefault();
         }
 
-        private static bool SameDesignation(string a, string b)
+        private Load Find(string designation)
         {
-            return a != null && b != null && string.Equals(a.Trim(), b.Trim(), StringComparison.OrdinalIgnoreCase);
-        }
-
-        /// <summary>
-        /// The OK click has already set the OK element's value to true, which the host reads as
-        /// "closed"; running the form again marks it open.
-        /// </summary>
-        private void KeepOpen()
-        {
-            if (isOpen)
-            {
-                _ = view.Run();
-            }
-        }
-
-        private void Close()
-        {
-            if (!isOpen)
-            {
-                return;
-            }
-
-            isOpen = false;
-            view.CloseForm();
+            return listedLoads.FirstOrDefault(l => designation != null && string.Equals(l.Designation?.Trim(), designation.Trim(), StringComparison.OrdinalIgnoreCase));
         }
     }
 }

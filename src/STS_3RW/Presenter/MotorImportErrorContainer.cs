@@ -9,13 +9,11 @@ namespace STS_3RW.Presenter
     /// </summary>
     public class MotorImportErrorContainer : IMotorImportErrorContainer
     {
-        private readonly List<MotorImportError> errors = new List<MotorImportError>();
-
-        public IList<MotorImportError> Errors => errors;
+        public IList<MotorImportError> Errors { get; } = new List<MotorImportError>();
 
         public void Clear()
         {
-            errors.Clear();
+            Errors.Clear();
         }
     }
 }

@@ -13,20 +13,13 @@ using STS_3RW.ViewAbstraction;
 namespace STS_3RW.Presenter
 {
     /// <summary>
-    /// Drives the motor selection form: lists the catalogue motors for the supply and the chosen
-    /// number of poles (tab 0) or the custom motors (tab 1), and hands the motor picked with OK to
-    /// the caller. Creating, copying and editing custom motors go to the motor data form through
-    /// CreateItemCommandData; deleting and importing are done from here.
+    /// Drives the motor selection form: lists the catalogue (tab 0) or custom motors (tab 1) for the
+    /// supply and poles and hands the motor picked with OK to the caller.
     /// </summary>
-    public class MotorSelectionFormPresenter : PresenterBase
+    public class MotorSelectionFormPresenter : FormPresenter
     {
-        /// <summary>Index of the catalogue tab in the view's tab list.</summary>
-        public const int CatalogueTab = 0;
-
-        /// <summary>Index of the custom motor tab in the view's tab list.</summary>
-        public const int CustomTab = 1;
-
-        private const int DefaultNumberOfPoles = 4;
+        private const int CatalogueTab = 0;
+        private const int CustomTab = 1;
 
         private readonly IMotorSelectionForm view;
         private readonly ISiemensMotorRepository siemensRepository;
@@ -39,14 +32,11 @@ namespace STS_3RW.Presenter
         private MetricSystem metric = MetricSystem.SI;
         private double voltage;
         private double frequency;
-        private int numberOfPoles = DefaultNumberOfPoles;
-        private int activeTab = CatalogueTab;
-        private bool isOpen;
+        private int numberOfPoles;
 
         public MotorSelectionFormPresenter(IMotorSelectionForm view, ISiemensMotorRepository siemensRepository, ICustomMotorRepository customRepository, IApplicationController controller, IMotorImportErrorContainer importErrors)
+            : base(view.Run, view.CloseForm)
         {
-            ArgumentHelper.IsArgumentNull(view);
-            ArgumentHelper.IsArgumentNull(siemensRepository);
             this.view = view;
             this.siemensRepository = siemensRepository;
             this.customRepository = customRepository;
@@ -56,7 +46,6 @@ namespace STS_3RW.Presenter
             // Builds the view's elements, which StsEngine registers right after construction.
             view.Presenter = this;
             MarkClosed();
-            view.HideBeideMotors();
             if (customRepository == null)
             {
                 // Mobile platforms have no custom motors.
@@ -65,39 +54,32 @@ namespace STS_3RW.Presenter
         }
 
         /// <summary>
-        /// Opens the form for the supply of the command data's model, on the tab and with the
-        /// poles of the current motor; the motor chosen with OK goes to data.MotorSelected.
+        /// Opens the form for the model's supply, on the tab and with the poles of the current motor.
         /// </summary>
         public void Open(SelectMotorManualCommandData data)
         {
-            ArgumentHelper.IsArgumentNull(data);
-            ArgumentHelper.IsArgumentNull(data.Model);
-
             motorSelected = data.MotorSelected;
             metric = data.Model.Metric;
             voltage = data.Model.Supply.Voltage;
             frequency = data.Model.Supply.Frequency;
             var current = data.Current;
-            numberOfPoles = current != null && current.NumberOfPoles > 0 ? current.NumberOfPoles : DefaultNumberOfPoles;
-            activeTab = current != null && current.IsCustom && customRepository != null ? CustomTab : CatalogueTab;
+            numberOfPoles = current != null && current.NumberOfPoles > 0 ? current.NumberOfPoles : 4;
 
             view.InitFrequency(frequency.ToDisplayString(0), UnitConverter.Unit(Quantity.Frequency, metric));
             view.InitVoltage(voltage.ToDisplayString(0), UnitConverter.Unit(Quantity.Voltage, metric));
-            view.InitNumberOfPoles(numberOfPoles.ToString(), PoleOptions(numberOfPoles));
+            view.InitNumberOfPoles(numberOfPoles.ToString(), PoleOptions());
             view.SetUnits(
                 UnitConverter.Unit(Quantity.Power, metric),
                 UnitConverter.Unit(Quantity.Current, metric),
                 UnitConverter.Unit(Quantity.MomentOfInertia, metric),
                 UnitConverter.Unit(Quantity.Speed, metric),
                 UnitConverter.Unit(Quantity.Torque, metric));
-            view.ActiveTab = activeTab;
-            view.SetMotorImportErrorList(importErrors?.Errors ?? new List<MotorImportError>());
+            view.ActiveTab = current?.IsCustom == true && customRepository != null ? CustomTab : CatalogueTab;
+            view.SetMotorImportErrorList(importErrors.Errors);
 
             RefreshMotors(current == null || current.IsEmpty ? null : current.OrderNo);
 
-            isOpen = true;
-            // Not awaited: the form stays open until OK or Cancel closes it.
-            _ = view.Run();
+            Run();
         }
 
         public void NumberOfPolesValueChanged()
@@ -111,32 +93,25 @@ namespace STS_3RW.Presenter
 
         public void SelectedTabChanged()
         {
-            var tab = view.ActiveTab;
-            activeTab = tab == CustomTab && customRepository != null ? CustomTab : CatalogueTab;
             RefreshMotors(null);
         }
 
-        /// <summary>
-        /// Hands the picked motor to the caller and closes the form; without a pick the form stays
-        /// open with a notice.
-        /// </summary>
         public void OkButtonClicked()
         {
             var motor = SelectedMotor();
             if (motor == null)
             {
                 RaiseNotification(new NotificationMessage(NotificationType.Error, LocalizationHelper.GetString("MotorSelection_NoMotorSelected_Error")));
-                KeepOpen();
+                if (IsOpen)
+                {
+                    Run();
+                }
+
                 return;
             }
 
-            Close();
+            CancelButtonClicked();
             motorSelected?.Invoke(motor.Clone());
-        }
-
-        public void CancelButtonClicked()
-        {
-            Close();
         }
 
         /// <summary>
@@ -144,111 +119,80 @@ namespace STS_3RW.Presenter
         /// </summary>
         public void CreateNewButtonClicked()
         {
-            if (!CanChangeCustomMotors())
+            if (CanChangeCustomMotors())
             {
-                return;
+                var template = Motor.EmptyMotor(metric);
+                template.Voltage = voltage;
+                template.Frequency = frequency;
+                template.NumberOfPoles = numberOfPoles;
+                controller.Execute(new CreateItemCommandData<Motor>(template, MotorSaved));
             }
-
-            var template = Motor.EmptyMotor(metric);
-            template.Voltage = voltage;
-            template.Frequency = frequency;
-            template.NumberOfPoles = numberOfPoles;
-            controller.Execute(new CreateItemCommandData<Motor>(template, MotorSaved));
         }
 
-        /// <summary>
-        /// Opens the motor data form with a copy of the picked motor (catalogue or custom).
-        /// </summary>
         public void CreateCopyButtonClicked()
         {
             var motor = SelectedMotor();
-            if (motor == null || !CanChangeCustomMotors())
+            if (motor != null && CanChangeCustomMotors())
             {
-                return;
+                controller.Execute(new CreateItemCommandData<Motor>(motor.Clone(), MotorSaved));
             }
-
-            controller.Execute(new CreateItemCommandData<Motor>(motor.Clone(), MotorSaved));
         }
 
-        /// <summary>
-        /// Opens the motor data form for the picked custom motor.
-        /// </summary>
         public void EditButtonClicked()
         {
             var motor = SelectedMotor();
-            if (motor == null || !motor.IsCustom || !CanChangeCustomMotors())
+            if (motor != null && motor.IsCustom && CanChangeCustomMotors())
             {
-                return;
+                controller.Execute(new CreateItemCommandData<Motor>(motor.Clone(), MotorSaved, true));
             }
-
-            controller.Execute(new CreateItemCommandData<Motor>(motor.Clone(), MotorSaved, true));
         }
 
         /// <summary>
-        /// Asks first, then removes the picked custom motor from the repository and tells the data
-        /// tab (ItemDeleted).
+        /// Asks first; the data tab learns of the deletion through ItemDeleted.
         /// </summary>
         public void DeleteButtonClicked()
         {
             var motor = SelectedMotor();
-            if (motor == null || !motor.IsCustom || !CanChangeCustomMotors())
+            if (motor != null && motor.IsCustom && CanChangeCustomMotors())
             {
-                return;
+                view.AskYesOrNo(
+                    LocalizationHelper.GetString("DeleteButton_Description"),
+                    LocalizationHelper.GetString("MotorSelection_DeleteMotor_Question"),
+                    () =>
+                    {
+                        customRepository.Delete(motor.OrderNo);
+                        EventAggregator.Instance.Publish(new ItemDeleted<Motor>(motor));
+                        RefreshMotors(null);
+                    });
             }
-
-            view.AskYesOrNo(
-                LocalizationHelper.GetString("DeleteButton_Description"),
-                LocalizationHelper.GetString("MotorSelection_DeleteMotor_Question"),
-                () => DeleteMotor(motor));
         }
 
-        /// <summary>
-        /// Imports custom motors from a template; the custom tab then shows them and the error
-        /// list the refused rows.
-        /// </summary>
         public void ImportButtonClicked()
         {
-            if (!CanChangeCustomMotors())
+            if (CanChangeCustomMotors())
             {
-                return;
+                controller.Execute(new ImportMotorTemplateCommandData(view, metric, () =>
+                {
+                    view.ActiveTab = CustomTab;
+                    RefreshMotors(SelectedOrderNo());
+                }));
             }
-
-            controller.Execute(new ImportMotorTemplateCommandData(view, metric, () =>
-            {
-                activeTab = CustomTab;
-                view.ActiveTab = CustomTab;
-                view.SetMotorImportErrorList(importErrors?.Errors ?? new List<MotorImportError>());
-                RefreshMotors(SelectedOrderNo());
-            }));
-        }
-
-        private void DeleteMotor(Motor motor)
-        {
-            customRepository.Delete(motor.OrderNo);
-            EventAggregator.Instance.Publish(new ItemDeleted<Motor>(motor));
-            RefreshMotors(null);
         }
 
         /// <summary>
-        /// After the data form saved a motor: show it on the custom tab, with its poles, picked.
+        /// Shows the saved motor picked on the custom tab.
         /// </summary>
         private void MotorSaved(Motor motor)
         {
-            if (motor == null)
-            {
-                return;
-            }
-
-            activeTab = CustomTab;
             view.ActiveTab = CustomTab;
             if (motor.NumberOfPoles > 0 && motor.NumberOfPoles != numberOfPoles)
             {
                 numberOfPoles = motor.NumberOfPoles;
-                view.InitNumberOfPoles(numberOfPoles.ToString(), PoleOptions(numberOfPoles));
+                view.InitNumberOfPoles(numberOfPoles.ToString(), PoleOptions());
             }
 
             RefreshMotors(motor.OrderNo);
-            if (!listedMotors.Any(m => SameOrderNo(m.OrderNo, motor.OrderNo)))
+            if (!listedMotors.Any(m => m.OrderNo == motor.OrderNo))
             {
                 // Saved for another supply voltage or frequency, so this supply does not list it.
                 RaiseNotification(new NotificationMessage(NotificationType.Information, LocalizationHelper.GetString("MotorSelection_MotorForOtherSupply_Notice")));
@@ -257,18 +201,11 @@ namespace STS_3RW.Presenter
 
         private void RefreshMotors(string orderNoToSelect)
         {
-            IEnumerable<Motor> motors;
-            if (activeTab == CustomTab && customRepository != null)
-            {
-                motors = customRepository.GetMotors(metric, voltage, frequency, numberOfPoles);
-            }
-            else
-            {
-                motors = siemensRepository.GetMotors(metric, voltage, frequency, numberOfPoles);
-            }
-
+            var onCustomTab = customRepository != null && view.ActiveTab == CustomTab;
+            var motors = onCustomTab
+                ? customRepository.GetMotors(metric, voltage, frequency, numberOfPoles)
+                : siemensRepository.GetMotors(metric, voltage, frequency, numberOfPoles);
             listedMotors = motors.ToList();
-            listedMotors.ForEach(m => m.Metric = metric);
 
             view.SetMotors(listedMotors.Select(m => new ViewMotor(m)).ToList());
             view.SelectedMotors = string.IsNullOrEmpty(orderNoToSelect) ? Enumerable.Empty<string>() : new[] { orderNoToSelect };
@@ -282,44 +219,30 @@ namespace STS_3RW.Presenter
                 view.HideCalculatedFromKWNotice();
             }
 
-            UpdateButtons();
-        }
-
-        /// <summary>
-        /// Creating and importing need a writable custom repository; copying needs a listed motor;
-        /// editing and deleting work on the custom tab only.
-        /// </summary>
-        private void UpdateButtons()
-        {
+            // Copying needs a listed motor; editing and deleting work on the custom tab only.
             var canChange = customRepository != null && !customRepository.IsReadOnly;
             var anyListed = listedMotors.Count > 0;
             view.CreateNewEnabled = canChange;
             view.ImportEnabled = canChange;
             view.CreateCopyEnabled = canChange && anyListed;
-            view.EditEnabled = canChange && anyListed && activeTab == CustomTab;
-            view.DeleteEnabled = canChange && anyListed && activeTab == CustomTab;
+            view.EditEnabled = canChange && anyListed && onCustomTab;
+            view.DeleteEnabled = canChange && anyListed && onCustomTab;
         }
 
         private bool CanChangeCustomMotors()
         {
-            if (customRepository == null)
-            {
-                return false;
-            }
-
-            if (customRepository.IsReadOnly)
+            if (customRepository?.IsReadOnly == true)
             {
                 RaiseNotification(new NotificationMessage(NotificationType.Error, LocalizationHelper.GetString("CustomMotorRepository_ReadOnly_Error")));
-                return false;
             }
 
-            return true;
+            return customRepository?.IsReadOnly == false;
         }
 
         private Motor SelectedMotor()
         {
-            var orderNo = SelectedOrderNo();
-            return string.IsNullOrEmpty(orderNo) ? null : listedMotors.FirstOrDefault(m => SameOrderNo(m.OrderNo, orderNo));
+            var orderNo = SelectedOrderNo()?.Trim();
+            return listedMotors.FirstOrDefault(m => !string.IsNullOrEmpty(orderNo) && string.Equals(m.OrderNo?.Trim(), orderNo, StringComparison.OrdinalIgnoreCase));
         }
 
         private string SelectedOrderNo()
@@ -327,57 +250,16 @@ namespace STS_3RW.Presenter
             return view.SelectedMotors?.FirstOrDefault();
         }
 
-        private static bool SameOrderNo(string a, string b)
-        {
-            return string.Equals(a?.Trim(), b?.Trim(), StringComparison.OrdinalIgnoreCase);
-        }
-
-        /// <summary>
-        /// The pole options, with the given count added when the list lacks it.
-        /// </summary>
-        private static IEnumerable<KeyValuePair<string, string>> PoleOptions(int poles)
+        private IEnumerable<KeyValuePair<string, string>> PoleOptions()
         {
             var options = SupplyOptions.NumberOfPoles().ToList();
-            var key = poles.ToString();
+            var key = numberOfPoles.ToString();
             if (options.All(o => o.Key != key))
             {
                 options.Add(new KeyValuePair<string, string>(key, key));
             }
 
             return options;
-        }
-
-        /// <summary>
-        /// The OK click has already set the OK element's value to true, which the host reads as
-        /// "closed"; running the form again marks it open while the user corrects the input.
-        /// </summary>
-        private void KeepOpen()
-        {
-            if (isOpen)
-            {
-                _ = view.Run();
-            }
-        }
-
-        /// <summary>
-        /// The view builds its OK element with the value false, which the host reads as "shown";
-        /// one open-and-close pair gives the element the closed state before the first Open.
-        /// </summary>
-        private void MarkClosed()
-        {
-            _ = view.Run();
-            view.CloseForm();
-        }
-
-        private void Close()
-        {
-            if (!isOpen)
-            {
-                return;
-            }
-
-            isOpen = false;
-            view.CloseForm();
         }
     }
 }

@@ -16,25 +16,17 @@ using STS_3RW.ViewAbstraction;
 namespace STS_3RW.Presenter
 {
     /// <summary>
-    /// Presenter of the soft-starter selection tab. It shows the starters the filterer keeps, takes
-    /// the duty inputs (starts per hour, on-period) into the model, and for the selected starter
-    /// offers its options and shows the final article number, the soft-start cycle, the feeder
-    /// components and the contactors. The choice itself is kept on the filterer, so that saving
-    /// and the report see it.
+    /// Presenter of the soft-starter selection tab. The choice is kept on the filterer, so that
+    /// saving and the report see it.
     /// </summary>
     public class SelectionTabPresenter : PresenterBase, IVisitablePresenter
     {
-        /// <summary>Limits of the minimum number of starts per hour the user may ask for.</summary>
-        public const double MinStartsPerHour = 1;
-        public const double MaxStartsPerHour = 100;
-
-        /// <summary>Limits of the on-period in percent of the cycle.</summary>
-        public const double MinOnPeriodPercent = 1;
-        public const double MaxOnPeriodPercent = 100;
-
+        private const double MinStartsPerHour = 1;
+        private const double MaxStartsPerHour = 100;
+        private const double MinOnPeriodPercent = 1;
+        private const double MaxOnPeriodPercent = 100;
         private const int StartsPerHourDecimals = 0;
         private const int OnPeriodDecimals = 0;
-        private const int CycleCurvePointCount = 40;
         private const double SecondsPerHour = 3600;
 
         private readonly ISelectionTabControl view;
@@ -44,25 +36,19 @@ namespace STS_3RW.Presenter
         private readonly IFeederComponentRepository feederComponentRepository;
         private readonly ILineContactorRepository lineContactorRepository;
         private readonly bool shouldValidateAdditionalFunctions;
-        private readonly List<string> orderList = new List<string>();
         private string lastNotifiedStarterId;
-        private string lastNotifiedMlfb;
+        private string lastNotifiedMlfb = string.Empty;
 
         public SelectionTabPresenter(ISelectionTabControl view, SoftStarterFilterer filterer, IDependencyContainer container, IApplicationSettings settings, bool shouldValidateAdditionalFunctions)
         {
-            ArgumentHelper.IsArgumentNull(view);
-            ArgumentHelper.IsArgumentNull(filterer);
-            ArgumentHelper.IsArgumentNull(container);
-            ArgumentHelper.IsArgumentNull(settings);
-
             this.view = view;
-            this.Filterer = filterer;
+            Filterer = filterer;
             this.shouldValidateAdditionalFunctions = shouldValidateAdditionalFunctions;
-            this.controller = container.GetInstance<IApplicationController>();
-            this.starterRepository = container.GetInstance<ISoftStarterRepository>();
-            this.mlfbCalculator = container.GetInstance<IMLFBCalculator>();
-            this.feederComponentRepository = container.GetInstance<IFeederComponentRepository>();
-            this.lineContactorRepository = container.GetInstance<ILineContactorRepository>();
+            controller = container.GetInstance<IApplicationController>();
+            starterRepository = container.GetInstance<ISoftStarterRepository>();
+            mlfbCalculator = container.GetInstance<IMLFBCalculator>();
+            feederComponentRepository = container.GetInstance<IFeederComponentRepository>();
+            lineContactorRepository = container.GetInstance<ILineContactorRepository>();
 
             view.Presenter = this;
             view.SetTextBoxProperties(v => v.MinimumStartsPerHour, false, StartsPerHourDecimals, MinimumStartsPerHourValueChanged);
@@ -72,47 +58,28 @@ namespace STS_3RW.Presenter
             view.OnPeriodLowerLimit = MinOnPeriodPercent;
             view.OnPeriodUpperLimit = MaxOnPeriodPercent;
 
-            // The selection last published is the one the filterer brings along (e.g. from a
-            // project file), so that only real changes raise SelectionChanged.
+            // The selection the filterer brings along (e.g. from a project file) counts as
+            // published, so that only real changes raise SelectionChanged.
             lastNotifiedStarterId = filterer.SelectedStarterId ?? string.Empty;
-            lastNotifiedMlfb = string.Empty;
 
             // StsEngine unsubscribes this handler when it replaces the presenters.
             EventAggregator.Instance.Subscribe<AdditionalFunctionsSelected>(HandleAdditionalFunctionsSelection);
 
-            // Setting the catalogue runs the filters once.
             filterer.SetCatalogue(starterRepository.GetSoftStarters());
             UpdateView();
         }
 
-        /// <summary>
-        /// Raised after the starter list has been shown anew.
-        /// </summary>
         public event EventHandler FilterHappened;
 
-        /// <summary>
-        /// Raised when the selected starter or its final article number changed (also to none).
-        /// </summary>
+        /// <summary>Raised when the selected starter or its final article number changed.</summary>
         public event EventHandler SelectionChanged;
 
         public SoftStarterFilterer Filterer { get; }
 
-        /// <summary>
-        /// The article number of the selected starter with its chosen options; empty without a
-        /// selection.
-        /// </summary>
+        /// <summary>Empty without a selection.</summary>
         public string FinalMLFB { get; private set; } = string.Empty;
 
-        /// <summary>
-        /// The article numbers the user put on the order list, in the order they were added.
-        /// </summary>
-        public IList<string> OrderList => orderList;
-
-        /// <summary>
-        /// The order-list model (starter with its contactors) the report command built for the
-        /// current selection; null until it has been built.
-        /// </summary>
-        public object OrderModel { get; private set; }
+        public IList<string> OrderList { get; } = new List<string>();
 
         public string ModelPropertyDescription_NumberOfStartsPerHour => LocalizationHelper.GetString("ModelPropertyDescription_NumberOfStartsPerHour");
 
@@ -120,16 +87,11 @@ namespace STS_3RW.Presenter
 
         private CalculationModel Model => Filterer.Model;
 
-        public void Accept(IPresenterVisitor visitor)
-        {
-            ArgumentHelper.IsArgumentNull(visitor);
-            visitor.Visit(this);
-        }
+        public void Accept(IPresenterVisitor visitor) => visitor.Visit(this);
 
         /// <summary>
-        /// Shows the filter result and the duty values of the model. Called after each
-        /// calculation; calculations the filterer makes while searching a current limit are
-        /// skipped, they are not the user's.
+        /// Called after each calculation; those the filterer makes while searching a current limit
+        /// are skipped.
         /// </summary>
         public void UpdateView()
         {
@@ -142,9 +104,7 @@ namespace STS_3RW.Presenter
 
             view.InsertUnitIntoRatedCurrentHeader(UnitConverter.Unit(Quantity.Current, Model.Metric));
             view.SetList(Filterer.Starters.Select(s => new ViewSoftStarter(s)).ToList());
-
-            view.MinimumStartsPerHour = Model.StartsPerHour.ToDisplayString(StartsPerHourDecimals);
-            view.OnPeriod = (Model.OnPeriod * 100).ToDisplayString(OnPeriodDecimals);
+            ShowDutyInputs();
 
             view.ActiveFilterCount(Filterer.ActiveFilterCount.ToString(DoubleExtensions.Culture));
             var expectedLimit = Filterer.ExpectedMinimumRelStartingCurrentLimit;
@@ -153,26 +113,11 @@ namespace STS_3RW.Presenter
                 ? $"{Model.StartingCurrent.ToDisplayString(0)} {UnitConverter.Unit(Quantity.Current, Model.Metric)}"
                 : string.Empty);
             view.UpdateSubHeaders(Filterer.AdditionalFunctions.SafetyLevel.ToString());
-
-            if (Filterer.ActiveFilterCount > 0)
-            {
-                view.ShowAdditionalParametersNotice();
-            }
-            else
-            {
-                view.HideAdditionalParametersNotice();
-            }
+            Switch(Filterer.ActiveFilterCount > 0, view.ShowAdditionalParametersNotice, view.HideAdditionalParametersNotice);
 
             var hasMotor = Model.Motor != null && !Model.Motor.IsEmpty;
             view.StartingProfileEnabled = hasMotor;
-            if (hasMotor)
-            {
-                view.EnableStartCharacteristicFields();
-            }
-            else
-            {
-                view.DisableStartCharacteristicFields();
-            }
+            Switch(hasMotor, view.EnableStartCharacteristicFields, view.DisableStartCharacteristicFields);
 
             // A starter the filters removed can no longer be chosen.
             if (!string.IsNullOrEmpty(Filterer.SelectedStarterId) && Filterer.SelectedStarter == null)
@@ -186,55 +131,32 @@ namespace STS_3RW.Presenter
             FilterHappened?.Invoke(this, EventArgs.Empty);
         }
 
-        /// <summary>
-        /// The comparison data of any catalogue starter (also one the filters removed); null for an
-        /// unknown id.
-        /// </summary>
+        /// <summary>Also for starters the filters removed; null for an unknown id.</summary>
         public SoftStarterCompareModel GetStarterInfo(string starterId)
         {
-            if (string.IsNullOrEmpty(starterId))
-            {
-                return null;
-            }
-
             var starter = starterRepository.GetByModel(starterId);
             return starter == null ? null : new SoftStarterCompareModel(starter);
         }
 
-        /// <summary>
-        /// Adds an article number to the order list; false when it is empty or already there.
-        /// </summary>
         public bool AddToOrderList(string mlfb)
         {
-            if (string.IsNullOrWhiteSpace(mlfb))
+            if (string.IsNullOrWhiteSpace(mlfb) || OrderList.Contains(mlfb))
             {
                 return false;
             }
 
-            var number = mlfb.Trim();
-            if (orderList.Contains(number))
-            {
-                return false;
-            }
-
-            orderList.Add(number);
+            OrderList.Add(mlfb);
             return true;
         }
 
-        /// <summary>
-        /// Removes an article number from the order list; false when it is not there.
-        /// </summary>
-        public bool RemoveFromOrderList(string mlfb)
-        {
-            return !string.IsNullOrWhiteSpace(mlfb) && orderList.Remove(mlfb.Trim());
-        }
+        public bool RemoveFromOrderList(string mlfb) => OrderList.Remove(mlfb);
 
         /// <summary>
-        /// Keeps the order-list model the report command built after a change of the selection.
+        /// The engine hands over the order-list model after each change of the selection; only
+        /// a missing selection matters here.
         /// </summary>
         public void GetReportModel(object orderModel)
         {
-            OrderModel = orderModel;
             if (Filterer.SelectedStarter == null)
             {
                 ValidateStarterSelected();
@@ -242,37 +164,24 @@ namespace STS_3RW.Presenter
         }
 
         /// <summary>
-        /// Goes back to the catalogue's default additional functions. Motor overload protection
-        /// is part of the default only when the simulation is based on a load class (the load
-        /// class is the trip class of that protection); a text that is not a bool keeps the
-        /// model's simulation type.
+        /// Motor overload protection is a default only when the simulation is based on a load
+        /// class (its trip class); a text that is not a bool keeps the model's simulation type.
         /// </summary>
         public void ResetAdditionalFunctions(string simulationBasedOnLoadClass)
         {
-            var isBasedOnLoadClass = bool.TryParse(simulationBasedOnLoadClass, out var parsed)
-                ? parsed
-                : Model.IsSimulationBasedOnLoadClass;
-
             Filterer.AdditionalFunctions = new AdditionalFunctions
             {
-                MotorOverloadProtection = isBasedOnLoadClass
+                MotorOverloadProtection = bool.TryParse(simulationBasedOnLoadClass, out var parsed) ? parsed : Model.IsSimulationBasedOnLoadClass
             };
             UpdateView();
         }
 
-        /// <summary>
-        /// The summary of the additional functions opens the same form as the selection tab.
-        /// </summary>
-        public void AdditionalFunctionsSummaryClicked()
-        {
-            SelectAdditionalFunctionsClicked();
-        }
+        public void AdditionalFunctionsSummaryClicked() => SelectAdditionalFunctionsClicked();
 
         public void SelectAdditionalFunctionsClicked()
         {
             var communicationModules = starterRepository.GetSoftStarters()
-                .SelectMany(s => s.CommunicationModules ?? new string[0])
-                .Where(m => !string.IsNullOrWhiteSpace(m))
+                .SelectMany(s => s.CommunicationModules)
                 .Distinct()
                 .OrderBy(m => m, StringComparer.Ordinal)
                 .ToList();
@@ -280,35 +189,22 @@ namespace STS_3RW.Presenter
             controller.Execute(new SelectAdditionalFunctionsCommandData(Filterer.AdditionalFunctions, Model.IsSimulationBasedOnLoadClass, communicationModules));
         }
 
-        /// <summary>
-        /// Applies the functions chosen in the form: the filterer filters again.
-        /// </summary>
         public void HandleAdditionalFunctionsSelection(AdditionalFunctionsSelected e)
         {
-            ArgumentHelper.IsArgumentNull(e);
-
             Filterer.AdditionalFunctions = e.Functions;
             UpdateView();
         }
 
-        /// <summary>
-        /// Clicking the list title filters again and shows the list anew.
-        /// </summary>
         public void StartersTitleClicked()
         {
             Filterer.Filter();
             UpdateView();
         }
 
-        /// <summary>
-        /// The user picked a starter; an id that is not on the list clears the selection.
-        /// </summary>
         public void SoftStarterSelectionChanged()
         {
             var id = view.SelectedStarterId;
-            Filterer.SelectedStarterId = string.IsNullOrWhiteSpace(id) || Filterer.Starters.All(s => s.Starter.Model != id)
-                ? null
-                : id;
+            Filterer.SelectedStarterId = Filterer.Starters.Any(s => s.Starter.Model == id) ? id : null;
             ShowSelection();
         }
 
@@ -330,72 +226,46 @@ namespace STS_3RW.Presenter
             ShowSelection();
         }
 
-        /// <summary>
-        /// The user picked a complete article number of the selected starter: its options are
-        /// taken over.
-        /// </summary>
+        /// <summary>The options of the picked complete article number are taken over.</summary>
         public void ArticleNumberSelectionChanged_old()
         {
             var starter = Filterer.SelectedStarter?.Starter;
-            var chosen = view.ArticleNumber_old;
-            if (starter != null && !string.IsNullOrEmpty(chosen))
+            var variant = starter == null ? null : Variants(starter).FirstOrDefault(v => v.Mlfb == view.ArticleNumber_old);
+            if (variant != null)
             {
-                var variant = Variants(starter).FirstOrDefault(v => v.Mlfb == chosen);
-                if (variant != null)
-                {
-                    Filterer.ControlSupplyVoltage = variant.ControlSupplyVoltage;
-                    Filterer.TerminalType = variant.TerminalType;
-                    Filterer.MainSupplyVoltage = variant.MainVoltage;
-                }
+                Filterer.ControlSupplyVoltage = variant.ControlSupplyVoltage;
+                Filterer.TerminalType = variant.TerminalType;
+                Filterer.MainSupplyVoltage = variant.MainVoltage;
             }
 
             ShowSelection();
         }
 
         /// <summary>
-        /// The detailed article number list does not give its value to the presenter, so a change
-        /// there only brings the list back in line with the chosen options.
+        /// The detailed list does not give its value to the presenter; it is only brought back in
+        /// line with the chosen options.
         /// </summary>
-        public void ArticleNumberSelectionChanged_new()
-        {
-            ShowSelection();
-        }
+        public void ArticleNumberSelectionChanged_new() => ShowSelection();
 
         public void MinimumStartsPerHourValueChanged()
         {
-            if (view.MinimumStartsPerHour.TryParseDouble(out var value) && value >= MinStartsPerHour && value <= MaxStartsPerHour)
+            if (CheckDutyInput(view.MinimumStartsPerHour, MinStartsPerHour, MaxStartsPerHour, out var value,
+                "SelectionTab_NumberOfStartsPerHour_OutOfRange_Error", nameof(ModelPropertyDescription_NumberOfStartsPerHour)))
             {
-                ClearNotification();
                 // The model recalculates; the filterer and this view follow.
                 Model.StartsPerHour = value;
-                return;
             }
-
-            RaiseNotification(new NotificationMessage(NotificationType.Error,
-                LocalizationHelper.GetString("SelectionTab_NumberOfStartsPerHour_OutOfRange_Error"),
-                nameof(ModelPropertyDescription_NumberOfStartsPerHour)));
-            view.MinimumStartsPerHour = Model.StartsPerHour.ToDisplayString(StartsPerHourDecimals);
         }
 
         public void OnPeriodValueChanged()
         {
-            if (view.OnPeriod.TryParseDouble(out var percent) && percent >= MinOnPeriodPercent && percent <= MaxOnPeriodPercent)
+            if (CheckDutyInput(view.OnPeriod, MinOnPeriodPercent, MaxOnPeriodPercent, out var percent,
+                "SelectionTab_OnPeriod_OutOfRange_Error", nameof(ModelPropertyDescription_OnPeriod)))
             {
-                ClearNotification();
                 Model.OnPeriod = percent / 100;
-                return;
             }
-
-            RaiseNotification(new NotificationMessage(NotificationType.Error,
-                LocalizationHelper.GetString("SelectionTab_OnPeriod_OutOfRange_Error"),
-                nameof(ModelPropertyDescription_OnPeriod)));
-            view.OnPeriod = (Model.OnPeriod * 100).ToDisplayString(OnPeriodDecimals);
         }
 
-        /// <summary>
-        /// Orders the selected starter with its final article number (the view has asked the
-        /// user to confirm).
-        /// </summary>
         public void OrderButtonClicked()
         {
             if (Filterer.SelectedStarter == null || string.IsNullOrEmpty(FinalMLFB))
@@ -407,9 +277,25 @@ namespace STS_3RW.Presenter
             controller.Execute(new OrderSoftStarterCommandData(FinalMLFB));
         }
 
-        /// <summary>
-        /// With validation on, asks the user to select a starter first.
-        /// </summary>
+        private bool CheckDutyInput(string text, double min, double max, out double value, string errorId, string fieldId)
+        {
+            if (text.TryParseDouble(out value) && value >= min && value <= max)
+            {
+                ClearNotification();
+                return true;
+            }
+
+            RaiseNotification(new NotificationMessage(NotificationType.Error, LocalizationHelper.GetString(errorId), fieldId));
+            ShowDutyInputs();
+            return false;
+        }
+
+        private void ShowDutyInputs()
+        {
+            view.MinimumStartsPerHour = Model.StartsPerHour.ToDisplayString(StartsPerHourDecimals);
+            view.OnPeriod = (Model.OnPeriod * 100).ToDisplayString(OnPeriodDecimals);
+        }
+
         private void ValidateStarterSelected()
         {
             if (shouldValidateAdditionalFunctions)
@@ -420,142 +306,85 @@ namespace STS_3RW.Presenter
             }
         }
 
-        /// <summary>
-        /// Shows the selected starter's options, article number, cycle, components and contactors,
-        /// or empties them when nothing is selected.
-        /// </summary>
+        /// <summary>Empties the selection's elements when nothing is selected.</summary>
         private void ShowSelection()
         {
-            var selected = Filterer.SelectedStarter;
-            view.SelectedStarterId = selected?.Starter.Model ?? string.Empty;
+            var starter = Filterer.SelectedStarter?.Starter;
+            view.SelectedStarterId = starter?.Model ?? string.Empty;
 
-            if (selected == null)
+            // A choice the starter does not offer falls back to its first option.
+            var controlSupply = Choose(starter?.ControlSupplyVoltages, Filterer.ControlSupplyVoltage);
+            var terminal = Choose(starter?.TerminalTypes, Filterer.TerminalType);
+            var main = Choose(starter?.MainVoltages, Filterer.MainSupplyVoltage);
+            FinalMLFB = string.Empty;
+            if (starter != null)
             {
-                ClearSelection();
-            }
-            else
-            {
-                ShowStarter(selected.Starter);
+                Filterer.ControlSupplyVoltage = controlSupply;
+                Filterer.TerminalType = terminal;
+                Filterer.MainSupplyVoltage = main;
+                FinalMLFB = mlfbCalculator.Calculate(starter, controlSupply, terminal, main) ?? string.Empty;
             }
 
+            view.UpdateControlSupplyVoltageOptions(Items(starter?.ControlSupplyVoltages));
+            view.ControlSupplyVoltage = controlSupply ?? string.Empty;
+            view.UpdateTypeOfTerminalsOptions(Items(starter?.TerminalTypes));
+            view.TerminalsType = terminal ?? string.Empty;
+            view.UpdateMainSupplyVoltageOptions(Items(starter?.MainVoltages));
+            view.MainSupplyVoltage = main ?? string.Empty;
+            view.FinalMLFB = FinalMLFB;
+
+            var variants = starter == null ? new List<Variant>() : Variants(starter);
+            var articleNumbers = variants.Select(v => new KeyValuePair<string, string>(v.Mlfb, v.Mlfb)).ToList();
+            view.UpdateArticleNumbersOptions_old(articleNumbers);
+            view.UpdateArticleNumbersOptions_new(articleNumbers);
+            view.UpdateArticleNumbersOptionDetails_new(variants.Select(v => new KeyValuePair<string, string>(v.Mlfb, v.Details)).ToList());
+            view.ArticleNumber_old = FinalMLFB;
+            Switch(FinalMLFB.Length > 0, view.EnableOrder, view.DisableOrder);
+
+            ShowSoftStartCycle(starter != null);
+            ShowComponents(starter?.Model);
+            view.IsSelectedSoftStarterInsideDeltaElement = starter != null && starter.IsInsideDelta;
             NotifySelectionChanged();
         }
 
-        private void ClearSelection()
+        /// <summary>Without a starter (model null) the lists are empty.</summary>
+        private void ShowComponents(string starterModel)
         {
-            var none = new List<KeyValuePair<string, string>>();
-            FinalMLFB = string.Empty;
-
-            view.UpdateControlSupplyVoltageOptions(none);
-            view.UpdateTypeOfTerminalsOptions(none);
-            view.UpdateMainSupplyVoltageOptions(none);
-            view.ControlSupplyVoltage = string.Empty;
-            view.TerminalsType = string.Empty;
-            view.MainSupplyVoltage = string.Empty;
-            view.UpdateArticleNumbersOptions_old(none);
-            view.UpdateArticleNumbersOptions_new(none);
-            view.UpdateArticleNumbersOptionDetails_new(none);
-            view.ArticleNumber_old = string.Empty;
-            view.FinalMLFB = string.Empty;
-            view.DisableOrder();
-
-            view.ClearSoftStartCycleCurve();
-            view.ClearSoftStartCycleCurveLabels();
-            view.DisableSoftStartCycleCurve();
-
-            view.UpdateFeederComponentsCoordinationType1Details(none, false);
-            view.UpdateFeederComponentsCoordinationType2Details(none, false);
-            view.UpdateProtectionOptionsElementDetails(none);
-            view.UpdateContactorsListDetails(none, false);
-            view.IsSelectedSoftStarterInsideDeltaElement = false;
-        }
-
-        private void ShowStarter(SoftStarter starter)
-        {
-            // A choice the starter does not offer falls back to its first option.
-            Filterer.ControlSupplyVoltage = Choose(starter.ControlSupplyVoltages, Filterer.ControlSupplyVoltage);
-            Filterer.TerminalType = Choose(starter.TerminalTypes, Filterer.TerminalType);
-            Filterer.MainSupplyVoltage = Choose(starter.MainVoltages, Filterer.MainSupplyVoltage);
-
-            view.UpdateControlSupplyVoltageOptions(Items(starter.ControlSupplyVoltages));
-            view.ControlSupplyVoltage = Filterer.ControlSupplyVoltage ?? string.Empty;
-            view.UpdateTypeOfTerminalsOptions(Items(starter.TerminalTypes));
-            view.TerminalsType = Filterer.TerminalType ?? string.Empty;
-            view.UpdateMainSupplyVoltageOptions(Items(starter.MainVoltages));
-            view.MainSupplyVoltage = Filterer.MainSupplyVoltage ?? string.Empty;
-
-            FinalMLFB = mlfbCalculator.Calculate(starter, Filterer.ControlSupplyVoltage, Filterer.TerminalType, Filterer.MainSupplyVoltage) ?? string.Empty;
-            view.FinalMLFB = FinalMLFB;
-
-            var variants = Variants(starter);
-            view.UpdateArticleNumbersOptions_old(variants.Select(v => new KeyValuePair<string, string>(v.Mlfb, v.Mlfb)).ToList());
-            view.UpdateArticleNumbersOptions_new(variants.Select(v => new KeyValuePair<string, string>(v.Mlfb, v.Mlfb)).ToList());
-            view.UpdateArticleNumbersOptionDetails_new(variants.Select(v => new KeyValuePair<string, string>(v.Mlfb, v.Details)).ToList());
-            view.ArticleNumber_old = FinalMLFB;
-
-            if (string.IsNullOrEmpty(FinalMLFB))
-            {
-                view.DisableOrder();
-            }
-            else
-            {
-                view.EnableOrder();
-            }
-
-            ShowSoftStartCycle();
-            ShowComponents(starter);
-            view.IsSelectedSoftStarterInsideDeltaElement = starter.IsInsideDelta;
-        }
-
-        private void ShowComponents(SoftStarter starter)
-        {
-            var type1 = ComponentItems(feederComponentRepository.GetComponents(starter.Model, CoordinationType.One));
-            var type2 = ComponentItems(feederComponentRepository.GetComponents(starter.Model, CoordinationType.Two));
+            var type1 = Details(feederComponentRepository.GetComponents(starterModel, CoordinationType.One), c => c.ArticleNumber, c => c.Description);
+            var type2 = Details(feederComponentRepository.GetComponents(starterModel, CoordinationType.Two), c => c.ArticleNumber, c => c.Description);
             view.UpdateFeederComponentsCoordinationType1Details(type1, type1.Count > 0);
             view.UpdateFeederComponentsCoordinationType2Details(type2, type2.Count > 0);
 
             // The UL protection options: components for the standard and the high short-circuit
             // current rating.
-            var sccr = feederComponentRepository.GetComponents(starter.Model, SCCRType.Standard)
-                .Concat(feederComponentRepository.GetComponents(starter.Model, SCCRType.High));
-            view.UpdateProtectionOptionsElementDetails(ComponentItems(sccr));
+            var sccr = feederComponentRepository.GetComponents(starterModel, SCCRType.Standard)
+                .Concat(feederComponentRepository.GetComponents(starterModel, SCCRType.High));
+            view.UpdateProtectionOptionsElementDetails(Details(sccr, c => c.ArticleNumber, c => c.Description));
 
-            var contactors = (lineContactorRepository.GetContactors(starter.Model) ?? Enumerable.Empty<LineContactor>())
-                .Where(c => c != null && !string.IsNullOrEmpty(c.ArticleNumber))
-                .GroupBy(c => c.ArticleNumber)
-                .Select(g => g.First())
-                .ToList();
-            view.UpdateContactorsListDetails(
-                contactors.Select(c => new KeyValuePair<string, string>(c.ArticleNumber, c.Description ?? string.Empty)).ToList(),
-                contactors.Any(c => c.IsMandatory));
+            var contactors = lineContactorRepository.GetContactors(starterModel).ToList();
+            view.UpdateContactorsListDetails(Details(contactors, c => c.ArticleNumber, c => c.Description), contactors.Any(c => c.IsMandatory));
         }
 
-        /// <summary>
-        /// One item per article number (the view keys its details by it), text = description.
-        /// </summary>
-        private static List<KeyValuePair<string, string>> ComponentItems(IEnumerable<FeederComponent> components)
+        /// <summary>One item per article number, as the view keys its details by it.</summary>
+        private static List<KeyValuePair<string, string>> Details<T>(IEnumerable<T> items, Func<T, string> articleNumber, Func<T, string> description)
         {
-            return (components ?? Enumerable.Empty<FeederComponent>())
-                .Where(c => c != null && !string.IsNullOrEmpty(c.ArticleNumber))
-                .GroupBy(c => c.ArticleNumber)
-                .Select(g => new KeyValuePair<string, string>(g.Key, g.First().Description ?? string.Empty))
+            return items.GroupBy(articleNumber)
+                .Select(g => new KeyValuePair<string, string>(g.Key, description(g.First())))
                 .ToList();
         }
 
         /// <summary>
-        /// Draws one duty cycle of 3600 / starts-per-hour seconds: the start (the simulated speed
-        /// over time), running at speed until the on-period ends, stopping (the ramp-down time of
-        /// the chosen stopping mode; coasting is drawn as an immediate drop) and standstill until
-        /// the next start, which is drawn as the beginning of the next cycle. The on-period is
-        /// marked as a bar above the curve.
+        /// Draws one duty cycle of 3600 / starts-per-hour seconds: the start (a ramp to the rated
+        /// speed), running until the on-period ends, stopping (the ramp-down time; coasting drops
+        /// at once), standstill, and the next start. The on-period is a bar above the curve.
         /// </summary>
-        private void ShowSoftStartCycle()
+        private void ShowSoftStartCycle(bool hasStarter)
         {
             view.ClearSoftStartCycleCurve();
             view.ClearSoftStartCycleCurveLabels();
 
             var startsPerHour = Model.StartsPerHour;
-            if (startsPerHour <= 0 || double.IsNaN(startsPerHour))
+            if (!hasStarter || startsPerHour <= 0 || double.IsNaN(startsPerHour))
             {
                 view.DisableSoftStartCycleCurve();
                 return;
@@ -566,83 +395,32 @@ namespace STS_3RW.Presenter
             var startingTime = Model.IsStartPossible && Model.RealStartingTime > 0 ? Math.Min(Model.RealStartingTime, cycle) : 0;
             var functions = Filterer.AdditionalFunctions;
             var stoppingTime = functions.StoppingMode != StoppingMode.Coasting && functions.RampDownTime > 0 ? functions.RampDownTime : 0;
-
-            var startEnd = startingTime;
-            var operatingEnd = Math.Max(onTime, startEnd);
+            var operatingEnd = Math.Max(onTime, startingTime);
             var stopEnd = Math.Min(operatingEnd + stoppingTime, cycle);
-            var operatingTime = operatingEnd - startEnd;
-            var offTime = Math.Max(cycle - stopEnd, 0);
-
             var speed = Model.Motor != null && Model.Motor.RatedSpeed > 0 ? Model.Motor.RatedSpeed : 100;
-            var start = StartingCurve(startingTime, speed);
 
-            foreach (var point in start)
-            {
-                view.AddDataPointToFirstStartingPhaseSeriesSoftStartCycle(point.Key, point.Value, false, false);
-            }
-
-            view.AddDataPointToOperationalPhaseSeriesSoftStartCycle(startEnd, speed, true, false);
+            view.AddDataPointToFirstStartingPhaseSeriesSoftStartCycle(0, 0, false, false);
+            view.AddDataPointToFirstStartingPhaseSeriesSoftStartCycle(startingTime, speed, false, false);
+            view.AddDataPointToOperationalPhaseSeriesSoftStartCycle(startingTime, speed, true, false);
             view.AddDataPointToOperationalPhaseSeriesSoftStartCycle(operatingEnd, speed, true, false);
             view.AddDataPointToStoppingPhaseSeriesSoftStartCycle(operatingEnd, speed, true, false);
             view.AddDataPointToStoppingPhaseSeriesSoftStartCycle(stopEnd, 0, true, false);
             view.AddDataPointToOffPhaseSeriesSoftStartCycle(stopEnd, 0, true, false);
             view.AddDataPointToOffPhaseSeriesSoftStartCycle(cycle, 0, true, false);
-
-            var barHeight = speed * 1.1;
-            var onPeriodText = $"{(Model.OnPeriod * 100).ToDisplayString(OnPeriodDecimals)} %";
-            view.AddDataPointToOnPeriodPhaseSeriesSoftStartCycle(0, barHeight, true, false);
-            view.AddDataPointToOnPeriodPhaseSeriesSoftStartCycle(onTime, barHeight, true, true, onPeriodText);
-
-            foreach (var point in start)
-            {
-                view.AddDataPointToSecondStartingPhaseSeriesSoftStartCycle(cycle + point.Key, point.Value, false, false);
-            }
+            view.AddDataPointToOnPeriodPhaseSeriesSoftStartCycle(0, speed * 1.1, true, false);
+            view.AddDataPointToOnPeriodPhaseSeriesSoftStartCycle(onTime, speed * 1.1, true, true, $"{(Model.OnPeriod * 100).ToDisplayString(OnPeriodDecimals)} %");
+            view.AddDataPointToSecondStartingPhaseSeriesSoftStartCycle(cycle, 0, false, false);
+            view.AddDataPointToSecondStartingPhaseSeriesSoftStartCycle(cycle + startingTime, speed, false, false);
 
             view.SetSoftStartCycleStartingPhaseLabel(Seconds(startingTime));
-            view.SetSoftStartCycleOperationalPhaseLabel(Seconds(operatingTime));
+            view.SetSoftStartCycleOperationalPhaseLabel(Seconds(operatingEnd - startingTime));
             view.SetSoftStartCycleStoppingPhaseLabel(Seconds(stopEnd - operatingEnd));
-            view.SetSoftStartCycleOffPhaseLabel(Seconds(offTime));
+            view.SetSoftStartCycleOffPhaseLabel(Seconds(Math.Max(cycle - stopEnd, 0)));
             view.EnableSoftStartCycleCurve();
         }
 
-        /// <summary>
-        /// Speed over time of the start: the simulated soft start when there is one (thinned to
-        /// a few points), otherwise a straight ramp; it ends at the running speed.
-        /// </summary>
-        private List<KeyValuePair<double, double>> StartingCurve(double startingTime, double speed)
-        {
-            var points = new List<KeyValuePair<double, double>>();
-            var curve = Model.SoftStartCurve;
-            if (startingTime > 0 && curve != null && curve.Count > 1)
-            {
-                var step = Math.Max(1, curve.Count / CycleCurvePointCount);
-                for (var i = 0; i < curve.Count; i += step)
-                {
-                    if (curve[i].Time <= startingTime)
-                    {
-                        points.Add(new KeyValuePair<double, double>(curve[i].Time, Math.Min(curve[i].Speed, speed)));
-                    }
-                }
-            }
+        private static string Seconds(double seconds) => $"{seconds.ToDisplayString(1)} s";
 
-            if (points.Count == 0)
-            {
-                points.Add(new KeyValuePair<double, double>(0, 0));
-            }
-
-            points.Add(new KeyValuePair<double, double>(startingTime, speed));
-            return points;
-        }
-
-        private static string Seconds(double seconds)
-        {
-            return $"{seconds.ToDisplayString(1)} s";
-        }
-
-        /// <summary>
-        /// Raises SelectionChanged when the starter or the final article number is not the one
-        /// last published.
-        /// </summary>
         private void NotifySelectionChanged()
         {
             var starterId = Filterer.SelectedStarterId ?? string.Empty;
@@ -654,6 +432,18 @@ namespace STS_3RW.Presenter
             lastNotifiedStarterId = starterId;
             lastNotifiedMlfb = FinalMLFB;
             SelectionChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        private static void Switch(bool on, Action switchOn, Action switchOff)
+        {
+            if (on)
+            {
+                switchOn();
+            }
+            else
+            {
+                switchOff();
+            }
         }
 
         private static string Choose(IList<KeyValuePair<string, string>> options, string current)
@@ -668,13 +458,10 @@ namespace STS_3RW.Presenter
 
         private static List<KeyValuePair<string, string>> Items(IList<KeyValuePair<string, string>> options)
         {
-            return options == null ? new List<KeyValuePair<string, string>>() : options.ToList();
+            return options?.ToList() ?? new List<KeyValuePair<string, string>>();
         }
 
-        /// <summary>
-        /// Every complete article number of the starter (all combinations of its options), each
-        /// once.
-        /// </summary>
+        /// <summary>Every complete article number of the starter, each once.</summary>
         private List<Variant> Variants(SoftStarter starter)
         {
             var variants = new List<Variant>();
@@ -701,34 +488,9 @@ namespace STS_3RW.Presenter
 
         private static IEnumerable<KeyValuePair<string, string>> OptionsOrNone(IList<KeyValuePair<string, string>> options)
         {
-            return options == null || options.Count == 0
-                ? new[] { new KeyValuePair<string, string>(null, null) }
-                : options;
+            return options.Count == 0 ? new[] { new KeyValuePair<string, string>(null, null) } : options;
         }
 
-        /// <summary>
-        /// One orderable article number of a starter with the options it stands for.
-        /// </summary>
-        private sealed class Variant
-        {
-            public Variant(string mlfb, string controlSupplyVoltage, string terminalType, string mainVoltage, string details)
-            {
-                Mlfb = mlfb;
-                ControlSupplyVoltage = controlSupplyVoltage;
-                TerminalType = terminalType;
-                MainVoltage = mainVoltage;
-                Details = details;
-            }
-
-            public string Mlfb { get; }
-
-            public string ControlSupplyVoltage { get; }
-
-            public string TerminalType { get; }
-
-            public string MainVoltage { get; }
-
-            public string Details { get; }
-        }
+        private sealed record Variant(string Mlfb, string ControlSupplyVoltage, string TerminalType, string MainVoltage, string Details);
     }
 }

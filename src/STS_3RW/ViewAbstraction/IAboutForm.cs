@@ -3,8 +3,7 @@ using STS_3RW.Presenter;
 namespace STS_3RW.ViewAbstraction
 {
     /// <summary>
-    /// The about page. Its dialog members come from IUserInteractionService; unlike the other
-    /// forms it is shown synchronously.
+    /// The about page; unlike the other forms it is shown synchronously.
     /// </summary>
     public interface IAboutForm : IUserInteractionService
     {

@@ -8,9 +8,8 @@ using STS_3RW.Presenter;
 namespace STS_3RW.ViewAbstraction
 {
     /// <summary>
-    /// The additional functions form: mounting, starting modes, protections, stopping mode and
-    /// ramp-down time, communication and safety, displays and HMI, certifications. The
-    /// Enable/Disable members only change whether an option can be used, never its value.
+    /// The additional functions form. The Enable/Disable members only change whether an option
+    /// can be used, never its value.
     /// </summary>
     public interface IAdditionalFunctionsForm
     {
@@ -21,8 +20,6 @@ namespace STS_3RW.ViewAbstraction
         bool HorizontalMounting { get; set; }
 
         bool MotorOverloadProtection { get; set; }
-
-        void SetMotorOverloadProtectionEnability(bool isSimulationBasedOnLoadType);
 
         void SetAtexCertWithMotorOverLoadProtectionEnability(bool isSimulationBasedOnLoadType);
 
@@ -46,10 +43,8 @@ namespace STS_3RW.ViewAbstraction
 
         bool IntegratedDisplay { get; set; }
 
-        /// <summary>Also shows or hides the cable choice and the door mounting kit.</summary>
         bool ExternalDisplay { get; set; }
 
-        /// <summary>NA hides the HMI list.</summary>
         HMIType HMIType { get; set; }
 
         string DisplayConnectionCable { get; set; }
@@ -102,7 +97,6 @@ namespace STS_3RW.ViewAbstraction
 
         bool AlternativeStoppingFunction { get; set; }
 
-        /// <summary>The ramp-down time in s as shown.</summary>
         string RampDownTime { get; set; }
 
         bool WebServer { get; set; }
@@ -141,19 +135,8 @@ namespace STS_3RW.ViewAbstraction
 
         void DisableSafetyLevelDisplay();
 
-        /// <summary>Shows the form; completes when CloseForm is called.</summary>
         Task Run();
 
         void CloseForm();
-
-        void AskYesOrNo(string titleText, string msgText, Action okAction = null, Action cancelAction = null);
-
-        void ShowNotification(NotificationMessage notification);
-
-        void ShowMessageBox(string title, string msg);
-
-        string GetOpenFilePath(string folderPath, string filter);
-
-        string GetSaveFilePath(string folderPath, string filter, string suggestedFileName);
     }
 }

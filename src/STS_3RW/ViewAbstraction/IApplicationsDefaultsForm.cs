@@ -1,15 +1,10 @@
-using System;
 using System.Threading.Tasks;
-using STS_3RW.Model;
 using STS_3RW.Presenter;
 
 namespace STS_3RW.ViewAbstraction
 {
-    /// <summary>
-    /// The application defaults form with its data tab and report tab. Shown while Run is
-    /// pending; CloseForm hides it again.
-    /// </summary>
-    public interface IApplicationsDefaultsForm
+    /// <summary>The defaults form with its data and report tabs, shown while Run is pending.</summary>
+    public interface IApplicationsDefaultsForm : IUserInteractionService
     {
         ApplicationDefaultsFormPresenter Presenter { get; set; }
 
@@ -23,17 +18,5 @@ namespace STS_3RW.ViewAbstraction
         Task Run();
 
         void CloseForm();
-
-        void AskYesOrNo(string titleText, string msgText, Action okAction = null, Action cancelAction = null);
-
-        void ShowNotification(NotificationMessage notification);
-
-        void ShowMessageBox(string title, string msg);
-
-        /// <summary>Returns the chosen path, or an empty string when none was chosen.</summary>
-        string GetOpenFilePath(string folderPath, string filter);
-
-        /// <summary>Returns the chosen path, or an empty string when none was chosen.</summary>
-        string GetSaveFilePath(string folderPath, string filter, string suggestedFileName);
     }
 }

@@ -2,14 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
-using STS_3RW.Model;
 using STS_3RW.Presenter;
 
 namespace STS_3RW.ViewAbstraction
 {
     /// <summary>
-    /// The load curve form: 11 speed points (read only) and the 11 torque points of a custom load
-    /// curve, as texts in the units given by SetDataUnits.
+    /// The load curve form: 11 speed points (read only) and the 11 torque points, as texts.
     /// </summary>
     public interface ICurveDataForm
     {
@@ -35,19 +33,8 @@ namespace STS_3RW.ViewAbstraction
 
         void SetTextBoxProperties(Expression<Func<ICurveDataForm, string[]>> selector, int scale);
 
-        /// <summary>Shows the form; completes when CloseForm is called.</summary>
         Task Run();
 
         void CloseForm();
-
-        void AskYesOrNo(string titleText, string msgText, Action okAction = null, Action cancelAction = null);
-
-        void ShowNotification(NotificationMessage notification);
-
-        void ShowMessageBox(string title, string msg);
-
-        string GetOpenFilePath(string folderPath, string filter);
-
-        string GetSaveFilePath(string folderPath, string filter, string suggestedFileName);
     }
 }

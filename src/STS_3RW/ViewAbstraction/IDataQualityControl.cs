@@ -2,14 +2,11 @@ using STS_3RW.Presenter;
 
 namespace STS_3RW.ViewAbstraction
 {
-    /// <summary>
-    /// The data-quality panel: total, motor, load and moment-of-inertia quality.
-    /// </summary>
+    /// <summary>The data-quality panel.</summary>
     public interface IDataQualityControl
     {
         DataQualityPresenter Presenter { get; set; }
 
-        /// <summary>Total quality in percent.</summary>
         int DataQualityPercentage { get; set; }
 
         /// <summary>

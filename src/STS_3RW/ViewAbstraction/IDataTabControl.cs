@@ -6,8 +6,8 @@ using STS_3RW.Presenter;
 namespace STS_3RW.ViewAbstraction
 {
     /// <summary>
-    /// The data tab: environment and supply, motor by rating, and load. Values are texts in
-    /// shown units; list values are the keys of the options given by the Init/Update methods.
+    /// The data tab. Values are texts in shown units; list values are the keys of the options given
+    /// by the Init/Update methods. Rated* are the requested ratings, ActualRated* the chosen motor's.
     /// </summary>
     public interface IDataTabControl
     {
@@ -43,13 +43,10 @@ namespace STS_3RW.ViewAbstraction
 
         string MotorLabel { get; set; }
 
-        /// <summary>Requested rated current (input of the automatic selection).</summary>
         string RatedCurrent { get; set; }
 
-        /// <summary>Requested rated power (input of the automatic selection).</summary>
         string RatedPower { get; set; }
 
-        /// <summary>True: the motor is chosen by rated current, else by rated power.</summary>
         bool IsAutoSelectionWrtRatedCurrent { get; set; }
 
         bool IsSimulationBasedOnLoadClass { get; set; }
@@ -66,10 +63,8 @@ namespace STS_3RW.ViewAbstraction
 
         void AddDataPointToMotorCurrentCurve(double xValue, double yValue, bool showMarker, bool showValue, string value = "");
 
-        /// <summary>Rated current of the chosen motor.</summary>
         string ActualRatedCurrent { get; set; }
 
-        /// <summary>Rated power of the chosen motor.</summary>
         string ActualRatedPower { get; set; }
 
         void InitRatedTorque(string unit);
@@ -115,7 +110,6 @@ namespace STS_3RW.ViewAbstraction
 
         string EstimationMethod { get; set; }
 
-        /// <summary>Measured starting time for the inertia estimation.</summary>
         string StartingTime { get; set; }
 
         bool IsDOLStartingType { get; set; }
@@ -129,8 +123,6 @@ namespace STS_3RW.ViewAbstraction
         void ClearLoadTorqueCurve();
 
         void AddDataPointToLoadTorqueCurve(double xValue, double yValue, bool showMarker, bool showValue, string value = "");
-
-        void ClearFocus();
 
         /// <summary>Sets the decimal digits (scale) of the field the selector names.</summary>
         void SetTextBoxProperties(Expression<Func<IDataTabControl, string>> selector, bool sign, int scale, Action action, DecimalScaleNumberCalculator calculatorFunction = null);

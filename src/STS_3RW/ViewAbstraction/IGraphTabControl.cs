@@ -5,8 +5,8 @@ using STS_3RW.Presenter;
 namespace STS_3RW.ViewAbstraction
 {
     /// <summary>
-    /// The graph tab: the soft starter's application parameters as texts in shown units, and the
-    /// torque and current over speed charts of soft start, direct-on-line start and load.
+    /// The graph tab: application parameters as texts in shown units, and the torque and current
+    /// over speed charts.
     /// </summary>
     public interface IGraphTabControl
     {

@@ -2,15 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
-using STS_3RW.Model;
 using STS_3RW.Presenter;
 
 namespace STS_3RW.ViewAbstraction
 {
     /// <summary>
-    /// The custom load data form. Values are the texts the user typed, in the units the form
-    /// shows (IsMetricSystemSI); either the rated power or the torque at rated speed is typed
-    /// (IsRatedPowerValueBeingTyped) and the other one follows.
+    /// The custom load data form; values are the typed texts in the shown units.
     /// </summary>
     public interface ILoadDataForm
     {
@@ -57,19 +54,8 @@ namespace STS_3RW.ViewAbstraction
 
         void EnableAllFields();
 
-        /// <summary>Shows the form; completes when CloseForm is called.</summary>
         Task Run();
 
         void CloseForm();
-
-        void AskYesOrNo(string titleText, string msgText, Action okAction = null, Action cancelAction = null);
-
-        void ShowNotification(NotificationMessage notification);
-
-        void ShowMessageBox(string title, string msg);
-
-        string GetOpenFilePath(string folderPath, string filter);
-
-        string GetSaveFilePath(string folderPath, string filter, string suggestedFileName);
     }
 }

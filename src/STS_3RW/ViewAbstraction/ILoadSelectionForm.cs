@@ -7,7 +7,7 @@ using STS_3RW.Presenter;
 namespace STS_3RW.ViewAbstraction
 {
     /// <summary>
-    /// The load selection form: the custom loads, with create, copy, edit, delete and import.
+    /// The load selection form: the custom loads.
     /// </summary>
     public interface ILoadSelectionForm
     {
@@ -31,7 +31,6 @@ namespace STS_3RW.ViewAbstraction
 
         bool ImportEnabled { get; set; }
 
-        /// <summary>Shows the form; completes when CloseForm is called.</summary>
         Task Run();
 
         void CloseForm();
@@ -40,10 +39,6 @@ namespace STS_3RW.ViewAbstraction
 
         void ShowNotification(NotificationMessage notification);
 
-        void ShowMessageBox(string title, string msg);
-
         string GetOpenFilePath(string folderPath, string filter);
-
-        string GetSaveFilePath(string folderPath, string filter, string suggestedFileName);
     }
 }

@@ -2,14 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
-using STS_3RW.Model;
 using STS_3RW.Presenter;
 
 namespace STS_3RW.ViewAbstraction
 {
     /// <summary>
-    /// The custom motor data form. Values are the texts the user typed, in the units the form
-    /// shows (IsMetricSystemSI); the presenter parses and checks them.
+    /// The custom motor data form; values are the typed texts in the shown units.
     /// </summary>
     public interface IMotorDataForm
     {
@@ -79,19 +77,11 @@ namespace STS_3RW.ViewAbstraction
 
         void ClearCurves();
 
-        void EnableRelativePullUpTorque();
-
         void DisableRelativePullUpTorque();
-
-        void EnableRelativePullUpSpeed();
 
         void DisableRelativePullUpSpeed();
 
-        void EnableRelativeBreakdownSpeed();
-
         void DisableRelativeBreakdownSpeed();
-
-        void EnableRelativeBreakdownTorque();
 
         void DisableRelativeBreakdownTorque();
 
@@ -99,19 +89,8 @@ namespace STS_3RW.ViewAbstraction
 
         void EnableAllFields();
 
-        /// <summary>Shows the form; completes when CloseForm is called.</summary>
         Task Run();
 
         void CloseForm();
-
-        void AskYesOrNo(string titleText, string msgText, Action okAction = null, Action cancelAction = null);
-
-        void ShowNotification(NotificationMessage notification);
-
-        void ShowMessageBox(string title, string msg);
-
-        string GetOpenFilePath(string folderPath, string filter);
-
-        string GetSaveFilePath(string folderPath, string filter, string suggestedFileName);
     }
 }

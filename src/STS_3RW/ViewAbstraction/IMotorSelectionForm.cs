@@ -7,8 +7,7 @@ using STS_3RW.Presenter;
 namespace STS_3RW.ViewAbstraction
 {
     /// <summary>
-    /// The motor selection form: catalogue motors on the first tab, custom motors on the second,
-    /// the torque curve of the picked motor, and the error list of the last template import.
+    /// The motor selection form: catalogue and custom motors, and the last import's error list.
     /// </summary>
     public interface IMotorSelectionForm
     {
@@ -38,10 +37,6 @@ namespace STS_3RW.ViewAbstraction
 
         void SetUnits(string ratedPowerUnitString, string ratedCurrentUnitString, string momentOfInertiaUnitString, string ratedSpeedUnitString, string ratedTorqueUnitString);
 
-        void ShowBeideMotors();
-
-        void HideBeideMotors();
-
         void HideCustomMotors();
 
         bool EditEnabled { get; set; }
@@ -58,7 +53,6 @@ namespace STS_3RW.ViewAbstraction
 
         void HideCalculatedFromKWNotice();
 
-        /// <summary>Shows the form; completes when CloseForm is called.</summary>
         Task Run();
 
         void CloseForm();
@@ -67,11 +61,7 @@ namespace STS_3RW.ViewAbstraction
 
         void ShowNotification(NotificationMessage notification);
 
-        void ShowMessageBox(string title, string msg);
-
-        /// <summary>Returns an empty path when the host has no file dialog or the user cancels.</summary>
+        /// <summary>Empty when the host has no file dialog or the user cancels.</summary>
         string GetOpenFilePath(string folderPath, string filter);
-
-        string GetSaveFilePath(string folderPath, string filter, string suggestedFileName);
     }
 }

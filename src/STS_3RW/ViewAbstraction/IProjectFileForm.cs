@@ -9,16 +9,14 @@ namespace STS_3RW.ViewAbstraction
     /// </summary>
     public interface IProjectFileForm
     {
-        /// <summary>Opens the project file at the given path; a blank path does nothing.</summary>
+        /// <summary>A blank path does nothing.</summary>
         void OpenProjectFile(string filePath);
 
         /// <summary>Asks whether the unit system may change; okAction runs only on yes.</summary>
         void IsMetricSystemChangeOk(Action okAction);
 
-        /// <summary>Gets or sets the unit system shown in the settings menu.</summary>
         string ActiveMetricSystem { get; set; }
 
-        /// <summary>Shows what the update rules changed in an opened file.</summary>
         void ShowUpdateNotice(IEnumerable<string> messages);
     }
 }

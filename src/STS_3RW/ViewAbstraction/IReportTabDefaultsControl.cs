@@ -2,14 +2,15 @@ using STS_3RW.Presenter;
 
 namespace STS_3RW.ViewAbstraction
 {
-    /// <summary>
-    /// The report tab of the application defaults form: the default project name and the default
-    /// author and customer addresses of new simulations.
-    /// </summary>
-    public interface IReportTabDefaultsControl
+    /// <summary>The defaults form's report tab: default project name and addresses.</summary>
+    public interface IReportTabDefaultsControl : IReportHeaderFields
     {
         ReportTabDefaultsControlPresenter Presenter { get; set; }
+    }
 
+    /// <summary>The report header's text fields, named as on ReportHeaderData, on both report tabs.</summary>
+    public interface IReportHeaderFields
+    {
         string ProjectName { get; set; }
 
         string CustomerName { get; set; }

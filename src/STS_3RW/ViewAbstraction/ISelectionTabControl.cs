@@ -6,9 +6,7 @@ using STS_3RW.Presenter;
 namespace STS_3RW.ViewAbstraction
 {
     /// <summary>
-    /// The soft-starter selection tab: the list of suitable starters, the duty inputs (starts per
-    /// hour, on-period), the options of the selected starter with its final article number, the
-    /// soft-start cycle chart and the feeder components and contactors.
+    /// The soft-starter selection tab.
     /// </summary>
     public interface ISelectionTabControl
     {
@@ -16,7 +14,6 @@ namespace STS_3RW.ViewAbstraction
 
         void InsertUnitIntoRatedCurrentHeader(string ratedCurrentUnitValue = "");
 
-        /// <summary>Shows the starters that passed the filters (replaces the list).</summary>
         void SetList(IEnumerable<ViewSoftStarter> starters);
 
         string MinimumStartsPerHour { get; set; }
@@ -25,7 +22,6 @@ namespace STS_3RW.ViewAbstraction
 
         double MinimumStartsPerHourLowerLimit { get; set; }
 
-        /// <summary>The on-period in percent as shown.</summary>
         string OnPeriod { get; set; }
 
         double OnPeriodUpperLimit { get; set; }
@@ -38,7 +34,6 @@ namespace STS_3RW.ViewAbstraction
 
         void EnableStartCharacteristicFields();
 
-        /// <summary>True while the starters are being filtered.</summary>
         bool LoadingElement { get; set; }
 
         bool IsSelectedSoftStarterInsideDeltaElement { get; set; }

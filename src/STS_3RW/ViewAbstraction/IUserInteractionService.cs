@@ -4,8 +4,7 @@ using STS_3RW.Model;
 namespace STS_3RW.ViewAbstraction
 {
     /// <summary>
-    /// Dialogs a command may need from the form that started it: questions, notifications and
-    /// the file dialogs.
+    /// Dialogs a command may need from the form that started it.
     /// </summary>
     public interface IUserInteractionService
     {
@@ -15,10 +14,10 @@ namespace STS_3RW.ViewAbstraction
 
         void ShowMessageBox(string title, string msg);
 
-        /// <summary>Returns the chosen path, or an empty string when none was chosen.</summary>
+        /// <summary>An empty string when no path was chosen.</summary>
         string GetOpenFilePath(string folderPath, string filter);
 
-        /// <summary>Returns the chosen path, or an empty string when none was chosen.</summary>
+        /// <summary>An empty string when no path was chosen.</summary>
         string GetSaveFilePath(string folderPath, string filter, string suggestedFileName);
     }
 }

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using STS_3RW.Helpers;
+using System.Text.Json;
 using STS_3RW.Model;
 using STS_3RW.Model.Application;
 using STS_3RW.Model.SaveProject;
@@ -12,17 +11,12 @@ using STS_3RW.Presenter.Interface;
 namespace STS_3RW.Data.SaveLoad
 {
     /// <summary>
-    /// Collects what a project file holds by visiting the presenters (data tab: model, shown motor
-    /// and motor choice; selection tab: functions and chosen starter; report tab: header) and
-    /// writes it as a <see cref="ProjectFile"/> with the settings' save version. Used for project
-    /// files and saved states alike.
+    /// Collects what a project file holds by visiting the presenters and writes it as a
+    /// <see cref="ProjectFile"/> with the settings' save version; for project files and saved
+    /// states alike.
     /// </summary>
     public class ProjectFileWriter : IPresenterVisitor
     {
-        /// <summary>File name offered when the project has no name.</summary>
-        public const string DefaultFileName = "Simulation";
-
-        /// <summary>Extension of project files, as the settings' file filter names it.</summary>
         public const string FileExtension = ".sts";
 
         private readonly IApplicationSettings settings;
@@ -31,10 +25,10 @@ namespace STS_3RW.Data.SaveLoad
         private bool isAutoSelectionWrtRatedCurrent;
         private SoftStarterFilterer filterer;
         private ReportHeaderData reportHeaderData;
+        private MetricSystem? metric;
 
         public ProjectFileWriter(IApplicationSettings settings)
         {
-            ArgumentHelper.IsArgumentNull(settings);
             this.settings = settings;
         }
 
@@ -44,8 +38,8 @@ namespace STS_3RW.Data.SaveLoad
         public bool HasProject => CollectedModel != null;
 
         /// <summary>
-        /// "&lt;project name&gt;.sts" with characters a file name cannot hold replaced, or
-        /// <see cref="DefaultFileName"/> when the project has no name.
+        /// "&lt;project name&gt;.sts" with the characters a file name cannot hold replaced;
+        /// "Simulation.sts" when the project has no name.
         /// </summary>
         public string SuggestedFileName
         {
@@ -54,26 +48,22 @@ namespace STS_3RW.Data.SaveLoad
                 var name = reportHeaderData?.ProjectName?.Trim();
                 if (string.IsNullOrEmpty(name))
                 {
-                    name = DefaultFileName;
+                    name = "Simulation";
                 }
 
-                var invalid = Path.GetInvalidFileNameChars().Concat(new[] { '/', '\\', ':', '*', '?', '"', '<', '>', '|' }).ToArray();
-                return new string(name.Select(c => invalid.Contains(c) ? '_' : c).ToArray()) + FileExtension;
+                // The characters Windows forbids, whatever system the engine runs on.
+                return new string(name.Select(c => char.IsControl(c) || "/\\:*?\"<>|".Contains(c) ? '_' : c).ToArray()) + FileExtension;
             }
         }
 
         private CalculationModel CollectedModel => model ?? filterer?.Model;
 
-        /// <summary>
-        /// Visits every presenter (null entries are skipped) and returns the writer holding what
-        /// they gave.
-        /// </summary>
         public static ProjectFileWriter Collect(IApplicationSettings settings, IEnumerable<IVisitablePresenter> presenters)
         {
             var writer = new ProjectFileWriter(settings);
-            foreach (var presenter in presenters ?? Enumerable.Empty<IVisitablePresenter>())
+            foreach (var presenter in presenters)
             {
-                presenter?.Accept(writer);
+                presenter.Accept(writer);
             }
 
             return writer;
@@ -86,8 +76,7 @@ namespace STS_3RW.Data.SaveLoad
 
         public void Visit(GraphTabPresenter presenter)
         {
-            // The graph tab edits the same model as the data tab; it only stands in when the data
-            // tab was not visited.
+            // The graph tab edits the data tab's model; it only stands in when that was not visited.
             model ??= presenter.Model;
         }
 
@@ -104,13 +93,11 @@ namespace STS_3RW.Data.SaveLoad
 
         public void Visit(DataQualityPresenter presenter)
         {
-            // The data quality follows from motor, load and model, which the file holds; opening
-            // computes it again, so none of it is written.
+            // Opening computes the figures again from motor, load and model; the file keeps the
+            // unit system they were shown in.
+            metric = presenter.Model.Metric;
         }
 
-        /// <summary>
-        /// Takes the data tab's state: the model, the motor it shows and how it chooses motors.
-        /// </summary>
         public void AddDataTab(CalculationModel calculationModel, Motor shownMotor, bool isAutoSelectionWrtRatedCurrent)
         {
             model = calculationModel;
@@ -119,43 +106,32 @@ namespace STS_3RW.Data.SaveLoad
         }
 
         /// <summary>
-        /// Takes the selection tab's filterer: additional functions, chosen starter and options.
+        /// Takes the filterer: additional functions, chosen starter and options.
         /// </summary>
         public void AddSelection(SoftStarterFilterer softStarterFilterer)
         {
-            filterer = softStarterFilterer ?? filterer;
+            filterer = softStarterFilterer;
         }
 
-        /// <summary>
-        /// Takes the report tab's header.
-        /// </summary>
         public void AddReportHeader(ReportHeaderData header)
         {
             reportHeaderData = header;
         }
 
         /// <summary>
-        /// The project file of what was collected, or null without a model. The data tab's motor
-        /// is saved (also an empty one, which keeps the chosen poles and service factor), the
-        /// model's when the data tab was not visited.
+        /// The JSON of what was collected. The data tab's motor is saved, also an empty one, which
+        /// keeps the chosen poles and service factor.
         /// </summary>
-        public ProjectFile CreateProjectFile()
+        public string Write()
         {
             var calculationModel = CollectedModel;
-            if (calculationModel == null)
-            {
-                return null;
-            }
-
-            var motor = viewMotor ?? calculationModel.Motor;
-            return new ProjectFile
+            var file = new ProjectFile
             {
                 SaveVersion = settings.SaveVersion,
-                ApplicationVersion = settings.ApplicationVersion,
-                Metric = calculationModel.Metric,
+                Metric = metric ?? calculationModel.Metric,
                 Supply = new ProjectSupply(calculationModel.Supply),
                 Environment = new ProjectEnvironment(calculationModel.EnvironmentalCondition),
-                Motor = motor?.Clone(),
+                Motor = (viewMotor ?? calculationModel.Motor)?.Clone(),
                 Load = calculationModel.Load == null ? null : new Load(calculationModel.Load, false),
                 Parameters = new ProjectParameters(calculationModel),
                 IsAutoSelectionWrtRatedCurrent = isAutoSelectionWrtRatedCurrent,
@@ -169,14 +145,7 @@ namespace STS_3RW.Data.SaveLoad
                 },
                 ReportHeaderData = reportHeaderData?.Clone()
             };
-        }
-
-        /// <summary>
-        /// The JSON of <see cref="CreateProjectFile"/>, or null without a model.
-        /// </summary>
-        public string Write()
-        {
-            return CreateProjectFile()?.ToJson();
+            return JsonSerializer.Serialize(file, ProjectFile.SerializerOptions);
         }
     }
 }

@@ -2,26 +2,15 @@ using System;
 
 namespace STS_3RW.Model.Application
 {
-    /// <summary>
-    /// The stored (JSON) form of <see cref="ApplicationDefaults"/>: plain SI values without
-    /// events.
-    /// </summary>
+    /// <summary>The stored (JSON) form of <see cref="ApplicationDefaults"/>.</summary>
     public class ApplicationDefaultsDto
     {
-        /// <summary>
-        /// Used by JSON.
-        /// </summary>
         public ApplicationDefaultsDto()
         {
         }
 
         public ApplicationDefaultsDto(ApplicationDefaults defaults)
         {
-            if (defaults == null)
-            {
-                throw new ArgumentNullException(nameof(defaults));
-            }
-
             Metric = defaults.Metric;
             Voltage = defaults.Supply.Voltage;
             Frequency = defaults.Supply.Frequency;
@@ -35,18 +24,14 @@ namespace STS_3RW.Model.Application
 
         public MetricSystem Metric { get; set; }
 
-        /// <summary>Line voltage in V.</summary>
         public double Voltage { get; set; }
 
-        /// <summary>Frequency in Hz.</summary>
         public double Frequency { get; set; }
 
         public bool IsITNetwork { get; set; }
 
-        /// <summary>Ambient temperature in °C.</summary>
         public double Temperature { get; set; }
 
-        /// <summary>Altitude in m.</summary>
         public double Altitude { get; set; }
 
         public string LoadId { get; set; }
@@ -55,16 +40,9 @@ namespace STS_3RW.Model.Application
 
         public ReportHeaderData ReportHeaderData { get; set; }
 
-        /// <summary>
-        /// Rebuilds the defaults; a missing load id or header falls back to the built-in one.
-        /// </summary>
+        /// <summary>A missing load id or header falls back to the built-in one.</summary>
         public static explicit operator ApplicationDefaults(ApplicationDefaultsDto dto)
         {
-            if (dto == null)
-            {
-                return null;
-            }
-
             var defaults = new ApplicationDefaults(dto.Metric);
             defaults.Supply.Voltage = dto.Voltage;
             defaults.Supply.Frequency = dto.Frequency;

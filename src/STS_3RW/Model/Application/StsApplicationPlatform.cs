@@ -1,8 +1,7 @@
 namespace STS_3RW.Model.Application
 {
     /// <summary>
-    /// The host the engine runs in. Only <see cref="Standard"/> offers custom motors and loads;
-    /// the mobile and web platforms leave them out.
+    /// The host the engine runs in; only <see cref="Standard"/> offers custom motors and loads.
     /// </summary>
     public enum StsApplicationPlatform
     {

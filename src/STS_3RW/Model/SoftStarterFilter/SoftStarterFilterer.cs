@@ -8,16 +8,13 @@ using STS_3RW.Presenter.Events;
 namespace STS_3RW.Model.SoftStarterFilter
 {
     /// <summary>
-    /// Runs the catalogue through the filters, in their given order, whenever the model calculates
-    /// or the additional functions change, and keeps the result and the user's choice of starter
-    /// and options for the selection tab, the report and the project file.
+    /// Runs the catalogue through the filters, in their order, whenever the model calculates or the
+    /// additional functions change; keeps the result and the user's choice of starter and options.
     /// </summary>
     public class SoftStarterFilterer
     {
-        /// <summary>
-        /// Current limits tried, as factors of the motor rated current, when looking for the lowest
-        /// relative starting current limit that some starter allows.
-        /// </summary>
+        // Current limits (factors of the motor rated current) tried when looking for the lowest
+        // relative starting current limit that some starter allows.
         private const double SearchLowestCurrentLimit = 1.5;
         private const double SearchCurrentLimitStep = 0.5;
 
@@ -27,7 +24,6 @@ namespace STS_3RW.Model.SoftStarterFilter
         private List<FilteredSoftStarter> starters = new List<FilteredSoftStarter>();
         private AdditionalFunctions additionalFunctions = new AdditionalFunctions();
         private Action<SelectedLanguageChanged> languageChangedHandler;
-        private bool isSubscribedToSimulationType;
 
         public SoftStarterFilterer(CalculationModel model, ISoftStarterFilter[] filters, ISoftStarterStartsMaximizer maximizer)
         {
@@ -40,16 +36,8 @@ namespace STS_3RW.Model.SoftStarterFilter
             this.Model.CalculationHappened += this.OnCalculationHappened;
         }
 
-        /// <summary>
-        /// Raised after each run of the filters, when Starters holds the new result.
-        /// </summary>
-        public event EventHandler Filtered;
-
         public CalculationModel Model { get; }
 
-        /// <summary>
-        /// Setting a new set of options runs the filters again. A null value means no options.
-        /// </summary>
         public AdditionalFunctions AdditionalFunctions
         {
             get
@@ -63,32 +51,36 @@ namespace STS_3RW.Model.SoftStarterFilter
             }
         }
 
-        /// <summary>
-        /// Starters that passed every filter, in the order the last filter left them.
-        /// </summary>
         public IReadOnlyList<FilteredSoftStarter> Starters
         {
             get { return this.starters; }
         }
 
         /// <summary>
-        /// The number of additional-function choices that restrict the list.
+        /// The chosen options plus a stopping mode, communication module, safety level and HMI.
         /// </summary>
         public int ActiveFilterCount
         {
-            get { return this.additionalFunctions.ActiveOptionCount; }
+            get
+            {
+                AdditionalFunctions functions = this.additionalFunctions;
+                int count = functions.SelectedFunctions.Count();
+                count += functions.StoppingMode != StoppingMode.Coasting ? 1 : 0;
+                count += functions.HasCommunicationModule ? 1 : 0;
+                count += functions.IsSafetyRequired ? 1 : 0;
+                count += functions.HMIType != HMIType.NA ? 1 : 0;
+                return count;
+            }
         }
 
         /// <summary>
-        /// When the relative starting current limit removes every starter: the lowest limit
-        /// (factor of the motor rated current) with which, using current limiting, some catalogue
-        /// starter passes all other filters. 0 when the limit removes nothing or no limit helps.
+        /// When the relative starting current limit removes every starter: the lowest limit with
+        /// which, using current limiting, some starter passes all other filters; otherwise 0.
         /// </summary>
         public double ExpectedMinimumRelStartingCurrentLimit { get; private set; }
 
         /// <summary>
-        /// True while the filterer recalculates the model with trial current limits; calculations
-        /// raised meanwhile are not the user's and views should not redraw for them.
+        /// True while the model is calculated with trial current limits, which views should ignore.
         /// </summary>
         public bool IsAdjustingRelStartingCurrent { get; private set; }
 
@@ -101,34 +93,21 @@ namespace STS_3RW.Model.SoftStarterFilter
         public string MainSupplyVoltage { get; set; }
 
         /// <summary>
-        /// The selected starter when it is still in the filtered list, otherwise null.
+        /// Null when the selected starter is not in the filtered list.
         /// </summary>
         public FilteredSoftStarter SelectedStarter
         {
-            get
-            {
-                if (string.IsNullOrEmpty(this.SelectedStarterId))
-                {
-                    return null;
-                }
-
-                return this.starters.FirstOrDefault(s => s.Starter.Model == this.SelectedStarterId);
-            }
+            get { return this.starters.FirstOrDefault(s => s.Starter.Model == this.SelectedStarterId); }
         }
 
-        /// <summary>
-        /// Sets the starters to choose from and runs the filters.
-        /// </summary>
         public void SetCatalogue(IEnumerable<SoftStarter> starters)
         {
-            this.catalogue = starters == null ? new List<SoftStarter>() : starters.Where(s => s != null).ToList();
+            this.catalogue = starters.ToList();
             this.Filter();
         }
 
         /// <summary>
-        /// Runs every filter on the catalogue and publishes the result through Filtered. Calls
-        /// made while the current limit search runs are ignored, because the model then holds
-        /// trial values, not the user's.
+        /// Does nothing during the current limit search, when the model holds trial values.
         /// </summary>
         public void Filter()
         {
@@ -139,45 +118,23 @@ namespace STS_3RW.Model.SoftStarterFilter
 
             this.starters = this.RunFilters(this.filters).ToList();
             this.UpdateExpectedMinimumRelStartingCurrentLimit();
-            this.Filtered?.Invoke(this, EventArgs.Empty);
         }
 
-        /// <summary>
-        /// Re-filters when the language changes, so texts derived from the list are rebuilt.
-        /// </summary>
         public void SubscribeToLanguageChange()
         {
-            if (this.languageChangedHandler != null)
-            {
-                return;
-            }
-
             this.languageChangedHandler = e => this.Filter();
             EventAggregator.Instance.Subscribe(this.languageChangedHandler);
         }
 
-        /// <summary>
-        /// Re-filters when the model switches between simulation by load class and by load data.
-        /// </summary>
         public void SubscribeToSimulationTypeChange()
         {
-            if (this.isSubscribedToSimulationType)
-            {
-                return;
-            }
-
             this.Model.SimulationTypeChanged += this.OnSimulationTypeChanged;
-            this.isSubscribedToSimulationType = true;
         }
 
-        /// <summary>
-        /// Removes every handler this filterer added, so a replaced filterer stops reacting.
-        /// </summary>
         public void Unsubscribe()
         {
             this.Model.CalculationHappened -= this.OnCalculationHappened;
             this.Model.SimulationTypeChanged -= this.OnSimulationTypeChanged;
-            this.isSubscribedToSimulationType = false;
 
             if (this.languageChangedHandler != null)
             {
@@ -202,8 +159,7 @@ namespace STS_3RW.Model.SoftStarterFilter
             IEnumerable<FilteredSoftStarter> result = this.catalogue.Select(s => new FilteredSoftStarter(s)).ToList();
             foreach (ISoftStarterFilter filter in filtersToRun)
             {
-                // Materialised after each filter, so a later filter that compares variants sees
-                // the final set of the filter before it.
+                // Materialised, so a filter that compares variants sees the final set of the one before.
                 result = filter.Filter(result, context).ToList();
             }
 
@@ -211,24 +167,18 @@ namespace STS_3RW.Model.SoftStarterFilter
         }
 
         /// <summary>
-        /// Only searched when the limit is what empties the list: the relative starting current
-        /// limit does not depend on the starter, so it removes all starters or none. The search
-        /// switches current limiting on and raises the limit in steps until the start succeeds
-        /// and a starter passes the other filters; the model is restored afterwards.
+        /// The relative limit does not depend on the starter, so it removes all starters or none.
+        /// When it removes all, current limiting is switched on and the limit raised in steps until
+        /// a starter passes the other filters; the model is restored afterwards.
         /// </summary>
         private void UpdateExpectedMinimumRelStartingCurrentLimit()
         {
             this.ExpectedMinimumRelStartingCurrentLimit = 0;
 
-            double ratedCurrent = this.Model.Motor == null ? 0 : this.Model.Motor.RatedCurrent;
+            double ratedCurrent = FilterValues.MotorRatedCurrent(this.Model);
             double limit = this.Model.RelStartingCurrentLimit;
-            if (limit <= 0 || ratedCurrent <= 0 || this.catalogue.Count == 0)
-            {
-                return;
-            }
-
-            double currentFactor = this.Model.StartingCurrent / ratedCurrent;
-            if (this.Model.IsStartPossible && currentFactor <= limit)
+            if (limit <= 0 || ratedCurrent <= 0 || this.catalogue.Count == 0
+                || (this.Model.IsStartPossible && this.Model.StartingCurrent / ratedCurrent <= limit))
             {
                 return;
             }
@@ -242,15 +192,10 @@ namespace STS_3RW.Model.SoftStarterFilter
             try
             {
                 this.Model.IsCurrentLimiting = true;
-                for (double trial = SearchLowestCurrentLimit; trial <= highestTrial + 1e-9; trial += SearchCurrentLimitStep)
+                for (double trial = SearchLowestCurrentLimit; trial <= highestTrial + FilterValues.Tolerance; trial += SearchCurrentLimitStep)
                 {
                     this.Model.CurrentLimit = trial;
-                    if (!this.Model.IsStartPossible)
-                    {
-                        continue;
-                    }
-
-                    if (this.RunFilters(otherFilters).Any())
+                    if (this.Model.IsStartPossible && this.RunFilters(otherFilters).Any())
                     {
                         this.ExpectedMinimumRelStartingCurrentLimit = Math.Round(this.Model.StartingCurrent / ratedCurrent, 2);
                         break;

@@ -1,5 +1,5 @@
 using System;
-using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using STS_3RW.Helpers;
 using STS_3RW.Model.SoftStarterFilter;
@@ -15,29 +15,28 @@ namespace STS_3RW.Model.SoftStarterRecommendedSettings
     {
         private readonly string nameId;
 
-        protected RecommendedSetting(string nameId)
+        protected RecommendedSetting(string nameId, Func<SoftStarter, CalculationModel, bool> isApplicable, Func<SoftStarter, CalculationModel, string> value)
         {
             this.nameId = nameId;
+            this.IsApplicable = isApplicable;
+            this.Value = value;
         }
 
-        /// <summary>
-        /// The localized name of the setting.
-        /// </summary>
         public string Name
         {
             get { return LocalizationHelper.GetString(this.nameId); }
         }
 
-        public abstract bool IsApplicable(SoftStarter starter, CalculationModel model);
+        public Func<SoftStarter, CalculationModel, bool> IsApplicable { get; }
 
         /// <summary>
         /// The value text, with its unit.
         /// </summary>
-        public abstract string Value(SoftStarter starter, CalculationModel model);
+        public Func<SoftStarter, CalculationModel, string> Value { get; }
 
-        protected static bool HasFunction(SoftStarter starter, string function)
+        protected static bool HasTorqueControl(SoftStarter starter)
         {
-            return starter.Functions != null && starter.Functions.Contains(function);
+            return starter.Functions != null && starter.Functions.Contains(nameof(AdditionalFunctions.TorqueControl));
         }
 
         protected static string Percent(double factor)
@@ -46,194 +45,113 @@ namespace STS_3RW.Model.SoftStarterRecommendedSettings
         }
     }
 
-    /// <summary>
-    /// Starting voltage of the voltage ramp, for starters whose starting voltage can be set.
-    /// </summary>
     public class StartingVoltageSetting : RecommendedSetting
     {
         public StartingVoltageSetting()
-            : base("RecommendedSetting_StartingVoltage_Description")
+            : base(
+                "RecommendedSetting_StartingVoltage_Description",
+                (starter, model) => starter.MaxStartingVoltage > starter.MinStartingVoltage,
+                (starter, model) => Percent(model.StartingVoltage))
         {
-        }
-
-        public override bool IsApplicable(SoftStarter starter, CalculationModel model)
-        {
-            return starter.MaxStartingVoltage > starter.MinStartingVoltage;
-        }
-
-        public override string Value(SoftStarter starter, CalculationModel model)
-        {
-            return Percent(model.StartingVoltage);
         }
     }
 
-    /// <summary>
-    /// Starting torque (relative to the motor rated torque) for starters with torque control.
-    /// </summary>
     public class StartingTorqueSetting : RecommendedSetting
     {
         public StartingTorqueSetting()
-            : base("RecommendedSetting_StartingTorque_Description")
+            : base(
+                "RecommendedSetting_StartingTorque_Description",
+                (starter, model) => HasTorqueControl(starter),
+                (starter, model) => Percent(model.RelStartingTorque))
         {
-        }
-
-        public override bool IsApplicable(SoftStarter starter, CalculationModel model)
-        {
-            return HasFunction(starter, nameof(AdditionalFunctions.TorqueControl));
-        }
-
-        public override string Value(SoftStarter starter, CalculationModel model)
-        {
-            return Percent(model.RelStartingTorque);
         }
     }
 
     /// <summary>
-    /// Limiting torque for starters with torque control: the largest motor torque of the simulated
-    /// soft start relative to the rated torque, rounded up to 5 %, so the ramp is not cut short.
+    /// The largest motor torque of the simulated soft start relative to the rated torque, rounded
+    /// up to 5 %, so the ramp is not cut short.
     /// </summary>
     public class LimitingTorqueSetting : RecommendedSetting
     {
         public LimitingTorqueSetting()
-            : base("RecommendedSetting_LimitingTorque_Description")
+            : base(
+                "RecommendedSetting_LimitingTorque_Description",
+                (starter, model) => HasTorqueControl(starter) && model.Motor?.RatedTorque > 0 && model.SoftStartCurve?.Count > 0,
+                (starter, model) => (Math.Ceiling(model.SoftStartCurve.Max(p => p.Torque) / model.Motor.RatedTorque * 100.0 / 5.0) * 5.0).ToDisplayString(0) + " %")
         {
-        }
-
-        public override bool IsApplicable(SoftStarter starter, CalculationModel model)
-        {
-            return HasFunction(starter, nameof(AdditionalFunctions.TorqueControl))
-                   && model.Motor != null
-                   && model.Motor.RatedTorque > 0
-                   && model.SoftStartCurve != null
-                   && model.SoftStartCurve.Count > 0;
-        }
-
-        public override string Value(SoftStarter starter, CalculationModel model)
-        {
-            double peak = model.SoftStartCurve.Max(p => p.Torque) / model.Motor.RatedTorque;
-            double roundedPercent = Math.Ceiling(peak * 100.0 / 5.0) * 5.0;
-            return roundedPercent.ToDisplayString(0) + " %";
         }
     }
 
-    /// <summary>
-    /// Ramp (starting) time; every starter has it.
-    /// </summary>
     public class StartingTimeSetting : RecommendedSetting
     {
         public StartingTimeSetting()
-            : base("RecommendedSetting_StartingTime_Description")
+            : base(
+                "RecommendedSetting_StartingTime_Description",
+                (starter, model) => starter.MaxRampTime > 0,
+                (starter, model) => Math.Min(model.RampTime, starter.MaxRampTime).ToDisplayString(1) + " s")
         {
-        }
-
-        public override bool IsApplicable(SoftStarter starter, CalculationModel model)
-        {
-            return starter.MaxRampTime > 0;
-        }
-
-        public override string Value(SoftStarter starter, CalculationModel model)
-        {
-            return Math.Min(model.RampTime, starter.MaxRampTime).ToDisplayString(1) + " s";
         }
     }
 
     /// <summary>
-    /// Current limit as a multiple of the set rated operational current (the motor current), for
-    /// starters with current limiting: the chosen limit when the start is current limited,
-    /// otherwise the largest soft-start current rounded up to 0.5, so the limit does not act.
+    /// Current limit as a multiple of the motor current: the chosen limit when the start is current
+    /// limited, otherwise the largest soft-start current rounded up to 0.5, so the limit does not act.
     /// </summary>
     public class StartingCurrentLimitSetting : RecommendedSetting
     {
         public StartingCurrentLimitSetting()
-            : base("RecommendedSetting_StartingCurrentLimit_Description")
+            : base(
+                "RecommendedSetting_StartingCurrentLimit_Description",
+                (starter, model) => starter.HasCurrentLimiting && FilterValues.MotorRatedCurrent(model) > 0,
+                (starter, model) => (model.IsCurrentLimiting
+                    ? model.CurrentLimit
+                    : Math.Ceiling(model.StartingCurrent / FilterValues.MotorRatedCurrent(model) * 2.0) / 2.0).ToDisplayString(2) + " x Ie")
         {
-        }
-
-        public override bool IsApplicable(SoftStarter starter, CalculationModel model)
-        {
-            return starter.HasCurrentLimiting && FilterValues.MotorRatedCurrent(model) > 0;
-        }
-
-        public override string Value(SoftStarter starter, CalculationModel model)
-        {
-            double factor = model.IsCurrentLimiting
-                ? model.CurrentLimit
-                : Math.Ceiling(model.StartingCurrent / FilterValues.MotorRatedCurrent(model) * 2.0) / 2.0;
-            return factor.ToDisplayString(2) + " x Ie";
         }
     }
 
     /// <summary>
-    /// Rated operational current to set (the motor rated current as the device carries it), for
-    /// starters with motor overload protection.
+    /// The motor rated current as the device carries it.
     /// </summary>
     public class RatedOperationalCurrentSetting : RecommendedSetting
     {
         public RatedOperationalCurrentSetting()
-            : base("RecommendedSetting_RatedOperationalCurrent_Description")
+            : base(
+                "RecommendedSetting_RatedOperationalCurrent_Description",
+                (starter, model) => starter.IsOverloadClassApplicable && FilterValues.MotorRatedCurrent(model) > 0,
+                (starter, model) => StarterCurrents.ThroughDevice(starter, FilterValues.MotorRatedCurrent(model)).ToDisplayString(1) + " A")
         {
-        }
-
-        public override bool IsApplicable(SoftStarter starter, CalculationModel model)
-        {
-            return starter.IsOverloadClassApplicable && FilterValues.MotorRatedCurrent(model) > 0;
-        }
-
-        public override string Value(SoftStarter starter, CalculationModel model)
-        {
-            return StarterCurrents.ThroughDevice(starter, FilterValues.MotorRatedCurrent(model)).ToDisplayString(1) + " A";
         }
     }
 
     /// <summary>
-    /// Overload (trip) class for starters with motor overload protection: the class the load class
-    /// needs when the simulation is based on one; otherwise the smallest class the starter offers
-    /// that lets the start through. A class N trips at 7.2 x Ie after N s, and with constant I^2 t
-    /// after N x (7.2 / k)^2 s at k x Ie, which must exceed the starting time.
+    /// The class the load class needs when the simulation is based on one; otherwise the smallest
+    /// class the starter offers that lets the start through. Class N trips at 7.2 x Ie after N s,
+    /// so (constant I^2 t) at k x Ie after N x (7.2 / k)^2 s, which must exceed the starting time.
     /// </summary>
     public class OverloadClassSetting : RecommendedSetting
     {
         private const double ClassReferenceCurrentFactor = 7.2;
 
         public OverloadClassSetting()
-            : base("RecommendedSetting_OverloadClass_Description")
+            : base(
+                "RecommendedSetting_OverloadClass_Description",
+                (starter, model) => starter.IsOverloadClassApplicable && LoadClassRules.OverloadClasses(starter).LastOrDefault() > 0,
+                Class)
         {
         }
 
-        public override bool IsApplicable(SoftStarter starter, CalculationModel model)
+        private static string Class(SoftStarter starter, CalculationModel model)
         {
-            return starter.IsOverloadClassApplicable && LoadClassRules.HighestOverloadClass(starter) > 0;
-        }
-
-        public override string Value(SoftStarter starter, CalculationModel model)
-        {
-            List<int> offered = System.Text.RegularExpressions.Regex.Matches(starter.OverloadClass ?? string.Empty, @"\d+")
-                                      .Select(m => int.Parse(m.Value, System.Globalization.CultureInfo.InvariantCulture))
-                                      .Distinct()
-                                      .OrderBy(c => c)
-                                      .ToList();
-
-            double needed = this.NeededClass(model);
-            int chosen = offered.FirstOrDefault(c => c >= needed);
-            return "CLASS " + (chosen > 0 ? chosen : offered.Last()).ToString(System.Globalization.CultureInfo.InvariantCulture);
-        }
-
-        private double NeededClass(CalculationModel model)
-        {
-            int required = LoadClassRules.RequiredOverloadClass(model.LoadClass);
-            if (model.IsSimulationBasedOnLoadClass && required > 0)
-            {
-                return required;
-            }
-
+            double needed = LoadClassRules.RequiredOverloadClass(model.LoadClass);
             double ratedCurrent = FilterValues.MotorRatedCurrent(model);
-            if (ratedCurrent <= 0)
+            if (!model.IsSimulationBasedOnLoadClass || needed <= 0)
             {
-                return 0;
+                needed = ratedCurrent > 0 ? model.RealStartingTime * Math.Pow(model.StartingCurrent / ratedCurrent / ClassReferenceCurrentFactor, 2) : 0;
             }
 
-            double factor = model.StartingCurrent / ratedCurrent;
-            return model.RealStartingTime * Math.Pow(factor / ClassReferenceCurrentFactor, 2);
+            var offered = LoadClassRules.OverloadClasses(starter);
+            return "CLASS " + offered.FirstOrDefault(c => c >= needed, offered.Last()).ToString(CultureInfo.InvariantCulture);
         }
     }
 }

@@ -1,15 +1,14 @@
+using System;
 using STS_3RW.Helpers;
 
 namespace STS_3RW.Model.ThermalData
 {
     /// <summary>
-    /// Checks whether a starter can take the model's start cycle: it hands the start (current
-    /// through the device and real starting time), the operating current, the on-period and the
-    /// site conditions to the thermal library and accepts loads up to 100 %.
+    /// Hands the model's start cycle and site conditions to the thermal library and accepts
+    /// thermal loads up to 100 %.
     /// </summary>
     public class ThermalValidator
     {
-        /// <summary>Highest thermal load in percent a starter may reach.</summary>
         public const double MaxThermalLoadPercentage = 100.0;
 
         private readonly ThermalDllInvoker invoker;
@@ -21,16 +20,12 @@ namespace STS_3RW.Model.ThermalData
         }
 
         /// <summary>
-        /// Thermal load in percent at the given starts per hour. The starting current is the
-        /// largest current of the soft start (conservative); the operating current is the motor's
-        /// rated current. A start the model cannot complete, or a starter without thermal data,
-        /// gives double.PositiveInfinity, so it never passes.
+        /// The largest current of the soft start is taken as the starting current (conservative).
+        /// A start the model cannot complete, or a starter without thermal data, gives
+        /// double.PositiveInfinity, so it never passes.
         /// </summary>
         public double ThermalLoadPercentage(SoftStarter starter, CalculationModel model, double startsPerHour)
         {
-            ArgumentHelper.IsArgumentNull(starter);
-            ArgumentHelper.IsArgumentNull(model);
-
             if (!model.IsStartPossible || model.Motor == null || starter.ThermalCapacity <= 0 || starter.ThermalTimeConstant <= 0)
             {
                 return double.PositiveInfinity;
@@ -50,12 +45,30 @@ namespace STS_3RW.Model.ThermalData
                 starter.MaxAltitude);
         }
 
-        /// <summary>
-        /// True when the thermal load at the given starts per hour is at most 100 %.
-        /// </summary>
         public bool IsValid(SoftStarter starter, CalculationModel model, double startsPerHour)
         {
             return this.ThermalLoadPercentage(starter, model, startsPerHour) <= MaxThermalLoadPercentage;
+        }
+    }
+
+    /// <summary>
+    /// Currents as the starter sees them: inside the motor's delta it carries 1/sqrt(3) of the
+    /// line current.
+    /// </summary>
+    public static class StarterCurrents
+    {
+        public static double ThroughDevice(SoftStarter starter, double lineCurrent)
+        {
+            return starter.IsInsideDelta ? lineCurrent / Math.Sqrt(3) : lineCurrent;
+        }
+
+        /// <summary>
+        /// The rated current derated for ambient temperature and altitude (0 when it may not be
+        /// operated there).
+        /// </summary>
+        public static double DeratedRatedCurrent(SoftStarter starter, double ambientTemperature, double altitude)
+        {
+            return starter.RatedCurrent * ThermalDllInvoker.DeratingFactor(ambientTemperature, starter.MaxTemperature, altitude, starter.MaxAltitude);
         }
     }
 }

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 namespace STS_3RW.Presenter.Commands
 {
     /// <summary>
-    /// Opens the application defaults form. Carries the data tab's load type options (key = load
-    /// Id string, value = text; predefined and custom loads), so the form offers the same loads.
+    /// Opens the application defaults form with the data tab's load options (key = load Id,
+    /// value = text), so the form offers the same loads.
     /// </summary>
     public class ApplicationDefaultsCommandData
     {

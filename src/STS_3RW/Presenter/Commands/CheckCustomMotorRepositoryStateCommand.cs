@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using STS_3RW.Data;
 using STS_3RW.Helpers;
 using STS_3RW.ViewAbstraction;
@@ -23,20 +22,11 @@ namespace STS_3RW.Presenter.Commands
 
         public void Execute(CheckCustomMotorRepositoryStateCommandData data)
         {
-            var messages = new List<string>();
             var state = (repository as CustomMotorRepository)?.State ?? RepositoryState.Ok;
-            if (state == RepositoryState.Damaged)
+            if (state != RepositoryState.Ok)
             {
-                messages.Add(LocalizationHelper.GetString("CustomMotorRepository_Damaged_Notice"));
-            }
-            else if (state == RepositoryState.NewerVersion)
-            {
-                messages.Add(LocalizationHelper.GetString("CustomMotorRepository_NewerVersion_Notice"));
-            }
-
-            if (messages.Count > 0)
-            {
-                projectFileForm?.ShowUpdateNotice(messages);
+                var noticeId = state == RepositoryState.Damaged ? "CustomMotorRepository_Damaged_Notice" : "CustomMotorRepository_NewerVersion_Notice";
+                projectFileForm.ShowUpdateNotice(new[] { LocalizationHelper.GetString(noticeId) });
             }
         }
     }

@@ -1,4 +1,3 @@
-using STS_3RW.Helpers;
 using STS_3RW.Presenter.Interface;
 
 namespace STS_3RW.Presenter.Commands
@@ -18,7 +17,6 @@ namespace STS_3RW.Presenter.Commands
 
         public void Execute(CreateItemCommandData<T> data)
         {
-            ArgumentHelper.IsArgumentNull(data);
             if (data.IsEdit)
             {
                 creationService.Edit(data.Template, data.Created);

@@ -1,6 +1,5 @@
 using STS_3RW.Core;
 using STS_3RW.Data;
-using STS_3RW.Helpers;
 using STS_3RW.Model;
 using STS_3RW.Presenter.Events;
 
@@ -9,19 +8,10 @@ namespace STS_3RW.Presenter.Commands
     /// <summary>
     /// Asks for the catalogue motor of the same size as Motor for the other supply frequency.
     /// </summary>
-    public class FindFrequencyDoubleCommandData
-    {
-        public FindFrequencyDoubleCommandData(Motor motor)
-        {
-            Motor = motor;
-        }
-
-        public Motor Motor { get; }
-    }
+    public record FindFrequencyDoubleCommandData(Motor Motor);
 
     /// <summary>
-    /// Looks the frequency double up in the catalogue and publishes the answer as
-    /// FrequencyDoubleQueried (with null when there is none, e.g. for a custom or empty motor).
+    /// Publishes the catalogue's frequency double as FrequencyDoubleQueried (null when there is none).
     /// </summary>
     public class FindFrequencyDoubleCommand : ICommand<FindFrequencyDoubleCommandData>
     {
@@ -34,15 +24,7 @@ namespace STS_3RW.Presenter.Commands
 
         public void Execute(FindFrequencyDoubleCommandData data)
         {
-            ArgumentHelper.IsArgumentNull(data);
-
-            Motor frequencyDouble = null;
-            if (data.Motor != null && !data.Motor.IsEmpty && !data.Motor.IsCustom)
-            {
-                frequencyDouble = siemensRepository?.FindFrequencyDouble(data.Motor);
-            }
-
-            EventAggregator.Instance.Publish(new FrequencyDoubleQueried(frequencyDouble));
+            EventAggregator.Instance.Publish(new FrequencyDoubleQueried(siemensRepository.FindFrequencyDouble(data.Motor)));
         }
     }
 }

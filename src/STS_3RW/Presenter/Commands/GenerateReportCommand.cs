@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Linq;
 using System.Net;
 using System.Text;
-using System.Text.RegularExpressions;
 using Ralranor.Engine.Report;
 using STS_3RW.Core;
 using STS_3RW.Data;
@@ -18,28 +17,19 @@ using STS_3RW.View.ViewModel;
 namespace STS_3RW.Presenter.Commands
 {
     /// <summary>
-    /// Makes the simulation report: a self-contained HTML document read from the presenters
-    /// through a visitor (header, supply and environment, motor, load, application parameters,
-    /// the torque and current charts as SVG, the chosen starter with its final article number,
-    /// its recommended settings, feeder components and contactors). Execute hands it to the
-    /// IReportRunner. Without a chosen starter no report can be made: the data's invalid-content
-    /// action runs instead.
+    /// Makes the simulation report, a self-contained HTML document read from the presenters
+    /// through a visitor, and hands it to the IReportRunner. Without a chosen starter no report
+    /// can be made: the data's invalid-content action runs instead.
     /// </summary>
     public class GenerateReportCommand : ICommand<GenerateReportCommandData>
     {
-        private const int LegendFontSize = 10;
-
         private readonly IDependencyContainer container;
 
         public GenerateReportCommand(IDependencyContainer container)
         {
-            ArgumentHelper.IsArgumentNull(container);
             this.container = container;
         }
 
-        /// <summary>
-        /// Makes the report and hands it to the report runner (print or save by the host).
-        /// </summary>
         public void Execute(GenerateReportCommandData data)
         {
             var html = GetReportContent(data);
@@ -49,13 +39,9 @@ namespace STS_3RW.Presenter.Commands
             }
         }
 
-        /// <summary>
-        /// Returns the report as HTML, or null (after running the invalid-content action) when
-        /// no starter is chosen.
-        /// </summary>
+        /// <summary>The report as HTML, or null (after the invalid-content action) without a starter.</summary>
         public string GetReportContent(GenerateReportCommandData data)
         {
-            ArgumentHelper.IsArgumentNull(data);
             var sources = ReportSources.Collect(data.Presenters);
             if (!sources.IsValid)
             {
@@ -63,61 +49,27 @@ namespace STS_3RW.Presenter.Commands
                 return null;
             }
 
-            var writer = new ReportWriter(data.Culture ?? CultureInfo.InvariantCulture, sources.Model.Metric);
-            writer.Begin(sources.ReportHeaderData);
-            WriteHeader(writer, sources.ReportHeaderData);
-            WriteSupplyAndEnvironment(writer, sources.Model);
-            WriteMotor(writer, sources.Motor);
-            WriteLoad(writer, sources.Model);
-            WriteApplicationParameters(writer, sources.Model);
-            WriteCharts(writer, sources.Model);
-            WriteStarter(writer, sources, FinalMLFB(sources));
-            WriteRecommendedSettings(writer, sources);
-            WriteFeederComponents(writer, sources);
-            WriteContactors(writer, sources);
-            WriteOrderList(writer, sources);
-            WriteDataQuality(writer, sources.QualityModel);
-            return writer.End();
+            return new ReportWriter(container, sources, data.Culture).Write();
         }
 
         /// <summary>
-        /// Returns the order-list model (a <see cref="ContactorOrderModel"/>) of the chosen
-        /// starter; an empty model when none is chosen. Runs no invalid-content action, since an
-        /// empty selection is a normal state of the selection tab.
+        /// The <see cref="ContactorOrderModel"/> of the chosen starter. No starter is a normal
+        /// state of the selection tab, so the invalid-content action does not run.
         /// </summary>
         public object GetContactorsForOrder(GenerateReportCommandData data)
         {
-            ArgumentHelper.IsArgumentNull(data);
             var sources = ReportSources.Collect(data.Presenters);
             var starter = sources.Starter?.Starter;
-            if (starter == null)
-            {
-                return new ContactorOrderModel(null, null, null, null);
-            }
-
-            var contactors = Contactors(starter).ToList();
-            var contactorNumbers = contactors.Select(c => c.ArticleNumber).ToList();
-            var finalMLFB = FinalMLFB(sources);
-            var mlfbs = new List<string> { finalMLFB };
-
-            var pattern = ArticleNumberPattern(starter.ArticleNumber);
-            foreach (var mlfb in sources.OrderList ?? new List<string>())
-            {
-                if (!string.IsNullOrEmpty(mlfb) && !mlfbs.Contains(mlfb) && pattern.IsMatch(mlfb))
-                {
-                    mlfbs.Add(mlfb);
-                }
-            }
-
-            var rows = mlfbs.Select(m => new ContactorOrderRow(m, new List<string>(contactorNumbers))).ToList();
-            return new ContactorOrderModel(starter.Model, finalMLFB, contactors, rows);
+            return starter == null
+                ? new ContactorOrderModel(null, null, new List<LineContactor>())
+                : new ContactorOrderModel(starter.Model, FinalMLFB(container, sources), Contactors(container, starter).ToList());
         }
 
         /// <summary>
         /// The selection tab's final article number; before it has one, the article number
         /// built from the filterer's options, or the base number while they are incomplete.
         /// </summary>
-        private string FinalMLFB(ReportSources sources)
+        internal static string FinalMLFB(IDependencyContainer container, ReportSources sources)
         {
             if (!string.IsNullOrEmpty(sources.FinalMLFB))
             {
@@ -128,8 +80,7 @@ namespace STS_3RW.Presenter.Commands
             var filterer = sources.Filterer;
             try
             {
-                var calculator = container.GetInstance<IMLFBCalculator>();
-                return calculator?.Calculate(starter, filterer.ControlSupplyVoltage, filterer.TerminalType, filterer.MainSupplyVoltage) ?? starter.ArticleNumber;
+                return container.GetInstance<IMLFBCalculator>().Calculate(starter, filterer.ControlSupplyVoltage, filterer.TerminalType, filterer.MainSupplyVoltage);
             }
             catch (ArgumentException)
             {
@@ -137,217 +88,370 @@ namespace STS_3RW.Presenter.Commands
             }
         }
 
-        /// <summary>
-        /// The base article number has '*' where the options go; each stands for one character.
-        /// </summary>
-        private static Regex ArticleNumberPattern(string articleNumber)
+        internal static IEnumerable<LineContactor> Contactors(IDependencyContainer container, SoftStarter starter)
         {
-            var escaped = Regex.Escape(articleNumber ?? string.Empty).Replace("\\*", ".");
-            return new Regex("^" + escaped + "$", RegexOptions.CultureInvariant);
+            return container.GetInstance<ILineContactorRepository>().GetContactors(starter.Model);
         }
+    }
 
-        private IEnumerable<LineContactor> Contactors(SoftStarter starter)
+    /// <summary>What the report reads from the presenters, gathered by visiting each one.</summary>
+    internal sealed class ReportSources : IPresenterVisitor
+    {
+        public CalculationModel Model { get; private set; }
+
+        public Motor ViewMotor { get; private set; }
+
+        public SoftStarterFilterer Filterer { get; private set; }
+
+        public string FinalMLFB { get; private set; }
+
+        public IList<string> OrderList { get; private set; }
+
+        public ReportHeaderData ReportHeaderData { get; private set; }
+
+        public DataQualityModel QualityModel { get; private set; }
+
+        public FilteredSoftStarter Starter => Filterer?.SelectedStarter;
+
+        /// <summary>The shown motor when the data tab has one, else the model's.</summary>
+        public Motor Motor => ViewMotor != null && !ViewMotor.IsEmpty ? ViewMotor : Model?.Motor ?? ViewMotor;
+
+        public bool IsValid => Model != null && Motor != null && ReportHeaderData != null && Starter?.Starter != null;
+
+        public static ReportSources Collect(IEnumerable<IVisitablePresenter> presenters)
         {
-            var repository = container.GetInstance<ILineContactorRepository>();
-            return repository?.GetContactors(starter.Model) ?? Enumerable.Empty<LineContactor>();
-        }
-
-        private static void WriteHeader(ReportWriter writer, ReportHeaderData header)
-        {
-            writer.Section("ReportTab_ProjectName_Description");
-            writer.Row("ReportTab_ProjectName_Description", header.ProjectName);
-            writer.Row("ReportTab_Date_Description", header.ProjectDate.ToString("d", writer.Culture));
-            writer.EndSection();
-
-            writer.Section("ReportTab_Author_Description");
-            WriteAddress(writer, header.AuthorName, header.AuthorCompany, header.AuthorDepartment, header.AuthorStreet, header.AuthorCityPostCode, header.AuthorCountry, header.AuthorPhone, header.AuthorEmail, header.AuthorReferenceNo);
-            writer.EndSection();
-
-            writer.Section("ReportTab_Customer_Description");
-            WriteAddress(writer, header.CustomerName, header.CustomerCompany, header.CustomerDepartment, header.CustomerStreet, header.CustomerCityPostCode, header.CustomerCountry, header.CustomerPhone, header.CustomerEmail, header.CustomerReferenceNo);
-            writer.EndSection();
-        }
-
-        private static void WriteAddress(ReportWriter writer, string name, string company, string department, string street, string cityPostCode, string country, string phone, string email, string referenceNo)
-        {
-            writer.Row("ReportTab_Name_Description", name);
-            writer.Row("ReportTab_Company_Description", company);
-            writer.Row("ReportTab_Department_Description", department);
-            writer.Row("ReportTab_Street_Description", street);
-            writer.Row("ReportTab_CityPostCode_Description", cityPostCode);
-            writer.Row("ReportTab_Country_Description", country);
-            writer.Row("ReportTab_Phone_Description", phone);
-            writer.Row("ReportTab_Email_Description", email);
-            writer.Row("ReportTab_ReferenceNo_Description", referenceNo);
-        }
-
-        private static void WriteSupplyAndEnvironment(ReportWriter writer, CalculationModel model)
-        {
-            writer.Section("EnvironmentSupply_Description");
-            writer.Row("Voltage_Description", model.Supply.Voltage, Quantity.Voltage, 0);
-            writer.Row("Frequency_Description", model.Supply.Frequency, Quantity.Frequency, 0);
-            writer.Row("ITNetwork_Description", writer.YesNo(model.Supply.IsITNetwork));
-            writer.Row("Temperature_Description", model.EnvironmentalCondition.Temperature, Quantity.Temperature, 0);
-            writer.Row("Altitude_Description", model.EnvironmentalCondition.Altitude, Quantity.Altitude, 0);
-            writer.EndSection();
-        }
-
-        private static void WriteMotor(ReportWriter writer, Motor motor)
-        {
-            writer.Section("MotorData_Description");
-            writer.Row("OrderNoColumn_Description", motor.OrderNo);
-            writer.Row("Manufacturer_Description", motor.Manufacturer);
-            writer.Row("RatedPower_Description", motor.RatedPower, Quantity.Power, 2);
-            writer.Row("RatedCurrent_Description", motor.RatedCurrent, Quantity.Current, 1);
-            writer.Row("RatedTorque_Description", motor.RatedTorque, Quantity.Torque, 1);
-            writer.Row("RatedSpeed_Description", motor.RatedSpeed, Quantity.Speed, 0);
-            writer.Row("Voltage_Description", motor.Voltage, Quantity.Voltage, 0);
-            writer.Row("Frequency_Description", motor.Frequency, Quantity.Frequency, 0);
-            writer.Row("NumberOfPoles_Description", motor.NumberOfPoles.ToString(writer.Culture));
-            writer.Row("StartingCurrentFactorColumn_Description", writer.Number(motor.StartingCurrentFactor, 2));
-            writer.Row("ModelPropertyDescription_RelativeStartingTorque", writer.Number(motor.RelStartingTorque, 2));
-            writer.Row("RelativeBreakdownTorque_Description", writer.Number(motor.RelBreakdownTorque, 2));
-            writer.Row("MomentOfInertia_Description", motor.MomentOfInertia, Quantity.MomentOfInertia, 3);
-            writer.Row("EfficiencyClassColumn_Description", motor.EfficiencyClass);
-            writer.Row("MotorServiceFactor_Description", writer.Number(motor.ServiceFactor, 2));
-            writer.EndSection();
-        }
-
-        private static void WriteLoad(ReportWriter writer, CalculationModel model)
-        {
-            var load = model.Load;
-            writer.Section("LoadData_Description");
-            if (load != null)
+            var sources = new ReportSources();
+            foreach (var presenter in presenters)
             {
-                var loadName = load.IsCustom ? load.Designation : LocalizationHelper.GetDescription(load.LoadType);
-                writer.Row("DataTabLoadType_Description", loadName);
-                writer.Row("CurveType_Description", LocalizationHelper.GetDescription(load.CurveType));
+                presenter.Accept(sources);
             }
 
-            writer.Row("LoadTorqueAtRatedSpeed_Description", model.LoadTorqueAtRatedSpeed, Quantity.Torque, 1);
-            writer.Row("MomentOfInertiaLoadShaft_Description", model.LoadMomentOfInertia, Quantity.MomentOfInertia, 3);
+            sources.Model ??= sources.Filterer?.Model;
+            return sources;
+        }
+
+        public void Visit(DataTabPresenter presenter)
+        {
+            Model = presenter.Model;
+            ViewMotor = presenter.ViewMotor;
+        }
+
+        public void Visit(GraphTabPresenter presenter)
+        {
+            Model ??= presenter.Model;
+        }
+
+        public void Visit(SelectionTabPresenter presenter)
+        {
+            Filterer = presenter.Filterer ?? Filterer;
+            FinalMLFB = presenter.FinalMLFB;
+            OrderList = presenter.OrderList;
+        }
+
+        public void Visit(ReportTabPresenter presenter)
+        {
+            ReportHeaderData = presenter.ReportHeaderData;
+            Filterer ??= presenter.Filterer;
+        }
+
+        public void Visit(DataQualityPresenter presenter)
+        {
+            QualityModel = presenter.Model;
+        }
+    }
+
+    /// <summary>
+    /// Writes the report's HTML. Every text from data or resources passes WebUtility.HtmlEncode;
+    /// labels are resource ids looked up in the report culture.
+    /// </summary>
+    internal sealed class ReportWriter
+    {
+        private const int LegendFontSize = 10;
+
+        private static readonly string[] AddressFields = { "Name", "Company", "Department", "Street", "CityPostCode", "Country", "Phone", "Email", "ReferenceNo" };
+
+        private readonly StringBuilder html = new StringBuilder();
+        private readonly IDependencyContainer container;
+        private readonly ReportSources sources;
+        private readonly CalculationModel model;
+        private readonly CultureInfo culture;
+        private readonly MetricSystem metric;
+
+        public ReportWriter(IDependencyContainer container, ReportSources sources, CultureInfo culture)
+        {
+            this.container = container;
+            this.sources = sources;
+            this.culture = culture;
+            model = sources.Model;
+            metric = model.Metric;
+        }
+
+        public string Write()
+        {
+            WriteHeader(sources.ReportHeaderData);
+            WriteSupplyAndEnvironment();
+            WriteMotor(sources.Motor);
+            WriteLoad();
+            WriteApplicationParameters();
+            WriteCharts();
+            WriteStarter();
+            WriteRecommendedSettings();
+            WriteFeederComponents(sources.ReportHeaderData);
+            WriteContactors();
+            WriteOrderList();
+            WriteDataQuality(sources.QualityModel);
+            html.Append("<p class=\"disclaimer\">").Append(Encode(Text("Report_Disclaimer_Description"))).Append("</p>\n</body>\n</html>\n");
+            return html.ToString();
+        }
+
+        private void WriteHeader(ReportHeaderData header)
+        {
+            var title = Text("ReportForm_Header");
+            html.Append("<!DOCTYPE html>\n<html lang=\"").Append(Encode(culture.Name)).Append("\">\n<head>\n<meta charset=\"utf-8\">\n<title>")
+                .Append(Encode(string.IsNullOrEmpty(header.ProjectName) ? title : title + " - " + header.ProjectName))
+                .Append("</title>\n<style>")
+                .Append("body{font-family:Arial,Helvetica,sans-serif;font-size:12px;margin:24px;}")
+                .Append("h1{font-size:20px;}h2{font-size:15px;border-bottom:1px solid #888;margin-top:20px;}")
+                .Append("table{border-collapse:collapse;margin-bottom:8px;}td,th{padding:2px 10px 2px 0;text-align:left;vertical-align:top;}")
+                .Append("th{border-bottom:1px solid #ccc;}.chart text{font-size:10px;}figure{display:inline-block;margin:0 24px 12px 0;}")
+                .Append("</style>\n</head>\n<body>\n<h1>").Append(Encode(title)).Append("</h1>\n");
+
+            Section("ReportTab_ProjectName_Description");
+            Row("ReportTab_ProjectName_Description", header.ProjectName);
+            Row("ReportTab_Date_Description", header.ProjectDate.ToString("d", culture));
+            EndSection();
+
+            // ReportHeaderData names the fields Author<Field> and Customer<Field>.
+            foreach (var party in new[] { "Author", "Customer" })
+            {
+                Section("ReportTab_" + party + "_Description");
+                foreach (var field in AddressFields)
+                {
+                    Row("ReportTab_" + field + "_Description", (string)typeof(ReportHeaderData).GetProperty(party + field).GetValue(header));
+                }
+
+                EndSection();
+            }
+        }
+
+        private void WriteSupplyAndEnvironment()
+        {
+            Section("EnvironmentSupply_Description");
+            Row("Voltage_Description", model.Supply.Voltage, Quantity.Voltage, 0);
+            Row("Frequency_Description", model.Supply.Frequency, Quantity.Frequency, 0);
+            Row("ITNetwork_Description", YesNo(model.Supply.IsITNetwork));
+            Row("Temperature_Description", model.EnvironmentalCondition.Temperature, Quantity.Temperature, 0);
+            Row("Altitude_Description", model.EnvironmentalCondition.Altitude, Quantity.Altitude, 0);
+            EndSection();
+        }
+
+        private void WriteMotor(Motor motor)
+        {
+            Section("MotorData_Description");
+            Row("OrderNoColumn_Description", motor.OrderNo);
+            Row("Manufacturer_Description", motor.Manufacturer);
+            Row("RatedPower_Description", motor.RatedPower, Quantity.Power, 2);
+            Row("RatedCurrent_Description", motor.RatedCurrent, Quantity.Current, 1);
+            Row("RatedTorque_Description", motor.RatedTorque, Quantity.Torque, 1);
+            Row("RatedSpeed_Description", motor.RatedSpeed, Quantity.Speed, 0);
+            Row("Voltage_Description", motor.Voltage, Quantity.Voltage, 0);
+            Row("Frequency_Description", motor.Frequency, Quantity.Frequency, 0);
+            Row("NumberOfPoles_Description", motor.NumberOfPoles.ToString(culture));
+            Row("StartingCurrentFactorColumn_Description", Number(motor.StartingCurrentFactor, 2));
+            Row("ModelPropertyDescription_RelativeStartingTorque", Number(motor.RelStartingTorque, 2));
+            Row("RelativeBreakdownTorque_Description", Number(motor.RelBreakdownTorque, 2));
+            Row("MomentOfInertia_Description", motor.MomentOfInertia, Quantity.MomentOfInertia, 3);
+            Row("EfficiencyClassColumn_Description", motor.EfficiencyClass);
+            Row("MotorServiceFactor_Description", Number(motor.ServiceFactor, 2));
+            EndSection();
+        }
+
+        private void WriteLoad()
+        {
+            var load = model.Load;
+            Section("LoadData_Description");
+            if (load != null)
+            {
+                Row("DataTabLoadType_Description", load.IsCustom ? load.Designation : LocalizationHelper.GetDescription(load.LoadType));
+                Row("CurveType_Description", LocalizationHelper.GetDescription(load.CurveType));
+            }
+
+            Row("LoadTorqueAtRatedSpeed_Description", model.LoadTorqueAtRatedSpeed, Quantity.Torque, 1);
+            Row("MomentOfInertiaLoadShaft_Description", model.LoadMomentOfInertia, Quantity.MomentOfInertia, 3);
             if (model.IsSimulationBasedOnLoadClass)
             {
-                writer.Row("DataTabLoadClass_Description", LocalizationHelper.GetDescription(model.LoadClass));
+                Row("DataTabLoadClass_Description", LocalizationHelper.GetDescription(model.LoadClass));
             }
 
             if (model.RelStartingCurrentLimit > 0)
             {
-                writer.Row("ApplicationParameters_RelativeStartingCurrent_Description", writer.Percent(model.RelStartingCurrentLimit));
+                Row("ApplicationParameters_RelativeStartingCurrent_Description", model.RelStartingCurrentLimit, Quantity.Percent, 0);
             }
 
-            writer.EndSection();
+            EndSection();
         }
 
-        private static void WriteApplicationParameters(ReportWriter writer, CalculationModel model)
+        private void WriteApplicationParameters()
         {
-            writer.Section("GraphTab_ApplicationParameters_Description");
-            writer.Row("ApplicationParameters_StartingVoltage_Description", writer.Percent(model.StartingVoltage));
-            writer.Row("ApplicationParameters_RelativeStartingTorque_Description", writer.Percent(model.RelStartingTorque));
-            writer.Row("ApplicationParameters_StartingTime_Description", model.RampTime, Quantity.Time, 1);
-            writer.Row("GraphTab_StartWithCurrentLimiting_Text", writer.YesNo(model.IsCurrentLimiting));
+            Section("GraphTab_ApplicationParameters_Description");
+            Row("ApplicationParameters_StartingVoltage_Description", model.StartingVoltage, Quantity.Percent, 0);
+            Row("ApplicationParameters_RelativeStartingTorque_Description", model.RelStartingTorque, Quantity.Percent, 0);
+            Row("ApplicationParameters_StartingTime_Description", model.RampTime, Quantity.Time, 1);
+            Row("GraphTab_StartWithCurrentLimiting_Text", YesNo(model.IsCurrentLimiting));
             if (model.IsCurrentLimiting)
             {
-                writer.Row("ApplicationParameters_RelativeStartingCurrent_Description", writer.Percent(model.CurrentLimit));
-                var ratedCurrent = model.Motor?.RatedCurrent ?? 0;
-                writer.Row("ApplicationParameters_AbsoluteStartingCurrent_Description", model.CurrentLimit * ratedCurrent, Quantity.Current, 1);
+                Row("ApplicationParameters_RelativeStartingCurrent_Description", model.CurrentLimit, Quantity.Percent, 0);
+                Row("ApplicationParameters_AbsoluteStartingCurrent_Description", model.CurrentLimit * (model.Motor?.RatedCurrent ?? 0), Quantity.Current, 1);
             }
 
-            writer.Row("ApplicationParameters_RealStartingTime_Description", model.RealStartingTime, Quantity.Time, 1);
-            writer.Row("Report_StartingCurrent_Description", model.StartingCurrent, Quantity.Current, 1);
-            writer.Row("Report_DOLStartingTime_Description", model.DolStartingTime, Quantity.Time, 1);
-            writer.Row("Report_DOLStartingCurrent_Description", model.DolStartingCurrent, Quantity.Current, 1);
-            writer.Row("ModelPropertyDescription_NumberOfStartsPerHour", writer.Number(model.StartsPerHour, 0));
-            writer.Row("ModelPropertyDescription_OnPeriod", writer.Percent(model.OnPeriod));
-            writer.EndSection();
+            Row("ApplicationParameters_RealStartingTime_Description", model.RealStartingTime, Quantity.Time, 1);
+            Row("Report_StartingCurrent_Description", model.StartingCurrent, Quantity.Current, 1);
+            Row("Report_DOLStartingTime_Description", model.DolStartingTime, Quantity.Time, 1);
+            Row("Report_DOLStartingCurrent_Description", model.DolStartingCurrent, Quantity.Current, 1);
+            Row("ModelPropertyDescription_NumberOfStartsPerHour", Number(model.StartsPerHour, 0));
+            Row("ModelPropertyDescription_OnPeriod", model.OnPeriod, Quantity.Percent, 0);
+            EndSection();
 
-            var messages = model.Messages?.Where(m => m != null && !string.IsNullOrEmpty(m.Message)).ToList();
-            if (!model.IsStartPossible || (messages != null && messages.Any()))
+            var messages = model.Messages.Where(m => !string.IsNullOrEmpty(m.Message)).ToList();
+            if (!model.IsStartPossible || messages.Any())
             {
-                writer.Section("Report_Warning_Header");
-                foreach (var message in messages ?? new List<NotificationMessage>())
+                Section("Report_Warning_Header");
+                foreach (var message in messages)
                 {
-                    writer.Paragraph(message.Message);
+                    Paragraph(message.Message);
                 }
 
-                writer.EndSection();
+                EndSection();
             }
         }
 
-        private static void WriteCharts(ReportWriter writer, CalculationModel model)
+        private void WriteCharts()
         {
-            var metric = model.Metric;
-            var speedLabel = writer.Text("Speed_AxisTitle") + " [" + UnitConverter.Unit(Quantity.Speed, metric) + "]";
-            var torqueLabel = writer.Text("Torque_AxisTitle") + " [" + UnitConverter.Unit(Quantity.Torque, metric) + "]";
-            var currentLabel = writer.Text("Current_AxisTitle") + " [" + UnitConverter.Unit(Quantity.Current, metric) + "]";
-
-            var torquePoints = new List<ChartSeriePoint>();
-            AddSeries(torquePoints, 0, writer.Text("GraphTab_SOSTTorqueOverSpeed_LegendText"), model.SoftStartCurve, p => p.Torque, Quantity.Torque, metric);
-            AddSeries(torquePoints, 1, writer.Text("GraphTab_DOLTorqueOverSpeed_LegendText"), model.DolCurve, p => p.Torque, Quantity.Torque, metric);
-            AddSeries(torquePoints, 2, writer.Text("GraphTab_LoadTorqueOverSpeed_LegendText"), model.LoadCurve, p => p.Torque, Quantity.Torque, metric);
-
-            var currentPoints = new List<ChartSeriePoint>();
-            AddSeries(currentPoints, 0, writer.Text("GraphTab_SOSTCurrentOverSpeed_LegendText"), model.SoftStartCurve, p => p.Current, Quantity.Current, metric);
-            AddSeries(currentPoints, 1, writer.Text("GraphTab_DOLCurrentOverSpeed_LegendText"), model.DolCurve, p => p.Current, Quantity.Current, metric);
-
-            writer.Chart("GraphTab_TorqueOverSpeed_ChartTitle", torquePoints, torqueLabel, speedLabel);
-            writer.Chart("GraphTab_CurrentOverSpeed_ChartTitle", currentPoints, currentLabel, speedLabel);
+            Chart("GraphTab_TorqueOverSpeed_ChartTitle", "Torque_AxisTitle", Quantity.Torque, p => p.Torque,
+                ("GraphTab_SOSTTorqueOverSpeed_LegendText", model.SoftStartCurve),
+                ("GraphTab_DOLTorqueOverSpeed_LegendText", model.DolCurve),
+                ("GraphTab_LoadTorqueOverSpeed_LegendText", model.LoadCurve));
+            Chart("GraphTab_CurrentOverSpeed_ChartTitle", "Current_AxisTitle", Quantity.Current, p => p.Current,
+                ("GraphTab_SOSTCurrentOverSpeed_LegendText", model.SoftStartCurve),
+                ("GraphTab_DOLCurrentOverSpeed_LegendText", model.DolCurve));
         }
 
-        /// <summary>
-        /// Adds one curve as chart points in shown units (speed on x). The series name is
-        /// HTML-encoded here because GraphSvgCreator writes it into the SVG as it is.
-        /// </summary>
-        private static void AddSeries(List<ChartSeriePoint> points, int serieId, string serieName, IReadOnlyList<SimulationPoint> curve, Func<SimulationPoint, double> value, Quantity quantity, MetricSystem metric)
-        {
-            if (curve == null)
-            {
-                return;
-            }
-
-            foreach (var point in curve)
-            {
-                points.Add(new ChartSeriePoint
-                {
-                    SerieId = serieId,
-                    SerieName = WebUtility.HtmlEncode(serieName),
-                    XValue = UnitConverter.ToDisplay(point.Speed, Quantity.Speed, metric),
-                    YValue = UnitConverter.ToDisplay(value(point), quantity, metric),
-                    ShowMarker = false,
-                    ShowValue = false,
-                    Value = string.Empty
-                });
-            }
-        }
-
-        private static void WriteStarter(ReportWriter writer, ReportSources sources, string finalMLFB)
+        private void WriteStarter()
         {
             var filtered = sources.Starter;
             var starter = filtered.Starter;
             var filterer = sources.Filterer;
-            writer.Section("SoftStarters_Description");
-            writer.Row("SelectionTab_FinalMLFB_Description", finalMLFB);
-            writer.Row("SelectionTab_MLFB_Description", starter.ArticleNumber);
-            writer.Row("Report_Family_Description", starter.Family);
-            writer.Row("RatedCurrentColumn_Description", starter.RatedCurrent, Quantity.Current, 1);
-            writer.Row("SelectionTab_OLType_Description", starter.OverloadClass);
-            writer.Row("SelectionTab_ColumnNumberOfStartsPerHour_Description", filtered.MaxStartsPerHour.ToString(writer.Culture));
-            writer.Row("SelectionTab_ThermalLoad_Description", writer.Number(filtered.ThermalLoadPercentage, 0) + " %");
-            writer.Row("SelectionTab_ControlSupplyVoltage_Description", OptionText(starter.ControlSupplyVoltages, filterer.ControlSupplyVoltage));
-            writer.Row("SelectionTab_TypeOfTerminals_Description", OptionText(starter.TerminalTypes, filterer.TerminalType));
-            writer.Row("SelectionTab_MainSupplyVoltage_Description", OptionText(starter.MainVoltages, filterer.MainSupplyVoltage));
-            var functions = filterer.AdditionalFunctions?.SelectedFunctions?.ToList();
-            if (functions != null && functions.Any())
+            Section("SoftStarters_Description");
+            Row("SelectionTab_FinalMLFB_Description", GenerateReportCommand.FinalMLFB(container, sources));
+            Row("SelectionTab_MLFB_Description", starter.ArticleNumber);
+            Row("Report_Family_Description", starter.Family);
+            Row("RatedCurrentColumn_Description", starter.RatedCurrent, Quantity.Current, 1);
+            Row("SelectionTab_OLType_Description", starter.OverloadClass);
+            Row("SelectionTab_ColumnNumberOfStartsPerHour_Description", filtered.MaxStartsPerHour.ToString(culture));
+            Row("SelectionTab_ThermalLoad_Description", Number(filtered.ThermalLoadPercentage, 0) + " %");
+            Row("SelectionTab_ControlSupplyVoltage_Description", OptionText(starter.ControlSupplyVoltages, filterer.ControlSupplyVoltage));
+            Row("SelectionTab_TypeOfTerminals_Description", OptionText(starter.TerminalTypes, filterer.TerminalType));
+            Row("SelectionTab_MainSupplyVoltage_Description", OptionText(starter.MainVoltages, filterer.MainSupplyVoltage));
+            var functions = filterer.AdditionalFunctions.SelectedFunctions.ToList();
+            if (functions.Any())
             {
-                writer.Row("AdditionalFunctions_Description", string.Join(", ", functions));
+                Row("AdditionalFunctions_Description", string.Join(", ", functions));
             }
 
-            writer.EndSection();
+            EndSection();
+        }
+
+        private void WriteRecommendedSettings()
+        {
+            var settings = container.GetInstance<IRecommendSoftStarterSettingsService>().GetRecommendedSettings(sources.Starter.Starter, model).ToList();
+            if (!settings.Any())
+            {
+                return;
+            }
+
+            Section("Report_RecommendedSettings_Header");
+            foreach (var setting in settings)
+            {
+                RawLabelRow(setting.Key, setting.Value);
+            }
+
+            EndSection();
         }
 
         /// <summary>
-        /// Text of a selection option by its code; the code itself when the starter lists no text.
+        /// Lists the feeder main components of the header's choice: IEC coordination type when
+        /// set, else UL SCCR; nothing when the header includes none.
         /// </summary>
+        private void WriteFeederComponents(ReportHeaderData header)
+        {
+            if (header.CoordinationType == CoordinationType.None && header.SCCRType == SCCRType.None)
+            {
+                return;
+            }
+
+            var repository = container.GetInstance<IFeederComponentRepository>();
+            var starterModel = sources.Starter.Starter.Model;
+            var isIEC = header.CoordinationType != CoordinationType.None;
+            var components = isIEC ? repository.GetComponents(starterModel, header.CoordinationType) : repository.GetComponents(starterModel, header.SCCRType);
+            Section("Report_FeederMainComponents_Header");
+            Paragraph(isIEC
+                ? "IEC, " + Text("ReportTab_CoordinationType_Description") + " " + (header.CoordinationType == CoordinationType.One ? "1" : "2")
+                : "UL, " + Text(header.SCCRType == SCCRType.High ? "Report_HighSCCR_Description" : "Report_StandardSCCR_Description"));
+            Table(
+                new[] { Text("Report_ComponentKind_Description"), Text("ArticleNo_Description"), Text("Report_ComponentDescription_Description") },
+                components.Select(c => new[] { c.Kind, c.ArticleNumber, c.Description }));
+            EndSection();
+        }
+
+        private void WriteContactors()
+        {
+            var contactors = GenerateReportCommand.Contactors(container, sources.Starter.Starter).ToList();
+            if (!contactors.Any())
+            {
+                return;
+            }
+
+            Section("Report_LineContactors_Header");
+            if (contactors.Any(c => c.IsMandatory))
+            {
+                Paragraph(Text("Additional_Components_Required"));
+            }
+
+            Table(
+                new[] { Text("ArticleNo_Description"), Text("Report_ComponentDescription_Description"), Text("Report_Mandatory_Description") },
+                contactors.Select(c => new[] { c.ArticleNumber, c.Description, YesNo(c.IsMandatory) }));
+            EndSection();
+        }
+
+        private void WriteOrderList()
+        {
+            var orderList = sources.OrderList?.Where(m => !string.IsNullOrEmpty(m)).ToList();
+            if (orderList == null || !orderList.Any())
+            {
+                return;
+            }
+
+            Section("OrderDialogboxTitle");
+            Table(new[] { Text("ArticleNo_Description") }, orderList.Select(m => new[] { m }));
+            EndSection();
+        }
+
+        private void WriteDataQuality(DataQualityModel quality)
+        {
+            if (quality == null)
+            {
+                return;
+            }
+
+            Section("DataQuality_Description");
+            Row("DataQuality_Description", quality.TotalQuality + " %");
+            Row("MotorData_Description", quality.MotorQuality + " %");
+            Row("LoadData_Description", quality.LoadQuality + " %");
+            Row("MomentOfInertia_Description", quality.MomentOfInertiaQuality + " %");
+            EndSection();
+        }
+
+        /// <summary>Text of an option by its code; the code itself when the starter has no text.</summary>
         private static string OptionText(IList<KeyValuePair<string, string>> options, string key)
         {
             if (string.IsNullOrEmpty(key))
@@ -359,323 +463,116 @@ namespace STS_3RW.Presenter.Commands
             return string.IsNullOrEmpty(text) ? key : text;
         }
 
-        private void WriteRecommendedSettings(ReportWriter writer, ReportSources sources)
+        private string Text(string id)
         {
-            var service = container.GetInstance<IRecommendSoftStarterSettingsService>();
-            var settings = service?.GetRecommendedSettings(sources.Starter.Starter, sources.Model)?.ToList();
-            if (settings == null || !settings.Any())
+            return LocalizationHelper.GetString(id, culture);
+        }
+
+        private string Number(double value, int decimals)
+        {
+            return value.ToString("F" + decimals.ToString(CultureInfo.InvariantCulture), culture);
+        }
+
+        private string YesNo(bool value)
+        {
+            return Text(value ? "Yes_Description" : "No_Description");
+        }
+
+        private void Section(string titleId)
+        {
+            html.Append("<section>\n<h2>").Append(Encode(Text(titleId))).Append("</h2>\n<table>\n");
+        }
+
+        private void EndSection()
+        {
+            html.Append("</table>\n</section>\n");
+        }
+
+        private void Row(string labelId, string value)
+        {
+            RawLabelRow(Text(labelId), value);
+        }
+
+        /// <summary>A value given in SI (percent as a factor), shown in the report's unit system.</summary>
+        private void Row(string labelId, double siValue, Quantity quantity, int decimals)
+        {
+            Row(labelId, Number(UnitConverter.ToDisplay(siValue, quantity, metric), decimals) + " " + UnitConverter.Unit(quantity, metric));
+        }
+
+        private void RawLabelRow(string label, string value)
+        {
+            html.Append("<tr><th scope=\"row\">").Append(Encode(label)).Append("</th><td>").Append(Encode(value)).Append("</td></tr>\n");
+        }
+
+        /// <summary>A paragraph inside the open section (closes and reopens its table).</summary>
+        private void Paragraph(string text)
+        {
+            html.Append("</table>\n<p>").Append(Encode(text)).Append("</p>\n<table>\n");
+        }
+
+        /// <summary>A table with a header row; a note stands in for the rows when there are none.</summary>
+        private void Table(string[] headers, IEnumerable<string[]> rows)
+        {
+            var rowList = rows.ToList();
+            TableRow("th", headers);
+            foreach (var row in rowList)
             {
-                return;
+                TableRow("td", row);
             }
 
-            writer.Section("Report_RecommendedSettings_Header");
-            foreach (var setting in settings)
+            if (!rowList.Any())
             {
-                writer.RawLabelRow(setting.Key, setting.Value);
+                html.Append("<tr><td colspan=\"").Append(headers.Length.ToString(CultureInfo.InvariantCulture)).Append("\">")
+                    .Append(Encode(Text("Report_NoComponents_Description"))).Append("</td></tr>\n");
+            }
+        }
+
+        private void TableRow(string tag, IEnumerable<string> cells)
+        {
+            html.Append("<tr>");
+            foreach (var cell in cells)
+            {
+                html.Append('<').Append(tag).Append('>').Append(Encode(cell)).Append("</").Append(tag).Append('>');
             }
 
-            writer.EndSection();
+            html.Append("</tr>\n");
         }
 
         /// <summary>
-        /// Lists the feeder main components of the header's choice: IEC coordination type when
-        /// set, else UL SCCR; nothing when the header includes none.
+        /// Curves over speed as inline SVG. GraphSvgCreator writes texts as they are, so they are
+        /// encoded here, and cannot scale a chart without a value of at least 1 on both axes.
         /// </summary>
-        private void WriteFeederComponents(ReportWriter writer, ReportSources sources)
+        private void Chart(string titleId, string yAxisTitleId, Quantity quantity, Func<SimulationPoint, double> value, params (string LegendId, IReadOnlyList<SimulationPoint> Curve)[] series)
         {
-            var header = sources.ReportHeaderData;
-            var repository = container.GetInstance<IFeederComponentRepository>();
-            if (repository == null || (header.CoordinationType == CoordinationType.None && header.SCCRType == SCCRType.None))
+            var points = series.SelectMany((s, serieId) => s.Curve.Select(p => new ChartSeriePoint
             {
-                return;
-            }
+                SerieId = serieId,
+                SerieName = Encode(Text(s.LegendId)),
+                XValue = UnitConverter.ToDisplay(p.Speed, Quantity.Speed, metric),
+                YValue = UnitConverter.ToDisplay(value(p), quantity, metric)
+            })).ToList();
 
-            var model = sources.Starter.Starter.Model;
-            List<FeederComponent> components;
-            string choice;
-            if (header.CoordinationType != CoordinationType.None)
+            html.Append("<section>\n<h2>").Append(Encode(Text(titleId))).Append("</h2>\n");
+            if (points.Any() && points.Max(p => p.XValue) >= 1 && points.Max(p => p.YValue) >= 1)
             {
-                components = repository.GetComponents(model, header.CoordinationType).ToList();
-                choice = "IEC, " + writer.Text("ReportTab_CoordinationType_Description") + " " + (header.CoordinationType == CoordinationType.One ? "1" : "2");
+                html.Append("<figure>").Append(GraphSvgCreator.Create(points, AxisTitle(yAxisTitleId, quantity), AxisTitle("Speed_AxisTitle", Quantity.Speed), LegendFontSize)).Append("</figure>\n");
             }
             else
             {
-                components = repository.GetComponents(model, header.SCCRType).ToList();
-                choice = "UL, " + writer.Text(header.SCCRType == SCCRType.High ? "Report_HighSCCR_Description" : "Report_StandardSCCR_Description");
+                html.Append("<p>").Append(Encode(Text("Report_NoChartData_Description"))).Append("</p>\n");
             }
 
-            writer.Section("Report_FeederMainComponents_Header");
-            writer.Paragraph(choice);
-            writer.Table(
-                new[] { writer.Text("Report_ComponentKind_Description"), writer.Text("ArticleNo_Description"), writer.Text("Report_ComponentDescription_Description") },
-                components.Select(c => new[] { c.Kind, c.ArticleNumber, c.Description }));
-            writer.EndSection();
+            html.Append("</section>\n");
         }
 
-        private void WriteContactors(ReportWriter writer, ReportSources sources)
+        private string AxisTitle(string id, Quantity quantity)
         {
-            var contactors = Contactors(sources.Starter.Starter).ToList();
-            if (!contactors.Any())
-            {
-                return;
-            }
-
-            writer.Section("Report_LineContactors_Header");
-            if (contactors.Any(c => c.IsMandatory))
-            {
-                writer.Paragraph(writer.Text("Additional_Components_Required"));
-            }
-
-            writer.Table(
-                new[] { writer.Text("ArticleNo_Description"), writer.Text("Report_ComponentDescription_Description"), writer.Text("Report_Mandatory_Description") },
-                contactors.Select(c => new[] { c.ArticleNumber, c.Description, writer.YesNo(c.IsMandatory) }));
-            writer.EndSection();
+            return Encode(Text(id) + " [" + UnitConverter.Unit(quantity, metric) + "]");
         }
 
-        private static void WriteOrderList(ReportWriter writer, ReportSources sources)
+        private static string Encode(string text)
         {
-            var orderList = sources.OrderList?.Where(m => !string.IsNullOrEmpty(m)).ToList();
-            if (orderList == null || !orderList.Any())
-            {
-                return;
-            }
-
-            writer.Section("OrderDialogboxTitle");
-            writer.Table(new[] { writer.Text("ArticleNo_Description") }, orderList.Select(m => new[] { m }));
-            writer.EndSection();
-        }
-
-        private static void WriteDataQuality(ReportWriter writer, DataQualityModel quality)
-        {
-            if (quality == null)
-            {
-                return;
-            }
-
-            writer.Section("DataQuality_Description");
-            writer.Row("DataQuality_Description", quality.TotalQuality.ToString(writer.Culture) + " %");
-            writer.Row("MotorData_Description", quality.MotorQuality.ToString(writer.Culture) + " %");
-            writer.Row("LoadData_Description", quality.LoadQuality.ToString(writer.Culture) + " %");
-            writer.Row("MomentOfInertia_Description", quality.MomentOfInertiaQuality.ToString(writer.Culture) + " %");
-            writer.EndSection();
-        }
-
-        /// <summary>
-        /// What the report reads from the presenters, gathered by visiting each one.
-        /// </summary>
-        private sealed class ReportSources : IPresenterVisitor
-        {
-            public CalculationModel Model { get; private set; }
-
-            public Motor ViewMotor { get; private set; }
-
-            public SoftStarterFilterer Filterer { get; private set; }
-
-            public string FinalMLFB { get; private set; }
-
-            public IList<string> OrderList { get; private set; }
-
-            public ReportHeaderData ReportHeaderData { get; private set; }
-
-            public DataQualityModel QualityModel { get; private set; }
-
-            public FilteredSoftStarter Starter => Filterer?.SelectedStarter;
-
-            /// <summary>
-            /// The shown motor when the data tab has one, else the model's.
-            /// </summary>
-            public Motor Motor => ViewMotor != null && !ViewMotor.IsEmpty ? ViewMotor : Model?.Motor ?? ViewMotor;
-
-            public bool IsValid => Model != null && Motor != null && ReportHeaderData != null && Starter?.Starter != null;
-
-            public static ReportSources Collect(IEnumerable<IVisitablePresenter> presenters)
-            {
-                var sources = new ReportSources();
-                foreach (var presenter in presenters ?? Enumerable.Empty<IVisitablePresenter>())
-                {
-                    presenter?.Accept(sources);
-                }
-
-                sources.Model ??= sources.Filterer?.Model;
-                return sources;
-            }
-
-            public void Visit(DataTabPresenter presenter)
-            {
-                Model = presenter.Model;
-                ViewMotor = presenter.ViewMotor;
-            }
-
-            public void Visit(GraphTabPresenter presenter)
-            {
-                Model ??= presenter.Model;
-            }
-
-            public void Visit(SelectionTabPresenter presenter)
-            {
-                Filterer = presenter.Filterer ?? Filterer;
-                FinalMLFB = presenter.FinalMLFB;
-                OrderList = presenter.OrderList;
-            }
-
-            public void Visit(ReportTabPresenter presenter)
-            {
-                ReportHeaderData = presenter.ReportHeaderData;
-                Filterer ??= presenter.Filterer;
-            }
-
-            public void Visit(DataQualityPresenter presenter)
-            {
-                QualityModel = presenter.Model;
-            }
-        }
-
-        /// <summary>
-        /// Writes the HTML. Every text from data or resources passes WebUtility.HtmlEncode;
-        /// labels are resource ids looked up in the report culture.
-        /// </summary>
-        private sealed class ReportWriter
-        {
-            private readonly StringBuilder html = new StringBuilder();
-            private readonly MetricSystem metric;
-
-            public ReportWriter(CultureInfo culture, MetricSystem metric)
-            {
-                Culture = culture;
-                this.metric = metric;
-            }
-
-            public CultureInfo Culture { get; }
-
-            public string Text(string id)
-            {
-                return LocalizationHelper.GetString(id, Culture);
-            }
-
-            public string Number(double value, int decimals)
-            {
-                return value.ToString("F" + decimals.ToString(CultureInfo.InvariantCulture), Culture);
-            }
-
-            public string Percent(double factor)
-            {
-                return Number(factor * 100.0, 0) + " %";
-            }
-
-            public string YesNo(bool value)
-            {
-                return Text(value ? "Yes_Description" : "No_Description");
-            }
-
-            public void Begin(ReportHeaderData header)
-            {
-                var title = Text("ReportForm_Header");
-                html.Append("<!DOCTYPE html>\n<html lang=\"").Append(Encode(Culture.Name)).Append("\">\n<head>\n<meta charset=\"utf-8\">\n<title>")
-                    .Append(Encode(string.IsNullOrEmpty(header.ProjectName) ? title : title + " - " + header.ProjectName))
-                    .Append("</title>\n<style>")
-                    .Append("body{font-family:Arial,Helvetica,sans-serif;font-size:12px;margin:24px;}")
-                    .Append("h1{font-size:20px;}h2{font-size:15px;border-bottom:1px solid #888;margin-top:20px;}")
-                    .Append("table{border-collapse:collapse;margin-bottom:8px;}td,th{padding:2px 10px 2px 0;text-align:left;vertical-align:top;}")
-                    .Append("th{border-bottom:1px solid #ccc;}.chart text{font-size:10px;}figure{display:inline-block;margin:0 24px 12px 0;}")
-                    .Append("</style>\n</head>\n<body>\n<h1>").Append(Encode(title)).Append("</h1>\n");
-            }
-
-            public string End()
-            {
-                html.Append("<p class=\"disclaimer\">").Append(Encode(Text("Report_Disclaimer_Description"))).Append("</p>\n</body>\n</html>\n");
-                return html.ToString();
-            }
-
-            public void Section(string titleId)
-            {
-                html.Append("<section>\n<h2>").Append(Encode(Text(titleId))).Append("</h2>\n<table>\n");
-            }
-
-            public void EndSection()
-            {
-                html.Append("</table>\n</section>\n");
-            }
-
-            public void Row(string labelId, string value)
-            {
-                RawLabelRow(Text(labelId), value);
-            }
-
-            /// <summary>
-            /// A physical value given in SI, written in the report's unit system with its unit.
-            /// </summary>
-            public void Row(string labelId, double siValue, Quantity quantity, int decimals)
-            {
-                var unit = UnitConverter.Unit(quantity, metric);
-                Row(labelId, Number(UnitConverter.ToDisplay(siValue, quantity, metric), decimals) + (string.IsNullOrEmpty(unit) ? string.Empty : " " + unit));
-            }
-
-            public void RawLabelRow(string label, string value)
-            {
-                html.Append("<tr><th scope=\"row\">").Append(Encode(label)).Append("</th><td>").Append(Encode(value)).Append("</td></tr>\n");
-            }
-
-            /// <summary>
-            /// A paragraph inside the open section (closes and reopens its table).
-            /// </summary>
-            public void Paragraph(string text)
-            {
-                html.Append("</table>\n<p>").Append(Encode(text)).Append("</p>\n<table>\n");
-            }
-
-            public void Table(string[] headers, IEnumerable<string[]> rows)
-            {
-                html.Append("<tr>");
-                foreach (var header in headers)
-                {
-                    html.Append("<th>").Append(Encode(header)).Append("</th>");
-                }
-
-                html.Append("</tr>\n");
-                var any = false;
-                foreach (var row in rows)
-                {
-                    any = true;
-                    html.Append("<tr>");
-                    foreach (var cell in row)
-                    {
-                        html.Append("<td>").Append(Encode(cell)).Append("</td>");
-                    }
-
-                    html.Append("</tr>\n");
-                }
-
-                if (!any)
-                {
-                    html.Append("<tr><td colspan=\"").Append(headers.Length.ToString(CultureInfo.InvariantCulture)).Append("\">")
-                        .Append(Encode(Text("Report_NoComponents_Description"))).Append("</td></tr>\n");
-                }
-            }
-
-            /// <summary>
-            /// A chart as inline SVG, drawn by GraphSvgCreator. The labels are encoded before they
-            /// reach it, since it writes them into the SVG as they are. A curve without any value
-            /// of at least 1 on both axes cannot be scaled by GraphSvgCreator and is left out.
-            /// </summary>
-            public void Chart(string titleId, List<ChartSeriePoint> points, string yAxisLabel, string xAxisLabel)
-            {
-                html.Append("<section>\n<h2>").Append(Encode(Text(titleId))).Append("</h2>\n");
-                if (points.Any() && points.Max(p => p.XValue) >= 1 && points.Max(p => p.YValue) >= 1)
-                {
-                    html.Append("<figure>").Append(GraphSvgCreator.Create(points, Encode(yAxisLabel), Encode(xAxisLabel), LegendFontSize)).Append("</figure>\n");
-                }
-                else
-                {
-                    html.Append("<p>").Append(Encode(Text("Report_NoChartData_Description"))).Append("</p>\n");
-                }
-
-                html.Append("</section>\n");
-            }
-
-            private static string Encode(string text)
-            {
-                return WebUtility.HtmlEncode(text ?? string.Empty);
-            }
+            return WebUtility.HtmlEncode(text ?? string.Empty);
         }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using STS_3RW.Helpers;
 using STS_3RW.Model;
 using STS_3RW.Model.Application;
@@ -9,21 +8,14 @@ using STS_3RW.Presenter.Interface;
 namespace STS_3RW.Presenter.Commands
 {
     /// <summary>
-    /// Imports custom loads from a template (.xlsx) chosen with the selection form's file dialog.
-    /// Template layout, one load per row below a row of column names (units in brackets are
-    /// ignored when matching; values in SI units):
-    /// TemplateVersion (first data row; must equal the supported import template version),
-    /// Designation, CurveType (Constant, Linear, Quadratic or Custom; optional: Custom when the
-    /// points are given, else Linear), RatedSpeed [rpm], RatedPower [kW] and/or
-    /// TorqueAtRatedSpeed [Nm] (one is enough: P = M 2 pi n / 60), MomentOfInertia [kgm²],
-    /// GearRatio (optional, 1), TorquePoint0 .. TorquePoint10 [%] (load torque in percent of the
-    /// torque at rated speed at 0, 10 .. 100 % of the rated speed; for Custom).
-    /// Rows that pass the load data form's checks and whose designation is free are added; the
-    /// others are named in a warning.
+    /// Imports custom loads from a template (.xlsx) picked with the selection form's file dialog:
+    /// one load per row with TemplateVersion (first row), Designation, CurveType (optional: Custom
+    /// when all points are given, else Linear), RatedSpeed, RatedPower and/or TorqueAtRatedSpeed,
+    /// MomentOfInertia, GearRatio (optional) in SI units, and TorquePoint0 .. TorquePoint10 (percent
+    /// of the torque at rated speed at 0, 10 .. 100 % speed). Refused rows are named in a warning.
     /// </summary>
     public class ImportLoadTemplateCommand : ICommand<ImportLoadTemplateCommandData>
     {
-        private const string DesignationColumn = "Designation";
         private const string PointColumnPrefix = "TorquePoint";
 
         private readonly IApplicationSettings settings;
@@ -39,47 +31,24 @@ namespace STS_3RW.Presenter.Commands
 
         public void Execute(ImportLoadTemplateCommandData data)
         {
-            ArgumentHelper.IsArgumentNull(data);
             var form = data.Form;
-            if (templateService == null)
+            var rows = TemplateReading.ReadPickedFile(templateService, settings, form.GetOpenFilePath, out _, out var errorId);
+            if (errorId != null)
             {
-                form.ShowNotification(new NotificationMessage(NotificationType.Error, LocalizationHelper.GetString("Import_NoTemplateReader_Error")));
-                return;
+                form.ShowNotification(new NotificationMessage(NotificationType.Error, LocalizationHelper.GetString(errorId)));
             }
 
-            var path = form.GetOpenFilePath(settings.ProjectFileFolder ?? string.Empty, settings.ExcelFilesFilter);
-            if (string.IsNullOrWhiteSpace(path))
+            if (rows == null)
             {
-                // No dialog or cancelled.
-                return;
-            }
-
-            IList<IDictionary<string, string>> rows;
-            try
-            {
-                rows = TemplateReading.Normalize(templateService.ReadRows(path));
-            }
-            catch (Exception exception) when (exception is IOException || exception is UnauthorizedAccessException || exception is InvalidDataException
-                                              || exception is FormatException || exception is InvalidOperationException || exception is NotSupportedException)
-            {
-                // A file the host cannot read is reported, not thrown into the UI.
-                form.ShowNotification(new NotificationMessage(NotificationType.Error, LocalizationHelper.GetString("Import_TemplateNotReadable_Error")));
-                return;
-            }
-
-            if (!TemplateReading.HasSupportedVersion(rows, settings.SupportedImportTemplateVersion))
-            {
-                form.ShowNotification(new NotificationMessage(NotificationType.Error, LocalizationHelper.GetString("Import_TemplateVersion_Error")));
                 return;
             }
 
             var refused = new List<string>();
             for (var i = 0; i < rows.Count; i++)
             {
-                var row = rows[i];
-                if (!TryReadLoad(row, data.Metric, out var load, out var error) || !presenter.TryAdd(load, out error))
+                if (!TryReadLoad(rows[i], data.Metric, out var load, out var error) || !presenter.TryAdd(load, out error))
                 {
-                    refused.Add(TemplateReading.RowName(row, DesignationColumn, i + 1) + " (" + error + ")");
+                    refused.Add(TemplateReading.RowName(rows[i], "Designation", i + 1) + " (" + error + ")");
                 }
             }
 
@@ -111,27 +80,18 @@ namespace STS_3RW.Presenter.Commands
             var pointsGiven = 0;
             for (var i = 0; i < Load.CurvePointCount; i++)
             {
-                var column = PointColumnPrefix + i;
-                if (!TemplateReading.TryNumber(row, column, false, out var percent, out error))
+                if (!TemplateReading.TryNumber(row, PointColumnPrefix + i, false, out var percent, out error))
                 {
                     return false;
                 }
 
-                if (TemplateReading.Text(row, column) != null)
-                {
-                    pointsGiven++;
-                }
-
+                pointsGiven += TemplateReading.Text(row, PointColumnPrefix + i) != null ? 1 : 0;
                 points[i] = UnitConverter.FromDisplay(percent, Quantity.Percent, MetricSystem.SI);
             }
 
-            LoadCurveType curveType;
             var curveText = TemplateReading.Text(row, "CurveType");
-            if (curveText == null)
-            {
-                curveType = pointsGiven == Load.CurvePointCount ? LoadCurveType.Custom : LoadCurveType.Linear;
-            }
-            else if (!Enum.TryParse(curveText, true, out curveType) || !Enum.IsDefined(curveType))
+            var curveType = pointsGiven == Load.CurvePointCount ? LoadCurveType.Custom : LoadCurveType.Linear;
+            if (curveText != null && (!Enum.TryParse(curveText, true, out curveType) || !Enum.IsDefined(curveType)))
             {
                 error = "CurveType: " + LocalizationHelper.GetString("Validation_OutOfRange_Error");
                 return false;
@@ -155,9 +115,7 @@ namespace STS_3RW.Presenter.Commands
 
             load = new Load
             {
-                Designation = TemplateReading.Text(row, DesignationColumn) ?? string.Empty,
-                LoadType = LoadType.Custom,
-                IsCustom = true,
+                Designation = TemplateReading.Text(row, "Designation") ?? string.Empty,
                 CurveType = curveType,
                 RatedSpeed = speed,
                 RatedPower = power,
@@ -167,8 +125,6 @@ namespace STS_3RW.Presenter.Commands
                 CurvePoints = curveType == LoadCurveType.Custom ? points : Load.DefaultCurvePoints(curveType),
                 Metric = metric
             };
-
-            error = null;
             return true;
         }
     }

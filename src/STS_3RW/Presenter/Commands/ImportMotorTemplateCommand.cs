@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using STS_3RW.Helpers;
 using STS_3RW.Model;
@@ -10,22 +9,15 @@ using STS_3RW.Presenter.Interface;
 namespace STS_3RW.Presenter.Commands
 {
     /// <summary>
-    /// Imports custom motors from a template (.xlsx) chosen with the selection form's file dialog.
-    /// Template layout, one motor per row below a row of column names (units in brackets are
-    /// ignored when matching; values in SI units):
-    /// TemplateVersion (first data row; must equal the supported import template version),
-    /// OrderNo, Manufacturer, RatedPower [kW], RatedCurrent [A], RatedSpeed [rpm],
-    /// RatedTorque [Nm] (optional, else from power and speed), MomentOfInertia [kgm²],
-    /// StartingCurrentFactor (Ia/In), RelStartingTorque (Ma/Mn), RelBreakdownTorque and
-    /// RelBreakdownSpeed (n/n0) (optional pair), RelPullUpTorque and RelPullUpSpeed (n/n0)
-    /// (optional pair, needs the breakdown pair), Voltage [V], Frequency [Hz], NumberOfPoles,
-    /// EfficiencyClass (optional).
-    /// Rows that pass the motor data form's checks and whose order number is free are added;
-    /// the others are listed as MotorImportError in the selection form.
+    /// Imports custom motors from a template (.xlsx) picked with the selection form's file dialog:
+    /// one motor per row with TemplateVersion (first row), OrderNo, Manufacturer, EfficiencyClass
+    /// and the number columns below (SI units). The breakdown pair is optional, the pull-up pair
+    /// needs it; RatedTorque defaults from power and speed. Refused rows go to the error list.
     /// </summary>
     public class ImportMotorTemplateCommand : ICommand<ImportMotorTemplateCommandData>
     {
-        private const string OrderNoColumn = "OrderNo";
+        private static readonly string[] RequiredColumns = { "RatedPower", "RatedCurrent", "RatedSpeed", "MomentOfInertia", "StartingCurrentFactor", "RelStartingTorque", "Voltage", "Frequency", "NumberOfPoles" };
+        private static readonly string[] OptionalColumns = { "RatedTorque", "RelBreakdownTorque", "RelBreakdownSpeed", "RelPullUpTorque", "RelPullUpSpeed" };
 
         private readonly IApplicationSettings settings;
         private readonly MotorDataFormPresenter presenter;
@@ -42,63 +34,34 @@ namespace STS_3RW.Presenter.Commands
 
         public void Execute(ImportMotorTemplateCommandData data)
         {
-            ArgumentHelper.IsArgumentNull(data);
             var form = data.Form;
-            if (templateService == null)
+            var rows = TemplateReading.ReadPickedFile(templateService, settings, form.GetOpenFilePath, out var fileName, out var errorId);
+            if (fileName == null)
             {
-                form.ShowNotification(new NotificationMessage(NotificationType.Error, LocalizationHelper.GetString("Import_NoTemplateReader_Error")));
-                return;
-            }
+                if (errorId != null)
+                {
+                    form.ShowNotification(new NotificationMessage(NotificationType.Error, LocalizationHelper.GetString(errorId)));
+                }
 
-            var path = form.GetOpenFilePath(settings.ProjectFileFolder ?? string.Empty, settings.ExcelFilesFilter);
-            if (string.IsNullOrWhiteSpace(path))
-            {
-                // No dialog or cancelled.
                 return;
             }
 
             importErrors.Clear();
-            var fileName = Path.GetFileName(path);
-            IList<IDictionary<string, string>> rows;
-            try
+            if (rows == null)
             {
-                rows = TemplateReading.Normalize(templateService.ReadRows(path));
-            }
-            catch (Exception exception) when (exception is IOException || exception is UnauthorizedAccessException || exception is InvalidDataException
-                                              || exception is FormatException || exception is InvalidOperationException || exception is NotSupportedException)
-            {
-                // A file the host cannot read is reported in the error list, not thrown into the UI.
-                rows = null;
-                importErrors.Errors.Add(new MotorImportError(fileName, LocalizationHelper.GetString("Import_TemplateNotReadable_Error")));
+                importErrors.Errors.Add(new MotorImportError(fileName, LocalizationHelper.GetString(errorId)));
             }
 
-            if (rows != null)
+            for (var i = 0; i < (rows?.Count ?? 0); i++)
             {
-                if (TemplateReading.HasSupportedVersion(rows, settings.SupportedImportTemplateVersion))
+                if (!TryReadMotor(rows[i], data.Metric, out var motor, out var error) || !presenter.TryAdd(motor, out error))
                 {
-                    ImportRows(rows, data.Metric);
-                }
-                else
-                {
-                    importErrors.Errors.Add(new MotorImportError(fileName, LocalizationHelper.GetString("Import_TemplateVersion_Error")));
+                    importErrors.Errors.Add(new MotorImportError(TemplateReading.RowName(rows[i], "OrderNo", i + 1), error));
                 }
             }
 
             form.SetMotorImportErrorList(importErrors.Errors.ToList());
             data.Imported?.Invoke();
-        }
-
-        private void ImportRows(IList<IDictionary<string, string>> rows, MetricSystem metric)
-        {
-            for (var i = 0; i < rows.Count; i++)
-            {
-                var row = rows[i];
-                var name = TemplateReading.RowName(row, OrderNoColumn, i + 1);
-                if (!TryReadMotor(row, metric, out var motor, out var error) || !presenter.TryAdd(motor, out error))
-                {
-                    importErrors.Errors.Add(new MotorImportError(name, error));
-                }
-            }
         }
 
         /// <summary>
@@ -108,11 +71,9 @@ namespace STS_3RW.Presenter.Commands
         {
             motor = null;
             var numbers = new Dictionary<string, double>();
-            var required = new[] { "RatedPower", "RatedCurrent", "RatedSpeed", "MomentOfInertia", "StartingCurrentFactor", "RelStartingTorque", "Voltage", "Frequency", "NumberOfPoles" };
-            var optional = new[] { "RatedTorque", "RelBreakdownTorque", "RelBreakdownSpeed", "RelPullUpTorque", "RelPullUpSpeed" };
-            foreach (var column in required.Concat(optional))
+            foreach (var column in RequiredColumns.Concat(OptionalColumns))
             {
-                if (!TemplateReading.TryNumber(row, column, required.Contains(column), out var value, out error))
+                if (!TemplateReading.TryNumber(row, column, RequiredColumns.Contains(column), out var value, out error))
                 {
                     return false;
                 }
@@ -131,7 +92,7 @@ namespace STS_3RW.Presenter.Commands
             var hasPullUp = hasBreakdown && numbers["RelPullUpTorque"] > 0 && numbers["RelPullUpSpeed"] > 0;
             motor = new Motor
             {
-                OrderNo = TemplateReading.Text(row, OrderNoColumn) ?? string.Empty,
+                OrderNo = TemplateReading.Text(row, "OrderNo") ?? string.Empty,
                 Manufacturer = TemplateReading.Text(row, "Manufacturer") ?? string.Empty,
                 IsCustom = true,
                 RatedPower = numbers["RatedPower"],
@@ -154,13 +115,7 @@ namespace STS_3RW.Presenter.Commands
                     : MotorCurveType.StartingTorqueOnly,
                 Metric = metric
             };
-
-            if (motor.RatedTorque <= 0 && motor.RatedSpeed > 0)
-            {
-                // M = P / (2 pi n / 60)
-                motor.RatedTorque = motor.RatedPower * 1000.0 * 60.0 / (2 * Math.PI * motor.RatedSpeed);
-            }
-
+            motor.RatedTorque = motor.EffectiveRatedTorque;
             error = null;
             return true;
         }

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using STS_3RW.Data.SaveLoad;
-using STS_3RW.Helpers;
 using STS_3RW.Model;
 using STS_3RW.Model.Application;
 using STS_3RW.Model.SaveProject.UpdateRules;
@@ -23,8 +22,8 @@ namespace STS_3RW.Presenter.Commands
     }
 
     /// <summary>
-    /// Opens the state saved by SaveStateCommand as a project file is opened (update rules,
-    /// imports, ProjectOpened). Nothing happens when no state was saved.
+    /// Opens the state saved by SaveStateCommand as a project file is opened. Nothing happens
+    /// when no state was saved.
     /// </summary>
     public class LoadSavedStateCommand : ICommand<LoadSavedStateCommandData>
     {
@@ -33,23 +32,16 @@ namespace STS_3RW.Presenter.Commands
 
         public LoadSavedStateCommand(IApplicationSettings settings, IImportService<Motor> motorImport, IImportService<Load> loadImport, IList<ISoftStarterFilter> filters, ISoftStarterStartsMaximizer maximizer, IList<SaveModelUpdateRule> updateRules, ISimulationState simulationState)
         {
-            ArgumentHelper.IsArgumentNull(simulationState);
-
             reader = new ProjectFileReader(settings, motorImport, loadImport, filters, maximizer, updateRules);
             this.simulationState = simulationState;
         }
 
         public void Execute(LoadSavedStateCommandData data)
         {
-            ArgumentHelper.IsArgumentNull(data);
-
-            var state = simulationState.SavedState;
-            if (string.IsNullOrWhiteSpace(state))
+            if (!string.IsNullOrWhiteSpace(simulationState.SavedState))
             {
-                return;
+                reader.Open(simulationState.SavedState, data.ProjectFileForm);
             }
-
-            reader.Open(state, data.ProjectFileForm);
         }
     }
 }

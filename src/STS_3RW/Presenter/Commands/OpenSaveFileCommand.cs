@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using STS_3RW.Data.SaveLoad;
-using STS_3RW.Helpers;
 using STS_3RW.Model;
 using STS_3RW.Model.Application;
 using STS_3RW.Model.SaveProject.UpdateRules;
@@ -12,8 +11,7 @@ using STS_3RW.ViewAbstraction;
 namespace STS_3RW.Presenter.Commands
 {
     /// <summary>
-    /// Carries the form that asked to open the file (it shows errors and the update notice) and
-    /// the file's path.
+    /// Carries the form that shows errors and the update notice, and the file's path.
     /// </summary>
     public class OpenSaveFileCommandData
     {
@@ -29,9 +27,8 @@ namespace STS_3RW.Presenter.Commands
     }
 
     /// <summary>
-    /// Opens a project file: reads it, updates an older form, imports its custom motor and load,
-    /// rebuilds model and filterer and publishes ProjectOpened. A file that cannot be read raises
-    /// a notification through the form.
+    /// Opens a project file with <see cref="ProjectFileReader"/>; a file that cannot be read
+    /// raises a notification through the form.
     /// </summary>
     public class OpenSaveFileCommand : ICommand<OpenSaveFileCommandData>
     {
@@ -44,18 +41,12 @@ namespace STS_3RW.Presenter.Commands
 
         public void Execute(OpenSaveFileCommandData data)
         {
-            ArgumentHelper.IsArgumentNull(data);
-            if (string.IsNullOrWhiteSpace(data.FilePath))
-            {
-                return;
-            }
-
             string json;
             try
             {
                 json = File.ReadAllText(data.FilePath);
             }
-            catch (Exception e) when (e is IOException || e is UnauthorizedAccessException || e is NotSupportedException || e is ArgumentException)
+            catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
             {
                 ProjectFileReader.ShowError(data.ProjectFileForm, ProjectFileReader.CanNotOpenErrorId);
                 return;

@@ -5,9 +5,6 @@ using STS_3RW.Presenter.Interface;
 
 namespace STS_3RW.Presenter.Commands
 {
-    /// <summary>
-    /// Carries the final article number (MLFB) of the starter to order.
-    /// </summary>
     public class OrderSoftStarterCommandData
     {
         public OrderSoftStarterCommandData(string mlfb)
@@ -15,12 +12,13 @@ namespace STS_3RW.Presenter.Commands
             Mlfb = mlfb;
         }
 
+        /// <summary>The final article number of the starter to order.</summary>
         public string Mlfb { get; }
     }
 
     /// <summary>
-    /// Hands the host's order service the shop address for the article number, in the UI
-    /// language. Without an article number or without a service nothing is ordered.
+    /// Hands the host's order service (if it gave one) the shop address for the article number in
+    /// the UI language.
     /// </summary>
     public class OrderSoftStarterCommand : ICommand<OrderSoftStarterCommandData>
     {
@@ -35,23 +33,9 @@ namespace STS_3RW.Presenter.Commands
 
         public void Execute(OrderSoftStarterCommandData data)
         {
-            if (orderService == null || data == null || string.IsNullOrWhiteSpace(data.Mlfb))
-            {
-                return;
-            }
-
-            orderService.Order(BuildOrderAddress(data.Mlfb));
-        }
-
-        /// <summary>
-        /// Fills the settings' OrderUrl ({0} = article number, {1} = language); both are escaped
-        /// because an article number may hold characters a URL does not allow.
-        /// </summary>
-        public string BuildOrderAddress(string mlfb)
-        {
-            var language = settings.ActiveUILanguage.Key ?? string.Empty;
-            return string.Format(CultureInfo.InvariantCulture, settings.OrderUrl,
-                Uri.EscapeDataString(mlfb.Trim()), Uri.EscapeDataString(language));
+            // An article number may hold characters a URL does not allow.
+            orderService?.Order(string.Format(CultureInfo.InvariantCulture, settings.OrderUrl,
+                Uri.EscapeDataString(data.Mlfb), Uri.EscapeDataString(settings.ActiveUILanguage.Key)));
         }
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using STS_3RW.Data.SaveLoad;
-using STS_3RW.Helpers;
 using STS_3RW.Model.Application;
 using STS_3RW.Presenter.Interface;
 using STS_3RW.ViewAbstraction;
@@ -16,20 +15,18 @@ namespace STS_3RW.Presenter.Commands
     {
         public SaveFileCommandData(List<IVisitablePresenter> presenters)
         {
-            Presenters = presenters ?? new List<IVisitablePresenter>();
+            Presenters = presenters;
         }
 
         public List<IVisitablePresenter> Presenters { get; }
     }
 
     /// <summary>
-    /// Saves the project as a file the user chooses in the save dialog (project files only,
-    /// named after the project). A cancelled dialog saves nothing; the chosen folder is
-    /// remembered for the next dialog.
+    /// Saves the project as a file the user chooses in the save dialog, named after the project.
+    /// A cancelled dialog saves nothing; the chosen folder is remembered for the next dialog.
     /// </summary>
     public class SaveFileCommand : ICommand<SaveFileCommandData>
     {
-        /// <summary>Text id of the error shown when the file cannot be written.</summary>
         public const string CanNotSaveErrorId = "ProjectFile_CanNotSave_Error";
 
         private readonly IApplicationSettings settings;
@@ -37,24 +34,19 @@ namespace STS_3RW.Presenter.Commands
 
         public SaveFileCommand(IApplicationSettings settings, IProjectFileForm projectFileForm)
         {
-            ArgumentHelper.IsArgumentNull(settings);
-
             this.settings = settings;
             this.projectFileForm = projectFileForm;
         }
 
         public void Execute(SaveFileCommandData data)
         {
-            ArgumentHelper.IsArgumentNull(data);
-
             var writer = ProjectFileWriter.Collect(settings, data.Presenters);
-            var dialogs = projectFileForm as IUserInteractionService;
-            if (!writer.HasProject || dialogs == null)
+            if (!writer.HasProject)
             {
                 return;
             }
 
-            var path = dialogs.GetSaveFilePath(settings.ProjectFileFolder, settings.StsFilesFilter, writer.SuggestedFileName);
+            var path = ((IUserInteractionService)projectFileForm).GetSaveFilePath(settings.ProjectFileFolder, settings.StsFilesFilter, writer.SuggestedFileName);
             if (string.IsNullOrWhiteSpace(path))
             {
                 return;
@@ -69,7 +61,7 @@ namespace STS_3RW.Presenter.Commands
             {
                 File.WriteAllText(path, writer.Write());
             }
-            catch (Exception e) when (e is IOException || e is UnauthorizedAccessException || e is NotSupportedException || e is ArgumentException)
+            catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
             {
                 ProjectFileReader.ShowError(projectFileForm, CanNotSaveErrorId);
                 return;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using STS_3RW.Data.SaveLoad;
-using STS_3RW.Helpers;
 using STS_3RW.Model;
 using STS_3RW.Model.Application;
 using STS_3RW.Presenter.Interface;
@@ -16,7 +15,7 @@ namespace STS_3RW.Presenter.Commands
     {
         public SaveStateCommandData(List<IVisitablePresenter> presenters)
         {
-            Presenters = presenters ?? new List<IVisitablePresenter>();
+            Presenters = presenters;
         }
 
         public List<IVisitablePresenter> Presenters { get; }
@@ -32,12 +31,8 @@ namespace STS_3RW.Presenter.Commands
         private readonly IProjectFileForm projectFileForm;
         private readonly ISimulationState simulationState;
 
-        /// <param name="projectFileForm">Shows the error when the state cannot be written.</param>
         public SaveStateCommand(IApplicationSettings settings, IProjectFileForm projectFileForm, ISimulationState simulationState)
         {
-            ArgumentHelper.IsArgumentNull(settings);
-            ArgumentHelper.IsArgumentNull(simulationState);
-
             this.settings = settings;
             this.projectFileForm = projectFileForm;
             this.simulationState = simulationState;
@@ -45,8 +40,6 @@ namespace STS_3RW.Presenter.Commands
 
         public void Execute(SaveStateCommandData data)
         {
-            ArgumentHelper.IsArgumentNull(data);
-
             var writer = ProjectFileWriter.Collect(settings, data.Presenters);
             if (!writer.HasProject)
             {

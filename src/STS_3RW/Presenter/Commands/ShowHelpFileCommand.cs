@@ -48,7 +48,7 @@ namespace STS_3RW.Presenter.Commands
 
             if (!shown)
             {
-                commandData.OnCannotRunHelpFile?.Invoke();
+                commandData.OnCannotRunHelpFile();
             }
         }
     }

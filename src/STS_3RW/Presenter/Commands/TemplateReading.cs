@@ -1,64 +1,58 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
-using System.Text;
+using System.Text.RegularExpressions;
 using STS_3RW.Helpers;
+using STS_3RW.Model.Application;
+using STS_3RW.Presenter.Interface;
 
 namespace STS_3RW.Presenter.Commands
 {
     /// <summary>
-    /// Reading of import template rows as IExcelTemplateReadingService gives them (column name ->
-    /// cell text). Column names are matched without case, blanks, punctuation and a unit in
-    /// brackets, so "Rated power [kW]" is the column "RatedPower". The template version sits in
-    /// the column "TemplateVersion" of the first data row.
+    /// Reading of import template rows (column name -> cell text). Column names are matched
+    /// without case, blanks, punctuation and a unit in brackets: "Rated power [kW]" is "RatedPower".
     /// </summary>
     internal static class TemplateReading
     {
-        public const string VersionColumn = "TemplateVersion";
-
         /// <summary>
-        /// The rows with normalized column names, without rows whose cells are all empty.
+        /// The non-empty rows of the template the user picks; null when no file was picked (fileName
+        /// null) or errorId says why the rows cannot be used.
         /// </summary>
-        public static IList<IDictionary<string, string>> Normalize(IEnumerable<IDictionary<string, string>> rows)
+        public static IList<IDictionary<string, string>> ReadPickedFile(IExcelTemplateReadingService service, IApplicationSettings settings, Func<string, string, string> getOpenFilePath,
+            out string fileName, out string errorId)
         {
-            var result = new List<IDictionary<string, string>>();
-            foreach (var row in rows ?? Enumerable.Empty<IDictionary<string, string>>())
+            fileName = null;
+            errorId = service == null ? "Import_NoTemplateReader_Error" : null;
+            var path = service == null ? null : getOpenFilePath(settings.ProjectFileFolder ?? string.Empty, settings.ExcelFilesFilter);
+            if (string.IsNullOrWhiteSpace(path))
             {
-                if (row == null || row.Values.All(string.IsNullOrWhiteSpace))
-                {
-                    continue;
-                }
-
-                var normalized = new Dictionary<string, string>();
-                foreach (var cell in row.Where(c => c.Key != null))
-                {
-                    normalized[NormalizeName(cell.Key)] = cell.Value?.Trim();
-                }
-
-                result.Add(normalized);
+                return null;
             }
 
-            return result;
-        }
-
-        /// <summary>
-        /// True when the first row's version cell names the supported template version.
-        /// </summary>
-        public static bool HasSupportedVersion(IList<IDictionary<string, string>> rows, string supportedVersion)
-        {
-            var version = rows.Count > 0 ? Text(rows[0], VersionColumn) : null;
-            if (string.IsNullOrEmpty(version))
+            fileName = Path.GetFileName(path);
+            IList<IDictionary<string, string>> rows;
+            try
             {
-                return false;
+                rows = service.ReadRows(path).Where(r => r != null && !r.Values.All(string.IsNullOrWhiteSpace))
+                    .Select(r => (IDictionary<string, string>)r.GroupBy(c => NormalizeName(c.Key)).ToDictionary(g => g.Key, g => g.Last().Value?.Trim()))
+                    .ToList();
+            }
+            catch (Exception exception) when (exception is IOException || exception is UnauthorizedAccessException || exception is InvalidDataException
+                                              || exception is FormatException || exception is InvalidOperationException || exception is NotSupportedException)
+            {
+                // A file the host cannot read is reported, not thrown into the UI.
+                errorId = "Import_TemplateNotReadable_Error";
+                return null;
             }
 
-            if (Version.TryParse(version, out var given) && Version.TryParse(supportedVersion, out var supported))
-            {
-                return given == supported;
-            }
-
-            return string.Equals(version, supportedVersion?.Trim(), StringComparison.OrdinalIgnoreCase);
+            var version = rows.Count > 0 ? Text(rows[0], "TemplateVersion") : null;
+            var isSupported = Version.TryParse(version, out var given) && Version.TryParse(settings.SupportedImportTemplateVersion, out var supported)
+                ? given == supported
+                : version != null && string.Equals(version, settings.SupportedImportTemplateVersion?.Trim(), StringComparison.OrdinalIgnoreCase);
+            errorId = isSupported ? null : "Import_TemplateVersion_Error";
+            return isSupported ? rows : null;
         }
 
         /// <summary>
@@ -70,46 +64,24 @@ namespace STS_3RW.Presenter.Commands
         }
 
         /// <summary>
-        /// Reads a number; a missing cell is an error only when required (value 0 then).
-        /// error holds "column: reason" when false is returned.
+        /// Reads a number; a missing cell is an error only when required (value 0 then). error holds
+        /// "column: reason" when false is returned.
         /// </summary>
         public static bool TryNumber(IDictionary<string, string> row, string column, bool required, out double value, out string error)
         {
             value = 0;
             error = null;
             var text = Text(row, column);
-            if (text == null)
+            if (text == null && required)
             {
-                if (!required)
-                {
-                    return true;
-                }
-
                 error = column + ": " + LocalizationHelper.GetString("Validation_FieldEmpty_Error");
-                return false;
             }
-
-            if (!TryParseNumber(text, out value))
+            else if (text != null && !TryParseNumber(text, out value))
             {
                 error = column + ": " + LocalizationHelper.GetString("Validation_NotANumber_Error");
-                return false;
             }
 
-            return true;
-        }
-
-        /// <summary>
-        /// Cells are usually written by the host in invariant culture ("5.5"); a text that is not
-        /// is read in the number culture of the engine.
-        /// </summary>
-        public static bool TryParseNumber(string text, out double value)
-        {
-            if (double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out value) && double.IsFinite(value))
-            {
-                return true;
-            }
-
-            return text.TryParseDouble(out value);
+            return error == null;
         }
 
         /// <summary>
@@ -120,27 +92,17 @@ namespace STS_3RW.Presenter.Commands
             return Text(row, keyColumn) ?? LocalizationHelper.GetString("Import_Row_Description") + " " + rowNumber.ToString(CultureInfo.InvariantCulture);
         }
 
+        /// <summary>
+        /// Cells are usually in invariant culture ("5.5"); others are read in the engine's culture.
+        /// </summary>
+        private static bool TryParseNumber(string text, out double value)
+        {
+            return (double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out value) && double.IsFinite(value)) || text.TryParseDouble(out value);
+        }
+
         private static string NormalizeName(string name)
         {
-            var builder = new StringBuilder();
-            var depth = 0;
-            foreach (var c in name)
-            {
-                if (c == '[' || c == '(')
-                {
-                    depth++;
-                }
-                else if ((c == ']' || c == ')') && depth > 0)
-                {
-                    depth--;
-                }
-                else if (depth == 0 && char.IsLetterOrDigit(c))
-                {
-                    builder.Append(char.ToLowerInvariant(c));
-                }
-            }
-
-            return builder.ToString();
+            return Regex.Replace(name, @"\[[^\]]*\]|\([^)]*\)|[^\p{L}\p{Nd}]", string.Empty).ToLowerInvariant();
         }
     }
 }

@@ -3,8 +3,7 @@ using STS_3RW.Model;
 namespace STS_3RW.Presenter.Events
 {
     /// <summary>
-    /// Published when the additional functions form is closed with OK; the selection tab
-    /// re-filters the starters with the chosen functions.
+    /// Published when the additional functions form is closed with OK.
     /// </summary>
     public class AdditionalFunctionsSelected
     {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using STS_3RW.Model;
 using STS_3RW.Model.SaveProject;
 
@@ -14,7 +13,7 @@ namespace STS_3RW.Presenter.Events
         public ProjectOpened(SaveModel saveModel, IEnumerable<NotificationMessage> notificationMessages)
         {
             SaveModel = saveModel;
-            NotificationMessages = notificationMessages?.ToList() ?? new List<NotificationMessage>();
+            NotificationMessages = notificationMessages;
         }
 
         public SaveModel SaveModel { get; }

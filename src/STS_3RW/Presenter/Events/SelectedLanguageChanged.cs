@@ -1,19 +1,8 @@
 namespace STS_3RW.Presenter.Events
 {
     /// <summary>
-    /// Published before the UI language is changed, so subscribers can refresh texts they
-    /// keep. The engine publishes it with both arguments null.
+    /// Published before the UI language is changed, so subscribers can refresh texts they keep.
+    /// The engine passes null for both.
     /// </summary>
-    public class SelectedLanguageChanged
-    {
-        public SelectedLanguageChanged(object sender, object args)
-        {
-            Sender = sender;
-            Args = args;
-        }
-
-        public object Sender { get; }
-
-        public object Args { get; }
-    }
+    public record SelectedLanguageChanged(object Sender, object Args);
 }

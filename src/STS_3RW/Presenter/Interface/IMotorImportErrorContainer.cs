@@ -4,8 +4,7 @@ using STS_3RW.Model;
 namespace STS_3RW.Presenter.Interface
 {
     /// <summary>
-    /// Rows of the last motor template import that were not added, shared by the import command
-    /// (writes) and the motor selection form (shows them).
+    /// Rows of the last motor template import that were not added.
     /// </summary>
     public interface IMotorImportErrorContainer
     {

@@ -6,7 +6,6 @@ namespace STS_3RW.Presenter.Interface
     /// </summary>
     public interface IOrderSoftStarterService
     {
-        /// <summary>Receives the complete order address (article number and language filled in).</summary>
         void Order(string orderAddress);
     }
 }

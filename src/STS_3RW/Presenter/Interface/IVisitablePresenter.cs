@@ -1,16 +1,11 @@
 namespace STS_3RW.Presenter.Interface
 {
-    /// <summary>
-    /// A presenter whose state is read by save, report and state commands through a visitor.
-    /// </summary>
+    /// <summary>A presenter whose state save, report and state commands read through a visitor.</summary>
     public interface IVisitablePresenter
     {
         void Accept(IPresenterVisitor visitor);
     }
 
-    /// <summary>
-    /// Reads the state of each kind of visitable presenter (for saving or reporting).
-    /// </summary>
     public interface IPresenterVisitor
     {
         void Visit(DataTabPresenter presenter);

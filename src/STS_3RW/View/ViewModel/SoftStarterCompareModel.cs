@@ -6,16 +6,13 @@ using STS_3RW.Model;
 namespace STS_3RW.View.ViewModel
 {
     /// <summary>
-    /// The data of one starter for the host's comparison table: its id, base article number and
-    /// a list of property name texts with value texts. Every starter gives the same rows in the
-    /// same order, so several starters line up side by side.
+    /// One starter for the host's comparison table. Every starter gives the same rows in the same
+    /// order, so several starters line up side by side.
     /// </summary>
     public class SoftStarterCompareModel
     {
         public SoftStarterCompareModel(SoftStarter starter)
         {
-            ArgumentHelper.IsArgumentNull(starter);
-
             this.Model = starter.Model;
             this.ArticleNumber = starter.ArticleNumber;
             this.Properties = BuildProperties(starter);
@@ -34,8 +31,8 @@ namespace STS_3RW.View.ViewModel
                 Row("Compare_Family_Description", starter.Family),
                 Row("RatedCurrent_Description", starter.RatedCurrent.ToDisplayString(1) + " A"),
                 Row("Compare_MinCurrent_Description", starter.MinCurrent.ToDisplayString(1) + " A"),
-                Row("Compare_VoltageRange_Description", Range(starter.MinVoltage, starter.MaxVoltage, 0, " V")),
-                Row("Compare_StartingVoltageRange_Description", Range(starter.MinStartingVoltage * 100, starter.MaxStartingVoltage * 100, 0, " %")),
+                Row("Compare_VoltageRange_Description", Range(starter.MinVoltage, starter.MaxVoltage, " V")),
+                Row("Compare_StartingVoltageRange_Description", Range(starter.MinStartingVoltage * 100, starter.MaxStartingVoltage * 100, " %")),
                 Row("Compare_MaxRampTime_Description", starter.MaxRampTime.ToDisplayString(0) + " s"),
                 Row("Compare_CurrentLimiting_Description", starter.HasCurrentLimiting ? starter.MaxCurrentLimit.ToDisplayString(1) + " x Ie" : YesNo(false)),
                 Row("Compare_MaxTemperature_Description", starter.MaxTemperature.ToDisplayString(0) + " °C"),
@@ -52,7 +49,7 @@ namespace STS_3RW.View.ViewModel
                 Row("AdditionalForm_groupBoxHMIType_Description", List(starter.HMITypes, name => Describe<HMIType>(name)))
             };
 
-            // One row per additional function option, so missing functions show as "no".
+            // One row per option, so missing functions show as "no".
             rows.AddRange(AdditionalFunctions.OptionNames.Select(name =>
                 Row(AdditionalFunctions.TextId(name), YesNo(starter.Functions != null && starter.Functions.Contains(name)))));
 
@@ -64,9 +61,9 @@ namespace STS_3RW.View.ViewModel
             return new KeyValuePair<string, string>(LocalizationHelper.GetString(nameId), value ?? string.Empty);
         }
 
-        private static string Range(double min, double max, int decimals, string unit)
+        private static string Range(double min, double max, string unit)
         {
-            return min.ToDisplayString(decimals) + " - " + max.ToDisplayString(decimals) + unit;
+            return min.ToDisplayString(0) + " - " + max.ToDisplayString(0) + unit;
         }
 
         private static string YesNo(bool value)
@@ -79,9 +76,7 @@ namespace STS_3RW.View.ViewModel
             return values == null || values.Length == 0 ? "-" : string.Join(", ", values.Select(text));
         }
 
-        /// <summary>
-        /// The enum member's description text, or the name itself when it is no member.
-        /// </summary>
+        // The name itself when it is no member of the enum.
         private static string Describe<TEnum>(string name) where TEnum : struct, System.Enum
         {
             return System.Enum.TryParse(name, out TEnum value) ? LocalizationHelper.GetDescription(value) : name;

@@ -4,17 +4,12 @@ using System.Text.Json.Nodes;
 namespace STS_3RW.Model.SaveProject.UpdateRules
 {
     /// <summary>
-    /// Before 00.99 the load's moment of inertia was always entered. The estimator came then: a
-    /// file with an entered inertia keeps it (no estimator), one without gets the model's default
-    /// estimator; the measured start takes the model's defaults. Parameters were still fields of
-    /// the file itself at that version.
+    /// Before 00.99 the load's inertia was always entered: a file with one gets no estimator.
+    /// Parameters were still fields of the file itself then.
     /// </summary>
     public class MomentOfInertiaUpdateRule : SaveModelUpdateRule
     {
-        public MomentOfInertiaUpdateRule()
-            : base("00.99")
-        {
-        }
+        public override string SaveVersion => "00.99";
 
         public override bool Apply(JsonObject file)
         {
@@ -30,102 +25,60 @@ namespace STS_3RW.Model.SaveProject.UpdateRules
     }
 
     /// <summary>
-    /// Before 01.02 the on-period the thermal load is computed with was saved in percent; since
-    /// then as a factor (0..1) like in the model.
+    /// Before 01.02 the on-period was saved in percent.
     /// </summary>
     public class ThermalLoadPercentageUpdateRule : SaveModelUpdateRule
     {
-        public ThermalLoadPercentageUpdateRule()
-            : base("01.02")
-        {
-        }
+        public override string SaveVersion => "01.02";
 
         public override bool Apply(JsonObject file)
         {
-            var parameters = Section(file, nameof(ProjectFile.Parameters));
-            var percent = GetDouble(parameters, nameof(ProjectParameters.OnPeriod));
-            if (percent == null)
-            {
-                return false;
-            }
-
-            parameters[nameof(ProjectParameters.OnPeriod)] = percent.Value / 100;
-            return true;
+            return ConvertNumber(file, nameof(ProjectFile.Parameters), nameof(ProjectParameters.OnPeriod), percent => percent / 100);
         }
     }
 
     /// <summary>
-    /// Before 01.03 the supply voltage was saved in kV; since then in V.
+    /// Before 01.03 the supply voltage was saved in kV.
     /// </summary>
     public class SupplyVoltageChangeRule : SaveModelUpdateRule
     {
-        public SupplyVoltageChangeRule()
-            : base("01.03")
-        {
-        }
+        public override string SaveVersion => "01.03";
 
         public override bool Apply(JsonObject file)
         {
-            var supply = Section(file, nameof(ProjectFile.Supply));
-            var kiloVolt = GetDouble(supply, nameof(ProjectSupply.Voltage));
-            if (kiloVolt == null)
-            {
-                return false;
-            }
-
-            supply[nameof(ProjectSupply.Voltage)] = Math.Round(kiloVolt.Value * 1000, 6);
-            return true;
+            return ConvertNumber(file, nameof(ProjectFile.Supply), nameof(ProjectSupply.Voltage), kiloVolt => kiloVolt * 1000);
         }
     }
 
     /// <summary>
-    /// Before 01.04 the ambient temperature was saved in kelvin; since then in °C.
+    /// Before 01.04 the ambient temperature was saved in kelvin.
     /// </summary>
     public class TemperatureScaleRule : SaveModelUpdateRule
     {
-        private const double ZeroCelsiusInKelvin = 273.15;
-
-        public TemperatureScaleRule()
-            : base("01.04")
-        {
-        }
+        public override string SaveVersion => "01.04";
 
         public override bool Apply(JsonObject file)
         {
-            var environment = Section(file, nameof(ProjectFile.Environment));
-            var kelvin = GetDouble(environment, nameof(ProjectEnvironment.Temperature));
-            if (kelvin == null)
-            {
-                return false;
-            }
-
-            // Rounded, so 308.15 K gives 35 °C and not 34.99999999999997 °C.
-            environment[nameof(ProjectEnvironment.Temperature)] = Math.Round(kelvin.Value - ZeroCelsiusInKelvin, 6);
-            return true;
+            return ConvertNumber(file, nameof(ProjectFile.Environment), nameof(ProjectEnvironment.Temperature), kelvin => kelvin - 273.15);
         }
     }
 
     /// <summary>
-    /// Before 01.06 a current limit of 0 meant "no current limiting"; since then a flag says
-    /// whether the limit is used, and a file without a limit gets the model's default limit.
+    /// Before 01.06 a current limit of 0 meant "no current limiting"; since then a flag says so.
     /// </summary>
     public class CalculationUpdateRule : SaveModelUpdateRule
     {
-        public CalculationUpdateRule()
-            : base("01.06")
-        {
-        }
+        public override string SaveVersion => "01.06";
 
         public override bool Apply(JsonObject file)
         {
             var parameters = Section(file, nameof(ProjectFile.Parameters));
-            if (parameters == null || Has(parameters, nameof(ProjectParameters.IsCurrentLimiting)))
+            var limit = GetDouble(parameters, nameof(ProjectParameters.CurrentLimit)) ?? 0;
+            if (!SetIfMissing(parameters, nameof(ProjectParameters.IsCurrentLimiting), limit > 0))
             {
                 return false;
             }
 
-            var limit = GetDouble(parameters, nameof(ProjectParameters.CurrentLimit)) ?? 0;
-            parameters[nameof(ProjectParameters.IsCurrentLimiting)] = limit > 0;
             if (limit <= 0)
             {
                 parameters[nameof(ProjectParameters.CurrentLimit)] = new ProjectParameters().CurrentLimit;
@@ -136,17 +89,10 @@ namespace STS_3RW.Model.SaveProject.UpdateRules
     }
 
     /// <summary>
-    /// Since 01.15 the parameters are checked on input; values of older files outside the
-    /// accepted ranges are clamped into them.
+    /// Since 01.15 the parameters are checked on input; older values are clamped into range.
     /// </summary>
     public class PlausibilityUpdateRule : SaveModelUpdateRule
     {
-        /// <summary>
-        /// Accepted range of each parameter: starting voltage 20..100 % of the supply, ramp up to
-        /// 360 s, current limit 1..8 times the rated current, 1..100 starts per hour (as the
-        /// selection tab accepts), on-period 1..100 %, a supply current limit up to 10 times the
-        /// rated current (0 = none), and no negative load values.
-        /// </summary>
         private static readonly (string Name, double Min, double Max)[] Ranges =
         {
             (nameof(ProjectParameters.StartingVoltage), 0.2, 1),
@@ -160,10 +106,7 @@ namespace STS_3RW.Model.SaveProject.UpdateRules
             (nameof(ProjectParameters.MeasuredStartingTime), 0, double.MaxValue)
         };
 
-        public PlausibilityUpdateRule()
-            : base("01.15")
-        {
-        }
+        public override string SaveVersion => "01.15";
 
         public override bool Apply(JsonObject file)
         {
@@ -174,7 +117,7 @@ namespace STS_3RW.Model.SaveProject.UpdateRules
                 var value = GetDouble(parameters, name);
                 if (value < min || value > max)
                 {
-                    parameters[name] = Math.Min(max, Math.Max(min, value.Value));
+                    parameters[name] = Math.Clamp(value.Value, min, max);
                     changed = true;
                 }
             }
@@ -184,19 +127,15 @@ namespace STS_3RW.Model.SaveProject.UpdateRules
     }
 
     /// <summary>
-    /// Since 01.21 the starter can be chosen by a load class instead of the simulated start; older
-    /// files simulate and have no load class.
+    /// Since 01.21 the starter can be chosen by a load class; older files simulate.
     /// </summary>
     public class LoadClassSimulationUpdateRule : SaveModelUpdateRule
     {
-        public LoadClassSimulationUpdateRule()
-            : base("01.21")
-        {
-        }
+        public override string SaveVersion => "01.21";
 
         public override bool Apply(JsonObject file)
         {
-            var parameters = EnsureSection(file, nameof(ProjectFile.Parameters));
+            var parameters = Section(file, nameof(ProjectFile.Parameters));
             var changed = SetIfMissing(parameters, nameof(ProjectParameters.IsSimulationBasedOnLoadClass), false);
             changed |= SetIfMissing(parameters, nameof(ProjectParameters.LoadClass), ReducedOverLoadClassType.None.ToString());
             return changed;

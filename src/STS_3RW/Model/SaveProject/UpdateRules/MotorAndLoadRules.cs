@@ -7,21 +7,16 @@ using STS_3RW.Data;
 namespace STS_3RW.Model.SaveProject.UpdateRules
 {
     /// <summary>
-    /// Before 01.00 a load had only its type; since then it carries its curve type: a predefined
-    /// type's own (with its inertia factor), for a custom load "Custom" when it has a full curve
-    /// and "Linear" otherwise.
+    /// Before 01.00 a load had only its type; since then it carries its curve type.
     /// </summary>
     public class LoadTypeUpdateRule : SaveModelUpdateRule
     {
-        public LoadTypeUpdateRule()
-            : base("01.00")
-        {
-        }
+        public override string SaveVersion => "01.00";
 
         public override bool Apply(JsonObject file)
         {
             var load = Section(file, nameof(ProjectFile.Load));
-            if (load == null || Has(load, nameof(Load.CurveType)))
+            if (load == null || load.ContainsKey(nameof(Load.CurveType)))
             {
                 return false;
             }
@@ -29,8 +24,7 @@ namespace STS_3RW.Model.SaveProject.UpdateRules
             var loadType = GetString(load, nameof(Load.LoadType));
             var predefined = Load.PredefinedLoadTypes.FirstOrDefault(l => l.LoadType.ToString() == loadType);
             var hasCurve = load[nameof(Load.CurvePoints)] is JsonArray points && points.Count == Load.CurvePointCount;
-            var curveType = predefined?.CurveType ?? (hasCurve ? LoadCurveType.Custom : LoadCurveType.Linear);
-            load[nameof(Load.CurveType)] = curveType.ToString();
+            load[nameof(Load.CurveType)] = (predefined?.CurveType ?? (hasCurve ? LoadCurveType.Custom : LoadCurveType.Linear)).ToString();
             if (predefined != null)
             {
                 SetIfMissing(load, nameof(Load.InertiaFactor), predefined.InertiaFactor);
@@ -41,62 +35,45 @@ namespace STS_3RW.Model.SaveProject.UpdateRules
     }
 
     /// <summary>
-    /// Before 01.05 a custom motor's current curve was an array of currents over rated current
-    /// from standstill on ("CurrentArray"); since then only its first value, the starting current
-    /// factor Ia/In, is kept.
+    /// Before 01.05 a custom motor had a current curve; since then only its first value, the
+    /// starting current factor, is kept.
     /// </summary>
     public class CustomMotorCurrentArrayUpdateRule : SaveModelUpdateRule
     {
-        private const string OldName = "CurrentArray";
-
-        public CustomMotorCurrentArrayUpdateRule()
-            : base("01.05")
-        {
-        }
+        public override string SaveVersion => "01.05";
 
         public override bool Apply(JsonObject file)
         {
             var motor = Section(file, nameof(ProjectFile.Motor));
-            if (!(motor?[OldName] is JsonArray currents))
-            {
-                return false;
-            }
-
-            motor.Remove(OldName);
-            if (currents.Count > 0 && currents[0] is JsonValue first && first.TryGetValue(out double startingCurrentFactor))
+            if ((motor?["CurrentArray"] as JsonArray)?.FirstOrDefault() is JsonValue first && first.TryGetValue(out double startingCurrentFactor))
             {
                 SetIfMissing(motor, nameof(Motor.StartingCurrentFactor), startingCurrentFactor);
             }
 
-            return true;
+            return Remove(motor, "CurrentArray");
         }
     }
 
     /// <summary>
-    /// Since 01.09 catalogue motors are saved with the data of catalogue version 2: a catalogue
-    /// motor the catalogue still has takes its current data, keeping the file's id and service
-    /// factor.
+    /// Since 01.09 catalogue motors take the data of catalogue version 2, keeping the file's id
+    /// and service factor.
     /// </summary>
     public class BeideMotorFromVersion2UpdateRule : SaveModelUpdateRule
     {
         private readonly ISiemensMotorRepository repository;
 
         public BeideMotorFromVersion2UpdateRule(ISiemensMotorRepository repository)
-            : base("01.09")
         {
             this.repository = repository;
         }
+
+        public override string SaveVersion => "01.09";
 
         public override bool Apply(JsonObject file)
         {
             var motor = Section(file, nameof(ProjectFile.Motor));
             var orderNo = GetString(motor, nameof(Motor.OrderNo));
-            if (repository == null || string.IsNullOrWhiteSpace(orderNo) || GetBool(motor, nameof(Motor.IsCustom)))
-            {
-                return false;
-            }
-
-            var current = repository.GetByOrderNo(orderNo);
+            var current = string.IsNullOrWhiteSpace(orderNo) || GetBool(motor, nameof(Motor.IsCustom)) ? null : repository.GetByOrderNo(orderNo);
             if (current == null)
             {
                 return false;
@@ -117,26 +94,17 @@ namespace STS_3RW.Model.SaveProject.UpdateRules
     }
 
     /// <summary>
-    /// Before 01.12 the efficiency class was free text ("IE 3", "ie-2"); since then it is written
-    /// as the class name ("IE3").
+    /// Before 01.12 the efficiency class was free text ("IE 3", "ie-2"); since then "IE3".
     /// </summary>
     public class EfficiencyClassStringToEnumRule : SaveModelUpdateRule
     {
-        public EfficiencyClassStringToEnumRule()
-            : base("01.12")
-        {
-        }
+        public override string SaveVersion => "01.12";
 
         public override bool Apply(JsonObject file)
         {
             var motor = Section(file, nameof(ProjectFile.Motor));
             var text = GetString(motor, nameof(Motor.EfficiencyClass));
-            if (text == null)
-            {
-                return false;
-            }
-
-            var name = new string(text.Where(c => !char.IsWhiteSpace(c) && c != '-').ToArray()).ToUpperInvariant();
+            var name = text == null ? null : new string(text.Where(c => !char.IsWhiteSpace(c) && c != '-').ToArray()).ToUpperInvariant();
             if (name == text)
             {
                 return false;
@@ -148,23 +116,17 @@ namespace STS_3RW.Model.SaveProject.UpdateRules
     }
 
     /// <summary>
-    /// Since 01.22 the catalogue no longer has the 1LE77 motors: a file with one gets the empty
-    /// motor, so a current motor is chosen again.
+    /// Since 01.22 the catalogue has no 1LE77 motors: a file with one gets the empty motor.
     /// </summary>
     public class Remove1LE77MotorsRule : SaveModelUpdateRule
     {
-        private const string RemovedSeries = "1LE77";
-
-        public Remove1LE77MotorsRule()
-            : base("01.22")
-        {
-        }
+        public override string SaveVersion => "01.22";
 
         public override bool Apply(JsonObject file)
         {
             var motor = Section(file, nameof(ProjectFile.Motor));
             var orderNo = GetString(motor, nameof(Motor.OrderNo));
-            if (orderNo == null || GetBool(motor, nameof(Motor.IsCustom)) || !orderNo.Trim().StartsWith(RemovedSeries, StringComparison.OrdinalIgnoreCase))
+            if (orderNo == null || GetBool(motor, nameof(Motor.IsCustom)) || !orderNo.Trim().StartsWith("1LE77", StringComparison.OrdinalIgnoreCase))
             {
                 return false;
             }

@@ -1,112 +1,66 @@
 using System;
-using System.Globalization;
-using System.Linq;
 using System.Text.Json.Nodes;
 using STS_3RW.Helpers;
 
 namespace STS_3RW.Model.SaveProject.UpdateRules
 {
     /// <summary>
-    /// One change of the project file form. A rule carries the save version it came with; a file
-    /// saved before that version is in the older form, so opening it applies the rule, which
-    /// changes the file's JSON into the form of its version. Rules run in ascending version order,
-    /// each seeing the form the rules before it left.
+    /// One change of the project file form, made in <see cref="SaveVersion"/>: opening an older
+    /// file applies the rule to its JSON, after the rules of the versions before.
     /// </summary>
     public abstract class SaveModelUpdateRule
     {
-        /// <summary>The version of files without a SaveVersion: older than every rule.</summary>
-        public const string OldestSaveVersion = "00.00";
+        /// <summary>"major.minor", e.g. "01.07".</summary>
+        public abstract string SaveVersion { get; }
 
-        protected SaveModelUpdateRule(string saveVersion)
-        {
-            ArgumentHelper.IsArgumentNull(saveVersion);
-            SaveVersion = saveVersion;
-        }
-
-        /// <summary>The save version the rule came with ("major.minor").</summary>
-        public string SaveVersion { get; }
-
-        /// <summary>
-        /// The line the update notice shows when the rule changed a file.
-        /// </summary>
+        /// <summary>The line of the update notice when the rule changed a file.</summary>
         public string Notice => LocalizationHelper.GetString("UpdateNotice_" + GetType().Name);
 
         /// <summary>
-        /// True when a file of the given save version was written before this rule.
-        /// </summary>
-        public bool AppliesTo(string fileSaveVersion)
-        {
-            return CompareVersions(fileSaveVersion, SaveVersion) < 0;
-        }
-
-        /// <summary>
-        /// Changes the file's JSON as the rule's name says; returns true when something changed.
+        /// Changes the file's JSON as the rule's name says; true when something changed.
         /// </summary>
         public abstract bool Apply(JsonObject file);
 
         /// <summary>
-        /// Compares two save versions part by part as numbers ("01.9" &lt; "01.10"); a missing or
-        /// blank version counts as <see cref="OldestSaveVersion"/>. Throws FormatException for a
-        /// version that is not dot-separated numbers.
+        /// Compares save versions part by part as numbers ("01.9" &lt; "01.10"); a file without a
+        /// version is older than every rule.
         /// </summary>
         public static int CompareVersions(string first, string second)
         {
-            var a = ParseVersion(first);
-            var b = ParseVersion(second);
-            for (var i = 0; i < Math.Max(a.Length, b.Length); i++)
-            {
-                var x = i < a.Length ? a[i] : 0;
-                var y = i < b.Length ? b[i] : 0;
-                if (x != y)
-                {
-                    return x.CompareTo(y);
-                }
-            }
-
-            return 0;
+            return ParseVersion(first).CompareTo(ParseVersion(second));
         }
 
-        /// <summary>The child object of that name, or null.</summary>
         protected static JsonObject Section(JsonObject parent, string name)
         {
             return parent?[name] as JsonObject;
         }
 
-        /// <summary>The child object of that name, added when missing.</summary>
-        protected static JsonObject EnsureSection(JsonObject parent, string name)
+        protected static JsonObject Functions(JsonObject file)
         {
-            if (parent[name] is JsonObject section)
-            {
-                return section;
-            }
-
-            section = new JsonObject();
-            parent[name] = section;
-            return section;
+            return Section(file, nameof(ProjectFile.AdditionalFunctions));
         }
 
-        /// <summary>The number of that name, or null when missing or not a number.</summary>
+        /// <summary>Null when missing or not a number.</summary>
         protected static double? GetDouble(JsonObject parent, string name)
         {
             return parent?[name] is JsonValue value && value.TryGetValue(out double number) ? number : null;
         }
 
-        /// <summary>The flag of that name; false when missing or not a flag.</summary>
+        /// <summary>False when missing or not a flag.</summary>
         protected static bool GetBool(JsonObject parent, string name)
         {
             return parent?[name] is JsonValue value && value.TryGetValue(out bool flag) && flag;
         }
 
-        /// <summary>The text of that name, or null when missing or not a text.</summary>
         protected static string GetString(JsonObject parent, string name)
         {
             return parent?[name] is JsonValue value && value.TryGetValue(out string text) ? text : null;
         }
 
-        /// <summary>True when the object has a property of that name (also a JSON null).</summary>
-        protected static bool Has(JsonObject parent, string name)
+        /// <summary>True when the property was there.</summary>
+        protected static bool Remove(JsonObject parent, string name)
         {
-            return parent != null && parent.ContainsKey(name);
+            return parent != null && parent.Remove(name);
         }
 
         /// <summary>Sets the property when the object lacks it; true when it was set.</summary>
@@ -122,41 +76,63 @@ namespace STS_3RW.Model.SaveProject.UpdateRules
         }
 
         /// <summary>
-        /// Moves a property to a new name, possibly in another object; an existing value under the
+        /// Moves a property to a new name, possibly in another object; a value already under the
         /// new name wins. True when the old property was there.
         /// </summary>
         protected static bool Move(JsonObject from, string oldName, JsonObject to, string newName)
         {
-            if (from == null || !from.ContainsKey(oldName))
+            if (from == null || !from.TryGetPropertyValue(oldName, out var value))
             {
                 return false;
             }
 
-            var value = from[oldName];
             from.Remove(oldName);
-            if (!to.ContainsKey(newName))
+            SetIfMissing(to, newName, value);
+            return true;
+        }
+
+        /// <summary>
+        /// Moves the file's fields named as the section type's properties into the section.
+        /// </summary>
+        protected static bool MoveIntoSection(JsonObject file, string sectionName, Type sectionType)
+        {
+            SetIfMissing(file, sectionName, new JsonObject());
+            var section = Section(file, sectionName);
+            var moved = false;
+            foreach (var property in sectionType.GetProperties())
             {
-                to[newName] = value;
+                moved |= Move(file, property.Name, section, property.Name);
             }
 
+            return moved;
+        }
+
+        /// <summary>
+        /// Converts a number in a section of the file; rounded, so 308.15 K gives 35 °C and not
+        /// 34.99999999999997 °C.
+        /// </summary>
+        protected static bool ConvertNumber(JsonObject file, string sectionName, string name, Func<double, double> convert)
+        {
+            var section = Section(file, sectionName);
+            var value = GetDouble(section, name);
+            if (value == null)
+            {
+                return false;
+            }
+
+            section[name] = Math.Round(convert(value.Value), 6);
             return true;
         }
 
         /// <summary>The unit system the file names; SI when it names none.</summary>
         protected static MetricSystem MetricOf(JsonObject file)
         {
-            var text = GetString(file, nameof(ProjectFile.Metric));
-            return text != null && Enum.TryParse(text, out MetricSystem metric) ? metric : MetricSystem.SI;
+            return Enum.TryParse(GetString(file, nameof(ProjectFile.Metric)), out MetricSystem metric) ? metric : MetricSystem.SI;
         }
 
-        private static int[] ParseVersion(string version)
+        private static Version ParseVersion(string version)
         {
-            if (string.IsNullOrWhiteSpace(version))
-            {
-                version = OldestSaveVersion;
-            }
-
-            return version.Trim().Split('.').Select(p => int.Parse(p, NumberStyles.None, CultureInfo.InvariantCulture)).ToArray();
+            return Version.Parse(string.IsNullOrWhiteSpace(version) ? "00.00" : version);
         }
     }
 }

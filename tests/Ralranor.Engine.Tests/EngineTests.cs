@@ -1,0 +1,407 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json;
+using System.Threading;
+using Ralranor.Engine.VirtualUI;
+using STS_3RW.Model.Application;
+using STS_3RW.Presenter.Interface;
+using Xunit;
+
+// The engine and several presenter tests share the one EventAggregator, which StsEngine.Dispose
+// clears, so no two tests may run at the same time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Ralranor.Engine.Tests
+{
+    /// <summary>
+    /// One test per job, through StsEngine as a host uses it: elements by id, UpdateValue, the
+    /// confirmation element and the engine's public methods, with test host services.
+    /// </summary>
+    public sealed class EngineTests : IDisposable, IApplicationSettingStorage, IFileDialogService, IReportHandler,
+        IShowHelpService, IOrderSoftStarterService, IExcelTemplateReadingService
+    {
+        private readonly Dictionary<string, string> storage = new Dictionary<string, string>();
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "EngineTests-" + Guid.NewGuid().ToString("N"));
+        private readonly Queue<string> dialogPaths = new Queue<string>();
+        private readonly List<string> reports = new List<string>();
+        private readonly List<string> orders = new List<string>();
+        private IList<IDictionary<string, string>> templateRows = new List<IDictionary<string, string>>();
+        private StsEngine engine;
+
+        public EngineTests()
+        {
+            Directory.CreateDirectory(folder);
+            engine = NewEngine();
+        }
+
+        public void Dispose()
+        {
+            engine.Dispose();
+            Directory.Delete(folder, true);
+        }
+
+        private StsEngine NewEngine()
+        {
+            return new StsEngine(new StsEngineDependencies
+            {
+                ApplicationPlatform = StsApplicationPlatform.Standard,
+                ApplicationVersion = "1.0.0",
+                SettingStorage = this,
+                OrderService = this,
+                ReportHandler = this,
+                HelpService = this,
+                TemplateReadingService = this,
+                FileDialogService = this
+            });
+        }
+
+        [Fact]
+        public void J01_StartRegistersEveryViewAndSimulatesTheDefaults()
+        {
+            Assert.Equal("400", Get<ListInputElement>("DataTab.Supply.VoltageElement").Value);
+            Assert.NotEmpty(Get<ChartElement>("DataTab.Load.LoadTorqueChartElement").Value);
+            foreach (var id in new[] { "GraphTab.TorqueChart", "SelectionTab.SoftStarters", "ReportDetails.GenerateReport", "DataQuality.Total",
+                "MotorSelection.OkButton", "LoadDataForm.LoadName", "AdditionalFunctions.OkButton", "ApplicationDefaultsForm.SaveButton", "AboutForm.About" })
+            {
+                Get<InputElementBase>(id);
+            }
+        }
+
+        [Fact]
+        public void J02_SupplyAndEnvironmentChangesRecalculate()
+        {
+            Set("DataTab.Motor.RatedPowerElement", "11");
+            var current = Number("SelectedMotor.RatedCurrentElement");
+            var starters = StarterIds();
+
+            Set("DataTab.Supply.VoltageElement", "690");
+            Assert.True(Number("SelectedMotor.RatedCurrentElement") < current);
+
+            Set("DataTab.Supply.VoltageElement", "400");
+            Set("DataTab.Environment.TemperatureElement", "60");
+            Assert.True(StarterIds().Count < starters.Count);
+        }
+
+        [Fact]
+        public void J03_AMotorIsChosenByRatedPowerOrCurrent()
+        {
+            Set("DataTab.Motor.RatedPowerElement", "11");
+            Assert.Contains("Ralranor", Get<TextInputElement>("DataTab.Motor.MotorLabelElement").Value);
+            Assert.True(Number("SelectedMotor.RatedPowerElement") >= 11);
+            Assert.NotEmpty(Get<ChartElement>("DataTab.SelectedMotorTorqueChart").Value);
+
+            Set("DataTab.Motor.AutoSelectionViaRatedCurrent", "true");
+            Set("DataTab.Motor.RatedCurrentElement", "50");
+            Assert.True(Number("SelectedMotor.RatedCurrentElement") >= 50);
+        }
+
+        [Fact]
+        public void J04_AMotorPickedInTheSelectionFormReachesTheDataTab()
+        {
+            Set("DataTab.Motor.AdvancedOptions", "");
+            Assert.False(Get<BooleanInputElement>("MotorSelection.OkButton").Value);
+            var picked = Get<CollectionElement<MotorElement>>("MotorSelectionForm.Motors").Value[1].ArticleNumber.Value;
+
+            Set("MotorSelection.SelectedMotor", picked);
+            Set("MotorSelection.OkButton", "true");
+
+            Assert.True(Get<BooleanInputElement>("MotorSelection.OkButton").Value);
+            Assert.Contains(picked, Get<TextInputElement>("DataTab.Motor.MotorLabelElement").Value);
+        }
+
+        [Fact]
+        public void J05_ACustomMotorIsCreatedAndDeletedInTheRepositoryFile()
+        {
+            var orderNo = "T-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            Set("DataTab.Motor.AdvancedOptions", "");
+            Set("MotorSelection.CreateNewButton", "true");
+            foreach (var (field, value) in new[] { ("ArticleNumber", orderNo), ("Manufacturer", "ACME"), ("RatedPower", "11"), ("RatedCurrent", "21"),
+                ("RatedSpeed", "1460"), ("MomentOfInertia", "0.07"), ("StartingCurrentFactor", "7"), ("RelativeStartingTorque", "2.3"),
+                ("RelativeBreakdownTorque", "3"), ("RelativeBreakdownSpeed", "0.85"), ("RelativePullUpTorque", "2"), ("RelativePullUpSpeed", "0.25") })
+            {
+                Set("MotorDataForm." + field, value);
+            }
+
+            Set("MotorDataForm.CreateMotorButton", "true");
+            Assert.Equal(orderNo, Get<TextInputElement>("MotorSelection.SelectedMotor").Value);
+            Assert.Contains(orderNo, File.ReadAllText(new StsEngineSetting("1.0.0", this, StsApplicationPlatform.Standard).CustomMotorDbPath));
+
+            Set("MotorSelection.DeleteButton", "true");
+            Answer(true);
+            Assert.DoesNotContain(orderNo, File.ReadAllText(new StsEngineSetting("1.0.0", this, StsApplicationPlatform.Standard).CustomMotorDbPath));
+            engine.CheckRepositoryState();
+            Assert.Null(Get<ConfirmationElement>("UpdateNoticeElement").Value);
+        }
+
+        [Fact]
+        public void J06_AMotorTemplateImportListsItsBadRow()
+        {
+            var orderNo = "I-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            templateRows = new[] { orderNo, "" }.Select(no => (IDictionary<string, string>)new Dictionary<string, string>
+            {
+                ["TemplateVersion"] = "1.5", ["OrderNo"] = no, ["Manufacturer"] = "ACME", ["RatedPower"] = "7.5", ["RatedCurrent"] = "15",
+                ["RatedSpeed"] = "1455", ["MomentOfInertia"] = "0.04", ["StartingCurrentFactor"] = "6.5", ["RelStartingTorque"] = "2.1",
+                ["Voltage"] = "400", ["Frequency"] = "50", ["NumberOfPoles"] = "4"
+            }).ToList();
+            dialogPaths.Enqueue(Path.Combine(folder, "motors.xlsx"));
+
+            Set("DataTab.Motor.AdvancedOptions", "");
+            Set("MotorSelection.ImportButton", "true");
+
+            Assert.Single(Get<CollectionElement<ImportMotorErrorElement>>("MotorSelectionForm.ImportMotorErrors").Value);
+            Set("MotorSelection.SelectedMotor", orderNo);
+            Set("MotorSelection.DeleteButton", "true");
+            Answer(true);
+        }
+
+        [Fact]
+        public void J07_ALoadTypeAndItsTorqueChangeTheLoadChart()
+        {
+            Set("DataTab.Motor.RatedPowerElement", "11");
+            var chart = Json("DataTab.Load.LoadTorqueChartElement");
+            var loadTypes = Get<ListInputElement>("DataTab.Load.LoadTypeElement").Items;
+
+            Set("DataTab.Load.LoadTypeElement", loadTypes.Last().Key);
+            Set("DataTab.Load.TorqueAtRatedSpeedElement", "40");
+
+            Assert.NotEqual(chart, Json("DataTab.Load.LoadTorqueChartElement"));
+            Assert.Equal("40", Get<NumericInputElement>("DataTab.Load.TorqueAtRatedSpeedElement").Value.Split('.')[0]);
+        }
+
+        [Fact]
+        public void J08_ACustomLoadIsCreatedWithItsCurve()
+        {
+            var name = "L-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            Set("DataTab.Load.LoadSelectButton", "");
+            Set("LoadSelection.CreateNewButton", "true");
+            foreach (var (field, value) in new[] { ("LoadName", name), ("RatedSpeed", "1450"), ("RatedPower", "7.5"), ("MomentOfInertia", "0.2") })
+            {
+                Set("LoadDataForm." + field, value);
+            }
+
+            Set("LoadDataForm.EditCurveButton", "true");
+            Set("CurveDataForm.LoadTorquePoints.0", "80");
+            Set("CurveDataForm.OkButton", "true");
+            Set("LoadDataForm.CreateLoadButton", "true");
+
+            Assert.True(Get<BooleanInputElement>("LoadDataForm.CreateLoadButton").Value);
+            Set("LoadSelection.SelectedLoad", name);
+            Set("LoadSelection.DeleteButton", "true");
+            Answer(true);
+        }
+
+        [Fact]
+        public void J09_TheStartingVoltageChangesTheSoftStart()
+        {
+            Set("DataTab.Motor.RatedPowerElement", "11");
+            var torque = Json("GraphTab.TorqueChart");
+
+            Set("GraphTab.StartingVoltage", "80");
+
+            Assert.NotEqual(torque, Json("GraphTab.TorqueChart"));
+            Assert.NotEmpty(Get<ChartElement>("GraphTab.CurrentChart").Value);
+        }
+
+        [Fact]
+        public void J10_ASelectedStarterGivesItsArticleNumberAndCanBeOrdered()
+        {
+            Set("DataTab.Motor.RatedPowerElement", "11");
+            var starter = StarterIds().First();
+
+            Set("SelectionTab.SelectedStarterId", starter);
+            var mlfb = Get<TextInputElement>("SelectionTab.FinalArticleNumber").Value;
+
+            Assert.DoesNotContain("*", mlfb);
+            Assert.Equal(starter, engine.GetStarterInfo(starter).Model);
+            Assert.True(engine.AddToOrderList(mlfb));
+            Assert.True(engine.RemoveFromOrderList(mlfb));
+            Set("SoftStarterDetails.Order", "true");
+            Answer(true);
+            Assert.Contains(Uri.EscapeDataString(mlfb), Assert.Single(orders));
+        }
+
+        [Fact]
+        public void J11_AnAdditionalFunctionReFiltersTheStarters()
+        {
+            Set("DataTab.Motor.RatedPowerElement", "11");
+            var starters = StarterIds();
+
+            Set("SelectionTab.OpenAdditionalFunctions", "true");
+            Set("AdditionalFunctions.SafetyFunctionality", "true");
+            Set("AdditionalFunctions.OkButton", "true");
+            Assert.NotEqual(starters, StarterIds());
+
+            engine.ResetAdditionalFunctions("false");
+            Assert.Equal(starters, StarterIds());
+        }
+
+        [Fact]
+        public void J12_DataQualityFollowsTheMotorChoice()
+        {
+            var before = Json("DataQuality.Total");
+
+            Set("DataTab.Motor.RatedPowerElement", "11");
+
+            Assert.NotEqual(before, Json("DataQuality.Total"));
+        }
+
+        [Fact]
+        public void J13_TheReportNeedsAStarterAndHoldsItsArticleNumberAndCharts()
+        {
+            Assert.Null(engine.GetReportContent());
+            Assert.NotNull(Notified(n => n.Text == "Error_CanNotRunReport"));
+
+            Set("DataTab.Motor.RatedPowerElement", "11");
+            Set("SelectionTab.SelectedStarterId", StarterIds().First());
+            var report = engine.GetReportContent();
+
+            Assert.Contains(Get<TextInputElement>("SelectionTab.FinalArticleNumber").Value, report);
+            Assert.True(report.Split("<svg").Length > 2);
+            Set("ReportDetails.GenerateReport", "true");
+            Assert.Single(reports);
+        }
+
+        [Fact]
+        public void J14_ASavedProjectOpensAgainAndAnOlderOneShowsTheUpdateNotice()
+        {
+            var path = Path.Combine(folder, "project.sts");
+            Set("DataTab.Motor.RatedPowerElement", "11");
+            var motor = Get<TextInputElement>("DataTab.Motor.MotorLabelElement").Value;
+            dialogPaths.Enqueue(path);
+            Set("Main.SaveFile", "true");
+
+            engine.NewSimulationRequest();
+            Answer(true);
+            Assert.NotEqual(motor, Get<TextInputElement>("DataTab.Motor.MotorLabelElement").Value);
+            engine.OpenFile(path);
+            Assert.Equal(motor, Get<TextInputElement>("DataTab.Motor.MotorLabelElement").Value);
+
+            // Before save version 01.03 the temperature was kept in kelvin.
+            var older = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(path));
+            older["SaveVersion"] = "01.02";
+            older["Environment"]["Temperature"] = (double)older["Environment"]["Temperature"] + 273.15;
+            File.WriteAllText(path, older.ToJsonString());
+            engine.OpenDraggedFile(path);
+            Answer(true);
+            Assert.NotNull(Get<ConfirmationElement>("UpdateNoticeElement").Value);
+        }
+
+        [Fact]
+        public void J15_SaveStateAndLoadStateRestoreTheSimulation()
+        {
+            Set("DataTab.Motor.RatedPowerElement", "11");
+            var motor = Get<TextInputElement>("DataTab.Motor.MotorLabelElement").Value;
+            engine.SaveState();
+
+            Set("DataTab.Motor.RatedPowerElement", "55");
+            engine.LoadState();
+
+            Assert.Equal(motor, Get<TextInputElement>("DataTab.Motor.MotorLabelElement").Value);
+        }
+
+        [Fact]
+        public void J16_UnitSystemLanguageAndDefaultsApplyToTheNextSimulation()
+        {
+            Set("Main.Settings.SystemOfUnits", "ASMS");
+            Answer(true);
+            Assert.Equal("460", Get<ListInputElement>("DataTab.Supply.VoltageElement").Value);
+
+            string language = null;
+            engine.LanguageChangedEvent += (s, e) => language = e;
+            Set("Main.Settings.Language", "de");
+            Assert.Equal("de", language);
+
+            Set("Main.Settings.DefaultsButton", "true");
+            Set("DataDefaults.Supply.VoltageElement.ASMS", "575");
+            Set("ApplicationDefaultsForm.SaveButton", "true");
+            engine.NewSimulationRequest();
+            Answer(true);
+            Assert.Equal("575", Get<ListInputElement>("DataTab.Supply.VoltageElement").Value);
+        }
+
+        [Fact]
+        public void J17_NewSimulationExitHelpAboutAndVersion()
+        {
+            Set("DataTab.Motor.RatedPowerElement", "11");
+            engine.NewSimulationRequest();
+            Answer(false);
+            Assert.True(Number("SelectedMotor.RatedPowerElement") >= 11);
+
+            var exited = false;
+            engine.ExitClickedEvent += (s, e) => exited = true;
+            Set("Main.Exit", "true");
+            Answer(true);
+            Assert.True(exited);
+
+            Set("Main.Help.ShowHelp", "");
+            Assert.NotNull(Notified(n => n.Text == "Error_CanNotRunHelpFile"));
+            Assert.Contains("1.0.0", engine.GetAllInputElements().OfType<TextInputElement>().Last(e => e.Id == "Main.Version").DisplayText);
+        }
+
+        [Fact]
+        public void J18_AnInvalidInputIsNotifiedOnItsElement()
+        {
+            Set("DataTab.Motor.RatedPowerElement", "abc");
+
+            Assert.NotNull(Notified(n => n.FieldId == "DataTab.Motor.RatedPowerElement"));
+        }
+
+        private T Get<T>(string id) where T : InputElementBase
+        {
+            return engine.GetAllInputElements().OfType<T>().Last(e => e.Id == id);
+        }
+
+        private void Set(string id, string value)
+        {
+            Get<InputElementBase>(id).UpdateValue(value);
+        }
+
+        private void Answer(bool yes)
+        {
+            Get<ConfirmationElement>("ConfirmationElement").UpdateValue(yes);
+        }
+
+        private double Number(string id)
+        {
+            return double.Parse(Get<NumericInputElement>(id).Value, System.Globalization.CultureInfo.InvariantCulture);
+        }
+
+        private string Json(string id)
+        {
+            return JsonSerializer.Serialize<object>(Get<InputElementBase>(id));
+        }
+
+        private List<string> StarterIds()
+        {
+            return Get<StarterCollection>("SelectionTab.SoftStarters").Value.Select(s => s.IdElement.Value).ToList();
+        }
+
+        /// <summary>
+        /// Waits, at most a few seconds, for the notification element (600 ms window) to show a
+        /// message that fits; null when none does.
+        /// </summary>
+        private NotificationValue Notified(Func<NotificationValue, bool> fits)
+        {
+            var element = Get<NotificationElement>("NotificationElement");
+            return SpinWait.SpinUntil(() => element.Value != null && fits(element.Value), 5000) ? element.Value : null;
+        }
+
+        public void SaveKey<T>(string key, T value) => storage[key] = JsonSerializer.Serialize(value);
+
+        public T GetKey<T>(string key) where T : class => storage.TryGetValue(key, out var json) ? JsonSerializer.Deserialize<T>(json) : null;
+
+        public string GetOpenFilePath(string folderPath, string filter) => dialogPaths.Count > 0 ? dialogPaths.Dequeue() : "";
+
+        public string GetSaveFilePath(string folderPath, string filter, string suggestedFileName) => GetOpenFilePath(folderPath, filter);
+
+        public void HandleReport(string html) => reports.Add(html);
+
+        public bool ShowHelp(string culture) => false;
+
+        public void Order(string orderAddress) => orders.Add(orderAddress);
+
+        public IList<IDictionary<string, string>> ReadRows(string filePath) => templateRows;
+    }
+}
