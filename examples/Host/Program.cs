@@ -15,7 +15,8 @@ namespace Ralranor.Engine.Host
     {
         private const string Usage =
             "commands: list [id prefix] | show <id> | set <id> <value> | yes | no | open <path> | drop <path> | save-state | load-state | " +
-            "report | compare <id> | order-add <mlfb> | order-remove <mlfb> | summary <motor|load|parameters|functions> | new | check-repository | quit";
+            "report | compare <id> | order-add <mlfb> | order-remove <mlfb> | summary <motor|load|parameters|functions> | new | check-repository | " +
+            "wait [ms] | quit";
 
         private static readonly JsonSerializerOptions JsonOptions = new JsonSerializerOptions { WriteIndented = true };
 
@@ -168,6 +169,10 @@ namespace Ralranor.Engine.Host
                     break;
                 case "check-repository":
                     engine.CheckRepositoryState();
+                    break;
+                case "wait":
+                    // Notifications are shown after a 600 ms window, so a script waits for them.
+                    System.Threading.Thread.Sleep(int.TryParse(argument, out var milliseconds) ? milliseconds : 1000);
                     break;
                 case "quit":
                     return false;

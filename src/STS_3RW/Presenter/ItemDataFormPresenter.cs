@@ -198,7 +198,7 @@ namespace STS_3RW.Presenter
                 EventAggregator.Instance.Publish(new ItemUpdated<T>(Copy(item, Metric)));
             }
 
-            OnStored(item);
+            Stored?.Invoke(item);
             CancelButtonClicked();
             saved?.Invoke(item);
         }
@@ -218,9 +218,8 @@ namespace STS_3RW.Presenter
         /// <summary>Reads every field into the draft and reports the first bad one.</summary>
         protected abstract bool ReadAllFields();
 
-        protected virtual void OnStored(T item)
-        {
-        }
+        /// <summary>Runs after an item was stored, before the form closes.</summary>
+        protected Action<T> Stored { get; set; }
 
         /// <summary>
         /// The key must be given and must not belong to another stored item.

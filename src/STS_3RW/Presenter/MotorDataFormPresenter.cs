@@ -28,6 +28,8 @@ namespace STS_3RW.Presenter
         {
             this.view = view;
             this.importErrors = importErrors;
+            // A motor stored under an order number that failed to import is no longer an error.
+            Stored = DropImportErrors;
             Draft = Motor.EmptyMotor(MetricSystem.SI);
 
             // Order of the checks on OK: the first bad field is the one reported.
@@ -255,7 +257,7 @@ namespace STS_3RW.Presenter
             return motor;
         }
 
-        protected override void OnStored(Motor item)
+        private void DropImportErrors(Motor item)
         {
             foreach (var error in importErrors.Errors.Where(e => string.Equals(e.MotorName?.Trim(), item.OrderNo, StringComparison.OrdinalIgnoreCase)).ToList())
             {
