@@ -388,20 +388,20 @@ namespace Ralranor.Engine.Tests
             return SpinWait.SpinUntil(() => element.Value != null && fits(element.Value), 5000) ? element.Value : null;
         }
 
-        public void SaveKey<T>(string key, T value) => storage[key] = JsonSerializer.Serialize(value);
+        void IApplicationSettingStorage.SaveKey<T>(string key, T value) => storage[key] = JsonSerializer.Serialize(value);
 
-        public T GetKey<T>(string key) where T : class => storage.TryGetValue(key, out var json) ? JsonSerializer.Deserialize<T>(json) : null;
+        T IApplicationSettingStorage.GetKey<T>(string key) => storage.TryGetValue(key, out var json) ? JsonSerializer.Deserialize<T>(json) : null;
 
-        public string GetOpenFilePath(string folderPath, string filter) => dialogPaths.Count > 0 ? dialogPaths.Dequeue() : "";
+        string IFileDialogService.GetOpenFilePath(string folderPath, string filter) => dialogPaths.Count > 0 ? dialogPaths.Dequeue() : "";
 
-        public string GetSaveFilePath(string folderPath, string filter, string suggestedFileName) => GetOpenFilePath(folderPath, filter);
+        string IFileDialogService.GetSaveFilePath(string folderPath, string filter, string suggestedFileName) => dialogPaths.Count > 0 ? dialogPaths.Dequeue() : "";
 
-        public void HandleReport(string html) => reports.Add(html);
+        void IReportHandler.HandleReport(string html) => reports.Add(html);
 
-        public bool ShowHelp(string culture) => false;
+        bool IShowHelpService.ShowHelp(string culture) => false;
 
-        public void Order(string orderAddress) => orders.Add(orderAddress);
+        void IOrderSoftStarterService.Order(string orderAddress) => orders.Add(orderAddress);
 
-        public IList<IDictionary<string, string>> ReadRows(string filePath) => templateRows;
+        IList<IDictionary<string, string>> IExcelTemplateReadingService.ReadRows(string filePath) => templateRows;
     }
 }
