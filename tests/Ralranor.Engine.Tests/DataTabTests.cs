@@ -118,13 +118,17 @@ namespace Ralranor.Engine.Tests
         [Fact]
         public void FrequencyChangeTakesTheFrequencyDoubleOfTheMotor()
         {
-            Set(M + "RatedPowerElement", "10");
+            Set(M + "RatedPowerElement", "15");
             var expected = motors.FindFrequencyDouble(model.Motor);
 
             Set(S + "FrequencyElement", "60");
 
             // Wound for the supply voltage, as the catalogue gives its motors.
             Assert.Equal((60.0, 400.0, expected.OrderNo), (model.Motor.Frequency, model.Motor.Voltage, model.Motor.OrderNo));
+
+            // The double is the request now: a new voltage keeps the motor's size.
+            Set(S + "VoltageElement", "415");
+            Assert.Equal(expected.OrderNo, model.Motor.OrderNo);
         }
 
         [Theory]

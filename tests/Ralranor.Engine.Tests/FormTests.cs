@@ -175,6 +175,26 @@ namespace Ralranor.Engine.Tests
             Assert.Equal(2, Get<CollectionElement<MotorElement>>("MotorSelectionForm.Motors").Value.Count);
         }
 
+        [Fact]
+        public void AMotorStoredUnderAFailedImportRowLeavesTheShownErrorList()
+        {
+            template = new[] { MotorRow("IMP-3", "much", "1.5") };
+            Execute(new SelectMotorManualCommandData(model, Motor.EmptyMotor(MetricSystem.SI), m => { }));
+            Update("MotorSelection.ImportButton", true);
+            Update("MotorSelection.CreateNewButton", true);
+            foreach (var (field, value) in new[] { ("ArticleNumber", "IMP-3"), ("Manufacturer", "ACME"), ("RatedPower", "5.5"), ("RatedCurrent", "11"),
+                ("RatedSpeed", "1450"), ("MomentOfInertia", "0.03"), ("StartingCurrentFactor", "6.5"), ("RelativeStartingTorque", "2.2"),
+                ("RelativeBreakdownTorque", "2.8"), ("RelativeBreakdownSpeed", "0.8"), ("RelativePullUpTorque", "2"), ("RelativePullUpSpeed", "0.25") })
+            {
+                Update("MotorDataForm." + field, value);
+            }
+
+            Update("MotorDataForm.CreateMotorButton", true);
+
+            Assert.NotNull(motors.GetByOrderNo("IMP-3"));
+            Assert.Empty(Get<CollectionElement<ImportMotorErrorElement>>("MotorSelectionForm.ImportMotorErrors").Value);
+        }
+
         [Theory]
         [InlineData("MotorDataForm.ArticleNumber")]
         [InlineData("LoadDataForm.MomentOfInertia")]

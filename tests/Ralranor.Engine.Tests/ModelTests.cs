@@ -126,6 +126,17 @@ namespace Ralranor.Engine.Tests
         }
 
         [Fact]
+        public void MeasuredStartingTimeShorterThanTheMotorAloneIsReported()
+        {
+            var model = Model(LoadType.Linear, 50, 0);
+            model.MeasuredStartingTime = 0.01;
+            model.EstimatorType = MomentOfInertiaEstimatorType.MomentOfInertiaEstimatorWithKnownStartingTime;
+
+            Assert.Equal(0, model.LoadMomentOfInertia);
+            Assert.Contains(model.Messages, m => m.Type == NotificationType.Warning);
+        }
+
+        [Fact]
         public void RealStartingTimeSetsTheRampTime()
         {
             var model = Model(LoadType.Quadratic, 60, 0.3);

@@ -88,6 +88,16 @@ namespace Ralranor.Engine.Tests
         }
 
         [Fact]
+        public void AStarterChosenAfterNoneKeepsIECTheFeederStandard()
+        {
+            CreateReportTab(null);
+            filterer.SelectedStarterId = "S25";
+            presenter.RefreshView();
+
+            Assert.Equal("IEC", ((ListInputElement)elements["ReportDetails.FeederMainComponent"]).Value);
+        }
+
+        [Fact]
         public void WithoutAChosenStarterTheInvalidContentActionRuns()
         {
             CreateReportTab(null);

@@ -132,6 +132,31 @@ namespace Ralranor.Engine.Tests
         }
 
         [Fact]
+        public void AResetWhileTheFormIsOpenShowsTheResetChoiceThere()
+        {
+            Update("SelectionTab.OpenAdditionalFunctions", "");
+            Update("AdditionalFunctions.IntegratedDisplay", true);
+            Update("AdditionalFunctions.OkButton", true);
+            Update("SelectionTab.OpenAdditionalFunctions", "");
+
+            presenter.ResetAdditionalFunctions("false");
+            Assert.False(Value<BooleanInputElement>("AdditionalFunctions.IntegratedDisplay").Value);
+            Update("AdditionalFunctions.OkButton", true);
+
+            Assert.False(filterer.AdditionalFunctions.IntegratedDisplay);
+        }
+
+        [Fact]
+        public void ChoosingNoSafetyLevelDropsTheSafetyFunctionality()
+        {
+            Update("SelectionTab.OpenAdditionalFunctions", "");
+            Update("AdditionalFunctions.SafetyFunctionality", true);
+            Update("AdditionalFunctions.SafetyLevel", SafetyLevel.Without.ToString());
+
+            Assert.False(Value<BooleanInputElement>("AdditionalFunctions.SafetyFunctionality").Value);
+        }
+
+        [Fact]
         public void OrderNeedsASelectedStarterAndGivesTheServiceTheAddressOfItsArticleNumber()
         {
             Update("SoftStarterDetails.Order", "");

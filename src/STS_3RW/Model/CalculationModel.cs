@@ -451,8 +451,10 @@ namespace STS_3RW.Model
                 return loadMomentOfInertia;
             }
 
-            isEstimated = true;
-            return Math.Max(0, measuredStartingTime / run.Time * referenceInertia - motor.MomentOfInertia);
+            // A measured time shorter than the motor's own start gives no load inertia.
+            var estimate = measuredStartingTime / run.Time * referenceInertia - motor.MomentOfInertia;
+            isEstimated = estimate >= 0;
+            return Math.Max(0, estimate);
         }
 
         /// <summary>Null when the motor is empty or lacks the data a start needs.</summary>

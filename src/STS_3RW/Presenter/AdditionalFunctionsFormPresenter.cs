@@ -161,13 +161,10 @@ namespace STS_3RW.Presenter
 
         public void CommunicationModuleChanged() => ApplyRules();
 
-        /// <summary>A safety level needs the safety functionality.</summary>
+        /// <summary>A safety level needs the safety functionality; Without drops it.</summary>
         public void SafetyLevelChanged()
         {
-            if (SelectedSafetyLevel() != SafetyLevel.Without)
-            {
-                view.SafetyFunctionality = true;
-            }
+            view.SafetyFunctionality = SelectedSafetyLevel() != SafetyLevel.Without;
 
             ApplyRules();
         }

@@ -251,8 +251,9 @@ namespace STS_3RW.Presenter
             if (e.Motor != null)
             {
                 // The double comes as listed; the smallest motor of its power for the supply is the
-                // same motor wound for the supply voltage.
-                ApplyMotor(FindMotor(e.Motor.RatedPower, false) ?? e.Motor);
+                // same motor wound for the supply voltage. It becomes the request, so a later
+                // selection for the supply keeps its size.
+                ApplyRequestedMotor(FindMotor(e.Motor.RatedPower, false) ?? e.Motor);
             }
             else
             {

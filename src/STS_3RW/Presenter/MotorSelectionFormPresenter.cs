@@ -192,6 +192,8 @@ namespace STS_3RW.Presenter
             }
 
             RefreshMotors(motor.OrderNo);
+            // The stored motor's failed import rows are gone from the container.
+            view.SetMotorImportErrorList(importErrors.Errors);
             if (!listedMotors.Any(m => m.OrderNo == motor.OrderNo))
             {
                 // Saved for another supply voltage or frequency, so this supply does not list it.

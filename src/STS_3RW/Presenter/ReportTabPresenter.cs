@@ -114,7 +114,8 @@ namespace STS_3RW.Presenter
                 view.ReportLanguage = ReportHeaderData.ActiveCulture;
                 Enable(coordinationType1, view.EnableCoordinationType1, view.DisableCoordinationType1);
                 Enable(coordinationType2, view.EnableCoordinationType2, view.DisableCoordinationType2);
-                Enable(coordinationType1 || coordinationType2, view.EnableIECCoordination, view.DisableIECCoordination);
+                // Without a starter nothing is known to be missing; disabling IEC would leave UL chosen.
+                Enable(StarterModel == null || coordinationType1 || coordinationType2, view.EnableIECCoordination, view.DisableIECCoordination);
                 view.CoordinationType = ReportHeaderData.CoordinationType;
                 view.SCCRType = ReportHeaderData.SCCRType;
                 view.SetFeederMainComponentToggle(ReportHeaderData.CoordinationType != CoordinationType.None, ReportHeaderData.SCCRType != SCCRType.None);

@@ -35,6 +35,7 @@ namespace STS_3RW.Presenter
         private readonly IMLFBCalculator mlfbCalculator;
         private readonly IFeederComponentRepository feederComponentRepository;
         private readonly ILineContactorRepository lineContactorRepository;
+        private readonly IAdditionalFunctionsForm additionalFunctionsForm;
         private readonly bool shouldValidateAdditionalFunctions;
         private string lastNotifiedStarterId;
         private string lastNotifiedMlfb = string.Empty;
@@ -49,6 +50,7 @@ namespace STS_3RW.Presenter
             mlfbCalculator = container.GetInstance<IMLFBCalculator>();
             feederComponentRepository = container.GetInstance<IFeederComponentRepository>();
             lineContactorRepository = container.GetInstance<ILineContactorRepository>();
+            additionalFunctionsForm = container.GetInstance<IAdditionalFunctionsForm>();
 
             view.Presenter = this;
             view.SetTextBoxProperties(v => v.MinimumStartsPerHour, false, StartsPerHourDecimals, MinimumStartsPerHourValueChanged);
@@ -166,6 +168,7 @@ namespace STS_3RW.Presenter
         /// <summary>
         /// Motor overload protection is a default only when the simulation is based on a load
         /// class (its trip class); a text that is not a bool keeps the model's simulation type.
+        /// An open additional functions form shows the reset choice.
         /// </summary>
         public void ResetAdditionalFunctions(string simulationBasedOnLoadClass)
         {
@@ -174,6 +177,10 @@ namespace STS_3RW.Presenter
                 MotorOverloadProtection = bool.TryParse(simulationBasedOnLoadClass, out var parsed) ? parsed : Model.IsSimulationBasedOnLoadClass
             };
             UpdateView();
+            if (additionalFunctionsForm?.Presenter?.IsOpen == true)
+            {
+                SelectAdditionalFunctionsClicked();
+            }
         }
 
         public void AdditionalFunctionsSummaryClicked() => SelectAdditionalFunctionsClicked();

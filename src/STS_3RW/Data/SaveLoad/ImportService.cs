@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using STS_3RW.Presenter.Interface;
 
@@ -5,8 +6,9 @@ namespace STS_3RW.Data.SaveLoad
 {
     /// <summary>
     /// Adds imported items (from a project file, saved state or template) to a custom repository.
-    /// An item the repository already has (same primary key) is kept as it is there, so an import
-    /// never overwrites the user's own data; items the data form would reject are skipped.
+    /// An item the repository already has (same primary key, or same Id under a name the user has
+    /// changed since) is kept as it is there, so an import never overwrites the user's own data
+    /// nor stores an Id twice; items the data form would reject are skipped.
     /// </summary>
     public class ImportService<T> : IImportService<T>
     {
@@ -23,7 +25,8 @@ namespace STS_3RW.Data.SaveLoad
         {
             foreach (var item in items)
             {
-                if (!repository.Contains(item) && creationService.IsValid(item, out _))
+                var hasId = typeof(T).GetProperty("Id")?.GetValue(item) is Guid id && repository.GetById(id) != null;
+                if (!hasId && !repository.Contains(item) && creationService.IsValid(item, out _))
                 {
                     repository.Add(item);
                 }
