@@ -10,7 +10,7 @@ using Xunit;
 namespace Ralranor.Engine.Tests
 {
     /// <summary>
-    /// Rules of the data area: catalogues, motor choice, custom repositories and the import.
+    /// Rules of the data layer: catalogues, motor choice, custom repositories and the import.
     /// </summary>
     public class DataTests : IDisposable
     {

@@ -7,7 +7,7 @@ using Xunit;
 namespace Ralranor.Engine.Tests
 {
     /// <summary>
-    /// Rules of the model (area B): the start simulation, the load curves, unit conversion and the
+    /// Rules of the model: the start simulation, the load curves, unit conversion and the
     /// stored settings and defaults.
     /// </summary>
     public class ModelTests

@@ -17,7 +17,7 @@ using Xunit;
 namespace Ralranor.Engine.Tests
 {
     /// <summary>
-    /// Tests of area G: the selection tab and the additional functions form, driven through their
+    /// Tests of the selection tab and the additional functions form, driven through their
     /// real virtual views (as a host does, by element id) with the engine's container.
     /// </summary>
     public sealed class SelectionTests : IDisposable

@@ -10,7 +10,7 @@ namespace STS_3RW.Model
 {
     /// <summary>
     /// The simulation: supply, site, motor, load and the soft starter's application parameters,
-    /// and the start computed from them (DESIGN.md section 5). Every change of them recomputes the
+    /// and the start computed from them. Every change of them recomputes the
     /// start and raises <see cref="CalculationHappened"/>. Values are SI.
     /// </summary>
     public class CalculationModel
