@@ -113,6 +113,17 @@ namespace Ralranor.Engine.Tests
         }
 
         [Fact]
+        public void TheArticleNumberTakesTheMainVoltageRangeOfTheSupply()
+        {
+            filterer.Model.Supply.Voltage = 690;
+            var starter = filterer.Starters.Select(s => s.Starter).First(s => s.MainVoltages.Count > 1);
+
+            Update("SelectionTab.SelectedStarterId", starter.Model);
+
+            Assert.Equal("400-690 V", starter.MainVoltages.Single(o => o.Key == Value<ListInputElement>("SelectionTab.RatedOperationalVoltage").Value).Value);
+        }
+
+        [Fact]
         public void TheFormChecksTheRampDownTimeAndCancelRestoresTheChoice()
         {
             Update("SelectionTab.OpenAdditionalFunctions", "");

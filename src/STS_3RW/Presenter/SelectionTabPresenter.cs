@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using STS_3RW.Core;
 using STS_3RW.Data;
@@ -322,7 +323,7 @@ namespace STS_3RW.Presenter
             // A choice the starter does not offer falls back to its first option.
             var controlSupply = Choose(starter?.ControlSupplyVoltages, Filterer.ControlSupplyVoltage);
             var terminal = Choose(starter?.TerminalTypes, Filterer.TerminalType);
-            var main = Choose(starter?.MainVoltages, Filterer.MainSupplyVoltage);
+            var main = Choose(MainVoltagesForSupply(starter), Filterer.MainSupplyVoltage);
             FinalMLFB = string.Empty;
             if (starter != null)
             {
@@ -461,6 +462,24 @@ namespace STS_3RW.Presenter
             }
 
             return options.Any(o => o.Key == current) ? current : options[0].Key;
+        }
+
+        /// <summary>
+        /// The main voltage ranges ("200-480 V") that hold the supply voltage, or all of them when
+        /// none does, so the article number fits the supply.
+        /// </summary>
+        private IList<KeyValuePair<string, string>> MainVoltagesForSupply(SoftStarter starter)
+        {
+            var supply = Filterer.Model.Supply.Voltage;
+            var fitting = starter?.MainVoltages.Where(o =>
+            {
+                var limits = o.Value.TrimEnd('V', ' ').Split('-');
+                return limits.Length == 2
+                    && double.TryParse(limits[0], NumberStyles.Float, CultureInfo.InvariantCulture, out var low)
+                    && double.TryParse(limits[1], NumberStyles.Float, CultureInfo.InvariantCulture, out var high)
+                    && supply >= low && supply <= high;
+            }).ToList();
+            return fitting?.Count > 0 ? fitting : starter?.MainVoltages;
         }
 
         private static List<KeyValuePair<string, string>> Items(IList<KeyValuePair<string, string>> options)
