@@ -307,6 +307,7 @@ namespace Ralranor.Engine.Tests
             Set("Main.Settings.SystemOfUnits", "ASMS");
             Answer(true);
             Assert.Equal("460", Get<ListInputElement>("DataTab.Supply.VoltageElement").Value);
+            Assert.Contains(engine.GetStarterInfo("3RW40-0380").Properties, p => p.Value == "104 °F");
 
             string language = null;
             engine.LanguageChangedEvent += (s, e) => language = e;

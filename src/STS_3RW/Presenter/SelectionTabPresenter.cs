@@ -138,7 +138,7 @@ namespace STS_3RW.Presenter
         public SoftStarterCompareModel GetStarterInfo(string starterId)
         {
             var starter = starterRepository.GetByModel(starterId);
-            return starter == null ? null : new SoftStarterCompareModel(starter);
+            return starter == null ? null : new SoftStarterCompareModel(starter, Filterer.Model.Metric);
         }
 
         public bool AddToOrderList(string mlfb)

@@ -11,11 +11,11 @@ namespace STS_3RW.View.ViewModel
     /// </summary>
     public class SoftStarterCompareModel
     {
-        public SoftStarterCompareModel(SoftStarter starter)
+        public SoftStarterCompareModel(SoftStarter starter, MetricSystem metric)
         {
             this.Model = starter.Model;
             this.ArticleNumber = starter.ArticleNumber;
-            this.Properties = BuildProperties(starter);
+            this.Properties = BuildProperties(starter, metric);
         }
 
         public string Model { get; }
@@ -24,7 +24,7 @@ namespace STS_3RW.View.ViewModel
 
         public IList<KeyValuePair<string, string>> Properties { get; }
 
-        private static IList<KeyValuePair<string, string>> BuildProperties(SoftStarter starter)
+        private static IList<KeyValuePair<string, string>> BuildProperties(SoftStarter starter, MetricSystem metric)
         {
             var rows = new List<KeyValuePair<string, string>>
             {
@@ -35,8 +35,8 @@ namespace STS_3RW.View.ViewModel
                 Row("Compare_StartingVoltageRange_Description", Range(starter.MinStartingVoltage * 100, starter.MaxStartingVoltage * 100, " %")),
                 Row("Compare_MaxRampTime_Description", starter.MaxRampTime.ToDisplayString(0) + " s"),
                 Row("Compare_CurrentLimiting_Description", starter.HasCurrentLimiting ? starter.MaxCurrentLimit.ToDisplayString(1) + " x Ie" : YesNo(false)),
-                Row("Compare_MaxTemperature_Description", starter.MaxTemperature.ToDisplayString(0) + " °C"),
-                Row("Compare_MaxAltitude_Description", starter.MaxAltitude.ToDisplayString(0) + " m"),
+                Row("Compare_MaxTemperature_Description", Shown(starter.MaxTemperature, Quantity.Temperature, metric)),
+                Row("Compare_MaxAltitude_Description", Shown(starter.MaxAltitude, Quantity.Altitude, metric)),
                 Row("SelectionTab_OLType_Description", starter.IsOverloadClassApplicable ? starter.OverloadClass : "-"),
                 Row("Compare_ITNetwork_Description", YesNo(starter.SupportsITNetwork)),
                 Row("Compare_FailSafe_Description", YesNo(starter.IsFailSafe)),
@@ -54,6 +54,11 @@ namespace STS_3RW.View.ViewModel
                 Row(AdditionalFunctions.TextId(name), YesNo(starter.Functions != null && starter.Functions.Contains(name)))));
 
             return rows;
+        }
+
+        private static string Shown(double value, Quantity quantity, MetricSystem metric)
+        {
+            return UnitConverter.ToDisplay(value, quantity, metric).ToDisplayString(0) + " " + UnitConverter.Unit(quantity, metric);
         }
 
         private static KeyValuePair<string, string> Row(string nameId, string value)
