@@ -74,6 +74,19 @@ namespace STS_3RW.Presenter
         }
 
         /// <summary>
+        /// OK with nothing chosen: the error is shown and the form, which the click marked closed,
+        /// stays open.
+        /// </summary>
+        protected void RefuseOk(string errorId)
+        {
+            RaiseNotification(new NotificationMessage(NotificationType.Error, LocalizationHelper.GetString(errorId)));
+            if (IsOpen)
+            {
+                Run();
+            }
+        }
+
+        /// <summary>
         /// The view builds its OK element with the value false, which the host reads as "shown";
         /// one open-and-close pair gives it the closed state before the first Open.
         /// </summary>

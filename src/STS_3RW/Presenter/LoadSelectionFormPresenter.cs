@@ -73,12 +73,7 @@ namespace STS_3RW.Presenter
             var load = SelectedLoad();
             if (load == null)
             {
-                RaiseNotification(new NotificationMessage(NotificationType.Error, LocalizationHelper.GetString("Error_NoSuitableCustomLoad")));
-                if (IsOpen)
-                {
-                    Run();
-                }
-
+                RefuseOk("Error_NoSuitableCustomLoad");
                 return;
             }
 

@@ -101,12 +101,7 @@ namespace STS_3RW.Presenter
             var motor = SelectedMotor();
             if (motor == null)
             {
-                RaiseNotification(new NotificationMessage(NotificationType.Error, LocalizationHelper.GetString("MotorSelection_NoMotorSelected_Error")));
-                if (IsOpen)
-                {
-                    Run();
-                }
-
+                RefuseOk("MotorSelection_NoMotorSelected_Error");
                 return;
             }
 
