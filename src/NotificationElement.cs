@@ -136,7 +136,8 @@ namespace Ralranor.Engine
                         { nameof(DataTabPresenter.ModelPropertyDescription_MomentOfInertiaStartingTime), "DataTab.Load.StartingTimeElement" },
                         { nameof(DataTabPresenter.ModelPropertyDescription_MomentOfInertiaLoad), "DataTab.Load.LoadShaftElement" },
                         { nameof(DataTabPresenter.RatedPower_Description), "DataTab.Motor.RatedPowerElement" },
-                        { nameof(DataTabPresenter.RatedCurrent_Description), "DataTab.Motor.RatedCurrentElement" }
+                        { nameof(DataTabPresenter.RatedCurrent_Description), "DataTab.Motor.RatedCurrentElement" },
+                        { nameof(DataTabPresenter.LoadTorqueAtRatedSpeed_Description), "DataTab.Load.TorqueAtRatedSpeedElement" }
                     }
                 },
                 {
@@ -184,7 +185,10 @@ namespace Ralranor.Engine
                         { nameof(GraphTabPresenter.ApplicationParameters_StartingTime_Description), "GraphTab.StartingTime" },
                         { nameof(GraphTabPresenter.ApplicationParameters_RealStartingTime_Description), "GraphTab.RealStartingTime" },
                         { nameof(GraphTabPresenter.ModelPropertyDescription_AbsoluteStartingCurrentLimit), "GraphTab.AbsStartingCurrent" },
-                        { nameof(GraphTabPresenter.ModelPropertyDescription_RelativeStartingCurrent), "GraphTab.RelStartingCurrent" }
+                        { nameof(GraphTabPresenter.ModelPropertyDescription_RelativeStartingCurrent), "GraphTab.RelStartingCurrent" },
+                        { nameof(GraphTabPresenter.ApplicationParameters_StartingVoltage_Description), "GraphTab.StartingVoltage" },
+                        { nameof(GraphTabPresenter.ApplicationParameters_RelativeStartingTorque_Description), "GraphTab.RelStartingTorque" },
+                        { nameof(GraphTabPresenter.ApplicationParameters_AbsoluteStartingTorque_Description), "GraphTab.AbsStartingTorque" }
                     }
                 },
                 {

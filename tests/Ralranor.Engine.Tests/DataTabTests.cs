@@ -104,11 +104,17 @@ namespace Ralranor.Engine.Tests
             Set(M + "AutoSelectionViaRatedCurrent", true);
             Assert.False(Element<string>(M + "RatedPowerElement").IsEnabled);
 
-            Set(M + "NumberOfPolesElement", "2");
-            Set(M + "RatedCurrentElement", "20");
+            Set(M + "NumberOfPolesElement", "6");
+            Set(M + "RatedCurrentElement", "100");
             Set(M + "UsedServiceFactorElement", 1.15.ToDisplayString(2));
 
-            Assert.Equal((2, 1.15, true), (model.Motor.NumberOfPoles, model.Motor.ServiceFactor, model.Motor.RatedCurrent >= 20));
+            Assert.Equal((6, 1.15, true), (model.Motor.NumberOfPoles, model.Motor.ServiceFactor, model.Motor.RatedCurrent >= 100));
+
+            // No 6-pole motor draws 100 A at 60 Hz; back at 50 Hz the requested current chooses again.
+            Set(S + "FrequencyElement", "60");
+            var isEmptyAt60Hz = model.Motor.IsEmpty;
+            Set(S + "FrequencyElement", "50");
+            Assert.Equal((true, false), (isEmptyAt60Hz, model.Motor.IsEmpty));
 
             // The motor picked in the selection form replaces the automatic choice.
             Set(M + "AdvancedOptions", "");

@@ -347,6 +347,9 @@ namespace Ralranor.Engine.Tests
             Set("DataTab.Motor.RatedPowerElement", "abc");
 
             Assert.NotNull(Notified(n => n.FieldId == "DataTab.Motor.RatedPowerElement"));
+
+            Set("GraphTab.StartingVoltage", "5");
+            Assert.NotNull(Notified(n => n.FieldId == "GraphTab.StartingVoltage"));
         }
 
         private T Get<T>(string id) where T : InputElementBase

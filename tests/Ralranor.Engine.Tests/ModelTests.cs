@@ -143,6 +143,10 @@ namespace Ralranor.Engine.Tests
             model.SetRealStartingTime(6);
 
             Assert.Equal(6, model.RealStartingTime, 1);
+
+            // No ramp finishes a start the load stalls: the ramp stays.
+            var stalled = Model(LoadType.Constant, 200, 0.3);
+            Assert.Equal((false, 10.0), (stalled.SetRealStartingTime(5), stalled.RampTime));
         }
 
         [Theory]

@@ -133,6 +133,7 @@ namespace Ralranor.Engine.Tests
             Update("AdditionalFunctions.OkButton", true);
 
             Assert.True(formPresenter.IsOpen);
+            Assert.False(Value<BooleanInputElement>("AdditionalFunctions.OkButton").Value);
             Assert.Equal(nameof(AdditionalFunctionsFormPresenter.RampDownTime_Description), notifications.Last().FieldId);
 
             Update("AdditionalFunctions.CancelButton", true);

@@ -255,19 +255,22 @@ namespace STS_3RW.Model
             Calculate();
         }
 
-        /// <summary>Sets the ramp time so the soft start takes the given time, as far as a ramp can.</summary>
-        public void SetRealStartingTime(double seconds)
+        /// <summary>
+        /// Sets the ramp time so the soft start takes the given time, as far as a ramp can. False
+        /// when no ramp gives a finished start; the ramp is then left as it is.
+        /// </summary>
+        public bool SetRealStartingTime(double seconds)
         {
             var simulator = CreateSimulator();
             if (simulator == null || seconds <= 0)
             {
-                return;
+                return false;
             }
 
             var endSpeed = simulator.EndSpeed(1);
             if (double.IsNaN(endSpeed))
             {
-                return;
+                return false;
             }
 
             var inertia = TotalInertia;
@@ -279,10 +282,16 @@ namespace STS_3RW.Model
 
             double low = 0;
             double high = Math.Max(1, seconds);
-            if (StartingTimeWithRamp(low) >= seconds)
+            var fastest = StartingTimeWithRamp(low);
+            if (double.IsPositiveInfinity(fastest))
+            {
+                return false;
+            }
+
+            if (fastest >= seconds)
             {
                 RampTime = 0;
-                return;
+                return true;
             }
 
             while (StartingTimeWithRamp(high) < seconds && high < 1000)
@@ -292,6 +301,7 @@ namespace STS_3RW.Model
             }
 
             RampTime = Math.Round(StartSimulator.Bisect(low, high, 30, middle => StartingTimeWithRamp(middle) < seconds), 2);
+            return true;
         }
 
         /// <summary>Lets the data quality follow each calculation.</summary>

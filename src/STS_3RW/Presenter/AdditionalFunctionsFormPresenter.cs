@@ -83,6 +83,12 @@ namespace STS_3RW.Presenter
         {
             if (NeedsRampDownTime(view.StoppingMode) && !CheckRampDownTime())
             {
+                // The click marked the form closed; it is shown again.
+                if (IsOpen)
+                {
+                    _ = view.Run();
+                }
+
                 return;
             }
 

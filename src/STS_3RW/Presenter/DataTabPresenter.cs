@@ -124,13 +124,17 @@ namespace STS_3RW.Presenter
             ShowSupply();
         }
 
-        /// <summary>A catalogue motor is replaced by its frequency double.</summary>
+        /// <summary>A catalogue motor is replaced by its frequency double; without a motor the requested rating is looked for again.</summary>
         public void FrequencyValueChanged()
         {
             if (view.Frequency.TryParseDouble(out var shown))
             {
                 Model.Supply.UpdateProperty(s => s.Frequency, shown);
-                if (!ViewMotor.IsEmpty && !ViewMotor.Frequency.Equals(Model.Supply.Frequency))
+                if (ViewMotor.IsEmpty && RequestedValue() > 0)
+                {
+                    SelectAgain();
+                }
+                else if (!ViewMotor.IsEmpty && !ViewMotor.Frequency.Equals(Model.Supply.Frequency))
                 {
                     if (ViewMotor.IsCustom)
                     {
@@ -155,7 +159,7 @@ namespace STS_3RW.Presenter
             if (view.Voltage.TryParseDouble(out var shown))
             {
                 Model.Supply.UpdateProperty(s => s.Voltage, shown);
-                if (!ViewMotor.IsEmpty && !ViewMotor.Voltage.Equals(Model.Supply.Voltage))
+                if (ViewMotor.IsEmpty ? RequestedValue() > 0 : !ViewMotor.Voltage.Equals(Model.Supply.Voltage))
                 {
                     SelectAgain();
                 }

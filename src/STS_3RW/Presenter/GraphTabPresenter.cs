@@ -124,9 +124,16 @@ namespace STS_3RW.Presenter
         /// <summary>Sets the ramp time so the soft start takes the given time.</summary>
         public void RealStartingTimeValueChanged()
         {
+            const string messageId = "GraphTab_RealStartingTime_OutOfRange_Error";
             var valid = view.RealStartingTime.TryParseDouble(out var seconds) && HasMotor && seconds > 0 && seconds <= MaxRampTime;
-            SetParameter(valid, "GraphTab_RealStartingTime_OutOfRange_Error", nameof(ApplicationParameters_RealStartingTime_Description),
-                () => Model.SetRealStartingTime(seconds));
+            SetParameter(valid, messageId, nameof(ApplicationParameters_RealStartingTime_Description), () =>
+            {
+                // No ramp gives a finished start: the ramp stays.
+                if (!Model.SetRealStartingTime(seconds))
+                {
+                    RaiseFieldError(messageId, nameof(ApplicationParameters_RealStartingTime_Description));
+                }
+            });
         }
 
         public void RelativeStartingCurrentValueChanged()
