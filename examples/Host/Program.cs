@@ -15,14 +15,14 @@ namespace Ralranor.Engine.Host
     {
         private const string Usage =
             "commands: list [id prefix] | show <id> | set <id> <value> | yes | no | open <path> | drop <path> | save-state | load-state | " +
-            "report | compare <id> | order-add <mlfb> | order-remove <mlfb> | summary <motor|load|parameters|functions> | new | check-repository | " +
+            "report | compare <id> | starter <id> | reset <true|false> | order-add <mlfb> | order-remove <mlfb> | summary <motor|load|parameters|functions> | new | check-repository | " +
             "wait [ms] | quit";
 
         private static readonly JsonSerializerOptions JsonOptions = new JsonSerializerOptions { WriteIndented = true };
 
         public static int Main(string[] args)
         {
-            // The working folder holds the host's own files: settings, reports and help.
+            // The working folder holds the host's own files: settings, reports, help and the saved state.
             var folder = args.Length > 0 ? args[0] : Directory.GetCurrentDirectory();
             Directory.CreateDirectory(folder);
             var input = Console.In;
@@ -51,7 +51,7 @@ namespace Ralranor.Engine.Host
             {
                 try
                 {
-                    running = Run(engine, line.Trim()) && running;
+                    running = Run(engine, line.Trim(), Path.Combine(folder, "state.json")) && running;
                 }
                 catch (Exception exception)
                 {
@@ -92,7 +92,7 @@ namespace Ralranor.Engine.Host
             }
         }
 
-        private static bool Run(StsEngine engine, string line)
+        private static bool Run(StsEngine engine, string line, string statePath)
         {
             if (line.Length == 0 || line.StartsWith("#"))
             {
@@ -138,13 +138,13 @@ namespace Ralranor.Engine.Host
                     break;
                 case "save-state":
                     engine.SaveState();
-                    File.WriteAllText("state.json", engine.GetSimulationState().SavedState ?? string.Empty);
-                    Console.WriteLine("state saved to state.json");
+                    File.WriteAllText(statePath, engine.GetSimulationState().SavedState ?? string.Empty);
+                    Console.WriteLine($"state saved to {statePath}");
                     break;
                 case "load-state":
-                    if (File.Exists("state.json"))
+                    if (File.Exists(statePath))
                     {
-                        engine.GetSimulationState().SavedState = File.ReadAllText("state.json");
+                        engine.GetSimulationState().SavedState = File.ReadAllText(statePath);
                     }
                     engine.LoadState();
                     break;
@@ -154,6 +154,13 @@ namespace Ralranor.Engine.Host
                     break;
                 case "compare":
                     Console.WriteLine(JsonSerializer.Serialize(engine.GetStarterInfo(argument), JsonOptions));
+                    break;
+                case "starter":
+                    Console.WriteLine(JsonSerializer.Serialize(engine.GetBasicStarterInfo(argument), JsonOptions));
+                    break;
+                case "reset":
+                    // The argument says whether the simulation is based on a load class.
+                    engine.ResetAdditionalFunctions(argument);
                     break;
                 case "order-add":
                     Console.WriteLine(engine.AddToOrderList(argument) ? "added" : "not added");
