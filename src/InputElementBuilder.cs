@@ -411,13 +411,12 @@ namespace Ralranor.Engine
         /// <returns>a <see cref="BooleanInputElement"/></returns>
         private BooleanInputElement BuildAsBoolean()
         {
-            // The value text is read as a bool; anything but "true"/"false" starts as false.
+            // No value is passed in, so the element starts with its own default value.
             return new BooleanInputElement()
             {
                 Id = id,
 
                 DisplayText = displayText,
-                Value = bool.TryParse(value, out var isSet) && isSet,
                 Tooltip = tooltip,
                 UpdateAction = updateAction,
                 RegisterUpdateAsync = registerUpdateAsync,

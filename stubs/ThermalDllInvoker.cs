@@ -1,8 +1,6 @@
-// Stand-in for the native thermal-calculation library of the soft starters (the vendor DLL that
-// the original ThermalDllInvoker called through P/Invoke to get a starter's thermal load for a
-// start cycle). That library is not available here, so this class computes the same quantity with
-// a small first-order thermal model of the starter. The call shape stays that of a flat native
-// entry point: plain numbers in, one number out.
+// Stand-in for the native thermal-calculation library of the soft starters, which rates a
+// starter's thermal load for a start cycle. That library is not available here, so this class
+// computes the thermal load with a small first-order thermal model of the starter.
 using System;
 
 namespace STS_3RW.Model.ThermalData

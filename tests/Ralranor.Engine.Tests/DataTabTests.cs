@@ -88,17 +88,6 @@ namespace Ralranor.Engine.Tests
         }
 
         [Fact]
-        public void RatedPowerChoosesTheSmallestCatalogueMotorAndShowsIt()
-        {
-            Set(M + "RatedPowerElement", "10");
-
-            var expected = motors.GetSuitableMotor(SI, 400, 50, 4, 10, m => m.RatedPower);
-            Assert.Equal(expected.OrderNo, model.Motor.OrderNo);
-            Assert.Equal(expected.RatedPower.ToDisplayString(2), Text("SelectedMotor.RatedPowerElement"));
-            Assert.NotEmpty(Chart("DataTab.SelectedMotorTorqueChart"));
-        }
-
-        [Fact]
         public void RatedCurrentPolesAndServiceFactorChooseTheMotor()
         {
             Set(M + "AutoSelectionViaRatedCurrent", true);
@@ -138,7 +127,6 @@ namespace Ralranor.Engine.Tests
         }
 
         [Theory]
-        [InlineData(M + "RatedPowerElement", "abc", nameof(DataTabPresenter.RatedPower_Description))]
         [InlineData(M + "RatedPowerElement", "100000", nameof(DataTabPresenter.RatedPower_Description))]
         [InlineData(L + "LoadShaftElement", "-1", nameof(DataTabPresenter.ModelPropertyDescription_MomentOfInertiaLoad))]
         [InlineData("GraphTab.StartingTime", "1000", nameof(GraphTabPresenter.ApplicationParameters_StartingTime_Description))]

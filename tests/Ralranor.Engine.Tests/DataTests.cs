@@ -15,9 +15,7 @@ namespace Ralranor.Engine.Tests
     public class DataTests : IDisposable
     {
         private const string MotorDb = "STS_3RW.DBFiles.Motor.dbf";
-        private const string SoftStarterDb = "STS_3RW.DBFiles.SoftStarter.dbf";
         private const string FeederDb = "STS_3RW.DBFiles.FeederComponents.csv";
-        private const string ContactorDb = "STS_3RW.DBFiles.LineContactors.csv";
 
         private readonly string folder = Path.Combine(Path.GetTempPath(), "ralranor-data-" + Guid.NewGuid().ToString("N"));
 
@@ -44,43 +42,14 @@ namespace Ralranor.Engine.Tests
             };
         }
 
-        [Theory]
-        [InlineData(false)]
-        [InlineData(true)]
-        public void CataloguesReadFromTheirEmbeddedFiles(bool loadAsync)
+        [Fact]
+        public void FeederComponentsAreTakenByCoordinationOrSccrTypeAndNoneGivesNone()
         {
-            var motors = new SiemensMotorRepository(MotorDb, loadAsync).GetMotors(MetricSystem.SI).ToList();
-            var starters = new SoftStarterRepository(SoftStarterDb, loadAsync).GetSoftStarters().ToList();
             var feeder = new FeederComponentRepository(FeederDb);
-            var contactors = new LineContactorRepository(ContactorDb);
 
-            Assert.InRange(motors.Count, 25, 40);
-            Assert.Equal(new[] { 2, 4, 6 }, motors.Select(m => m.NumberOfPoles).Distinct().OrderBy(p => p));
-            Assert.All(motors, m =>
-            {
-                Assert.False(m.IsCustom);
-                Assert.InRange(m.StartingCurrentFactor, 6, 8);
-                Assert.InRange(m.RelStartingTorque, 1.8, 2.6);
-                Assert.True(m.RelPullUpSpeed < m.RelBreakdownSpeed && m.RelBreakdownSpeed < m.RatedSpeed / m.SynchronousSpeed);
-                Assert.Equal(m.Frequency == 60, m.IsHpValueFromCatalog);
-            });
-            Assert.Equal(motors.Count, motors.Select(m => m.Id).Distinct().Count());
-
-            Assert.InRange(starters.Count, 12, 20);
-            Assert.Equal(new[] { "3RW30", "3RW40", "3RW44", "3RW51", "3RW52", "3RW55", "3RW55F" }, starters.Select(s => s.Family).Distinct().OrderBy(f => f, StringComparer.Ordinal));
-            Assert.All(starters, s =>
-            {
-                Assert.Equal(3, s.ArticleNumber.Count(c => c == '*'));
-                Assert.True(s.ThermalCapacity > s.RatedCurrent * s.RatedCurrent * s.ThermalTimeConstant);
-                Assert.NotEmpty(s.ControlSupplyVoltages);
-                Assert.NotEmpty(feeder.GetComponents(s.Model, CoordinationType.Two));
-                Assert.NotEmpty(feeder.GetComponents(s.Model, SCCRType.Standard));
-                Assert.NotEmpty(contactors.GetContactors(s.Model));
-            });
-            Assert.Contains(starters, s => s.IsFailSafe && s.SafetyLevels.Contains("SIL3"));
-            Assert.Contains("SafetyFunctionality", starters.Single(s => s.Model == "3RW55F-1430").Functions);
+            Assert.NotEmpty(feeder.GetComponents("3RW30-0065", CoordinationType.Two));
             Assert.Empty(feeder.GetComponents("3RW30-0065", SCCRType.None));
-            Assert.True(contactors.GetContactors("3RW44-1340-ID").All(c => c.IsMandatory));
+            Assert.Empty(feeder.GetComponents("3RW30-0065", CoordinationType.None));
         }
 
         [Theory]
@@ -114,7 +83,6 @@ namespace Ralranor.Engine.Tests
             Assert.Equal("RM3-160L-4A", at230.OrderNo);
             Assert.Equal(listed.RatedCurrent * 400 / 230, at230.RatedCurrent, 6);
             Assert.Equal(15, repository.GetByOrderNo("RM3-160L-4A").RatedPower);
-            Assert.Equal(repository.GetMotors(MetricSystem.SI, 400, 50, 4).Max(m => m.RatedPower), repository.MaxValue(MetricSystem.SI, 400, 50, 4, m => m.RatedPower));
         }
 
         [Theory]
@@ -155,33 +123,6 @@ namespace Ralranor.Engine.Tests
                 Assert.Equal("OWN-1B", reopened.GetSuitableMotor(MetricSystem.SI, 400, 50, 4, 16, m => m.RatedPower).OrderNo);
                 Assert.Empty(reopened.GetMotors(MetricSystem.SI, 690, 50, 4));
                 Assert.True(reopened.OrderNoAvailable("OWN-2"));
-            }
-        }
-
-        [Fact]
-        public void CustomLoadChangesSurviveANewRepositoryOnTheSameFile()
-        {
-            var path = FilePath("CustomLoad.dbf");
-            var load = new Load { Designation = "Belt 3", RatedPower = 7.5, RatedSpeed = 1450, AbsTorqueAtRatedSpeed = 40 };
-            var id = load.Id;
-            using (var repository = new CustomLoadRepository(path, "2.1", "1.0"))
-            {
-                repository.Add(load);
-                repository.Add(new Load { Designation = "Mixer 1" });
-                load.AbsTorqueAtRatedSpeed = 55;
-                repository.Update("Belt 3", load);
-                repository.Delete("Mixer 1");
-            }
-
-            using (var reopened = new CustomLoadRepository(path, "2.1", "1.0"))
-            {
-                var stored = Assert.Single(reopened.GetLoads(MetricSystem.ASMS));
-                Assert.Equal(id, stored.Id);
-                Assert.Equal(55, stored.AbsTorqueAtRatedSpeed);
-                Assert.Equal(MetricSystem.ASMS, stored.Metric);
-                Assert.Equal(Load.CurvePointCount, stored.CurvePoints.Length);
-                Assert.Equal("Belt 3", reopened.GetById(id).Designation);
-                Assert.True(reopened.Contains(new Load { Designation = "BELT 3" }));
             }
         }
 

@@ -128,6 +128,11 @@ namespace Ralranor.Engine.Tests
             Assert.Equal(orderNo, Get<TextInputElement>("MotorSelection.SelectedMotor").Value);
             Assert.Contains(orderNo, File.ReadAllText(new StsEngineSetting("1.0.0", this, StsApplicationPlatform.Standard).CustomMotorDbPath));
 
+            Set("MotorSelection.EditButton", "true");
+            Set("MotorDataForm.RatedPower", "15");
+            Set("MotorDataForm.CreateMotorButton", "true");
+            Assert.Equal(15, Get<CollectionElement<MotorElement>>("MotorSelectionForm.Motors").Value.Single(m => m.ArticleNumber.Value == orderNo).RatedPower.Value);
+
             Set("MotorSelection.DeleteButton", "true");
             Answer(true);
             Assert.DoesNotContain(orderNo, File.ReadAllText(new StsEngineSetting("1.0.0", this, StsApplicationPlatform.Standard).CustomMotorDbPath));
@@ -151,6 +156,7 @@ namespace Ralranor.Engine.Tests
             Set("MotorSelection.ImportButton", "true");
 
             Assert.Single(Get<CollectionElement<ImportMotorErrorElement>>("MotorSelectionForm.ImportMotorErrors").Value);
+            Assert.Contains(Get<CollectionElement<MotorElement>>("MotorSelectionForm.Motors").Value, m => m.ArticleNumber.Value == orderNo);
             Set("MotorSelection.SelectedMotor", orderNo);
             Set("MotorSelection.DeleteButton", "true");
             Answer(true);
@@ -187,6 +193,9 @@ namespace Ralranor.Engine.Tests
             Set("LoadDataForm.CreateLoadButton", "true");
 
             Assert.True(Get<BooleanInputElement>("LoadDataForm.CreateLoadButton").Value);
+            var stored = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(new StsEngineSetting("1.0.0", this, StsApplicationPlatform.Standard).CustomLoadDbPath))["Items"]
+                .AsArray().Single(l => (string)l["Designation"] == name);
+            Assert.Equal(0.8, (double)stored["CurvePoints"][0], 6);
             Set("LoadSelection.SelectedLoad", name);
             Set("LoadSelection.DeleteButton", "true");
             Answer(true);
@@ -330,11 +339,13 @@ namespace Ralranor.Engine.Tests
             Answer(false);
             Assert.True(Number("SelectedMotor.RatedPowerElement") >= 11);
 
-            var exited = false;
-            engine.ExitClickedEvent += (s, e) => exited = true;
+            // A second answer finds no open question and runs nothing.
+            var exits = 0;
+            engine.ExitClickedEvent += (s, e) => exits++;
             Set("Main.Exit", "true");
             Answer(true);
-            Assert.True(exited);
+            Answer(true);
+            Assert.Equal(1, exits);
 
             Set("Main.Help.ShowHelp", "");
             Assert.NotNull(Notified(n => n.Text == "Error_CanNotRunHelpFile"));

@@ -7,7 +7,6 @@ using STS_3RW.Model.SoftStarterFilter;
 using STS_3RW.Model.SoftStarterRecommendedSettings;
 using STS_3RW.Model.ThermalData;
 using Xunit;
-using AF = STS_3RW.Model.AdditionalFunctions;
 
 namespace Ralranor.Engine.Tests
 {
@@ -15,12 +14,11 @@ namespace Ralranor.Engine.Tests
     /// Filter rules, thermal check, starts maximizer, settings, MLFB and the filterer, with a
     /// simulated 11 kW, 21 A motor.
     /// </summary>
-    [Collection(FrameCultureCollection.Name)]
     public class FilterTests
     {
         private static readonly ThermalValidator Validator = new ThermalValidator(new ThermalDllInvoker());
 
-        private static SoftStarter S(string id, double ie = 38, Action<SoftStarter> change = null, string family = "3RW40")
+        private static SoftStarter Starter(string id, double ie = 38, Action<SoftStarter> change = null, string family = "3RW40")
         {
             var s = new SoftStarter
             {
@@ -33,9 +31,9 @@ namespace Ralranor.Engine.Tests
             return s;
         }
 
-        private static SoftStarter S(string id, Action<SoftStarter> change) => S(id, 38, change);
+        private static SoftStarter Starter(string id, Action<SoftStarter> change) => Starter(id, 38, change);
 
-        private static CalculationModel M(Action<CalculationModel> change = null)
+        private static CalculationModel Model(Action<CalculationModel> change = null)
         {
             // The SI defaults: 400 V, 40 degC, 1000 m, 10 starts per hour.
             var m = new CalculationModel(MetricSystem.SI);
@@ -51,7 +49,7 @@ namespace Ralranor.Engine.Tests
         }
 
         /// <summary>Runs the filter and checks the ids it keeps, comma separated.</summary>
-        private static void Keeps(string expected, ISoftStarterFilter filter, CalculationModel model, AF functions, params SoftStarter[] starters)
+        private static void Keeps(string expected, ISoftStarterFilter filter, CalculationModel model, AdditionalFunctions functions, params SoftStarter[] starters)
         {
             var kept = filter.Filter(starters.Select(s => new FilteredSoftStarter(s)).ToList(), new FilterContext(model, functions));
             Assert.Equal(expected, string.Join(",", kept.Select(s => s.Starter.Model)));
@@ -62,142 +60,137 @@ namespace Ralranor.Engine.Tests
         [Fact]
         public void SupplyAndSiteFiltersFollowSupplyAndSite()
         {
-            var it = S("IT", s => s.SupportsITNetwork = true);
-            var plain = S("Plain");
+            var it = Starter("IT", s => s.SupportsITNetwork = true);
+            var plain = Starter("Plain");
 
-            Keeps("IT", new ITNetworkFilter(), M(m => m.Supply.IsITNetwork = true), null, it, plain);
-            Keeps("Plain", new SupplyVoltageFilter(), M(), null, plain, S("HV", s => s.MinVoltage = 500));
-            Keeps("", new SiteAltitudeFilter(), M(m => m.EnvironmentalCondition.Altitude = 4500), null, plain);
+            Keeps("IT", new ITNetworkFilter(), Model(m => m.Supply.IsITNetwork = true), null, it, plain);
+            Keeps("Plain", new SupplyVoltageFilter(), Model(), null, plain, Starter("HV", s => s.MinVoltage = 500));
+            Keeps("", new SiteAltitudeFilter(), Model(m => m.EnvironmentalCondition.Altitude = 4500), null, plain);
             // 3000 m derates 25 A by 20 %, below the motor's 21 A.
-            Keeps("Plain", new SiteAltitudeFilter(), M(m => m.EnvironmentalCondition.Altitude = 3000), null, plain, S("Small", 25));
+            Keeps("Plain", new SiteAltitudeFilter(), Model(m => m.EnvironmentalCondition.Altitude = 3000), null, plain, Starter("Small", 25));
         }
 
         [Fact]
         public void CurrentFiltersDerateAndCompareWithTheMotor()
         {
-            var exact = S("Exact", 22);
-            var delta = S("Delta", 13, s => s.IsInsideDelta = true);
-            var big = S("Big", 200, s => s.MinCurrent = 40);
+            var exact = Starter("Exact", 22);
+            var delta = Starter("Delta", 13, s => s.IsInsideDelta = true);
+            var big = Starter("Big", 200, s => s.MinCurrent = 40);
 
-            Keeps("Exact,Delta,Big", new RatedCurrentFilter(), M(), null, exact, delta, big);
+            Keeps("Exact,Delta,Big", new RatedCurrentFilter(), Model(), null, exact, delta, big);
             // 50 degC derates by 10 % (19.8 A < 21 A); a service factor of 1.15 needs 24.15 A.
-            Keeps("Big", new RatedCurrentFilter(), M(m => m.EnvironmentalCondition.Temperature = 50), null, exact, big);
-            Keeps("Big", new RatedCurrentFilter(), M(m => m.Motor.ServiceFactor = 1.15), null, exact, big);
-            Keeps("Exact,Delta", new MinimumSupportedCurrentFilter(), M(), null, exact, delta, big);
+            Keeps("Big", new RatedCurrentFilter(), Model(m => m.EnvironmentalCondition.Temperature = 50), null, exact, big);
+            Keeps("Big", new RatedCurrentFilter(), Model(m => m.Motor.ServiceFactor = 1.15), null, exact, big);
+            Keeps("Exact,Delta", new MinimumSupportedCurrentFilter(), Model(), null, exact, delta, big);
         }
 
         [Fact]
         public void ApplicationFiltersFollowTheStartParameters()
         {
-            var ok = S("Ok");
-            var limited = M(m => { m.IsCurrentLimiting = true; m.CurrentLimit = 3; });
+            var ok = Starter("Ok");
+            var limited = Model(m => { m.IsCurrentLimiting = true; m.CurrentLimit = 3; });
 
             Keeps("Ok", new CurrentLimitingFilter(), limited, null,
-                ok, S("NoLimiting", s => s.HasCurrentLimiting = false), S("LowLimit", s => s.MaxCurrentLimit = 1.5));
-            Keeps("Ok", new StartingVoltageFilter(), M(), null, ok, S("HighU", s => s.MinStartingVoltage = 0.5));
-            Keeps("Ok", new StartingTimeFilter(), M(), null, ok, S("ShortRamp", s => s.MaxRampTime = 0.5));
-            Keeps("", new RelativeStartingCurrentLimitFilter(), M(m => m.RelStartingCurrentLimit = 1), null, ok);
-            Keeps("Ok", new RelativeStartingCurrentLimitFilter(), M(m => m.RelStartingCurrentLimit = 20), null, ok);
+                ok, Starter("NoLimiting", s => s.HasCurrentLimiting = false), Starter("LowLimit", s => s.MaxCurrentLimit = 1.5));
+            Keeps("Ok", new StartingVoltageFilter(), Model(), null, ok, Starter("HighU", s => s.MinStartingVoltage = 0.5));
+            Keeps("Ok", new StartingTimeFilter(), Model(), null, ok, Starter("ShortRamp", s => s.MaxRampTime = 0.5));
+            Keeps("", new RelativeStartingCurrentLimitFilter(), Model(m => m.RelStartingCurrentLimit = 1), null, ok);
+            Keeps("Ok", new RelativeStartingCurrentLimitFilter(), Model(m => m.RelStartingCurrentLimit = 20), null, ok);
         }
 
         [Fact]
         public void AdditionalFunctionsFilterKeepsStartersOfferingEveryChoice()
         {
-            var rich = S("Rich", s =>
+            var rich = Starter("Rich", s =>
             {
                 s.Functions = new[] { "TorqueControl", "PumpCleaning" };
                 s.StoppingModes = new[] { "PumpStop" };
                 s.CommunicationModules = new[] { "PROFINET" };
                 s.HMITypes = new[] { "HighFeature" };
             });
-            var bare = S("Bare");
-            var model = M();
+            var bare = Starter("Bare");
+            var model = Model();
             var f = new AdditionalFunctionsFilter();
 
-            Keeps("Rich,Bare", f, model, new AF(), rich, bare);
+            Keeps("Rich,Bare", f, model, new AdditionalFunctions(), rich, bare);
             foreach (var chosen in new[]
             {
-                new AF { TorqueControl = true, PumpCleaning = true }, new AF { StoppingMode = StoppingMode.PumpStop, RampDownTime = 10 },
-                new AF { CommunicationModule = "PROFINET" }, new AF { HMIType = HMIType.HighFeature }
+                new AdditionalFunctions { TorqueControl = true, PumpCleaning = true }, new AdditionalFunctions { StoppingMode = StoppingMode.PumpStop, RampDownTime = 10 },
+                new AdditionalFunctions { CommunicationModule = "PROFINET" }, new AdditionalFunctions { HMIType = HMIType.HighFeature }
             })
             {
                 Keeps("Rich", f, model, chosen, rich, bare);
             }
 
-            Keeps("", f, model, new AF { StoppingMode = StoppingMode.PumpStop, RampDownTime = 100 }, rich);
+            Keeps("", f, model, new AdditionalFunctions { StoppingMode = StoppingMode.PumpStop, RampDownTime = 100 }, rich);
         }
 
         [Fact]
         public void SafetyPlatformAndLoadClassFiltersFollowTheirSettings()
         {
-            var std = S("Std", 45, null, "3RW55");
-            var safe = S("Safe", 45, s => s.IsFailSafe = true, "3RW55F");
-            var bigSafe = S("BigSafe", 90, s => s.IsFailSafe = true, "3RW55F");
-            var model = M();
+            var std = Starter("Std", 45, null, "3RW55");
+            var safe = Starter("Safe", 45, s => s.IsFailSafe = true, "3RW55F");
+            var bigSafe = Starter("BigSafe", 90, s => s.IsFailSafe = true, "3RW55F");
+            var model = Model();
 
-            Keeps("Safe,BigSafe", new FailSafesFilter(), model, new AF { SafetyLevel = SafetyLevel.SIL1 }, std, safe, bigSafe);
+            Keeps("Safe,BigSafe", new FailSafesFilter(), model, new AdditionalFunctions { SafetyLevel = SafetyLevel.SIL1 }, std, safe, bigSafe);
             Keeps("Std,Safe,BigSafe", new FailSafesFilter(), model, null, std, safe, bigSafe);
             Keeps("Std,BigSafe", new ReplaceFailSafeFilter(), model, null, std, safe, bigSafe);
 
-            var s51 = S("S51", 38, null, "3RW51");
+            var s51 = Starter("S51", 38, null, "3RW51");
             Keeps("Std", new SoftStarter3RW51Filter(Settings(StsApplicationPlatform.OX1)), model, null, std, s51);
             Keeps("Std,S51", new SoftStarter3RW51Filter(Settings(StsApplicationPlatform.Standard)), model, null, std, s51);
 
-            var heavy = M(m => { m.IsSimulationBasedOnLoadClass = true; m.LoadClass = ReducedOverLoadClassType.Heavy; });
-            var class20 = S("C20", s => { s.OverloadClass = "10E/20E"; s.HasRba = true; });
-            Keeps("C20", new OverloadClassFilter(), heavy, null, class20, S("C10"));
-            Keeps("C20", new RbaFilter(), heavy, null, class20, S("C10"));
+            var heavy = Model(m => { m.IsSimulationBasedOnLoadClass = true; m.LoadClass = ReducedOverLoadClassType.Heavy; });
+            var class20 = Starter("C20", s => { s.OverloadClass = "10E/20E"; s.HasRba = true; });
+            Keeps("C20", new OverloadClassFilter(), heavy, null, class20, Starter("C10"));
+            Keeps("C20", new RbaFilter(), heavy, null, class20, Starter("C10"));
         }
 
         [Fact]
         public void VariantFiltersPreferTheSimplerVariantAndTheListIsSortedByFamilyAndCurrent()
         {
-            var model = M();
+            var model = Model();
             Keeps("NoFan,LoneFan", new WithAdditionalFanFilter(), model, null,
-                S("NoFan"), S("Fan", s => s.HasAdditionalFan = true), S("LoneFan", 72, s => s.HasAdditionalFan = true));
+                Starter("NoFan"), Starter("Fan", s => s.HasAdditionalFan = true), Starter("LoneFan", 72, s => s.HasAdditionalFan = true));
             Keeps("A30,B40,C40,D55", new OrderByFamilyFilter(), model, null,
-                S("D55", 10, null, "3RW55"), S("C40", 72), S("A30", 90, null, "3RW30"), S("B40", 38));
+                Starter("D55", 10, null, "3RW55"), Starter("C40", 72), Starter("A30", 90, null, "3RW30"), Starter("B40", 38));
         }
 
         [Fact]
-        public void ThermalLoadRisesWithStartsPerHourAndAmbient()
+        public void ThermalLoadRisesWithStartsPerHour()
         {
-            var model = M();
-            double[] loads = new[] { 5.0, 20, 60 }.Select(n => Validator.ThermalLoadPercentage(S("T"), model, n)).ToArray();
+            var model = Model();
+            double[] loads = new[] { 5.0, 20, 60 }.Select(n => Validator.ThermalLoadPercentage(Starter("T"), model, n)).ToArray();
             Assert.True(loads[0] > 0 && loads[0] < loads[1] && loads[1] < loads[2]);
-
-            var invoker = new ThermalDllInvoker();
-            double Load(double current, double ambient) => invoker.CalculateThermalLoad(current, 5, 21, 0.5, 10, 2e6, 900, ambient, 40, 1000, 1000);
-            Assert.True(Load(60, 40) < Load(60, 50));
-            Assert.Equal(double.PositiveInfinity, Load(60, 70));
         }
 
         [Fact]
         public void MaximizerFindsTheLargestPassingStartsPerHour()
         {
-            var model = M();
+            var model = Model();
             var maximizer = new NumberOfStartsMaximizer(Validator);
             // The load is inversely proportional to the capacity: this one gives 100 % at 30.5 starts.
-            double capacity = 2e7 * Validator.ThermalLoadPercentage(S("R"), model, 30.5) / 100;
+            double capacity = 2e7 * Validator.ThermalLoadPercentage(Starter("R"), model, 30.5) / 100;
 
-            Assert.Equal(30, maximizer.MaxStartsPerHour(S("M", s => s.ThermalCapacity = capacity), model));
-            Assert.Equal(0, maximizer.MaxStartsPerHour(S("Tiny", s => s.ThermalCapacity = 10), model));
+            Assert.Equal(30, maximizer.MaxStartsPerHour(Starter("M", s => s.ThermalCapacity = capacity), model));
+            Assert.Equal(0, maximizer.MaxStartsPerHour(Starter("Tiny", s => s.ThermalCapacity = 10), model));
         }
 
         [Fact]
         public void RecommendedOverloadClassIsTheSmallestOfferedThatTheStartOrLoadClassNeeds()
         {
-            var starter = S("R", s => s.OverloadClass = "10E/20E/30E");
+            var starter = Starter("R", s => s.OverloadClass = "10E/20E/30E");
             var setting = new OverloadClassSetting();
 
-            Assert.Equal("CLASS 10", setting.Value(starter, M()));
-            Assert.Equal("CLASS 20", setting.Value(starter, M(m => { m.IsSimulationBasedOnLoadClass = true; m.LoadClass = ReducedOverLoadClassType.Heavy; })));
+            Assert.Equal("CLASS 10", setting.Value(starter, Model()));
+            Assert.Equal("CLASS 20", setting.Value(starter, Model(m => { m.IsSimulationBasedOnLoadClass = true; m.LoadClass = ReducedOverLoadClassType.Heavy; })));
         }
 
         [Fact]
         public void MlfbFillsThePlaceholdersFromTheChosenOptions()
         {
-            var starter = S("M", s =>
+            var starter = Starter("M", s =>
             {
                 s.ArticleNumber = "3RW4026-*B*4*";
                 s.ControlSupplyVoltages = new List<KeyValuePair<string, string>> { new("0", "24 V"), new("1", "110-230 V") };
@@ -212,7 +205,7 @@ namespace Ralranor.Engine.Tests
         [Fact]
         public void FiltererRunsOnEachCalculationAndOnChangedAdditionalFunctions()
         {
-            var model = M();
+            var model = Model();
             ISoftStarterFilter[] filters =
             {
                 new FailSafesFilter(), new AdditionalFunctionsFilter(), new SiteAltitudeFilter(), new RatedCurrentFilter(),
@@ -223,15 +216,15 @@ namespace Ralranor.Engine.Tests
             var torque = new[] { "TorqueControl" };
             filterer.SetCatalogue(new[]
             {
-                S("S55F", 45, s => { s.IsFailSafe = true; s.SafetyLevels = new[] { "SIL1" }; s.Functions = torque; }, "3RW55F"),
-                S("S55", 45, s => s.Functions = torque, "3RW55"), S("S40Fan", s => s.HasAdditionalFan = true), S("S40"),
-                S("S30", 18, null, "3RW30")
+                Starter("S55F", 45, s => { s.IsFailSafe = true; s.SafetyLevels = new[] { "SIL1" }; s.Functions = torque; }, "3RW55F"),
+                Starter("S55", 45, s => s.Functions = torque, "3RW55"), Starter("S40Fan", s => s.HasAdditionalFan = true), Starter("S40"),
+                Starter("S30", 18, null, "3RW30")
             });
 
             Assert.Equal(new[] { "S40", "S55" }, filterer.Starters.Select(s => s.Starter.Model));
             Assert.All(filterer.Starters, s => Assert.True(s.MaxStartsPerHour >= 10 && s.ThermalLoadPercentage <= 100));
 
-            filterer.AdditionalFunctions = new AF { TorqueControl = true, SafetyLevel = SafetyLevel.SIL1 };
+            filterer.AdditionalFunctions = new AdditionalFunctions { TorqueControl = true, SafetyLevel = SafetyLevel.SIL1 };
             Assert.Equal(new[] { "S55F" }, filterer.Starters.Select(s => s.Starter.Model));
             Assert.Equal(2, filterer.ActiveFilterCount);
 

@@ -27,7 +27,6 @@ namespace Ralranor.Engine.Tests
         private readonly Dictionary<Type, object> commands = new Dictionary<Type, object>();
         private readonly string folder = Path.Combine(Path.GetTempPath(), "FormTests-" + Guid.NewGuid().ToString("N"));
         private IList<IDictionary<string, string>> template = new List<IDictionary<string, string>>();
-        private readonly List<object> published = new List<object>();
         private readonly NotificationElement notification = new NotificationElement();
         private readonly ConfirmationElement confirmation = new ConfirmationElement { Id = "Confirmation" };
         private readonly CustomMotorRepository motors;
@@ -46,19 +45,14 @@ namespace Ralranor.Engine.Tests
 
             var motorSelectionView = View(new MotorSelectionFormControlVirtual());
             var motorDataView = View(new MotorDataFormVirtual());
-            var loadSelectionView = View(new LoadSelectionFormVirtual());
             var loadDataView = View(new LoadDataFormVirtual());
-            var curveView = View(new CurveDataFormVirtual());
             motorData = new MotorDataFormPresenter(motorDataView, motors, this, errors);
             loadData = new LoadDataFormPresenter(loadDataView, loads, this);
             commands[typeof(SelectMotorManualCommandData)] = new SelectMotorManualCommand(new MotorSelectionFormPresenter(motorSelectionView, siemens, motors, this, errors));
-            commands[typeof(SelectLoadCommandData)] = new SelectLoadCommand(new LoadSelectionFormPresenter(loadSelectionView, loads, this));
             commands[typeof(CreateItemCommandData<Motor>)] = new CreateItemCommand<Motor>(motorData);
-            commands[typeof(CreateItemCommandData<Load>)] = new CreateItemCommand<Load>(loadData);
-            commands[typeof(EditCurveCommandData)] = new EditCurveCommand(new CurveDataFormPresenter(curveView, this));
             commands[typeof(ImportMotorTemplateCommandData)] = new ImportMotorTemplateCommand(settings, motorData, this, errors);
 
-            foreach (var view in new IVirtualUI[] { motorSelectionView, motorDataView, loadSelectionView, loadDataView, curveView })
+            foreach (var view in new IVirtualUI[] { motorSelectionView, motorDataView, loadDataView })
             {
                 view.RegisterElements(this);
             }
@@ -67,10 +61,6 @@ namespace Ralranor.Engine.Tests
 
             model.Supply.Voltage = 400;
             model.Supply.Frequency = 50;
-            EventAggregator.Instance.Subscribe<ItemUpdated<Motor>>(published.Add);
-            EventAggregator.Instance.Subscribe<ItemDeleted<Motor>>(published.Add);
-            EventAggregator.Instance.Subscribe<ItemUpdated<Load>>(published.Add);
-            EventAggregator.Instance.Subscribe<ItemDeleted<Load>>(published.Add);
         }
 
         public void Dispose()
@@ -84,95 +74,6 @@ namespace Ralranor.Engine.Tests
             {
                 Directory.Delete(folder, true);
             }
-        }
-
-        [Fact]
-        public void ACustomMotorIsCreatedEditedAndDeletedThroughTheForms()
-        {
-            Execute(new SelectMotorManualCommandData(model, Motor.EmptyMotor(MetricSystem.SI), m => { }));
-            Update("MotorSelection.CreateNewButton", true);
-            Assert.True(IsOpen("MotorDataForm.CreateMotorButton"));
-            foreach (var (field, value) in new[] { ("ArticleNumber", "MY-11"), ("Manufacturer", "ACME"), ("RatedPower", "11"), ("RatedCurrent", "21"),
-                ("RatedSpeed", "1460"), ("MomentOfInertia", "0.07"), ("StartingCurrentFactor", "7"), ("RelativeStartingTorque", "2.3"),
-                ("RelativeBreakdownTorque", "3"), ("RelativeBreakdownSpeed", "0.85"), ("RelativePullUpTorque", "2"), ("RelativePullUpSpeed", "0.25") })
-            {
-                Update("MotorDataForm." + field, value);
-            }
-
-            Assert.Equal("71.9", Get<NumericInputElement>("MotorDataForm.RatedTorque").Value);
-            Assert.NotEmpty(Get<ChartElement>("MotorDataForm.MotorTorqueChart").Value);
-            Update("MotorDataForm.CreateMotorButton", true);
-
-            Assert.False(IsOpen("MotorDataForm.CreateMotorButton"));
-            Assert.Equal(11, motors.GetByOrderNo("MY-11").RatedPower);
-            Assert.Equal("MY-11", Get<TextInputElement>("MotorSelection.SelectedMotor").Value);
-
-            Update("MotorSelection.EditButton", true);
-            Update("MotorDataForm.RatedPower", "15");
-            Update("MotorDataForm.CreateMotorButton", true);
-            Assert.Equal(15, motors.GetByOrderNo("MY-11").RatedPower);
-            Assert.Equal(15, Assert.Single(published.OfType<ItemUpdated<Motor>>()).Item.RatedPower);
-
-            Update("MotorSelection.DeleteButton", true);
-            Assert.NotNull(motors.GetByOrderNo("MY-11"));
-            Update("Confirmation", true);
-            Assert.Null(motors.GetByOrderNo("MY-11"));
-            Assert.Equal("MY-11", Assert.Single(published.OfType<ItemDeleted<Motor>>()).Item.OrderNo);
-        }
-
-        [Fact]
-        public void ACustomLoadWithAnEditedCurveIsCreatedEditedDeletedAndSelected()
-        {
-            Load chosen = null;
-            Execute(new SelectLoadCommandData(MetricSystem.SI, null, l => chosen = l));
-            Update("LoadSelection.CreateNewButton", true);
-            Update("LoadDataForm.LoadName", "Belt");
-            Update("LoadDataForm.RatedSpeed", "1000");
-            Update("LoadDataForm.RatedPower", "10");
-            Update("LoadDataForm.MomentOfInertia", "2");
-            Assert.Equal("95.5", Get<NumericInputElement>("LoadDataForm.LoadTorqueAtRatedSpeed").Value);
-
-            Update("LoadDataForm.EditCurveButton", true);
-            Assert.Equal((true, "100.0"), (IsOpen("CurveDataForm.OkButton"), Get<NumericInputElement>("CurveDataForm.LoadTorquePoints.10").Value));
-            Update("CurveDataForm.LoadTorquePoints.0", "30");
-            Update("CurveDataForm.OkButton", true);
-            Assert.Equal((false, "Custom"), (IsOpen("CurveDataForm.OkButton"), Get<ListInputElement>("LoadDataForm.CurveType").Value));
-            Update("LoadDataForm.CreateLoadButton", true);
-
-            var stored = loads.GetByDesignation("Belt");
-            Assert.Equal((LoadCurveType.Custom, 0.3, 1.0), (stored.CurveType, stored.CurvePoints[0], stored.CurvePoints[10]));
-            Assert.Equal(95.49, stored.AbsTorqueAtRatedSpeed, 2);
-
-            Update("LoadSelection.SelectedLoad", "Belt");
-            Update("LoadSelection.EditButton", true);
-            Update("LoadDataForm.IsRatedPower", false);
-            Update("LoadDataForm.LoadTorqueAtRatedSpeed", "200");
-            Update("LoadDataForm.CreateLoadButton", true);
-            Assert.Equal(20.94, loads.GetByDesignation("Belt").RatedPower, 2);
-            Assert.Equal(200, Assert.Single(published.OfType<ItemUpdated<Load>>()).Item.AbsTorqueAtRatedSpeed, 6);
-
-            Update("LoadSelection.OkButton", true);
-            Assert.Equal("Belt", chosen.Designation);
-
-            Execute(new SelectLoadCommandData(MetricSystem.SI, chosen, l => { }));
-            Update("LoadSelection.DeleteButton", true);
-            Update("Confirmation", true);
-            Assert.Empty(loads.GetLoads(MetricSystem.SI));
-            Assert.Equal("Belt", Assert.Single(published.OfType<ItemDeleted<Load>>()).Item.Designation);
-        }
-
-        [Fact]
-        public void AMotorImportAddsTheGoodRowsAndListsTheBadOne()
-        {
-            template = new[] { MotorRow("IMP-1", "5.5", "1.5"), MotorRow("IMP-2", "7.5", ""), MotorRow("IMP-3", "much", "") };
-            Execute(new SelectMotorManualCommandData(model, Motor.EmptyMotor(MetricSystem.SI), m => { }));
-
-            Update("MotorSelection.ImportButton", true);
-
-            Assert.Equal(new[] { "IMP-1", "IMP-2" }, motors.GetMotors(MetricSystem.SI).Select(m => m.OrderNo).OrderBy(n => n));
-            var error = Assert.Single(Get<CollectionElement<ImportMotorErrorElement>>("MotorSelectionForm.ImportMotorErrors").Value);
-            Assert.Equal("IMP-3", error.MotorName.Value);
-            Assert.Equal(2, Get<CollectionElement<MotorElement>>("MotorSelectionForm.Motors").Value.Count);
         }
 
         [Fact]

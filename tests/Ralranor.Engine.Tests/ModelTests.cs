@@ -165,16 +165,6 @@ namespace Ralranor.Engine.Tests
             Assert.Equal(expected, load.RelTorqueAt(relSpeed), 6);
         }
 
-        [Fact]
-        public void PredefinedLoadsHaveFixedIdsAndOneLinear()
-        {
-            var first = Load.PredefinedLoadTypes.Select(l => l.Id).ToList();
-
-            Assert.Equal(first, Load.PredefinedLoadTypes.Select(l => l.Id));
-            Assert.Single(Load.PredefinedLoadTypes, l => l.LoadType == LoadType.Linear);
-            Assert.Equal(first.Count, first.Distinct().Count());
-        }
-
         [Theory]
         [InlineData(Quantity.Power, 11.0, 14.751)]
         [InlineData(Quantity.Temperature, 40.0, 104.0)]

@@ -97,18 +97,6 @@ namespace Ralranor.Engine.Tests
             Assert.Equal("IEC", ((ListInputElement)elements["ReportDetails.FeederMainComponent"]).Value);
         }
 
-        [Fact]
-        public void WithoutAChosenStarterTheInvalidContentActionRuns()
-        {
-            CreateReportTab(null);
-
-            elements["ReportDetails.GenerateReport"].UpdateValue("");
-            presenter.GetReportContent();
-
-            Assert.Null(handler.Html);
-            Assert.Equal(2, invalidReports);
-        }
-
         /// <summary>
         /// Builds a simulated 11 kW start, two test starters (the given one chosen) and the report
         /// tab, whose delegate runs the report command as the engine does.

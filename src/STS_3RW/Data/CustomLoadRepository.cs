@@ -25,11 +25,6 @@ namespace STS_3RW.Data
             return loads;
         }
 
-        public Load GetByDesignation(string designation)
-        {
-            return Find(designation);
-        }
-
         protected override string PrimaryKeyOf(Load item)
         {
             return item.Designation;

@@ -12,7 +12,5 @@ namespace STS_3RW.Data
         /// All custom loads, changed to the asked metric.
         /// </summary>
         IEnumerable<Load> GetLoads(MetricSystem metric);
-
-        Load GetByDesignation(string designation);
     }
 }

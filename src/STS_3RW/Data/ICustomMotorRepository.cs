@@ -24,7 +24,7 @@ namespace STS_3RW.Data
         Motor GetSuitableMotor(MetricSystem metric, double voltage, double frequency, double numberOfPoles, double ratedValue, Expression<Func<Motor, double>> selector);
 
         /// <summary>
-        /// As <see cref="ISiemensMotorRepository.MaxValue"/>, over the custom motors.
+        /// The largest selector value (SI) of the custom motors for the supply and poles, 0 when there are none.
         /// </summary>
         double MaxValue(MetricSystem metric, double voltage, double frequency, double numberOfPoles, Expression<Func<Motor, double>> selector);
 

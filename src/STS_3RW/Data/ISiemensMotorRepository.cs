@@ -11,8 +11,6 @@ namespace STS_3RW.Data
     /// </summary>
     public interface ISiemensMotorRepository
     {
-        IEnumerable<Motor> GetMotors(MetricSystem metric);
-
         /// <summary>
         /// The motors for a supply frequency (Hz) and number of poles, ordered by rated power and wound
         /// for the supply voltage (V): rated current scaled by listed voltage / supply voltage.
@@ -24,11 +22,6 @@ namespace STS_3RW.Data
         /// least ratedValue (SI, e.g. kW or A); null when none is large enough.
         /// </summary>
         Motor GetSuitableMotor(MetricSystem metric, double voltage, double frequency, double numberOfPoles, double ratedValue, Expression<Func<Motor, double>> selector);
-
-        /// <summary>
-        /// The largest selector value (SI) of the motors for the supply and poles, 0 when there are none.
-        /// </summary>
-        double MaxValue(MetricSystem metric, double voltage, double frequency, double numberOfPoles, Expression<Func<Motor, double>> selector);
 
         /// <summary>
         /// A copy of the catalogue motor with this order number (as listed), or null.

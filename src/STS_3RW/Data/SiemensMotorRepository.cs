@@ -20,11 +20,6 @@ namespace STS_3RW.Data
             motors = new BackgroundLoad<IList<(Motor Motor, string Frame)>>(() => DbaseTable.Read(dbPath).Select(ToMotor).ToList(), loadAsync);
         }
 
-        public IEnumerable<Motor> GetMotors(MetricSystem metric)
-        {
-            return motors.Value.Select(m => Copy(m.Motor, metric)).ToList();
-        }
-
         public IEnumerable<Motor> GetMotors(MetricSystem metric, double voltage, double frequency, double numberOfPoles)
         {
             return ForSupply(metric, voltage, frequency, numberOfPoles).ToList();
@@ -33,11 +28,6 @@ namespace STS_3RW.Data
         public Motor GetSuitableMotor(MetricSystem metric, double voltage, double frequency, double numberOfPoles, double ratedValue, Expression<Func<Motor, double>> selector)
         {
             return MotorSelection.Suitable(ForSupply(metric, voltage, frequency, numberOfPoles), ratedValue, selector);
-        }
-
-        public double MaxValue(MetricSystem metric, double voltage, double frequency, double numberOfPoles, Expression<Func<Motor, double>> selector)
-        {
-            return MotorSelection.Max(ForSupply(metric, voltage, frequency, numberOfPoles), selector);
         }
 
         public Motor GetByOrderNo(string orderNo)
