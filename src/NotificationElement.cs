@@ -106,9 +106,12 @@ namespace Ralranor.Engine
         {
             // Stopped first so the timer does not fire again until the next raise starts it.
             notificationTimer.Stop();
-            if (lastNotification != null)
+            // Taken and reset in one step, so the next window starts with nothing pending and a
+            // message raised meanwhile on another thread is kept for it.
+            var pending = System.Threading.Interlocked.Exchange(ref lastNotification, null);
+            if (pending != null)
             {
-                Value = GenerateNotificationValue(lastNotification);
+                Value = GenerateNotificationValue(pending);
             }
             else
             {
@@ -116,9 +119,6 @@ namespace Ralranor.Engine
                 // cleared with empty text and type.
                 Value = new NotificationValue { Text = "", Type = "" };
             }
-
-            // Reset after each showing, so the next window starts with nothing pending.
-            lastNotification = null;
         }
 
         /// <summary>

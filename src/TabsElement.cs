@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.ComponentModel;
 using Ralranor.Engine.VirtualUI;
 
 namespace Ralranor.Engine;
@@ -8,8 +9,8 @@ namespace Ralranor.Engine;
 /// </summary>
 public class TabsElement : InputElement<string> {
     /// <summary>
-    /// Handlers are added on every set and never removed, so tabs from an earlier list still raise
-    /// change notifications for Tabs.
+    /// A set moves the handler from the earlier list's tabs to the new ones, so only the current
+    /// tabs raise change notifications for Tabs, once each.
     /// </summary>
     private List<TextInputElement> tabs;
 
@@ -19,14 +20,20 @@ public class TabsElement : InputElement<string> {
     public List<TextInputElement> Tabs {
         get => tabs;
         set {
+            foreach(var tab in tabs ?? new List<TextInputElement>()) {
+                tab.PropertyChanged -= TabChanged;
+            }
+
             tabs = value;
 
             // Assigning null throws here when the loop starts.
             foreach(var tab in tabs) {
-                tab.PropertyChanged += (sender, args) => {
-                    OnPropertyChanged(nameof(Tabs));
-                };
+                tab.PropertyChanged += TabChanged;
             }
         }
+    }
+
+    private void TabChanged(object sender, PropertyChangedEventArgs args) {
+        OnPropertyChanged(nameof(Tabs));
     }
 }

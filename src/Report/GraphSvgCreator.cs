@@ -53,7 +53,7 @@ namespace Ralranor.Engine.Report
                             </svg>".Replace("\n", "");
         }
 
-        private static SvgData CombineSeriesData(SvgData current, IGrouping<int, ChartSeriePoint> seriesGrouping, int seriesIndex, int maxXValue, int maxYValue)
+        private static SvgData CombineSeriesData(SvgData current, IGrouping<int, ChartSeriePoint> seriesGrouping, int seriesIndex, double maxXValue, double maxYValue)
         {
             var pointsStr = "";
             foreach (var pointChartSeries in seriesGrouping)
@@ -127,21 +127,21 @@ namespace Ralranor.Engine.Report
         /// </summary>
         private static string FormatPoint(double input) => input.ToString("0.00", CultureInfo.GetCultureInfo("en-US"));
         /// <summary>
-        /// The maximum is truncated to int, so a largest x of 9.7 scales against 9 and that point
-        /// lands past the plotted width. An empty list throws here.
+        /// The largest value, fraction included, so that point lands on the edge of the plot. An
+        /// empty list throws here.
         /// </summary>
-        private static int GetMaxXValue(List<ChartSeriePoint> points) => (int)points.Select(s => s.XValue).Max();
-        private static int GetMaxYValue(List<ChartSeriePoint> points) => (int)points.Select(s => s.YValue).Max();
+        private static double GetMaxXValue(List<ChartSeriePoint> points) => points.Select(s => s.XValue).Max();
+        private static double GetMaxYValue(List<ChartSeriePoint> points) => points.Select(s => s.YValue).Max();
         
         /// <summary>
         /// Maps 0..maxX onto 20..260. Example: maxX 10, value 5 gives (5*240)/10+20 = 140. A
         /// maximum of zero makes the division yield infinity or NaN.
         /// </summary>
-        private static double TranslateXValue(double originalXValue, int maxXValue) => (originalXValue * 240) / maxXValue + MarginLeft;
+        private static double TranslateXValue(double originalXValue, double maxXValue) => (originalXValue * 240) / maxXValue + MarginLeft;
         /// <summary>
         /// Maps 0..maxY onto 230..50, so larger values sit higher. Example: maxY 10, value 5 gives
         /// (5*180)/10+50 = 140.
         /// </summary>
-        private static double TranslateYValue(double originalYValue, int maxYValue) => ((maxYValue - originalYValue) * 180) / maxYValue + MarginTop;
+        private static double TranslateYValue(double originalYValue, double maxYValue) => ((maxYValue - originalYValue) * 180) / maxYValue + MarginTop;
     }
 }

@@ -395,6 +395,7 @@ namespace Ralranor.Engine.VirtualUI
             this.resetAdditionalFunctions
                 = (BooleanInputElement)this.elementBuilder.New("AdditionalFunctions.Reset",
                                                                this.Localized("Reset_Button_Description"))
+                                          .WithUpdateAction(Presenter.ResetButtonClicked)
                                           .WithTooltip(this.Localized("Reset_Button_Tooltip_Description"));
         }
 

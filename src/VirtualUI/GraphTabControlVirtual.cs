@@ -221,7 +221,12 @@ namespace Ralranor.Engine.VirtualUI
         public string StartingVoltage
         {
             get => startingVoltageElement.Value;
-            set => startingVoltageElement.Value = value;
+            // The voltage ramp text shows the starting voltage under its label.
+            set
+            {
+                startingVoltageElement.Value = value;
+                voltageRampTextElement.Value = value;
+            }
         }
 
         public void SetStartingVoltageUnit(string unit)

@@ -87,7 +87,7 @@ namespace Ralranor.Engine.VirtualUI
             ratedTorqueText = LocalizationHelper.GetString("RatedTorque_Description");
             ratedTorqueTooltip = LocalizationHelper.GetString("MotorDataFormRatedTorque_ToolTip");
             startingCurrentFactorText = LocalizationHelper.GetString("StartingCurrentFactorColumn_Description");
-            startingCurrentFactorTooltip = LocalizationHelper.GetString("MotorDataFormRelativeBreakdownTorque_ToolTip");
+            startingCurrentFactorTooltip = LocalizationHelper.GetString("MotorDataFormStartingCurrentFactor_ToolTip");
             efficiencyText = LocalizationHelper.GetString("EfficiencyClassColumn_Description");
             efficiencyTooltip = LocalizationHelper.GetString("MotorSelectionEfficiencyClassColumn_ToolTip");
             ratedSpeedText = LocalizationHelper.GetString("RatedSpeed_Description");

@@ -172,9 +172,9 @@ namespace Ralranor.Engine.VirtualUI
 		public DateTime ProjectDate
 		{
 			get => DateTime.ParseExact(projectDateElement.Value, "yyyy-MM-dd", CultureInfo.InvariantCulture);
-			// The setter formats with the current culture while the getter parses with the
-			// invariant culture, so both sides rely on this pattern producing the same digits.
-			set => projectDateElement.Value = value.ToString("yyyy-MM-dd");
+			// Both sides use the invariant culture, so the digits are Gregorian whatever the
+			// current culture's calendar.
+			set => projectDateElement.Value = value.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
 		}
 		public string ProjectName
 		{

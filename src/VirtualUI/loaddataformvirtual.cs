@@ -113,7 +113,7 @@ namespace Ralranor.Engine.VirtualUI
             // This toggle selects whether power or torque is the typed input;
             // IsRatedPowerValueBeingTyped keeps the two numeric fields mutually exclusive.
             isRatedPowerElement = (BooleanInputElement) elementBuilder.New("LoadDataForm.IsRatedPower",
-                    LocalizationHelper.GetString("Metrics_Description"))
+                    LocalizationHelper.GetString("RatedPower_Description"))
                 .WithUpdateAction(() => Presenter.RatedPowerTypeChecked());
 
             // Two series are needed: series 0 holds the load torque curve and series 1 a constant

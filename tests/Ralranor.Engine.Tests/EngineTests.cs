@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Ralranor.Engine.VirtualUI;
 using STS_3RW.Model.Application;
@@ -209,6 +211,7 @@ namespace Ralranor.Engine.Tests
 
             Set("GraphTab.StartingVoltage", "80");
 
+            Assert.Equal("80", Get<TextInputElement>("GraphTab.VoltageRampText").Value);
             Assert.NotEqual(torque, Json("GraphTab.TorqueChart"));
             Assert.NotEmpty(Get<ChartElement>("GraphTab.CurrentChart").Value);
         }
@@ -244,6 +247,11 @@ namespace Ralranor.Engine.Tests
 
             engine.ResetAdditionalFunctions("false");
             Assert.Equal(starters, StarterIds());
+
+            Set("SelectionTab.OpenAdditionalFunctions", "true");
+            Set("AdditionalFunctions.SafetyFunctionality", "true");
+            Set("AdditionalFunctions.Reset", "true");
+            Assert.False(Get<BooleanInputElement>("AdditionalFunctions.SafetyFunctionality").Value);
         }
 
         [Fact]
@@ -268,6 +276,10 @@ namespace Ralranor.Engine.Tests
 
             Assert.Contains(Get<TextInputElement>("SelectionTab.FinalArticleNumber").Value, report);
             Assert.True(report.Split("<svg").Length > 2);
+            // The largest speed and value of a chart lie on its right and top edge (x 260, y 50), not beyond.
+            var points = Regex.Matches(report, "points ='([^']*)'").SelectMany(m => m.Groups[1].Value.Split(' ', StringSplitOptions.RemoveEmptyEntries))
+                .Select(p => p.Split(',').Select(v => double.Parse(v, CultureInfo.InvariantCulture)).ToArray()).ToList();
+            Assert.All(points, p => Assert.True(p[0] <= 260 && p[1] >= 50, string.Join(",", p)));
             Set("ReportDetails.GenerateReport", "true");
             Assert.Single(reports);
         }

@@ -102,6 +102,9 @@ namespace STS_3RW.Presenter
             Close();
         }
 
+        /// <summary>Shows the choice a reset of the additional functions gives; OK publishes it.</summary>
+        public void ResetButtonClicked() => Show(new AdditionalFunctions { MotorOverloadProtection = isSimulationBasedOnLoadClass });
+
         public void ConfigurationChanged() => ApplyRules();
 
         // Soft torque belongs to other devices than torque control, breakaway torque, motor

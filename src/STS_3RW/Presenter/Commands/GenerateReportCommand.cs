@@ -540,7 +540,7 @@ namespace STS_3RW.Presenter.Commands
 
         /// <summary>
         /// Curves over speed as inline SVG. GraphSvgCreator writes texts as they are, so they are
-        /// encoded here, and cannot scale a chart without a value of at least 1 on both axes.
+        /// encoded here, and cannot scale a chart without a value above 0 on both axes.
         /// </summary>
         private void Chart(string titleId, string yAxisTitleId, Quantity quantity, Func<SimulationPoint, double> value, params (string LegendId, IReadOnlyList<SimulationPoint> Curve)[] series)
         {
@@ -553,7 +553,7 @@ namespace STS_3RW.Presenter.Commands
             })).ToList();
 
             html.Append("<section>\n<h2>").Append(Encode(Text(titleId))).Append("</h2>\n");
-            if (points.Any() && points.Max(p => p.XValue) >= 1 && points.Max(p => p.YValue) >= 1)
+            if (points.Any() && points.Max(p => p.XValue) > 0 && points.Max(p => p.YValue) > 0)
             {
                 html.Append("<figure>").Append(GraphSvgCreator.Create(points, AxisTitle(yAxisTitleId, quantity), AxisTitle("Speed_AxisTitle", Quantity.Speed), LegendFontSize)).Append("</figure>\n");
             }
