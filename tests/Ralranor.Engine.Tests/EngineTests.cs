@@ -18,7 +18,7 @@ using Xunit;
 namespace Ralranor.Engine.Tests
 {
     /// <summary>
-    /// One test per job, through StsEngine as a host uses it: elements by id, UpdateValue, the
+    /// One test per use of the engine, through StsEngine as a host uses it: elements by id, UpdateValue, the
     /// confirmation element and the engine's public methods, with test host services.
     /// </summary>
     public sealed class EngineTests : IDisposable, IApplicationSettingStorage, IFileDialogService, IReportHandler,
@@ -60,7 +60,7 @@ namespace Ralranor.Engine.Tests
         }
 
         [Fact]
-        public void J01_StartRegistersEveryViewAndSimulatesTheDefaults()
+        public void StartRegistersEveryViewAndSimulatesTheDefaults()
         {
             Assert.Equal("400", Get<ListInputElement>("DataTab.Supply.VoltageElement").Value);
             Assert.NotEmpty(Get<ChartElement>("DataTab.Load.LoadTorqueChartElement").Value);
@@ -72,7 +72,7 @@ namespace Ralranor.Engine.Tests
         }
 
         [Fact]
-        public void J02_SupplyAndEnvironmentChangesRecalculate()
+        public void SupplyAndEnvironmentChangesRecalculate()
         {
             Set("DataTab.Motor.RatedPowerElement", "11");
             var current = Number("SelectedMotor.RatedCurrentElement");
@@ -87,7 +87,7 @@ namespace Ralranor.Engine.Tests
         }
 
         [Fact]
-        public void J03_AMotorIsChosenByRatedPowerOrCurrent()
+        public void AMotorIsChosenByRatedPowerOrCurrent()
         {
             Set("DataTab.Motor.RatedPowerElement", "11");
             Assert.Contains("Ralranor", Get<TextInputElement>("DataTab.Motor.MotorLabelElement").Value);
@@ -100,7 +100,7 @@ namespace Ralranor.Engine.Tests
         }
 
         [Fact]
-        public void J04_AMotorPickedInTheSelectionFormReachesTheDataTab()
+        public void AMotorPickedInTheSelectionFormReachesTheDataTab()
         {
             Set("DataTab.Motor.AdvancedOptions", "");
             Assert.False(Get<BooleanInputElement>("MotorSelection.OkButton").Value);
@@ -114,7 +114,7 @@ namespace Ralranor.Engine.Tests
         }
 
         [Fact]
-        public void J05_ACustomMotorIsCreatedAndDeletedInTheRepositoryFile()
+        public void ACustomMotorIsCreatedAndDeletedInTheRepositoryFile()
         {
             var orderNo = "T-" + Guid.NewGuid().ToString("N").Substring(0, 8);
             Set("DataTab.Motor.AdvancedOptions", "");
@@ -143,7 +143,7 @@ namespace Ralranor.Engine.Tests
         }
 
         [Fact]
-        public void J06_AMotorTemplateImportListsItsBadRow()
+        public void AMotorTemplateImportListsItsBadRow()
         {
             var orderNo = "I-" + Guid.NewGuid().ToString("N").Substring(0, 8);
             templateRows = new[] { orderNo, "" }.Select(no => (IDictionary<string, string>)new Dictionary<string, string>
@@ -165,7 +165,7 @@ namespace Ralranor.Engine.Tests
         }
 
         [Fact]
-        public void J07_ALoadTypeAndItsTorqueChangeTheLoadChart()
+        public void ALoadTypeAndItsTorqueChangeTheLoadChart()
         {
             Set("DataTab.Motor.RatedPowerElement", "11");
             var chart = Json("DataTab.Load.LoadTorqueChartElement");
@@ -179,7 +179,7 @@ namespace Ralranor.Engine.Tests
         }
 
         [Fact]
-        public void J08_ACustomLoadIsCreatedWithItsCurve()
+        public void ACustomLoadIsCreatedWithItsCurve()
         {
             var name = "L-" + Guid.NewGuid().ToString("N").Substring(0, 8);
             Set("DataTab.Load.LoadSelectButton", "");
@@ -204,7 +204,7 @@ namespace Ralranor.Engine.Tests
         }
 
         [Fact]
-        public void J09_TheStartingVoltageChangesTheSoftStart()
+        public void TheStartingVoltageChangesTheSoftStart()
         {
             Set("DataTab.Motor.RatedPowerElement", "11");
             var torque = Json("GraphTab.TorqueChart");
@@ -217,7 +217,7 @@ namespace Ralranor.Engine.Tests
         }
 
         [Fact]
-        public void J10_ASelectedStarterGivesItsArticleNumberAndCanBeOrdered()
+        public void ASelectedStarterGivesItsArticleNumberAndCanBeOrdered()
         {
             Set("DataTab.Motor.RatedPowerElement", "11");
             var starter = StarterIds().First();
@@ -235,7 +235,7 @@ namespace Ralranor.Engine.Tests
         }
 
         [Fact]
-        public void J11_AnAdditionalFunctionReFiltersTheStarters()
+        public void AnAdditionalFunctionReFiltersTheStarters()
         {
             Set("DataTab.Motor.RatedPowerElement", "11");
             var starters = StarterIds();
@@ -255,7 +255,7 @@ namespace Ralranor.Engine.Tests
         }
 
         [Fact]
-        public void J12_DataQualityFollowsTheMotorChoice()
+        public void DataQualityFollowsTheMotorChoice()
         {
             var before = Json("DataQuality.Total");
 
@@ -265,7 +265,7 @@ namespace Ralranor.Engine.Tests
         }
 
         [Fact]
-        public void J13_TheReportNeedsAStarterAndHoldsItsArticleNumberAndCharts()
+        public void TheReportNeedsAStarterAndHoldsItsArticleNumberAndCharts()
         {
             Assert.Null(engine.GetReportContent());
             Assert.NotNull(Notified(n => n.Text == "Error_CanNotRunReport"));
@@ -285,7 +285,7 @@ namespace Ralranor.Engine.Tests
         }
 
         [Fact]
-        public void J14_ASavedProjectOpensAgainAndAnOlderOneShowsTheUpdateNotice()
+        public void ASavedProjectOpensAgainAndAnOlderOneShowsTheUpdateNotice()
         {
             var path = Path.Combine(folder, "project.sts");
             Set("DataTab.Motor.RatedPowerElement", "11");
@@ -310,7 +310,7 @@ namespace Ralranor.Engine.Tests
         }
 
         [Fact]
-        public void J15_SaveStateAndLoadStateRestoreTheSimulation()
+        public void SaveStateAndLoadStateRestoreTheSimulation()
         {
             Set("DataTab.Motor.RatedPowerElement", "11");
             var motor = Get<TextInputElement>("DataTab.Motor.MotorLabelElement").Value;
@@ -323,7 +323,7 @@ namespace Ralranor.Engine.Tests
         }
 
         [Fact]
-        public void J16_UnitSystemLanguageAndDefaultsApplyToTheNextSimulation()
+        public void UnitSystemLanguageAndDefaultsApplyToTheNextSimulation()
         {
             Set("Main.Settings.SystemOfUnits", "ASMS");
             Answer(true);
@@ -344,7 +344,7 @@ namespace Ralranor.Engine.Tests
         }
 
         [Fact]
-        public void J17_NewSimulationExitHelpAboutAndVersion()
+        public void NewSimulationExitHelpAboutAndVersion()
         {
             Set("DataTab.Motor.RatedPowerElement", "11");
             engine.NewSimulationRequest();
@@ -365,7 +365,7 @@ namespace Ralranor.Engine.Tests
         }
 
         [Fact]
-        public void J18_AnInvalidInputIsNotifiedOnItsElement()
+        public void AnInvalidInputIsNotifiedOnItsElement()
         {
             Set("DataTab.Motor.RatedPowerElement", "abc");
 
