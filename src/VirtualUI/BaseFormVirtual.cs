@@ -13,7 +13,7 @@ namespace Ralranor.Engine.VirtualUI
     /// </summary>
     public abstract class BaseFormVirtual<T> where T : PresenterBase
     {
-        private TaskCompletionSource<bool> tcs1;
+        private TaskCompletionSource<bool> runCompletion;
         protected InputElementBuilder elementBuilder = new InputElementBuilder();
 
         public event EventHandler<NotificationRaisedEventArgs> NotificationRaised;
@@ -46,18 +46,18 @@ namespace Ralranor.Engine.VirtualUI
         public async Task Run()
         {
             OkButtonElement.Value = false;
-            tcs1 = new TaskCompletionSource<bool>();
-            await tcs1.Task;
+            runCompletion = new TaskCompletionSource<bool>();
+            await runCompletion.Task;
         }
 
         /// <summary>
-        /// Throws if Run has not been called, since tcs1 is then null, or if called twice for one
+        /// Throws if Run has not been called, since runCompletion is then null, or if called twice for one
         /// Run, since SetResult cannot complete a task twice.
         /// </summary>
         public void CloseForm()
         {
             OkButtonElement.Value = true;
-            tcs1.SetResult(true);
+            runCompletion.SetResult(true);
         }
 
         public ConfirmationElement ConfirmationElement { get; set; }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using System.Linq.Expressions;
 using STS_3RW.Helpers;
@@ -338,10 +337,7 @@ namespace Ralranor.Engine.VirtualUI
 
         public bool IsAutoSelectionWrtRatedCurrent
         {
-            // Value is a bool, so the invariant round trip gives "True" or "False", and bool.Parse
-            // turns that back into the same bool.
-            get => bool.Parse(autoSelectionViaRatedCurrentElement.Value
-                                    .ToString(CultureInfo.InvariantCulture));
+            get => autoSelectionViaRatedCurrentElement.Value;
             set
             {
                 // Rated current and rated power are mutually exclusive inputs. Auto selection by
@@ -356,10 +352,8 @@ namespace Ralranor.Engine.VirtualUI
 
         public bool IsSimulationBasedOnLoadClass
         {
-            // Same invariant round trip as IsAutoSelectionWrtRatedCurrent. The setter here changes
-            // no other element, not even the load label.
-            get => bool.Parse(simulationBasedOnLoadClassElement.Value
-                                    .ToString(CultureInfo.InvariantCulture));
+            // The setter here changes no other element, not even the load label.
+            get => simulationBasedOnLoadClassElement.Value;
             set
             {
                 simulationBasedOnLoadClassElement.Value = value;
@@ -585,7 +579,7 @@ namespace Ralranor.Engine.VirtualUI
             set => torqueAtRatedSpeedElement.MinimumValue = value;
         }
 
-        public bool TorqeuAtRatedSpeedFieldEnabled
+        public bool TorqueAtRatedSpeedFieldEnabled
         {
             get => torqueAtRatedSpeedElement.IsEnabled;
             set => torqueAtRatedSpeedElement.IsEnabled = value;
@@ -738,8 +732,8 @@ namespace Ralranor.Engine.VirtualUI
             // The last dotted segment of the expression text picks the element. "x =>
             // x.RatedCurrent" loses its spaces to become "x=>x.RatedCurrent", and its last part is
             // "RatedCurrent". Any name not listed below leaves every element unchanged.
-            var xPath = selector.ToString().Replace(" ", "").Split('.').Last();
-            switch (xPath)
+            var elementName = selector.ToString().Replace(" ", "").Split('.').Last();
+            switch (elementName)
             {
                 case "RatedPower":
                     ratedPowerElement.AllowedDecimalDigits = scale;

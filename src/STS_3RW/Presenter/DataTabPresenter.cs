@@ -484,7 +484,7 @@ namespace STS_3RW.Presenter
             var byLoadClass = Model.IsSimulationBasedOnLoadClass;
             var hasLoad = load.LoadType != LoadType.None;
             var byStartingTime = Model.EstimatorType == MomentOfInertiaEstimatorType.MomentOfInertiaEstimatorWithKnownStartingTime;
-            view.TorqeuAtRatedSpeedFieldEnabled = !byLoadClass && hasLoad && !load.IsCustom;
+            view.TorqueAtRatedSpeedFieldEnabled = !byLoadClass && hasLoad && !load.IsCustom;
             view.EstimationMethodFieldEnabled = !byLoadClass && hasLoad;
             view.MomentOfInertiaFieldEnabled = !byLoadClass && hasLoad && Model.EstimatorType == MomentOfInertiaEstimatorType.NoMomentOfInertiaEstimator;
             view.StartingTimeSectionVisible = byStartingTime;

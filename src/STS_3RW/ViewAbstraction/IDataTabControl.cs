@@ -92,8 +92,7 @@ namespace STS_3RW.ViewAbstraction
 
         double TorqueAtRatedSpeedLowerLimit { get; set; }
 
-        /// <summary>Spelt as the view spells it.</summary>
-        bool TorqeuAtRatedSpeedFieldEnabled { get; set; }
+        bool TorqueAtRatedSpeedFieldEnabled { get; set; }
 
         void InitMomentOfInertiaLoadShaft(string unit);
 
