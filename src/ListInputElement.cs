@@ -119,8 +119,7 @@ namespace Ralranor.Engine
         /// </summary>
         public IList<KeyValuePair<string, string>> ItemsDetailsList()
         {
-            var list = itemsDetail.ToList();
-            return list;
+            return itemsDetail.ToList();
         }
     }
 }

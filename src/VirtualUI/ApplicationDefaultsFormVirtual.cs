@@ -37,7 +37,7 @@ namespace Ralranor.Engine.VirtualUI
 
             // Tab values "0" and "1" are the indexes ActiveTab parses; the report tab starts
             // disabled.
-            List<TextInputElement> tabNames = new List<TextInputElement>
+            List<TextInputElement> tabElements = new List<TextInputElement>
             {
                 elementBuilder.New("ApplicationDefaultsForm.DataTab", LocalizationHelper.GetString("MainForm_DataTab_Description")).WithValue("0").Readonly(),
                 elementBuilder.New("ApplicationDefaultsForm.ReportTab", LocalizationHelper.GetString("MainForm_ReportTab_Description")).WithValue("1").Disabled().Readonly()
@@ -45,7 +45,7 @@ namespace Ralranor.Engine.VirtualUI
             // The tab strip starts invisible and disabled, so only the data tab is reachable until
             // something changes these flags.
             tabs = elementBuilder.New("ApplicationDefaultsForm.Tabs", "")
-                .WithTabs(tabNames).Invisible().Disabled();
+                .WithTabs(tabElements).Invisible().Disabled();
         }
 
         public IDataTabDefaultsControl DataTabDefaultsControl => dataTabDefaultsControl;

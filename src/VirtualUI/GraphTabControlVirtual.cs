@@ -281,9 +281,9 @@ namespace Ralranor.Engine.VirtualUI
             // This relies on the expression's text form ending in the property name. A selector
             // whose printed form ends in something else, such as a method call, falls through the
             // switch and does nothing.
-            var selectedItem = selector.ToString().Replace(" ", "").Split('.').Last();
+            var elementName = selector.ToString().Replace(" ", "").Split('.').Last();
 
-            switch (selectedItem)
+            switch (elementName)
             {
                 case nameof(RelStartingTorque):
                     relStartingTorqueElement.AllowedDecimalDigits = scale;

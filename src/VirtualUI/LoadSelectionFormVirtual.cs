@@ -28,7 +28,7 @@ namespace Ralranor.Engine.VirtualUI
         private readonly string designationText;
         private readonly string ratedPowerText;
         private readonly string ratedSpeedText;
-        private readonly string absTorqueAtRatedSpeed;
+        private readonly string absTorqueAtRatedSpeedText;
         private readonly string momentOfInertiaText;
         private readonly string curveTypeText;
         private IEnumerable<ViewLoad> availableViewLoads;
@@ -46,7 +46,7 @@ namespace Ralranor.Engine.VirtualUI
             designationText = LocalizationHelper.GetString("LoadName_Description");
             ratedPowerText = LocalizationHelper.GetString("RatedPower_Description");
             ratedSpeedText = LocalizationHelper.GetString("RatedSpeed_Description");
-            absTorqueAtRatedSpeed = LocalizationHelper.GetString("RatedTorque_Description");
+            absTorqueAtRatedSpeedText = LocalizationHelper.GetString("RatedTorque_Description");
             momentOfInertiaText = LocalizationHelper.GetString("MomentOfInertiaColumn_Description");
             curveTypeText = LocalizationHelper.GetString("LoadType_Description");
         }
@@ -81,14 +81,14 @@ namespace Ralranor.Engine.VirtualUI
 
             // There is a single tab with value "0", and the tabs element itself is hidden,
             // disabled and read-only.
-            var tabsSelectionViewModel = new List<TextInputElement>
+            var tabElements = new List<TextInputElement>
             {
                 (TextInputElement) elementBuilder.New("LoadSelection.CustomTab",
                     LocalizationHelper.GetString("MyLoads_Description")).WithValue("0").Readonly(),
             };
 
             tabs = (TabsElement) elementBuilder.New("LoadSelection.Tabs", "")
-                .WithTabs(tabsSelectionViewModel)
+                .WithTabs(tabElements)
                 .WithValue("0")
                 .Invisible()
                 .Disabled()
@@ -165,7 +165,7 @@ namespace Ralranor.Engine.VirtualUI
                     Designation = CreateElementNoId(designationText, m.Designation, ""),
                     RatedPower = CreateElementNoId(ratedPowerText, m.RatedPower, ratedPowerUnit),
                     RatedSpeed = CreateElementNoId(ratedSpeedText, m.RatedSpeed, ratedSpeedUnit),
-                    AbsTorqueAtRatedSpeed = CreateElementNoId(absTorqueAtRatedSpeed, m.AbsTorqueAtRatedSpeed,
+                    AbsTorqueAtRatedSpeed = CreateElementNoId(absTorqueAtRatedSpeedText, m.AbsTorqueAtRatedSpeed,
                         torqueAtRatedSpeedUnit),
                     MomentOfInertia = CreateElementNoId(momentOfInertiaText, m.MomentOfInertia,
                         momentOfInertiaUnit),

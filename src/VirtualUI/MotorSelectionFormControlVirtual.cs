@@ -404,10 +404,10 @@ namespace Ralranor.Engine.VirtualUI
             selectedMotorTorqueChart.ClearAndStart();
             // The motor pushes its curve through the callback one point at a time, and each point
             // is appended to the single series set up in Initialize.
-            selectedMotor.GenerateTorqueCurve(AddDataPointToLoadTorqueCurve);
+            selectedMotor.GenerateTorqueCurve(AddDataPointToMotorTorqueCurve);
         }
 
-        private void AddDataPointToLoadTorqueCurve(double xValue, double yValue, bool showMarker, bool showValue, string value = "")
+        private void AddDataPointToMotorTorqueCurve(double xValue, double yValue, bool showMarker, bool showValue, string value = "")
         {
             selectedMotorTorqueChart.AddDataPointToSeries(0, xValue, yValue, showMarker, showValue, value);
         }

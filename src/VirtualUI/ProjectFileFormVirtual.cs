@@ -92,12 +92,12 @@ namespace Ralranor.Engine.VirtualUI
             var question = LocalizationHelper.GetString("MainForm_IsDataLossOk_Question");
             // The file dialog is shown only after the user accepts the data-loss warning;
             // answering no does nothing.
-            Action OkAction = () =>
+            Action okAction = () =>
             {
                 var filePath = FileDialogService.GetOpenFilePath(settings.ProjectFileFolder, settings.StsFilesFilter);
                 OpenProjectFile(filePath);
             };
-            AskYesOrNo(header, question, OkAction,() => { });
+            AskYesOrNo(header, question, okAction,() => { });
         }
 
         public void OpenProjectFile(string filePath)

@@ -303,8 +303,7 @@ namespace Ralranor.Engine.VirtualUI
 		/// </summary>
 		public void InitLanguageList(IEnumerable<KeyValuePair<string, string>> languageList)
 		{
-			var languageItems = languageList.ToList();
-			reportLanguageElement.Items = languageItems;
+			reportLanguageElement.Items = languageList.ToList();
 		}
 		public void InitTextBox(Expression<Func<IReportTabControl, string>> selector, int characterLimit)
 		{

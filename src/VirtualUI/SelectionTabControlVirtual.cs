@@ -459,9 +459,9 @@ namespace Ralranor.Engine.VirtualUI
             // becomes "x=>x.OnPeriod" once spaces are removed, and the last segment after
             // splitting on '.' is "OnPeriod". Renaming either interface property breaks this
             // match.
-            var textBox = selector.ToString().Replace(" ", "").Split('.').Last();
+            var elementName = selector.ToString().Replace(" ", "").Split('.').Last();
 
-            switch (textBox)
+            switch (elementName)
             {
                 case "MinimumStartsPerHour":
                     numOfStartsElement.AllowedDecimalDigits = scale;
