@@ -9,19 +9,19 @@ internal sealed class StringExtensions
         /////////////////////////////////////////////////////
         // http://en.wikipedia.org/wiki/Fowler_Noll_Vo_hash 참조.
         /////////////////////////////////////////////////////
-        uint c = 0;
+        uint hash = 0;
 
         if (str != null)
         {
             // 32-bit FNV-1 offset basis
-            c = (uint)2166136261;
+            hash = 2166136261;
 
             for (int i = 0; i < str.Length; i++)
                 // 32-bit FNV-1 prime
-                c = unchecked((str[i] ^ c) * (uint)16777619);
+                hash = unchecked((str[i] ^ hash) * (uint)16777619);
         }
 
-        return c;
+        return hash;
     }
 }
 

@@ -112,13 +112,13 @@ namespace Ralranor.Engine
         }
 
         /// <summary>
-        /// Defines a mTooltip for the <see cref="InputElement{TValue}"/>.
+        /// Defines a tooltip for the <see cref="InputElement{TValue}"/>.
         /// </summary>
-        /// <param name="mTooltip">The mTooltip to add.</param>
+        /// <param name="tooltipText">The tooltip to add.</param>
         /// <returns>The same builder</returns>
-        public InputElementBuilder WithTooltip(string mTooltip)
+        public InputElementBuilder WithTooltip(string tooltipText)
         {
-            tooltip = mTooltip;
+            tooltip = tooltipText;
             return this;
         }
 

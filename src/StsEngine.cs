@@ -433,7 +433,7 @@ namespace Ralranor.Engine
         /// </summary>
         private void SaveProject()
         {
-            var filesToSave = new List<IVisitablePresenter>
+            var presentersToSave = new List<IVisitablePresenter>
             {
                 dataTabPresenter,
                 graphTabPresenter,
@@ -442,7 +442,7 @@ namespace Ralranor.Engine
                 dataQualityPresenter
             };
 
-            applicationController.Execute(new SaveFileCommandData(filesToSave));
+            applicationController.Execute(new SaveFileCommandData(presentersToSave));
         }
         /// <summary>
         /// Replaces filterer, model and report header with those from the file. The old filterer is
@@ -515,7 +515,7 @@ namespace Ralranor.Engine
 
         public void SaveState()
         {
-            var filesToSave = new List<IVisitablePresenter>()
+            var presentersToSave = new List<IVisitablePresenter>()
             {
                 dataTabPresenter,
                 graphTabPresenter,
@@ -524,7 +524,7 @@ namespace Ralranor.Engine
                 dataQualityPresenter
             };
 
-            applicationController.Execute(new SaveStateCommandData(filesToSave));
+            applicationController.Execute(new SaveStateCommandData(presentersToSave));
         }
 
         public void LoadState()
@@ -593,9 +593,9 @@ namespace Ralranor.Engine
         /// Report generation runs with the selection-view refresh and the two views' notification
         /// handlers detached, so calculations made while building the report neither redraw the
         /// selection tab nor surface notifications. The three handlers are attached again at the
-        /// end. printAction wins over getOnlyModel when both are true.
+        /// end. print wins over getOnlyModel when both are true.
         /// </summary>
-        private void GenerateReport(CultureInfo reportCulture, bool printAction, bool getOnlyModel)
+        private void GenerateReport(CultureInfo reportCulture, bool print, bool getOnlyModel)
         {
             var selectionTabControl = dependencyContainer.GetInstance<ISelectionTabControl>() as IVirtualUI;
             var graphTabControl = dependencyContainer.GetInstance<IGraphTabControl>() as IVirtualUI;
@@ -622,7 +622,7 @@ namespace Ralranor.Engine
                 dataQualityPresenter,
             };
 
-            if (printAction)
+            if (print)
             {
                 applicationController.Execute(new GenerateReportCommandData(presentersToGenerateReportFrom, reportCulture, invalidReportContentAction));
             }
@@ -656,9 +656,9 @@ namespace Ralranor.Engine
 
         public SoftStarter GetBasicStarterInfo(string starterId)
         {
-            ISoftStarterRepository _softStarterRepository = dependencyContainer.GetInstance<ISoftStarterRepository>();
+            ISoftStarterRepository softStarterRepository = dependencyContainer.GetInstance<ISoftStarterRepository>();
             // First throws InvalidOperationException when no starter has this Model.
-            return _softStarterRepository.GetSoftStarters().First(x => x.Model == starterId);
+            return softStarterRepository.GetSoftStarters().First(x => x.Model == starterId);
         }
 
         private void CreateNotificationElement()

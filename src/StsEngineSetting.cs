@@ -68,7 +68,7 @@ public class StsEngineSetting : IApplicationSettings {
 
         // The number culture prefers the stored locale and falls back to the UI language, while
         // the UI culture uses the language key alone.
-        LocalizationHelper.CultureInf = GetCultureInfo(ActiveUILanguage.Key);
+        LocalizationHelper.UICulture = GetCultureInfo(ActiveUILanguage.Key);
         DoubleExtensions.Culture = GetCultureInfo(UILocale, ActiveUILanguage.Key);
         InitializeMetric();
     }

@@ -39,8 +39,7 @@ namespace Ralranor.Engine.Report
                         .GroupBy(d => d.SerieId)
                         .Aggregate(new SvgData(), (acc, seriesGrouping) =>
                         {
-                            var result = CombineSeriesData(acc, seriesGrouping, seriesIndex++, maxXValue, maxYValue);
-                            return result;
+                            return CombineSeriesData(acc, seriesGrouping, seriesIndex++, maxXValue, maxYValue);
                         });
 
             // Extra height holds three legend rows at LegendFontSize+5 each. Removing newlines
@@ -56,23 +55,23 @@ namespace Ralranor.Engine.Report
         private static SvgData CombineSeriesData(SvgData current, IGrouping<int, ChartSeriePoint> seriesGrouping, int seriesIndex, double maxXValue, double maxYValue)
         {
             var pointsStr = "";
-            foreach (var pointChartSeries in seriesGrouping)
+            foreach (var point in seriesGrouping)
             {  
-               var x = TranslateXValue(pointChartSeries.XValue, maxXValue);
-               var y = TranslateYValue(pointChartSeries.YValue, maxYValue);
+               var x = TranslateXValue(point.XValue, maxXValue);
+               var y = TranslateYValue(point.YValue, maxYValue);
 
                pointsStr += $"{ FormatPoint(x)},{FormatPoint(y)} ";
 
-                if(pointChartSeries.ShowValue)
+                if(point.ShowValue)
                 {
                     // Shifts the label left by about 3 units per character to roughly centre it.
-                    // It falls back to the left margin when the shifted position would be 20 or
-                    // less.
-                    var textPos = (x - (3 * pointChartSeries.Value.Length)) > 20 ? (int)x - (3 * pointChartSeries.Value.Length) : MarginLeft;
-                    current.LabelData += $"<text x='{textPos}' y='{((int)y-5)}' style='z-index: 1;' class='button' cursor='pointer'>{pointChartSeries.Value}</text>";
+                    // It falls back to the left margin when the shifted position would be at the
+                    // margin or left of it.
+                    var textPos = (x - (3 * point.Value.Length)) > MarginLeft ? (int)x - (3 * point.Value.Length) : MarginLeft;
+                    current.LabelData += $"<text x='{textPos}' y='{((int)y-5)}' style='z-index: 1;' class='button' cursor='pointer'>{point.Value}</text>";
                 }
     
-                if(pointChartSeries.ShowMarker)
+                if(point.ShowMarker)
                 {
                     current.MarkerData += $"<rect width='4' height='4' x='{(int)x - 2}' y='{(int)y - 2}' style='z-index: 1;fill:rgb(0, 0, 0);'/>";
                 }

@@ -19,7 +19,7 @@ namespace STS_3RW.Helpers
         /// <summary>
         /// The UI culture texts are looked up in.
         /// </summary>
-        public static CultureInfo CultureInf { get; set; } = CultureInfo.GetCultureInfo("en");
+        public static CultureInfo UICulture { get; set; } = CultureInfo.GetCultureInfo("en");
 
         public static string GetString(string id)
         {
@@ -27,7 +27,7 @@ namespace STS_3RW.Helpers
         }
 
         /// <summary>
-        /// The text for the id in the culture (null = CultureInf), falling back to English and
+        /// The text for the id in the culture (null = UICulture), falling back to English and
         /// then to the id itself.
         /// </summary>
         public static string GetString(string id, CultureInfo culture)
@@ -37,7 +37,7 @@ namespace STS_3RW.Helpers
                 return id;
             }
 
-            return Resources.GetString(id, culture ?? CultureInf) ?? id;
+            return Resources.GetString(id, culture ?? UICulture) ?? id;
         }
 
         /// <summary>

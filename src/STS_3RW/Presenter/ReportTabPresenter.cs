@@ -65,11 +65,11 @@ namespace STS_3RW.Presenter
                 var name = ReportHeaderData.ActiveCulture;
                 try
                 {
-                    return string.IsNullOrEmpty(name) ? LocalizationHelper.CultureInf : CultureInfo.GetCultureInfo(name);
+                    return string.IsNullOrEmpty(name) ? LocalizationHelper.UICulture : CultureInfo.GetCultureInfo(name);
                 }
                 catch (CultureNotFoundException)
                 {
-                    return LocalizationHelper.CultureInf;
+                    return LocalizationHelper.UICulture;
                 }
             }
         }
