@@ -155,12 +155,12 @@ namespace Ralranor.Engine.Tests
             Set(L + "LoadTypeElement", pump.Id.ToString());
             Assert.Equal((LoadType.Pump, pump.DisplayName), (model.Load.LoadType, Text(L + "LoadLabelElement")));
 
-            pickedLoad = new Load { Designation = "Belt", CurveType = LoadCurveType.Custom, AbsTorqueAtRatedSpeed = 40, CurvePoints = new double[11] };
+            pickedLoad = new Load { Designation = "Belt", CurveType = LoadCurveType.Custom, AbsTorqueAtRatedSpeed = 40, CurvePoints = new double[Load.CurvePointCount] };
             Set(L + "LoadSelectButton", "");
 
             Assert.Equal(("Belt", 40.0.ToDisplayString(1), false), (model.Load.Designation, Text(L + "TorqueAtRatedSpeedElement"), Element<string>(L + "TorqueAtRatedSpeedElement").IsEnabled));
             Assert.Contains(dataTab.LoadTypeOptions, o => o.Key == pickedLoad.Id.ToString());
-            Assert.Equal(11, Chart(L + "LoadTorqueChartElement").Count(p => p.SerieId == 0));
+            Assert.Equal(Load.CurvePointCount, Chart(L + "LoadTorqueChartElement").Count(p => p.SerieId == 0));
         }
 
         [Fact]

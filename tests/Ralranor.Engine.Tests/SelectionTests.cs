@@ -107,9 +107,9 @@ namespace Ralranor.Engine.Tests
 
             var expected = Fill(starter.ArticleNumber, controlSupply + FirstKey(starter.TerminalTypes) + FirstKey(starter.MainVoltages));
             Assert.Equal(expected, presenter.FinalMLFB);
-            Assert.Equal(expected, Value<TextInputElement>("SelectionTab.FinalArticleNumber").Value);
+            Assert.Equal(expected, Get<TextInputElement>("SelectionTab.FinalArticleNumber").Value);
             Assert.Equal(2, changed);
-            Assert.Contains(Value<ChartElement>("SelectionTab.SoftStartCycleChart").Value, p => p.SerieId == 3 && Math.Abs(p.XValue - 360) < 1e-9);
+            Assert.Contains(Get<ChartElement>("SelectionTab.SoftStartCycleChart").Value, p => p.SerieId == 3 && Math.Abs(p.XValue - 360) < 1e-9);
         }
 
         [Fact]
@@ -120,7 +120,7 @@ namespace Ralranor.Engine.Tests
 
             Update("SelectionTab.SelectedStarterId", starter.Model);
 
-            Assert.Equal("400-690 V", starter.MainVoltages.Single(o => o.Key == Value<ListInputElement>("SelectionTab.RatedOperationalVoltage").Value).Value);
+            Assert.Equal("400-690 V", starter.MainVoltages.Single(o => o.Key == Get<ListInputElement>("SelectionTab.RatedOperationalVoltage").Value).Value);
         }
 
         [Fact]
@@ -128,19 +128,19 @@ namespace Ralranor.Engine.Tests
         {
             Update("SelectionTab.OpenAdditionalFunctions", "");
             Update("AdditionalFunctions.StoppingMode", StoppingMode.SoftStop.ToString());
-            Assert.True(Value<NumericInputElement>("AdditionalFunctions.StoppingTime").IsVisible);
+            Assert.True(Get<NumericInputElement>("AdditionalFunctions.StoppingTime").IsVisible);
             Update("AdditionalFunctions.StoppingTime", "-3");
             Update("AdditionalFunctions.OkButton", true);
 
             Assert.True(formPresenter.IsOpen);
-            Assert.False(Value<BooleanInputElement>("AdditionalFunctions.OkButton").Value);
+            Assert.False(Get<BooleanInputElement>("AdditionalFunctions.OkButton").Value);
             Assert.Equal(nameof(AdditionalFunctionsFormPresenter.RampDownTime_Description), notifications.Last().FieldId);
 
             Update("AdditionalFunctions.CancelButton", true);
 
             Assert.False(formPresenter.IsOpen);
             Assert.Equal(StoppingMode.Coasting, filterer.AdditionalFunctions.StoppingMode);
-            Assert.Equal(StoppingMode.Coasting.ToString(), Value<ListInputElement>("AdditionalFunctions.StoppingMode").Value);
+            Assert.Equal(StoppingMode.Coasting.ToString(), Get<ListInputElement>("AdditionalFunctions.StoppingMode").Value);
         }
 
         [Fact]
@@ -152,7 +152,7 @@ namespace Ralranor.Engine.Tests
             Update("SelectionTab.OpenAdditionalFunctions", "");
 
             presenter.ResetAdditionalFunctions("false");
-            Assert.False(Value<BooleanInputElement>("AdditionalFunctions.IntegratedDisplay").Value);
+            Assert.False(Get<BooleanInputElement>("AdditionalFunctions.IntegratedDisplay").Value);
             Update("AdditionalFunctions.OkButton", true);
 
             Assert.False(filterer.AdditionalFunctions.IntegratedDisplay);
@@ -165,7 +165,7 @@ namespace Ralranor.Engine.Tests
             Update("AdditionalFunctions.SafetyFunctionality", true);
             Update("AdditionalFunctions.SafetyLevel", SafetyLevel.Without.ToString());
 
-            Assert.False(Value<BooleanInputElement>("AdditionalFunctions.SafetyFunctionality").Value);
+            Assert.False(Get<BooleanInputElement>("AdditionalFunctions.SafetyFunctionality").Value);
         }
 
         [Fact]
@@ -195,9 +195,9 @@ namespace Ralranor.Engine.Tests
             Assert.Equal(new[] { "3RW-TEST-2" }, presenter.OrderList);
         }
 
-        private List<SoftStarterElement> Listed() => Value<StarterCollection>("SelectionTab.SoftStarters").Value;
+        private List<SoftStarterElement> Listed() => Get<StarterCollection>("SelectionTab.SoftStarters").Value;
 
-        private T Value<T>(string id) where T : InputElementBase => (T)elements[id];
+        private T Get<T>(string id) where T : InputElementBase => (T)elements[id];
 
         private void Update(string id, object value) => elements[id].UpdateValue(value);
 

@@ -88,7 +88,7 @@ namespace STS_3RW.Model
         public double OperatingSpeed(double u)
         {
             var n0 = SynchronousSpeed;
-            if (Acceleration(n0, u) >= 0)
+            if (AcceleratingTorque(n0, u) >= 0)
             {
                 return n0;
             }
@@ -97,12 +97,12 @@ namespace STS_3RW.Model
             for (var k = 1; k <= 1000; k++)
             {
                 var low = n0 - k * step;
-                if (Acceleration(low, u) < 0)
+                if (AcceleratingTorque(low, u) < 0)
                 {
                     continue;
                 }
 
-                return Bisect(low, low + step, 40, middle => Acceleration(middle, u) >= 0);
+                return Bisect(low, low + step, 40, middle => AcceleratingTorque(middle, u) >= 0);
             }
 
             return double.NaN;
@@ -138,7 +138,7 @@ namespace STS_3RW.Model
                 var u = Voltage(t, n, voltageAtTime, currentLimit, out var isLimited);
                 var torque = MotorTorque(n, u);
                 var current = MotorCurrent(n, u);
-                var acceleration = torque - LoadTorque(n);
+                var acceleratingTorque = torque - LoadTorque(n);
                 run.MaxCurrent = Math.Max(run.MaxCurrent, current);
                 var isFinished = n >= endSpeed;
                 if (lastRecorded == null || isFinished
@@ -158,7 +158,7 @@ namespace STS_3RW.Model
                 }
 
                 var isWindowOver = t - progressTime >= ProgressWindow;
-                var isStuck = acceleration <= 0 || (isWindowOver && n - progressSpeed < MinProgressShare * SynchronousSpeed);
+                var isStuck = acceleratingTorque <= 0 || (isWindowOver && n - progressSpeed < MinProgressShare * SynchronousSpeed);
                 if (isStuck && (isLimited || voltageAtTime(t) >= finalVoltage - 1e-9))
                 {
                     run.Outcome = isLimited ? StartOutcome.StalledAtCurrentLimit : StartOutcome.Stalled;
@@ -222,7 +222,7 @@ namespace STS_3RW.Model
             return ratedCurrent * Motor.Interpolate(currentPoints, n / SynchronousSpeed) * u;
         }
 
-        private double Acceleration(double n, double u)
+        private double AcceleratingTorque(double n, double u)
         {
             return MotorTorque(n, u) - LoadTorque(n);
         }
@@ -231,13 +231,13 @@ namespace STS_3RW.Model
         private double SpeedRate(double t, double n, double inertia, Func<double, double> voltageAtTime, double currentLimit)
         {
             var u = Voltage(t, n, voltageAtTime, currentLimit, out _);
-            var acceleration = Acceleration(n, u);
-            if (n <= 0 && acceleration <= 0)
+            var acceleratingTorque = AcceleratingTorque(n, u);
+            if (n <= 0 && acceleratingTorque <= 0)
             {
                 return 0;
             }
 
-            return acceleration / inertia * RpmPerRadPerSecond;
+            return acceleratingTorque / inertia * RpmPerRadPerSecond;
         }
 
         private double Voltage(double t, double n, Func<double, double> voltageAtTime, double currentLimit, out bool isLimited)

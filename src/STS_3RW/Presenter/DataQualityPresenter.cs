@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using STS_3RW.Core;
+using STS_3RW.Data;
 using STS_3RW.Helpers;
 using STS_3RW.Model;
 using STS_3RW.Presenter.Events;
@@ -171,7 +172,7 @@ namespace STS_3RW.Presenter
                 return null;
             }
 
-            var frequencyDiffers = motor.Frequency > 0 && Math.Abs(motor.Frequency - supply.Frequency) > 0.5;
+            var frequencyDiffers = motor.Frequency > 0 && Math.Abs(motor.Frequency - supply.Frequency) > MotorSelection.FrequencyTolerance;
             var voltageDiffers = motor.Voltage > 0 && supply.Voltage > 0 && Math.Abs(motor.Voltage - supply.Voltage) > VoltageTolerance * supply.Voltage;
             if (!frequencyDiffers && !voltageDiffers)
             {

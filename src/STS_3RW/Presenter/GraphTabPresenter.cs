@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using STS_3RW.Helpers;
 using STS_3RW.Model;
+using STS_3RW.Model.SoftStarterFilter;
 using STS_3RW.Presenter.Interface;
 using STS_3RW.ViewAbstraction;
 
@@ -197,7 +198,7 @@ namespace STS_3RW.Presenter
             }
 
             var percent = UnitConverter.ToDisplay(Math.Sqrt(relTorque / motorStartingTorque), Quantity.Percent, Model.Metric);
-            return percent >= MinStartingVoltagePercent - 1e-9 && percent <= MaxStartingVoltagePercent + 1e-9;
+            return percent >= MinStartingVoltagePercent - FilterValues.Tolerance && percent <= MaxStartingVoltagePercent + FilterValues.Tolerance;
         }
 
         private void ShowParameters()

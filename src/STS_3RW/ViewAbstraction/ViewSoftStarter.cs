@@ -39,7 +39,7 @@ namespace STS_3RW.ViewAbstraction
             get
             {
                 double load = this.filtered.ThermalLoadPercentage;
-                return double.IsFinite(load) ? (int)Math.Ceiling(load - 1e-9) : int.MaxValue;
+                return double.IsFinite(load) ? (int)Math.Ceiling(load - FilterValues.Tolerance) : int.MaxValue;
             }
         }
 

@@ -24,10 +24,10 @@ namespace STS_3RW.Model.SoftStarterFilter
             var kept = new List<FilteredSoftStarter>();
             foreach (FilteredSoftStarter starter in starters)
             {
-                double load = this.validator.ThermalLoadPercentage(starter.Starter, model, model.StartsPerHour);
-                if (load <= ThermalValidator.MaxThermalLoadPercentage)
+                double thermalLoad = this.validator.ThermalLoadPercentage(starter.Starter, model, model.StartsPerHour);
+                if (thermalLoad <= ThermalValidator.MaxThermalLoadPercentage)
                 {
-                    starter.ThermalLoadPercentage = load;
+                    starter.ThermalLoadPercentage = thermalLoad;
                     starter.MaxStartsPerHour = context.Maximizer.MaxStartsPerHour(starter.Starter, model);
                     kept.Add(starter);
                 }

@@ -73,15 +73,15 @@ namespace STS_3RW.Model.SaveProject.UpdateRules
         {
             var motor = Section(file, nameof(ProjectFile.Motor));
             var orderNo = GetString(motor, nameof(Motor.OrderNo));
-            var current = string.IsNullOrWhiteSpace(orderNo) || GetBool(motor, nameof(Motor.IsCustom)) ? null : repository.GetByOrderNo(orderNo);
-            if (current == null)
+            var catalogueMotor = string.IsNullOrWhiteSpace(orderNo) || GetBool(motor, nameof(Motor.IsCustom)) ? null : repository.GetByOrderNo(orderNo);
+            if (catalogueMotor == null)
             {
                 return false;
             }
 
-            current.Metric = MetricOf(file);
-            current.ServiceFactor = GetDouble(motor, nameof(Motor.ServiceFactor)) ?? current.ServiceFactor;
-            var updated = JsonSerializer.SerializeToNode(current, ProjectFile.SerializerOptions).AsObject();
+            catalogueMotor.Metric = MetricOf(file);
+            catalogueMotor.ServiceFactor = GetDouble(motor, nameof(Motor.ServiceFactor)) ?? catalogueMotor.ServiceFactor;
+            var updated = JsonSerializer.SerializeToNode(catalogueMotor, ProjectFile.SerializerOptions).AsObject();
             updated[nameof(Motor.Id)] = motor[nameof(Motor.Id)]?.DeepClone();
             if (JsonNode.DeepEquals(motor, updated))
             {
