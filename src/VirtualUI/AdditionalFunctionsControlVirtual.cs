@@ -601,8 +601,8 @@ namespace Ralranor.Engine.VirtualUI
         }
 
         /// <summary>
-        /// The Enable/Disable pairs in this region switch only IsEnabled and never clear the
-        /// checked value.
+        /// The Enable/Disable pairs in this region switch only IsEnabled, or IsVisible, and never
+        /// clear the checked value.
         /// </summary>
         public void EnableTorqueControl()
         {

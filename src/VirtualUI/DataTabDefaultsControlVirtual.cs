@@ -35,8 +35,8 @@ namespace Ralranor.Engine.VirtualUI
 
         public DataTabDefaultsControlVirtual()
         {
-            // One builder makes every element. Each element is cast to the concrete type its key
-            // is expected to produce, and a mismatch shows up here as an InvalidCastException.
+            // One builder makes every element. Each cast picks the builder's conversion to the
+            // element type it names.
             var builder = new InputElementBuilder();
 
             // The update lambdas read Presenter only when they run, so an element that fires

@@ -47,8 +47,8 @@ namespace Ralranor.Engine.VirtualUI
         /// <inheritdoc/>
         protected override void Initialize()
         {
-            // The builder returns a base element type, so each result is cast to the type the
-            // builder creates for that element id; the cast and the id must agree.
+            // The builder returns itself, so each result is cast to the element type it should
+            // build; the cast picks the builder's conversion to that type.
             OkButtonElement = (BooleanInputElement)elementBuilder
                 .New("MotorDataForm.CreateMotorButton", LocalizationHelper.GetString("CreateButton_Description"))
                 .WithUpdateAction(Presenter.OkButtonClicked);

@@ -218,7 +218,7 @@ namespace Ralranor.Engine.VirtualUI
 			this.coordinationTypeElement.Items = coordinationTypes;
 		}
 		/// <summary>
-		/// Re-adding keeps the list sorted by key with an ordinal-style string compare, so "One"
+		/// Re-adding keeps the list sorted by key with the culture's string compare, so "One"
 		/// sorts before "Two", and nothing is added if the key is already there. The label is the
 		/// localized description followed by " 1".
 		/// </summary>
